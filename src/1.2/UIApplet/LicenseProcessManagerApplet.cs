@@ -1,0 +1,831 @@
+using Welririx.CDR;
+using CDR = Welririx.CDR;
+using Welririx.CDR.BusinessLicense;
+using Welririx.Core;
+using Welririx.Core.Business;
+using Welririx.Core.Security;
+using BusinessLicense = Welririx.CDR.BusinessLicense;
+using Welririx.Core.AccessControl;
+using Welririx.UI.Web;
+using Welririx.UI.Web.Controls;
+using Welririx.UI.Web.Events;
+using CDRCommonApplet;
+using System;
+using System.Collections.Generic;
+using System.Web;
+
+namespace Welririx.CDR.BusinessLicense
+{
+	public partial class LicenseProcessManagerApplet : CDRProcessManagerAppletBase
+	{
+        public Result OnCloneLicenseType()
+        {
+            Result result = Result.Success;
+            try
+            {
+                TreeSelectionState selection = GetControlValue(m_PROCESSMANAGER_TREE_ID) as TreeSelectionState;
+                if (selection != null)
+                {
+                    string actionNode = selection.ActionNodeId;
+                    int key = Int32.Parse(actionNode.Substring(5, actionNode.LastIndexOf("@AT") - 5));
+                    ILicenseType licenseType = (ILicenseType)CompList.GetByID(m_AppTypeCompId);
+                    if (licenseType != null)
+                    {
+                        result += ((IReadOnlyComponent)licenseType).Clear();
+                        if (result.IsSuccess)
+                        {
+                            ((ILicenseTypeBase)licenseType).LicenseTypeKey = key;
+                            result += ((IComponent)licenseType).LoadByKey();
+                            if (result.IsSuccess && result != Result.NoDataFound)
+                            {
+                                ((ILicenseTypeBase)licenseType).LicenseType = NullDefault.StringDefault;
+                                ((ILicenseTypeBase)licenseType).Description = NullDefault.StringDefault;
+                                ((ILicenseTypeBase)licenseType).LicenseTypeKey = key; // Make sure key is filled
+                                SaveStateValue("CategoryKey", ((ILicenseTypeCategoryBase)((ILicenseTypeBase)licenseType).LicenseTypeCategory).LicenseTypeCategoryKey);
+                                SaveStateValue("CurrentPage", @"LicenseTypeData.aspx");
+                                SaveStateValue("CurrentMode", LicensePageMode.Update);
+                                SaveStateValue("Action", "Clone");
+                                result = OpenModalWindow(base.PagePath + "/LicenseTypeData.aspx?Mode=Update", 635, 726, "License Type");
+                            }
+                            else
+                            {
+                                OpenMessageBox("Failed to open the selected License type.");
+                            }
+                        }
+                    }
+                    else
+                    {
+                        result += new Result(AppletResultCodes.NULLComplist, ResultSeverity.Error,
+                            "Failed to retrieve LicenseType object from Complist in " + System.Reflection.MethodBase.GetCurrentMethod().Name + "()");
+                    }
+                }
+                else
+                {
+                    result += new Result(AppletResultCodes.NOTFOUNDTreeState, ResultSeverity.Error,
+                        "Failed to get Tree State in " + System.Reflection.MethodBase.GetCurrentMethod().Name + "()");
+                }
+            }
+            catch (Exception ex)
+            {
+                OpenErrorBox(ex);
+            }
+            return result;
+        }
+
+        public Result OnChangeLicenseTypeCategory()
+        {
+
+            Result result = Result.Success;
+            try
+            {
+                TreeSelectionState selection = GetControlValue(m_PROCESSMANAGER_TREE_ID) as TreeSelectionState;
+                if (selection != null)
+                {
+                    string actionNode = selection.ActionNodeId;
+                    int key = Int32.Parse(actionNode.Substring(5, actionNode.LastIndexOf("@AT") - 5));
+
+                    ILicenseType licenseType = (ILicenseType)CompList.GetByID(m_AppTypeCompId);
+                    if (licenseType != null)
+                    {
+                        ((ILicenseTypeBase)licenseType).LicenseTypeKey = key;
+                        result += ((IComponent)licenseType).LoadByKey();
+                        if (result.IsSuccess && result != Result.NoDataFound)
+                        {
+                            SaveStateValue("CurrentPage", @"LicenseChangeLicenseTypeCategory.aspx");
+                            result += OpenModalWindow(base.PagePath + "/LicenseChangeLicenseTypeCategory.aspx?Mode=Update", 400, 236, "License Type Category");
+                        }
+                        else
+                        {
+                            OpenMessageBox("Failed to open the selected License type.");
+                        }
+                    }
+                    else
+                    {
+                        result += new Result(AppletResultCodes.NULLComplist, ResultSeverity.Error,
+                            "Failed to retrieve LicenseType object from Complist in " + System.Reflection.MethodBase.GetCurrentMethod().Name + "()");
+                    }
+                }
+                else
+                {
+                    result += new Result(AppletResultCodes.NOTFOUNDTreeState, ResultSeverity.Error,
+                        "Failed to get Tree State in " + System.Reflection.MethodBase.GetCurrentMethod().Name + "()");
+                }
+            }
+
+            catch (Exception ex)
+            {
+                OpenErrorBox(ex);
+            }
+            return result;          
+        }
+         
+        /// <summary>
+        /// Save and close the modal frame.  
+        /// Set the dirty indicator.
+        /// </summary>
+        /// 
+        public Result OnSaveChangeLicenseTypeCategory()
+        {
+            return CloseModalView("UpdateApplicationType", true);
+        }
+
+        /// <summary>
+        /// Checks whether there are any license applications for the given license type.
+        /// </summary>
+        /// <param name="appKey">License type.</param>
+        /// <returns>Returns true if license applications exist for the license type; false otherswise.</returns>
+        private bool AppTypeHasApplicationNodes(int appKey)
+        {
+            ILicenseApplicationCollection licCollection = (ILicenseApplicationCollection)ServerApplication.NewComponent("Welririx.CDR.BusinessLicense.LicenseApplicationCollection", null, CurrentUser);
+            if (licCollection == null)
+            {
+                throw new Exception("Failed to create BusinessLicense License collection component for validation.");
+            }
+            ((ILicenseApplicationCollectionBase)licCollection).LicenseType = appKey;
+            Result result = ((IReadOnlyComponent)licCollection).Load();
+            if (result.IsSuccess && result != Result.NoDataFound)
+            {
+                return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Checks whether there are any child nodes for the given node key.
+        /// </summary>
+        /// <param name="nodeKey">Node key to check for child nodes.</param>
+        /// <returns>Returns true if child nodes exist for the node; false otherswise.</returns>
+        private bool AppTypeHasChildNodes(int nodeKey)
+        {
+            bool hasChildNodes = false;
+
+            //check inspection types
+            IInspectionTypeCollection inspectionCollection = (IInspectionTypeCollection)NewComponent("Welririx.CDR.BusinessLicense.InspectionTypeCollection", CurrentUser);
+            if (inspectionCollection == null)
+            {
+                throw new Exception("Failed to create InspectionTypeCollection component.");
+            }
+            ((IInspectionTypeCollectionBase)inspectionCollection).LicenseType = nodeKey;
+            Result result = ((IReadOnlyComponent)inspectionCollection).Load();
+            if (result.IsSuccess && result != Result.NoDataFound)
+            {
+                hasChildNodes = true;
+            }
+            else
+            {
+                //check review types
+                IReviewTypeCollection reviewCollection = (IReviewTypeCollection)NewComponent("Welririx.CDR.BusinessLicense.ReviewTypeCollection", CurrentUser);
+                if (reviewCollection == null)
+                {
+                    throw new Exception("Failed to create ReviewTypeCollection component.");
+                }
+                ((IReviewTypeCollectionBase)reviewCollection).LicenseType = nodeKey;
+                result = ((IReadOnlyComponent)reviewCollection).Load();
+                if (result.IsSuccess && result != Result.NoDataFound)
+                {
+                    hasChildNodes = true;
+                }
+                else
+                {
+                    //check condition types
+                    IConditionTypeCollection conditionCollection = (IConditionTypeCollection)NewComponent("Welririx.CDR.BusinessLicense.ConditionTypeCollection", CurrentUser);
+                    if (conditionCollection == null)
+                    {
+                        throw new Exception("Failed to create ConditionTypeCollection component.");
+                    }
+                    ((IConditionTypeCollectionBase)conditionCollection).LicenseType = nodeKey;
+                    result = ((IReadOnlyComponent)conditionCollection).Load();
+                    if (result.IsSuccess && result != Result.NoDataFound)
+                    {
+                        hasChildNodes = true;
+                    }
+                }
+            }
+            return hasChildNodes;
+        }
+
+        public Result OnDeleteApplicationType()
+        {
+            Result result = Result.Success;
+            try
+            {
+                TreeSelectionState selection = GetControlValue(m_PROCESSMANAGER_TREE_ID) as TreeSelectionState;
+                if(selection == null)
+                {
+                    return result;
+                }
+                string actionNode = selection.ActionNodeId;
+                int key = Int32.Parse(actionNode.Substring(5, actionNode.LastIndexOf("@AT") - 5));
+                SaveStateValue("Key", key);
+                if (AppTypeHasChildNodes(key))
+                {
+                    OpenMessageBox("Remove child nodes before deleting this application type.");
+                    return result;
+                }
+                else if (AppTypeHasApplicationNodes(key))
+                {
+                    OpenMessageBox("Unable to delete the record.  BusinessLicense Applications are currently using this type.");
+                    return result;
+                }
+
+                string message = NullDefault.StringDefault;
+                result += LoadLocalString(ref message, "DeleteLicenseType");
+                if (result.IsSuccess)
+                {
+                    result += OpenMessageBox(message, CmdShowMessageBox.MessageBoxType.YesNo, OnConfirmDeleteApplicationType, CmdShowMessageBox.MessageBoxButton.No);
+                }
+            }
+            catch (Exception ex)
+            {
+                OpenErrorBox(ex);
+            }
+            return result;
+        }
+
+        private Result DeleteApplicationType()
+        {
+            Result result = Result.Success;
+            try
+            {
+                ILicenseType licenseType = (ILicenseType)CompList.GetByID(m_AppTypeCompId);
+                if (licenseType != null)
+                {
+                    ((IReadOnlyComponent)licenseType).Clear();
+                    if (GetStateValue("Key").Equals(null))
+                    {                        
+                        return result;
+                    }
+                    ((ILicenseTypeBase)licenseType).LicenseTypeKey = Converter.CastToInt(GetStateValue("Key"));
+                    result = ((IComponent)licenseType).LoadByKey();
+                    if (result.IsSuccess && result != Result.NoDataFound)
+                    {
+                        int key = ((ILicenseTypeCategoryBase)((ILicenseTypeBase)licenseType).LicenseTypeCategory).LicenseTypeCategoryKey;
+                        if (result.IsSuccess)
+                        {
+                            string licenseTypeName = ((ILicenseTypeBase)licenseType).LicenseType;
+
+                            ((IComponent)licenseType).BeginTransaction(DeleteApplicationTypeHandler);
+                            result = ((IComponent)licenseType).Delete();
+                            if (result.IsSuccess)
+                            {
+                                string accessGroup = "CDR/Business License/Application Types/" + licenseTypeName;
+                                int accessId = CurrentUser.GetGroupId(accessGroup, ref result);
+                                if (result.IsSuccess)
+                                {
+                                    result = ((IAccessGroup)NewComponent("Welririx.Core.AccessControl.AccessGroup")).DeleteAccessGrp(accessId);
+                                }
+                                if (result.IsSuccess)
+                                {
+                                  ((IComponent)licenseType).CommitTransaction(DeleteApplicationTypeHandler);
+                                  ((IReadOnlyComponent)licenseType).Clear();
+                                  if (key == 1)
+                                  {
+                                      result = PopulateApplicationTypesChildNodes(m_APPLICATIONTYPES_ID);
+                                  }
+                                  else
+                                  {
+                                      result = PopulateApplicationTypesChildNodes(key.ToString() + "@AT");
+                                  }
+                                }
+                                else
+                                {
+                                    ((IComponent)licenseType).RollBackTransaction(DeleteApplicationTypeHandler);
+                                    OpenMessageBox("Failed to delete the selected application type.");
+                                }
+                            }
+                            else
+                            {
+                                ((IComponent)licenseType).RollBackTransaction(DeleteApplicationTypeHandler);
+                                OpenMessageBox("Failed to delete the selected license type.");
+                            }
+                        }
+                    }
+                    else
+                    {
+                        OpenMessageBox("Couldn't find the selected license type in the system.");                        
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                OpenErrorBox(ex);
+            }
+            return result;
+        }
+
+        public Result OnConfirmDeleteApplicationType(params object[] obj)
+        {
+            Result result = Result.Success;
+            if (obj.Length > 0 && Converter.CastToString(obj[0]).Equals("Yes"))
+            {
+                result += DeleteApplicationType();
+            }
+            return result;
+        }
+
+        public Result OnDeleteCategory()
+        {
+            Result result = Result.Success;
+            try
+            {
+                TreeSelectionState selection = GetControlValue(m_PROCESSMANAGER_TREE_ID) as TreeSelectionState;
+                if (selection == null)
+                {
+                    return result;
+                }
+                string actionNode = selection.ActionNodeId;
+                int key = Int32.Parse(actionNode.Substring(0, actionNode.LastIndexOf("@AT")));
+                SaveStateValue("Key", key);
+                if (CategoryHasChildNodes(key))
+                {
+                    OpenMessageBox("Remove child nodes before deleting this category.");
+                    return result;
+                }
+
+                string message = NullDefault.StringDefault;
+                result += LoadLocalString(ref message, "DeleteCategory");
+                if (result.IsSuccess)
+                {
+                    result += OpenMessageBox(message, CmdShowMessageBox.MessageBoxType.YesNo, OnConfirmDeleteCategory, CmdShowMessageBox.MessageBoxButton.No);
+                }
+            }
+            catch (Exception ex)
+            {
+                OpenErrorBox(ex);
+            }
+            return result;
+        }
+
+        private Result DeleteCatogary()
+        {
+            Result result = Result.Success;
+            try
+            {
+                ILicenseTypeCategory objAppTypeCategory = (ILicenseTypeCategory)CompList.GetByID(m_CatTypeCompId);
+                if (objAppTypeCategory != null && !GetStateValue("Key").Equals(null))
+                {
+                    (objAppTypeCategory).LicenseTypeCategoryKey = Converter.CastToInt(GetStateValue("Key"));
+
+                    result = ((IReadOnlyComponent)objAppTypeCategory).Load();
+                    if (result.IsSuccess && result != Result.NoDataFound)
+                    {
+                        int key = ((ILicenseTypeCategoryBase)(objAppTypeCategory).ParentCategory).LicenseTypeCategoryKey;
+                        ((IComponent)objAppTypeCategory).BeginTransaction();
+                        result = ((IComponent)objAppTypeCategory).Delete();
+                        if (result.IsSuccess)
+                        {
+                            ((IComponent)objAppTypeCategory).CommitTransaction();
+                            ((IReadOnlyComponent)objAppTypeCategory).Clear();
+                            if (key == 1)
+                            {
+                                result = PopulateApplicationTypesChildNodes(m_APPLICATIONTYPES_ID);
+                            }
+                            else
+                            {
+                                result = PopulateApplicationTypesChildNodes(key.ToString() + "@AT");
+                            }
+                        }
+                        else
+                        {
+                            ((IComponent)objAppTypeCategory).RollBackTransaction();
+                            OpenMessageBox("Failed to delete the selected license type.");
+                        }
+                    }
+                    else
+                    {
+                        OpenMessageBox("Couldn't find the selected license type category in the system.");
+                    }
+                }             
+            }
+            catch (Exception ex)
+            {
+                OpenErrorBox(ex);
+            }
+            return result;
+        }
+
+        public Result OnConfirmDeleteCategory(params object[] obj)
+        {
+            Result result = Result.Success;
+            if (obj.Length > 0 && Converter.CastToString(obj[0]).Equals("Yes"))
+            {
+                result += DeleteCatogary();
+            }
+            return result;
+        }
+
+        public Result UpdateCategory()
+        {
+            Result result = Result.Success;
+            try
+            {
+                ILicenseTypeCategory objAppTypeCategory = (ILicenseTypeCategory)CompList.GetByID(m_CatTypeCompId);
+                if (objAppTypeCategory != null)
+                {
+                    objAppTypeCategory.BeginTransaction();
+                    try
+                    {
+                        result = objAppTypeCategory.Update();
+                        if (result.IsSuccess)
+                        {
+                            objAppTypeCategory.CommitTransaction();
+                            int key = objAppTypeCategory.ParentCategory.LicenseTypeCategoryKey;
+                            string actionNodeId = key.ToString() + "@AT";
+                            if (key == 1)
+                            {
+                                result = PopulateApplicationTypesChildNodes(m_APPLICATIONTYPES_ID);
+                            }
+                            else
+                            {
+                                result = PopulateApplicationTypesChildNodes(actionNodeId);
+                            }
+                        }
+                        else
+                        {
+                            objAppTypeCategory.RollBackTransaction();
+                            OpenMessageBox("Failed to update the license type category.");
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        objAppTypeCategory.RollBackTransaction();
+                        OpenErrorBox(ex);
+                    }
+                }
+                SaveStateValue("CurrentPage", @"ApplicationTypeCat.aspx");
+            }
+            catch (Exception ex)
+            {
+                OpenErrorBox(ex);
+            }
+            return result;
+        }
+
+        public Result OnUpdateCategory()
+        {
+            Result result = Result.Success;
+            try
+            {
+                TreeSelectionState selection = GetControlValue(m_PROCESSMANAGER_TREE_ID) as TreeSelectionState;
+                if (selection == null)
+                {
+                    return result;
+                }
+                ILicenseTypeCategory objAppTypeCategory =(ILicenseTypeCategory)CompList.GetByID(m_CatTypeCompId);
+                if (objAppTypeCategory != null)
+                {
+                    ((IReadOnlyComponent)objAppTypeCategory).Clear();
+                }
+                else
+                {
+                    objAppTypeCategory = (ILicenseTypeCategory)ServerApplication.NewComponent("Welririx.CDR.BusinessLicense.LicenseTypeCategory", null, CurrentUser);
+                    CompList.Add(objAppTypeCategory, m_CatTypeCompId);
+                }
+
+                string actionNode = selection.ActionNodeId;
+                int key = Int32.Parse(actionNode.Substring(0, actionNode.LastIndexOf("@AT")));
+                if (objAppTypeCategory != null)
+                {
+                    objAppTypeCategory.LicenseTypeCategoryKey = key;
+                    result = objAppTypeCategory.LoadByKey();
+                    if (result.IsSuccess && result != Result.NoDataFound)
+                    {
+                        SaveStateValue("CurrentPage", LicenseCurrentPage.Category);
+                        SaveStateValue("CurrentMode", LicensePageMode.Update);
+                        result = OpenModalWindow(base.PagePath + "/LicenseApplicationTypeCat.aspx", 450, 236, "License Type Category");
+                    }
+                    else
+                    {
+                        OpenMessageBox("Failed to open the selected license type category.");
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                OpenErrorBox(ex);
+            }
+            return result;
+        }
+
+        public Result SaveCategory()
+        {
+            Result result = Result.Success;
+            try
+            {
+                TreeSelectionState selection = GetControlValue(m_PROCESSMANAGER_TREE_ID) as TreeSelectionState;
+                if (selection == null)
+                {
+                    return result;
+                }
+                string actionNode = selection.ActionNodeId;
+                int parentKey;
+                if (actionNode == m_APPLICATIONTYPES_ID)
+                {
+                    parentKey = 1;
+                }
+                else
+                {
+                    parentKey = int.Parse(actionNode.Substring(0, actionNode.LastIndexOf("@AT")));
+                }
+
+                ILicenseTypeCategory objAppTypeCategory = (ILicenseTypeCategory)CompList.GetByID(m_CatTypeCompId);
+                if (objAppTypeCategory != null)
+                {
+                    ((ILicenseTypeCategoryBase)((ILicenseTypeCategoryBase)objAppTypeCategory).ParentCategory).LicenseTypeCategoryKey = parentKey;
+                    
+                    ((IComponent)objAppTypeCategory).BeginTransaction();
+                    result = ((IComponent)objAppTypeCategory).Add();
+                    if (result.IsSuccess)
+                    {
+                        ((IComponent)objAppTypeCategory).CommitTransaction();
+                        result = PopulateChildNodes(actionNode);
+                    }
+                    else
+                    {
+                        ((IComponent)objAppTypeCategory).RollBackTransaction();
+                        OpenMessageBox("Failed to add a new license type category.");
+                    }
+                }
+                SaveStateValue("CurrentPage", @"ApplicationTypeCat.aspx");
+            }
+            catch (Exception ex)
+            {
+                OpenErrorBox(ex);
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Close the modal frame.
+        /// </summary>
+        public Result OnSaveCategory()
+        {
+            Result result = Result.Success;
+            try
+            {
+                ILicenseTypeCategory objLicenseCategory = (ILicenseTypeCategory)ServerApplication.NewComponent("Welririx.CDR.BusinessLicense.LicenseTypeCategory", null, CurrentUser);
+                string catName = (string)GetControlValue("ebCatName");
+
+                //Remove white spaces
+                catName = catName.Trim();
+                if (objLicenseCategory != null)
+                {
+                    ((ILicenseTypeCategoryBase)objLicenseCategory).CategoryName = catName;
+                    result = ((IReadOnlyComponent)objLicenseCategory).Load();
+                    if (result.IsSuccess && result != Result.NoDataFound)
+                    {
+                        OpenMessageBox("Category " + catName + " already exists.");
+                        return result;
+                    }
+                }
+
+                LicensePageMode mode = (LicensePageMode)GetStateValue("CurrentMode");
+                if (mode == LicensePageMode.Update)
+                {
+                    return CloseModalView("UpdateCategory");
+                }
+                result = CloseModalView("SaveCategory");
+            }
+            catch (Exception ex)
+            {
+                OpenErrorBox(ex);
+            }
+            return result;
+        }
+
+        public Result OnAddCategory()
+        {
+            Result result = Result.Success;
+            try
+            {
+                ILicenseTypeCategory objAppTypeCategory = (ILicenseTypeCategory)CompList.GetByID(m_CatTypeCompId);
+                if (objAppTypeCategory != null)
+                {
+                    ((IReadOnlyComponent)objAppTypeCategory).Clear();
+                }
+                else
+                {
+                    objAppTypeCategory = (ILicenseTypeCategory)ServerApplication.NewComponent("Welririx.CDR.BusinessLicense.LicenseTypeCategory", null, CurrentUser);
+                    if (objAppTypeCategory != null)
+                        CompList.Add(objAppTypeCategory, m_CatTypeCompId);
+                }
+                SaveStateValue("CurrentPage", LicenseCurrentPage.Category);
+                SaveStateValue("CurrentMode", LicensePageMode.Add);
+                result = OpenModalWindow(base.PagePath + "/LicenseApplicationTypeCat.aspx", 450, 236, "License Type Category");
+            }
+            catch (Exception ex)
+            {
+                OpenErrorBox(ex);
+            }
+            return result;
+        }
+
+        public Result SaveApplicationType()
+        {
+            Result result = Result.Success;
+            try
+            {
+                TreeSelectionState selection = GetControlValue(m_PROCESSMANAGER_TREE_ID) as TreeSelectionState;
+                if (selection == null)
+                {
+                    return result;
+                }
+                string actionNode = selection.ActionNodeId;
+                int parentKey;
+                if (actionNode == m_APPLICATIONTYPES_ID)
+                {
+                    parentKey = 1;
+                }
+                else
+                {
+                    parentKey = Int32.Parse(actionNode.Substring(0, actionNode.LastIndexOf(@"@AT")));
+                }
+
+                ILicenseType objAppType = (ILicenseType)CompList.GetByID(m_AppTypeCompId);
+                if (objAppType != null)
+                {
+                    ((ILicenseTypeCategoryBase)((ILicenseTypeBase)objAppType).LicenseTypeCategory).LicenseTypeCategoryKey = parentKey;
+
+                    DateTime testDateTime = new DateTime(1, 1, 1);
+                    if (((ILicenseTypeBase)objAppType).EffectiveDate.CompareTo(testDateTime) == 0)
+                    {
+                        ((ILicenseTypeBase)objAppType).EffectiveDate = DateTime.Today;
+                    }
+
+                    ((IComponent)objAppType).BeginTransaction("SaveApplicationType");
+                    ((IComponent)objAppType).ProcessCollectionsRecursively = true;
+
+                    if (((ILicenseTypeBase)objAppType).FeeTypes.Count > 0)
+                    {
+                        ((IReadOnlyComponent)((ILicenseTypeBase)objAppType).FeeTypes).Clear();
+                    }
+
+                    result = objAppType.AddStatusCodes();
+                    if (result.IsSuccess)
+                    {
+                        result = objAppType.AddConstraints();
+                    }
+
+                    if (result.IsSuccess)
+                    {
+                        result = ((IComponent)objAppType).Add();
+                    }
+                    if (result.IsSuccess)
+                    {
+                        result += AddTypeAccessGroup(m_ApplTypeParentAccessGroupKey, m_ApplTypeSourceAccessGroupKey, ((ILicenseTypeBase)objAppType).LicenseType);
+                        if (result.IsSuccess)
+                        {
+                            ((IComponent)objAppType).CommitTransaction("SaveApplicationType");
+                            result = PopulateChildNodes(actionNode);
+                        }
+                        else
+                        {
+                            ((IComponent)objAppType).RollBackTransaction("SaveApplicationType");
+                            OpenMessageBox("Failed to create the specified application type.");
+                        }
+                    }
+                    else
+                    {
+                        ((IComponent)objAppType).RollBackTransaction("SaveApplicationType");
+                        OpenMessageBox("Failed to create the specified application type.");
+                    }
+                }
+                else
+                {
+                    OpenMessageBox("Failed to find Application Type Component in List");
+                }
+                SaveStateValue("CurrentPage", LicenseCurrentPage.LicenseType);
+            }
+            catch (Exception ex)
+            {
+                OpenErrorBox(ex);
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Create access group and then add parent/source access groups for the given fee type.
+        /// </summary>
+        /// <returns>Returns the result.</returns>
+        private Result CreateFeeTypeAccessGroup(ref IFeeType FeeType)
+        {
+            Result result = Result.Success;
+            try
+            {
+                if (FeeType != null)
+                {
+                    Result tmpRes = Result.Success;
+                    int uiTypeAccess = 0;
+
+                    ((IComponent)FeeType.LicenseType).LoadByKey();
+
+                    string feeSub = String.Format("{0} - {1}", FeeType.FeeLibraryType.FeeCode, FeeType.FeeLibraryType.FeeDescription);
+                    uiTypeAccess = CurrentUser.GetAccessId(@"CDR/Business License/Application Types/"
+                                                            + FeeType.LicenseType.LicenseType + @"/Fee/" + feeSub + @"/" + feeSub, ref tmpRes);
+                    if (uiTypeAccess == 0)
+                    {
+
+                        int feeAccessId = CurrentUser.GetAccessId(@"CDR/Business License/Application Types/" + FeeType.LicenseType.LicenseType + "/Fee/Fee", ref tmpRes);
+
+                        if(tmpRes.IsSuccess && feeAccessId > 0)
+                        {
+                            IAccessItem aci = (IAccessItem)NewComponent("Welririx.Core.AccessControl.AccessItem");
+                            if (aci != null)
+                            {
+                                aci.AccessId = feeAccessId;
+                                ((IComponent)aci).LoadByKey();
+                                ((IComponent)aci.AccessGroup).LoadByKey();
+                                result = AddTypeAccessGroup(aci.AccessGroup.AccessGroupKey, m_FeeTypeSourceAccessGroupKey, feeSub);
+                            }
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                OpenErrorBox(ex);
+            }
+            return result;
+        }
+
+        private Result UpdateFeeTypeAccessGroup(ref IFeeType FeeType)
+        {
+            Result result = Result.Success;
+            Result tmpRes = Result.Success;
+            try
+            {
+                if (FeeType != null)
+                {
+                    int uiTypeAccess = 0;
+                    int uiFeeTypeAccess = 0;
+                    IFeeType tmpFee = (IFeeType)NewComponent("Welririx.CDR.BusinessLicense.FeeType");
+
+                    if (tmpFee != null)
+                    {
+                        tmpFee.FeeTypeKey =  FeeType.FeeTypeKey;
+                        tmpFee.LoadByKey();
+                        string oldFeeSub = String.Format("{0} - {1}", tmpFee.FeeLibraryType.FeeCode, tmpFee.FeeLibraryType.FeeDescription);
+                        string newFeeSub = String.Format("{0} - {1}", FeeType.FeeLibraryType.FeeCode, FeeType.FeeLibraryType.FeeDescription);
+
+                        uiTypeAccess = CurrentUser.GetAccessId(new string[] { 
+                                                                "CDR", 
+                                                                "Business License",
+                                                                "Application Types",
+                                                                tmpFee.LicenseType.LicenseType,
+                                                                "Fee",
+                                                                oldFeeSub,
+                                                                oldFeeSub }
+                                                                , ref tmpRes);
+
+                        uiFeeTypeAccess = CurrentUser.GetAccessId(new string[] { 
+                                                                "CDR", 
+                                                                "Business License",
+                                                                "Application Types",
+                                                                FeeType.LicenseType.LicenseType,
+                                                                "Fee",
+                                                                newFeeSub,
+                                                                newFeeSub }
+                                                                , ref tmpRes);                        
+
+                        // if change in fee type,  ei from B1/Fee - 001 to B1/Fee - 002
+                        if (oldFeeSub.CompareTo(newFeeSub) != 0 )
+                        {
+                            if (uiFeeTypeAccess > 0)
+                            {
+                                result += DeleteTypeAccessGroup(uiTypeAccess);
+                            }
+                            else if (tmpRes.Code == 2934002 && uiTypeAccess > 0)   // then update AG
+                            {
+                                result += UpdateTypeAccessGroup(uiTypeAccess, newFeeSub);
+                            }
+                        }
+                        else //  if  no change to fee type.   B1/Fee/001    
+                        {
+                            if (uiTypeAccess == 0)
+                            {
+                                int tf = CurrentUser.GetAccessId(@"CDR/Business License/Application Types/" + FeeType.LicenseType.LicenseType + "/Fee/Fee", ref tmpRes);
+
+
+                                IAccessItem feesItem = (IAccessItem)NewComponent("Welririx.Core.AccessControl.AccessItem");
+                                if (feesItem != null)
+                                {
+                                    feesItem.AccessId = tf;
+                                    feesItem.LoadByKey();
+                                    feesItem.AccessGroup.LoadByKey();
+                                    result += AddTypeAccessGroup(feesItem.AccessGroup.AccessGroupKey, m_FeeTypeSourceAccessGroupKey, newFeeSub);
+
+                                }
+                            }
+                        }
+
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                OpenErrorBox(ex);
+            }
+            return result;
+        }
+    }
+}

@@ -1,0 +1,50 @@
+using System;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+using System.Web.UI.HtmlControls;
+
+using Welririx.Core;
+using Welririx.Core.Logging;
+using Welririx.Core.Security;
+using Welririx.Core.Data;
+using Welririx.Core.Business;
+using Welririx.UI.Web.Controls;
+
+namespace Welririx.CDR.BusinessLicense
+{
+    public class LicenseEndorsementProcessState : System.Web.UI.UserControl
+    {
+        protected Grid gridEndorsementProcessState;
+        protected GridColumn gcEndorsementProcessStateKey;
+        protected NavigationBar PageNavBar;
+
+        private void Page_Load(object sender, System.EventArgs e)
+        {
+        }
+
+        #region Web Form Designer generated code
+        override protected void OnInit(EventArgs e)
+        {
+            //
+            // CODEGEN: This call is required by the ASP.NET Web Form Designer.
+            //
+            InitializeComponent();
+            base.OnInit(e);
+        }
+
+        /// <summary>
+        ///		Required method for Designer support - do not modify
+        ///		the contents of this method with the code editor.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            this.Load += new System.EventHandler(this.Page_Load);
+        }
+
+        #endregion
+
+    }
+}

@@ -1,0 +1,47 @@
+using System;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+
+using Welririx.Core;
+
+using Welririx.UI.Web;
+using Welririx.UI.Web.Controls;
+using Welririx.Core.Business;
+
+namespace Welririx.CDR.BusinessLicense
+{
+    public partial class LicenseAdditionalDepositFeeTypeGridMileStone : UserControl
+    {
+        #region Event Handling
+
+        private void Page_Load(object sender, EventArgs e) { }
+
+        #region Web Form Designer generated code
+
+        protected override void OnInit(EventArgs e)
+        {
+            //
+            // CODEGEN: This call is required by the ASP.NET Web Form Designer.
+            //
+            InitializeComponent();
+            base.OnInit(e);
+        }
+        
+        /// <summary>
+        /// Required method for Designer support - do not modify
+        /// the contents of this method with the code editor.
+        /// </summary>
+        private void InitializeComponent()
+        {    
+            this.Load += new System.EventHandler(this.Page_Load);
+
+        }
+        #endregion
+
+        #endregion
+    }
+}

@@ -1,0 +1,41 @@
+namespace Welririx.CDR.BusinessLicense 
+{
+	using System;
+	using System.Web;
+	using System.Web.UI.WebControls;
+	using System.Web.UI.HtmlControls;
+    using Welririx.UI.Web;
+
+	public abstract class LicenseProcessManagerCheckTypeGridEmpty : System.Web.UI.UserControl
+	{
+        #region Control Variables
+        protected Welririx.UI.Web.Controls.EditBox ebEmpty;
+        #endregion
+
+		#region PageLoad
+		private void Page_Load(object sender, System.EventArgs e)
+		{
+		}
+		#endregion
+
+		#region OnInit
+		protected override void OnInit(EventArgs e)
+		{
+			//
+			// CODEGEN: This call is required by the ASP.NET Web Form Designer.
+			//
+			InitializeComponent();
+			base.OnInit(e);
+		}
+
+		/// <summary>
+		///		Required method for Designer support - do not modify
+		///		the contents of this method with the code editor.
+		/// </summary>
+		private void InitializeComponent()
+		{    
+			this.Load += new System.EventHandler(this.Page_Load);
+		}
+		#endregion
+	}
+}

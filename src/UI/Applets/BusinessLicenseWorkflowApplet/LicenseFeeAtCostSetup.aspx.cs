@@ -1,0 +1,62 @@
+using System;
+using System.Web;
+using System.Web.UI.HtmlControls;
+using Welririx.Core;
+using Welririx.Core.Business;
+using Welririx.UI.Web.Data;
+using Welririx.UI.Web.Events;
+using Welririx.UI.Web.RPC;
+using Welririx.UI.Web.Controls;
+
+namespace Welririx.CDR.BusinessLicense
+{
+	public class LicenseFeeAtCostSetup : Page
+	{
+		protected NavigationBar nbFeeSetup;
+		protected EditBox ebFeeDescription;
+		protected DropDownBox ddbTestUsedFor;
+		protected EditBox ebConditionFormula;
+		protected EditBox ebFeeGroup;
+		protected EditBox ebProcessState;
+		protected DropDownBox ddbFeeValue;
+		protected UserControlContainer uccValueSwap;
+		protected GroupBox gbValue;
+		protected DropDownBox ddbFeeQty;
+		protected UserControlContainer uccQtySwap;
+		protected GroupBox gbQty;
+		protected EditBox ebDestBudgetNo;
+		protected EditBox ebEffectiveDate;
+		protected EditBox ebExpireDate;
+		protected EditBox ebOrderNo;
+		protected EditBox ebPayOrder;
+		protected EditBox ebInitialDeposit;
+		protected CheckBox cbRefundable;
+        protected CheckBox cbWaivable;
+        protected CheckBox cbAutoPay;
+        protected Label Label1;
+		protected HTMLComments ebComments;
+		protected EditBox ebDPDescription;
+		protected EditBox ebConditionFormulaKey;
+
+        protected UserControlContainer uccSwapInspectionReview;
+        protected GroupBox GroupBox1;
+        
+    
+        protected System.Web.UI.WebControls.AdRotator AdRotator1;
+		
+        private void Page_Load(object sender, EventArgs e)
+        {
+        }
+
+        override protected void OnInit(EventArgs e)
+        {
+            InitializeComponent();
+            base.OnInit(e);
+        }
+
+        private void InitializeComponent()
+        {    
+            this.Load += new EventHandler(this.Page_Load);
+        }
+    }
+}
