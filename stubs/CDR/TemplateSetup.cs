@@ -1,0 +1,39 @@
+// Stand-in for the Welririx platform: the CDR system setup of a product family.
+using Welririx.Core;
+
+namespace Welririx.CDR
+{
+	public enum CDRProductFamily
+	{
+		bl = 1
+	}
+
+	public enum ApplicationSiteOption
+	{
+		address = 0,
+		asset = 1
+	}
+
+	public interface ITemplateSetup : IComponent
+	{
+		CDRProductFamily CDRProductFamily { get; set; }
+		ApplicationSiteOption PropertyOption { get; set; }
+	}
+
+	/// <summary>One setup per product family: the family is its key.</summary>
+	public class TemplateSetup : Component, ITemplateSetup
+	{
+		protected override string KeyName
+		{
+			get { return "CDRProductFamily"; }
+		}
+
+		protected override bool KeyIsGenerated
+		{
+			get { return false; }
+		}
+
+		public CDRProductFamily CDRProductFamily { get; set; }
+		public ApplicationSiteOption PropertyOption { get; set; }
+	}
+}

@@ -1,0 +1,56 @@
+using System.Collections.Generic;
+using System.Data;
+using Welririx.Core;
+using Welririx.Core.Security;
+using Welririx.UI.Web;
+using Welririx.UI.Web.Controls;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Welririx.CDR.BusinessLicense.Tests
+{
+	/// <summary>Opens an applet on a fresh store, as the host example does, and reads what the user sees.</summary>
+	public class Screen
+	{
+		public readonly AppletRuntime Runtime;
+
+		public Screen(string applet, params string[] licenses)
+		{
+			ComponentStore.Reset();
+			User user = new User();
+			foreach (string license in licenses)
+				user.PurchaseServerLicense(license);
+			Runtime = new AppletRuntime(user);
+			Runtime.Open(applet);
+		}
+
+		public T Control<T>(string id) where T : class
+		{
+			Runtime.Bind();
+			return Runtime.FindControl(Runtime.Top.Applet, id) as T;
+		}
+
+		/// <summary>The grid's rows, each as "column=value" pairs.</summary>
+		public List<Dictionary<string, string>> Rows(string grid)
+		{
+			List<Dictionary<string, string>> rows = new List<Dictionary<string, string>>();
+			foreach (DataRow row in Control<Grid>(grid).Rows.Rows)
+			{
+				Dictionary<string, string> cells = new Dictionary<string, string>();
+				foreach (DataColumn column in row.Table.Columns)
+					cells[column.ColumnName] = row[column].ToString();
+				rows.Add(cells);
+			}
+			return rows;
+		}
+
+		public static Dictionary<string, string> Cells(params string[] pairs)
+		{
+			Dictionary<string, string> cells = new Dictionary<string, string>();
+			for (int i = 0; i < pairs.Length; i += 2)
+				cells[pairs[i]] = pairs[i + 1];
+			return cells;
+		}
+	}
+}
