@@ -20,7 +20,7 @@ namespace Welririx.Example
 				Console.Error.WriteLine("usage: example <AppletClassName>");
 				return 2;
 			}
-			AppletRuntime runtime = new AppletRuntime(new User());
+			AppletRuntime runtime = new AppletRuntime(new WelririxUser());
 			Do(runtime, "open " + args[0]);
 			string line;
 			while ((line = Console.ReadLine()) != null)

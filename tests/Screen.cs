@@ -18,7 +18,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		public Screen(string applet, params string[] licenses)
 		{
 			ComponentStore.Reset();
-			User user = new User();
+			WelririxWelririxUser user = new WelririxUser();
 			foreach (string license in licenses)
 				user.PurchaseServerLicense(license);
 			Runtime = new AppletRuntime(user);

@@ -38,7 +38,7 @@ using Welririx.Common.VBRuleScript;
 using Welririx.Common.VBRuleScript.CustomRuleObjects;
 using Welririx.CDR;
 using Welririx.CDR.BusinessLicense;
-using CDRCommonApplet;
+using Welririx.CDR.CDRCommonApplet;
 
 namespace Welririx.CDR.BusinessLicense
 {

@@ -13,7 +13,7 @@ using Welririx.Collections;
 using Welririx.Conditions;
 using Welririx.Core;
 using Welririx.Core.Business;
-using Welririx.CDR.CommonApplet;
+using Welririx.CDR.CDRCommonApplet;
 using Welririx.DesignInspections;
 using Welririx.Fees;
 using Welririx.Filters;

@@ -6,7 +6,7 @@ using Welririx.UI.Web.Events;
 using Welririx.UI.Web.Collections;
 using Welririx.Core;
 using Welririx.Core.AccessControl;
-using CDRCommonApplet;
+using Welririx.CDR.CDRCommonApplet;
 
 namespace Welririx.CDR.BusinessLicense
 {

@@ -46,13 +46,13 @@ namespace Welririx.Core
 	{
 		private static bool m_AssembliesLoaded;
 
-		public static object NewComponent(string moniker, object owner, User user)
+		public static object NewComponent(string moniker, object owner, WelririxUser user)
 		{
 			Type type = FindType(moniker);
 			if (type == null || type.IsAbstract)
 				return null;
 			object instance = Activator.CreateInstance(type);
-			PropertyInfo userProperty = type.GetProperty("User", typeof(User));
+			PropertyInfo userProperty = type.GetProperty("User", typeof(WelririxUser));
 			if (userProperty != null && userProperty.CanWrite)
 				userProperty.SetValue(instance, user, null);
 			return instance;
@@ -202,7 +202,7 @@ namespace Welririx.Core
 	{
 		#region Private Declarations
 		private bool m_IsLoaded;
-		private User m_User;
+		private WelririxUser m_User;
 		#endregion
 
 		[ThreadStatic]
@@ -235,7 +235,7 @@ namespace Welririx.Core
 		}
 
 		#region Properties
-		public User User
+		public WelririxUser User
 		{
 			get { return m_User; }
 			set { m_User = value; }
@@ -478,11 +478,11 @@ namespace Welririx.Core
 		#region Private Declarations
 		private readonly List<T> m_Items = new List<T>();
 		private bool m_IsLoaded;
-		private User m_User;
+		private WelririxUser m_User;
 		#endregion
 
 		#region Properties
-		public User User
+		public WelririxUser User
 		{
 			get { return m_User; }
 			set { m_User = value; }

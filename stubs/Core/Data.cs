@@ -69,7 +69,7 @@ namespace Welririx.Core.Data
 	}
 
 	/// <summary>The database provider behind the store.</summary>
-	public class DataProvider
+	public class DatabaseProvider
 	{
 		public string PlatformVendor
 		{

@@ -4,11 +4,11 @@ using Welririx.Core.Data;
 
 namespace Welririx.Core.Security
 {
-	public class User
+	public class WelririxUser
 	{
 		#region Private Declarations
 		private readonly List<string> m_ServerLicenses = new List<string>();
-		private readonly DataProvider m_Provider = new DataProvider();
+		private readonly DatabaseProvider m_Provider = new DatabaseProvider();
 		#endregion
 
 		/// <summary>
@@ -26,7 +26,7 @@ namespace Welririx.Core.Security
 			m_ServerLicenses.Add(license);
 		}
 
-		public DataProvider GetProvider()
+		public DatabaseProvider GetProvider()
 		{
 			return m_Provider;
 		}

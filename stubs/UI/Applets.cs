@@ -122,7 +122,7 @@ namespace Welririx.UI.Web
 			get { return m_CompList; }
 		}
 
-		public User CurrentUser
+		public WelririxUser CurrentUser
 		{
 			get { return m_Runtime.User; }
 		}
@@ -215,7 +215,7 @@ namespace Welririx.UI.Web
 			return ServerApplication.NewComponent(moniker, this, CurrentUser);
 		}
 
-		protected object NewComponent(string moniker, User user)
+		protected object NewComponent(string moniker, WelririxUser user)
 		{
 			return ServerApplication.NewComponent(moniker, this, user);
 		}

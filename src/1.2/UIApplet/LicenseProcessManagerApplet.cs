@@ -9,7 +9,7 @@ using Welririx.Core.AccessControl;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
 using Welririx.UI.Web.Events;
-using CDRCommonApplet;
+using Welririx.CDR.CDRCommonApplet;
 using System;
 using System.Collections.Generic;
 using System.Web;

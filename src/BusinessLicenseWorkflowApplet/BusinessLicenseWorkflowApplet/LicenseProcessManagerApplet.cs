@@ -5,7 +5,7 @@ using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
 using System;
 using System.Data.SqlClient;
-using CDRCommonApplet;
+using Welririx.CDR.CDRCommonApplet;
 
 namespace Welririx.CDR.BusinessLicense
 {

@@ -18,7 +18,7 @@ using System.Web.UI.WebControls;
 
 namespace Welririx.CDR.BusinessLicense
 {
-	public partial class LicenseProcessManagerApplet : CDRProcessManagerAppletBase
+	public partial class LicenseProcessManagerApplet : CDRCommonApplet.CDRProcessManagerAppletBase
 	{
         #region Public Methods
 

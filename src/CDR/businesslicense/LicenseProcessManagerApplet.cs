@@ -7,7 +7,7 @@ using Welririx.Core.Business;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
 using Welririx.UI.Web.Events;
-using CDRCommonApplet;
+using Welririx.CDR.CDRCommonApplet;
 
 namespace Welririx.CDR.BusinessLicense
 {

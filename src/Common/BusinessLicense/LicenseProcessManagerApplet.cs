@@ -12,7 +12,7 @@ using Welririx.UI.Web.Events;
 using Welririx.UI.Web.Utility;
 using Welririx.CDRCommon.QueryBuilder;
 using CDRWorkflowCommon;
-using CDRCommonApplet;
+using Welririx.CDR.CDRCommonApplet;
 
 namespace Welririx.CDR.BusinessLicense
 {

@@ -14,7 +14,7 @@ using Welririx.UI.Web.CDR;
 using Welririx.Common.DataTransfer;
 using System.Data.SqlClient;
 using Welririx.Core.NotesService;
-using CDRCommonApplet;
+using Welririx.CDR.CDRCommonApplet;
 
 namespace Welririx.CDR.BusinessLicense
 {

@@ -16,7 +16,7 @@ using System.Collections.Generic;
 using Welririx.UI.Web;
 using System.Web.Security;
 using Search;
-using CDRCommonApplet;
+using Welririx.CDR.CDRCommonApplet;
 
 
 namespace Welririx.CDR.BusinessLicense

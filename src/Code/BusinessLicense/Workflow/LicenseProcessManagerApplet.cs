@@ -3,7 +3,7 @@ using System.Collections;
 using System.Data.SqlClient;
 using System.Collections.Generic;
 
-using CDRCommonApplet;
+using Welririx.CDR.CDRCommonApplet;
 using Welririx.Core;
 using Welririx.Core.Business;
 using Welririx.UI.Web;

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
-using CDRCommonApplet;
+using Welririx.CDR.CDRCommonApplet;
 using Welririx.Billing;
 using Welririx.Core;
 using Welririx.Core.Business;

@@ -6,7 +6,7 @@ using Welririx.UI.Web;
 using Welririx.CDR.Core;
 using Welririx.UI.Web.Controls;
 using Welririx.CDR.BusinessLicense;
-using CDRCommonApplet;
+using Welririx.CDR.CDRCommonApplet;
 
 namespace Welririx.CDR.BusinessLicense
 {

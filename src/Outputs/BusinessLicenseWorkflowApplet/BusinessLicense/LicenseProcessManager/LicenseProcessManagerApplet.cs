@@ -6,7 +6,7 @@ using Welririx.CDR;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Events;
 using Welririx.UI.Web.Controls;
-using CDRCommonApplet;
+using Welririx.CDR.CDRCommonApplet;
 
 namespace Welririx.CDR.BusinessLicense {
     #region Class: LicenseProcessManagerApplet

@@ -1,6 +1,6 @@
 using System;
 using System.Collections;
-using CDRCommonApplet;
+using Welririx.CDR.CDRCommonApplet;
 using Welririx.Core;
 using Welririx.Core.Business;
 using Welririx.UI.Web.Controls;

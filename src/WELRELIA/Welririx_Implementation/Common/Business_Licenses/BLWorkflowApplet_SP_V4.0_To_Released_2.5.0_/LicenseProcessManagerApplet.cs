@@ -8,7 +8,7 @@ using Welririx.UI.Web.Controls;
 using Welririx.UI.Web.Controls.Formatters;
 using Welririx.UI.Web.Controls.FormField;
 using Welririx.UI.Web.Events;
-using CDRCommonApplet;
+using Welririx.CDR.CDRCommonApplet;
 
 namespace Welririx.CDR.BusinessLicense
 {

@@ -5,7 +5,7 @@ using Welririx.ConfigurationWizard.Business;
 using Welririx.CDR.Common;
 using Welririx.Core;
 using Welririx.Core.UI.WebServices;
-using Welririx.CDR.CommonApplet;
+using Welririx.CDR.CDRCommonApplet;
 using Welririx.Core.AccessControl;
 using Welririx.Core.AdvancedSearch;
 using Welririx.Core.AdvancedSearching.QueryObject;
