@@ -18,7 +18,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		public Screen(string applet, params string[] licenses)
 		{
 			ComponentStore.Reset();
-			WelririxWelririxUser user = new WelririxUser();
+			WelririxUser user = new WelririxUser();
 			foreach (string license in licenses)
 				user.PurchaseServerLicense(license);
 			Runtime = new AppletRuntime(user);
