@@ -125,7 +125,7 @@ namespace Welririx.CDR.BusinessLicense
                                 oComp.AddOnProcessState.ProcessStateKey = iProcessStateKey;
                                 oComp.LicenseType.LicenseTypeKey = iLicenseTypeKey;
                                 oComp.FeeTypeKey = 1; // For initial deposit type fee
-                                oComp.FeeLibraryType.CDRProductFamily = CDRProductFamily.Licenses;
+                                oComp.FeeLibraryType.CDRProductFamily = CDRProductFamily.CDRBusinessLicensing;
                                 oPostResult = oComp.AddOnProcessState.LoadByKey();
                                 if (oPostResult.IsSuccess)
                                 {

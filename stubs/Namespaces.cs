@@ -7,14 +7,12 @@ namespace Welririx.Access { internal class NamespaceMarker { } }
 namespace Welririx.AddressHistory { internal class NamespaceMarker { } }
 namespace Welririx.Annotations { internal class NamespaceMarker { } }
 namespace Welririx.Applet.Common { internal class NamespaceMarker { } }
-namespace Welririx.Billing { internal class NamespaceMarker { } }
 namespace Welririx.CDR.CodeEnforcement { internal class NamespaceMarker { } }
 namespace Welririx.CDR.Common { internal class NamespaceMarker { } }
 namespace Welririx.CDR.Common.Controls { internal class NamespaceMarker { } }
 namespace Welririx.CDR.Common.Controls.UI { internal class NamespaceMarker { } }
 namespace Welririx.CDR.Common.Data { internal class NamespaceMarker { } }
 namespace Welririx.CDR.Common.Data.Query { internal class NamespaceMarker { } }
-namespace Welririx.CDR.Core { internal class NamespaceMarker { } }
 namespace Welririx.CDR.Dashboard { internal class NamespaceMarker { } }
 namespace Welririx.CDR.Payment { internal class NamespaceMarker { } }
 namespace Welririx.CDR.Search { internal class NamespaceMarker { } }
@@ -57,7 +55,6 @@ namespace Welririx.Core.Collections.AgencyManager { internal class NamespaceMark
 namespace Welririx.Core.Common { internal class NamespaceMarker { } }
 namespace Welririx.Core.Configuration { internal class NamespaceMarker { } }
 namespace Welririx.Core.Data.Filters { internal class NamespaceMarker { } }
-namespace Welririx.Core.Data.Paging { internal class NamespaceMarker { } }
 namespace Welririx.Core.DataAccess { internal class NamespaceMarker { } }
 namespace Welririx.Core.DataProvider { internal class NamespaceMarker { } }
 namespace Welririx.Core.DataflowOperatives { internal class NamespaceMarker { } }
@@ -144,7 +141,6 @@ namespace Welririx.UI.Web.License { internal class NamespaceMarker { } }
 namespace Welririx.UI.Web.Menus { internal class NamespaceMarker { } }
 namespace Welririx.UI.Web.Navigation { internal class NamespaceMarker { } }
 namespace Welririx.UI.Web.RPC { internal class NamespaceMarker { } }
-namespace Welririx.UI.Web.SearchControl { internal class NamespaceMarker { } }
 namespace Welririx.UI.Web.Security.Authorization { internal class NamespaceMarker { } }
 namespace Welririx.UI.Web.UIControls { internal class NamespaceMarker { } }
 namespace Welririx.UI.Web.UscsdkAppletSupport { internal class NamespaceMarker { } }

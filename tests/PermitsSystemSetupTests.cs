@@ -10,7 +10,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		private static TemplateSetup Stored()
 		{
 			TemplateSetup setup = new TemplateSetup();
-			setup.CDRProductFamily = CDRProductFamily.bl;
+			setup.CDRProductFamily = CDRProductFamily.CDRBusinessLicensing;
 			Assert.False(setup.LoadByKey().IsNoDataFound);
 			return setup;
 		}

@@ -356,7 +356,7 @@ namespace Welririx.CDR.BusinessLicense
                         int licensetype = int.Parse(parentNodeID.Substring(pos, parentNodeID.IndexOf("@")-pos));
                         nodeid = m_INITIALDEPOSITPREFIX + processstate.ToString() + "*" + licensetype.ToString() + m_ProcessStateNodeSuffix;
                     }
-                    else if (parentNodeType == LicenseProcessManagerApplet.DetailsParentNodeType.TypeNode)
+                    else if (parentNodeType == LicenseProcessManagerApplet.DetailsParentNodeType.ApplicationTypeNode)
                     {
                         nodeid = LicenseProcessManagerApplet.m_INITIALDEPOSITPREFIX + parentNodeKey.ToString() + LicenseProcessManagerApplet.m_ApplicationTypeNodeSuffix;
                     }
@@ -392,7 +392,7 @@ namespace Welririx.CDR.BusinessLicense
                         int licensetype = int.Parse(parentNodeID.Substring(pos, parentNodeID.IndexOf("@") - pos));
                         nodeid = m_ADDITIONALDEPOSITPREFIX + processstate.ToString() + "*" + licensetype.ToString() + m_ProcessStateNodeSuffix;
                     }
-                    else if (parentNodeType == LicenseProcessManagerApplet.DetailsParentNodeType.TypeNode)
+                    else if (parentNodeType == LicenseProcessManagerApplet.DetailsParentNodeType.ApplicationTypeNode)
                     {
                         nodeid = LicenseProcessManagerApplet.m_ADDITIONALDEPOSITPREFIX + parentNodeKey.ToString() + LicenseProcessManagerApplet.m_ApplicationTypeNodeSuffix;
                     }
@@ -429,7 +429,7 @@ namespace Welririx.CDR.BusinessLicense
                         int licensetype = int.Parse(parentNodeID.Substring(pos, parentNodeID.IndexOf("@") - pos));
                         nodeid = m_ATCOSTPREFIX + processstate.ToString() + "*" + licensetype.ToString() + m_ProcessStateNodeSuffix;
                     }
-                    else if (parentNodeType == DetailsParentNodeType.TypeNode)
+                    else if (parentNodeType == DetailsParentNodeType.ApplicationTypeNode)
                     {
                         nodeid =  m_ATCOSTPREFIX + parentNodeKey.ToString() + m_ApplicationTypeNodeSuffix;
                     }
@@ -465,7 +465,7 @@ namespace Welririx.CDR.BusinessLicense
                         int licensetype = int.Parse(parentNodeID.Substring(pos, parentNodeID.IndexOf("@") - pos));
                         nodeid = LicenseProcessManagerApplet.m_REGULARPREFIX + processstate.ToString() + "*" + licensetype.ToString() + m_ProcessStateNodeSuffix;
                     }
-                    else if (parentNodeType == DetailsParentNodeType.TypeNode)
+                    else if (parentNodeType == DetailsParentNodeType.ApplicationTypeNode)
                     {
                         nodeid = LicenseProcessManagerApplet.m_REGULARPREFIX + parentNodeKey.ToString() + LicenseProcessManagerApplet.m_ApplicationTypeNodeSuffix;
                     }

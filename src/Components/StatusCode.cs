@@ -1,5 +1,6 @@
 using System;
 using Welririx.Core;
+using Welririx.Core.Business;
 using Welririx.Core.AccessControl;
 
 namespace Welririx.CDR.BusinessLicense
@@ -37,6 +38,53 @@ namespace Welririx.CDR.BusinessLicense
 	}
 
 	public class StatusCodeCollection : ComponentCollection<StatusCode>, IStatusCodeCollection
+	{
+	}
+}
+
+namespace Welririx.CDR.BusinessLicense
+{
+	/// <summary>
+	/// A status code that licenses of a license type may have.
+	/// </summary>
+	public interface IStatusCodeLink : IComponent
+	{
+		int StatusCodeLinkKey { get; set; }
+		ILicenseType LicenseTypeKey { get; set; }
+		IStatusCode StatusCode { get; set; }
+		Result AddStatusLink();
+		Result DeleteStatusLink();
+	}
+
+	public class StatusCodeLink : Component, IStatusCodeLink
+	{
+		#region Public Properties
+		public int StatusCodeLinkKey { get; set; }
+		public ILicenseType LicenseTypeKey { get; set; }
+		public IStatusCode StatusCode { get; set; }
+		#endregion
+
+		#region Public Methods
+		public Result AddStatusLink()
+		{
+			return Add();
+		}
+
+		public Result DeleteStatusLink()
+		{
+			return Delete();
+		}
+		#endregion
+	}
+
+	/// <summary>
+	/// The status codes of one license type.
+	/// </summary>
+	public interface IStatusCodeLinkCollection : IComponentCollection
+	{
+	}
+
+	public class StatusCodeLinkCollection : ComponentCollection<StatusCodeLink>, IStatusCodeLinkCollection
 	{
 	}
 }

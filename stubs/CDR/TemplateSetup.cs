@@ -1,11 +1,12 @@
 // Stand-in for the Welririx platform: the CDR system setup of a product family.
 using Welririx.Core;
+using Welririx.Core.Business;
 
 namespace Welririx.CDR
 {
 	public enum CDRProductFamily
 	{
-		bl = 1
+		CDRBusinessLicensing = 1
 	}
 
 	public enum ApplicationSiteOption

@@ -3,42 +3,28 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
+using Welririx.Core.Business;
 using Welririx.Core.Data;
 using Welririx.Core.Security;
 
 namespace Welririx.Core
 {
-	public interface IReadOnlyComponent
+	/// <summary>Finds a property of a class, or of one of its interfaces when the class implements it explicitly.</summary>
+	internal static class Reflect
 	{
-		Result Load();
-		Result LoadByKey();
-		Result LoadByID();
-		Result Clear();
-		bool IsLoaded { get; }
-	}
-
-	public interface IComponent : IReadOnlyComponent
-	{
-		Result Add();
-		Result Update();
-		Result Delete();
-		Result BeginTransaction(string name);
-		Result CommitTransaction(string name);
-		Result RollBackTransaction(string name);
-	}
-
-	public interface IComponentCollection : IEnumerable
-	{
-		int Count { get; }
-		bool IsLoaded { get; }
-		Result Load();
-		Result Load(DBOperativeCollection operatives);
-		Result Add(IComponent component);
-		Result Remove(IComponent component);
-		Result Clear();
-		Result BeginTransaction(string name);
-		Result CommitTransaction(string name);
-		Result RollBackTransaction(string name);
+		internal static PropertyInfo Property(Type type, string name)
+		{
+			PropertyInfo property = type.GetProperty(name);
+			if (property != null)
+				return property;
+			foreach (Type face in type.GetInterfaces())
+			{
+				property = face.GetProperty(name);
+				if (property != null)
+					return property;
+			}
+			return null;
+		}
 	}
 
 	/// <summary>The platform's factory: makes the class whose full name is the moniker, from any loaded assembly.</summary>
@@ -46,16 +32,26 @@ namespace Welririx.Core
 	{
 		private static bool m_AssembliesLoaded;
 
-		public static object NewComponent(string moniker, object owner, WelririxUser user)
+		public static IComponent NewComponent(string moniker, object user)
+		{
+			return NewComponent(moniker, null, user);
+		}
+
+		public static IComponent NewComponent(string moniker, object owner, object user)
 		{
 			Type type = FindType(moniker);
-			if (type == null || type.IsAbstract)
+			if (type == null || type.IsAbstract || !typeof(IComponent).IsAssignableFrom(type))
 				return null;
 			object instance = Activator.CreateInstance(type);
 			PropertyInfo userProperty = type.GetProperty("User", typeof(WelririxUser));
 			if (userProperty != null && userProperty.CanWrite)
 				userProperty.SetValue(instance, user, null);
-			return instance;
+			return (IComponent)instance;
+		}
+
+		public static EnumerationsConfig EnumerationsConfig
+		{
+			get { return new EnumerationsConfig(); }
 		}
 
 		public static DateTime GetDateToday()
@@ -154,9 +150,23 @@ namespace Welririx.Core
 			return table;
 		}
 
+		/// <summary>Every stored component of the class.</summary>
+		internal static List<Component> All(Type type)
+		{
+			List<Component> components = new List<Component>();
+			foreach (Dictionary<string, object> row in new List<Dictionary<string, object>>(Table(type).Values))
+			{
+				Component component = (Component)Activator.CreateInstance(type);
+				component.FromRow(row);
+				components.Add(component);
+			}
+			return components;
+		}
+
+		/// <summary>The next key of the table; keys start at 2, as 1 stands for "none" in the module's rows.</summary>
 		internal static int NextKey(Type type)
 		{
-			int key = 0;
+			int key = 1;
 			foreach (int existing in Table(type).Keys)
 				key = existing;
 			return key + 1;
@@ -192,6 +202,55 @@ namespace Welririx.Core
 			return new Dictionary<string, SortedDictionary<int, Dictionary<string, object>>>();
 		}
 	}
+}
+
+namespace Welririx.Core.Business
+{
+	public interface IReadOnlyComponent
+	{
+		Result Load();
+		Result LoadByKey();
+		Result LoadByID();
+		Result Clear();
+		bool IsLoaded { get; }
+	}
+
+	public interface IComponent : IReadOnlyComponent
+	{
+		/// <summary>Whether Add, Update and Delete also save the child collections.</summary>
+		bool ProcessCollectionsRecursively { get; set; }
+		/// <summary>Effective today: not yet expired and already in effect.</summary>
+		bool IsEffective { get; }
+		Result CheckInDatabase();
+		/// <summary>The key, as the grids hand it back.</summary>
+		object PrimaryKey { get; set; }
+		Result Load(DBOperativeCollection operatives);
+		Result BeginTransaction();
+		Result CommitTransaction();
+		Result RollBackTransaction();
+		Result SetProperty(string path, object value);
+		Result Add();
+		Result Update();
+		Result Delete();
+		Result BeginTransaction(string name);
+		Result CommitTransaction(string name);
+		Result RollBackTransaction(string name);
+	}
+
+	/// <summary>A collection is read like a component: Load, LoadByKey and LoadByID all load what its rule accepts.</summary>
+	public interface IComponentCollection : IComponent, IEnumerable
+	{
+		int Count { get; }
+		Result Load(DBOperativeCollection operatives);
+		Result Add(IComponent component);
+		Result Remove(IComponent component);
+		Result RemoveByKey(int key);
+		Result CopyFrom(IComponentCollection other);
+		void SetOrderBy(string property, OrderByDirection direction);
+		Result BeginTransaction(string name);
+		Result CommitTransaction(string name);
+		Result RollBackTransaction(string name);
+	}
 
 	/// <summary>
 	/// Base of every component: its public read-write properties are its fields. Scalars are stored as they are,
@@ -215,6 +274,8 @@ namespace Welririx.Core
 		{
 			if (m_Constructing == null)
 				m_Constructing = new List<Type>();
+			if (m_Constructing.Contains(GetType()))
+				return;
 			m_Constructing.Add(GetType());
 			try
 			{
@@ -225,6 +286,19 @@ namespace Welririx.Core
 						Type type = ComponentType(property.PropertyType);
 						if (type != null && !m_Constructing.Contains(type))
 							property.SetValue(this, Activator.CreateInstance(type), null);
+					}
+				}
+				foreach (PropertyInfo property in Children())
+				{
+					if (property.GetValue(this, null) == null)
+					{
+						Type type = ComponentType(property.PropertyType);
+						if (type != null)
+						{
+							IOwnedCollection collection = (IOwnedCollection)Activator.CreateInstance(type);
+							collection.Owner = this;
+							property.SetValue(this, collection, null);
+						}
 					}
 				}
 			}
@@ -244,6 +318,33 @@ namespace Welririx.Core
 		public bool IsLoaded
 		{
 			get { return m_IsLoaded; }
+		}
+
+		public bool ProcessCollectionsRecursively { get; set; }
+
+		public object PrimaryKey
+		{
+			get { return KeyValue; }
+			set { KeyValue = System.Convert.ToInt32(value); }
+		}
+
+		/// <summary>Effective today: its EffectiveDate (if it has one) is past, its ExpireDate (if set) is not.</summary>
+		public bool IsEffective
+		{
+			get
+			{
+				PropertyInfo effective = GetType().GetProperty("EffectiveDate");
+				PropertyInfo expire = GetType().GetProperty("ExpireDate");
+				DateTime from = effective == null ? DateTime.MinValue : (DateTime)effective.GetValue(this, null);
+				DateTime to = expire == null ? DateTime.MinValue : (DateTime)expire.GetValue(this, null);
+				return from <= DateTime.Today && (to == DateTime.MinValue || to > DateTime.Today);
+			}
+		}
+
+		/// <summary>The user the component works for.</summary>
+		public WelririxUser UserInfo
+		{
+			get { return m_User; }
 		}
 
 		/// <summary>Name of the key property.</summary>
@@ -274,6 +375,43 @@ namespace Welririx.Core
 		#endregion
 
 		#region Persistence
+		/// <summary>Whether a stored row matches the fields set on this component (NoDataFound when none).</summary>
+		public Result CheckInDatabase()
+		{
+			return Load();
+		}
+
+		/// <summary>Sets the field at the path ("Property" or "Reference.Property") from a value as the user typed it.</summary>
+		public Result SetProperty(string path, object value)
+		{
+			object owner = this;
+			string[] names = path.Split('.');
+			for (int i = 0; i < names.Length - 1 && owner != null; i++)
+			{
+				PropertyInfo step = Reflect.Property(owner.GetType(), names[i]);
+				owner = step == null ? null : step.GetValue(owner, null);
+			}
+			PropertyInfo property = owner == null ? null : Reflect.Property(owner.GetType(), names[names.Length - 1]);
+			if (property == null || !property.CanWrite)
+				return new Result(100, ResultSeverity.Error, "No field " + path);
+			property.SetValue(owner, ConvertValue(value, property.PropertyType), null);
+			return Result.Success;
+		}
+
+		internal static object ConvertValue(object value, Type type)
+		{
+			Type inner = Nullable.GetUnderlyingType(type) ?? type;
+			if (value == null || value is DBNull || (value is string && ((string)value).Length == 0 && inner != typeof(string)))
+				return type.IsValueType ? Activator.CreateInstance(type) : null;
+			if (inner.IsInstanceOfType(value))
+				return value;
+			if (inner.IsEnum)
+				return Enum.Parse(inner, value.ToString(), true);
+			if (inner == typeof(bool) && value is string)
+				return (string)value == "Y" || string.Compare((string)value, "true", StringComparison.OrdinalIgnoreCase) == 0;
+			return System.Convert.ChangeType(value, inner);
+		}
+
 		public virtual Result Add()
 		{
 			if (KeyIsGenerated)
@@ -282,7 +420,7 @@ namespace Welririx.Core
 				return new Result(6011, ResultSeverity.Error, "Record already exists.");
 			ComponentStore.Table(GetType())[KeyValue] = ToRow();
 			m_IsLoaded = true;
-			return Result.Success;
+			return SaveChildren();
 		}
 
 		public virtual Result Update()
@@ -290,11 +428,20 @@ namespace Welririx.Core
 			if (!ComponentStore.Table(GetType()).ContainsKey(KeyValue))
 				return new Result(6010, ResultSeverity.Error, "Record not found.");
 			ComponentStore.Table(GetType())[KeyValue] = ToRow();
-			return Result.Success;
+			return SaveChildren();
 		}
 
 		public virtual Result Delete()
 		{
+			if (ProcessCollectionsRecursively)
+			{
+				foreach (PropertyInfo property in Children())
+				{
+					IComponentCollection children = (IComponentCollection)property.GetValue(this, null);
+					foreach (IComponent child in children)
+						child.Delete();
+				}
+			}
 			if (!ComponentStore.Table(GetType()).Remove(KeyValue))
 				return new Result(6010, ResultSeverity.Error, "Record not found.");
 			m_IsLoaded = false;
@@ -339,15 +486,145 @@ namespace Welririx.Core
 			return Result.NoDataFound;
 		}
 
+		/// <summary>With ProcessCollectionsRecursively, saves the items of the loaded child collections.</summary>
+		private Result SaveChildren()
+		{
+			Result result = Result.Success;
+			if (!ProcessCollectionsRecursively)
+				return result;
+			foreach (PropertyInfo property in Children())
+			{
+				IOwnedCollection children = (IOwnedCollection)property.GetValue(this, null);
+				if (children == null || !((IComponentCollection)children).IsLoaded)
+					continue;
+				foreach (Component child in (IComponentCollection)children)
+				{
+					child.SetOwner(this);
+					child.ProcessCollectionsRecursively = true;
+					result += ComponentStore.Table(child.GetType()).ContainsKey(child.KeyValue) ? child.Update() : child.Add();
+				}
+			}
+			return result;
+		}
+
+		/// <summary>Points the first reference of the owner's class at the owner.</summary>
+		internal void SetOwner(Component owner)
+		{
+			foreach (PropertyInfo property in Fields())
+			{
+				if (IsReference(property) && property.PropertyType.IsAssignableFrom(owner.GetType()))
+				{
+					property.SetValue(this, owner, null);
+					return;
+				}
+			}
+		}
+
+		/// <summary>Whether the first reference of the owner's class points at the owner.</summary>
+		internal bool IsOwnedBy(Component owner)
+		{
+			foreach (PropertyInfo property in Fields())
+			{
+				if (IsReference(property) && property.PropertyType.IsAssignableFrom(owner.GetType()))
+				{
+					Component reference = property.GetValue(this, null) as Component;
+					return reference != null && reference.KeyValue == owner.KeyValue;
+				}
+			}
+			return false;
+		}
+
+		/// <summary>Copies this component and, by the rule, its child collections; references to copied components follow the copies.</summary>
+		public Result CloneComponent(CloningRule rule, ref IComponent clone)
+		{
+			Dictionary<Component, Component> copies = new Dictionary<Component, Component>();
+			Component copy = CloneTree(rule, copies);
+			Result result = Result.Success;
+			foreach (KeyValuePair<Component, Component> pair in copies)
+				pair.Value.RepairReferences(copies);
+			copy.AddTree(rule, copies, ref result);
+			clone = copy;
+			return result;
+		}
+
+		private Component CloneTree(CloningRule rule, Dictionary<Component, Component> copies)
+		{
+			Component copy = (Component)Activator.CreateInstance(GetType());
+			copy.User = User;
+			copy.FromRow(ToRow());
+			copy.KeyValue = 0;
+			copies[this] = copy;
+			foreach (CloningRule childRule in rule.ChildRules)
+			{
+				PropertyInfo property = GetType().GetProperty(childRule.PropertyName);
+				IComponentCollection children = property == null ? null : property.GetValue(this, null) as IComponentCollection;
+				IComponentCollection copyChildren = property == null ? null : property.GetValue(copy, null) as IComponentCollection;
+				if (children == null || copyChildren == null)
+					continue;
+				((IOwnedCollection)copyChildren).MarkLoaded();
+				foreach (Component child in children)
+				{
+					if (childRule.Filter == null || childRule.Filter(child))
+						copyChildren.Add(child.CloneTree(childRule, copies));
+				}
+			}
+			return copy;
+		}
+
+		private void RepairReferences(Dictionary<Component, Component> copies)
+		{
+			foreach (PropertyInfo property in Fields())
+			{
+				Component reference = IsReference(property) ? property.GetValue(this, null) as Component : null;
+				if (reference == null || reference.KeyValue == 0)
+					continue;
+				foreach (KeyValuePair<Component, Component> pair in copies)
+				{
+					if (pair.Key.GetType() == reference.GetType() && pair.Key.KeyValue == reference.KeyValue && pair.Value != this)
+					{
+						property.SetValue(this, pair.Value, null);
+						break;
+					}
+				}
+			}
+		}
+
+		private void AddTree(CloningRule rule, Dictionary<Component, Component> copies, ref Result result)
+		{
+			result += Add();
+			foreach (CloningRule childRule in rule.ChildRules)
+			{
+				PropertyInfo property = GetType().GetProperty(childRule.PropertyName);
+				IComponentCollection children = property == null ? null : property.GetValue(this, null) as IComponentCollection;
+				if (children == null)
+					continue;
+				foreach (Component child in children)
+					child.AddTree(childRule, copies, ref result);
+			}
+			result += Update();
+		}
+
 		public virtual Result Clear()
 		{
+			foreach (PropertyInfo property in Children())
+				((IComponentCollection)property.GetValue(this, null)).Clear();
 			foreach (PropertyInfo property in Fields())
 			{
 				if (IsReference(property))
 				{
 					Component reference = property.GetValue(this, null) as Component;
-					if (reference != null)
-						reference.Clear();
+					if (reference != null && m_LoadDepth < 6)
+					{
+						m_LoadDepth++;
+						try
+						{
+							reference.Clear();
+						}
+						finally
+						{
+							m_LoadDepth--;
+						}
+					}
 				}
 				else
 				{
@@ -356,6 +633,20 @@ namespace Welririx.Core
 			}
 			m_IsLoaded = false;
 			return Result.Success;
+		}
+
+		/// <summary>Loads the first stored row that meets the conditions.</summary>
+		public Result Load(DBOperativeCollection operatives)
+		{
+			foreach (Component component in ComponentStore.All(GetType()))
+			{
+				if (operatives.Matches(component))
+				{
+					FromRow(component.ToRow());
+					return Result.Success;
+				}
+			}
+			return Result.NoDataFound;
 		}
 
 		public Result BeginTransaction(string name)
@@ -374,6 +665,21 @@ namespace Welririx.Core
 		{
 			ComponentStore.RollBack();
 			return Result.Success;
+		}
+
+		public Result BeginTransaction()
+		{
+			return BeginTransaction("");
+		}
+
+		public Result CommitTransaction()
+		{
+			return CommitTransaction("");
+		}
+
+		public Result RollBackTransaction()
+		{
+			return RollBackTransaction("");
 		}
 		#endregion
 
@@ -438,6 +744,16 @@ namespace Welririx.Core
 			}
 		}
 
+		/// <summary>The child collections: properties whose type is a collection.</summary>
+		private IEnumerable<PropertyInfo> Children()
+		{
+			foreach (PropertyInfo property in GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+			{
+				if (property.CanRead && property.CanWrite && typeof(IComponentCollection).IsAssignableFrom(property.PropertyType))
+					yield return property;
+			}
+		}
+
 		private static bool IsReference(PropertyInfo property)
 		{
 			return typeof(IComponent).IsAssignableFrom(property.PropertyType) || typeof(Component).IsAssignableFrom(property.PropertyType);
@@ -472,14 +788,54 @@ namespace Welririx.Core
 		#endregion
 	}
 
-	/// <summary>Base of every collection: Load keeps the rows of its item class that its own rule accepts.</summary>
-	public class ComponentCollection<T> : IComponentCollection where T : Component, new()
+	/// <summary>A collection that belongs to a component: it loads its owner's items when first read.</summary>
+	internal interface IOwnedCollection
+	{
+		Component Owner { get; set; }
+		void MarkLoaded();
+	}
+
+	/// <summary>
+	/// Base of every collection: Load keeps the rows of its item class that its own rule accepts. A child
+	/// collection of a component accepts, by default, the items whose reference of the owner's class is the owner.
+	/// </summary>
+	public class ComponentCollection<T> : IComponentCollection, IOwnedCollection where T : Component, new()
 	{
 		#region Private Declarations
 		private readonly List<T> m_Items = new List<T>();
 		private bool m_IsLoaded;
 		private WelririxUser m_User;
+		private Component m_Owner;
+		private string m_OrderBy;
+		private OrderByDirection m_Direction;
 		#endregion
+
+		Component IOwnedCollection.Owner
+		{
+			get { return m_Owner; }
+			set { m_Owner = value; }
+		}
+
+		void IOwnedCollection.MarkLoaded()
+		{
+			m_IsLoaded = true;
+		}
+
+		/// <summary>The component this collection belongs to, if any.</summary>
+		protected Component Owner
+		{
+			get { return m_Owner; }
+		}
+
+		private List<T> Items
+		{
+			get
+			{
+				if (!m_IsLoaded && m_Owner != null && m_Owner.KeyValue != 0)
+					Load();
+				return m_Items;
+			}
+		}
 
 		#region Properties
 		public WelririxUser User
@@ -490,7 +846,7 @@ namespace Welririx.Core
 
 		public int Count
 		{
-			get { return m_Items.Count; }
+			get { return Items.Count; }
 		}
 
 		public bool IsLoaded
@@ -500,7 +856,7 @@ namespace Welririx.Core
 
 		public T this[int index]
 		{
-			get { return m_Items[index]; }
+			get { return Items[index]; }
 		}
 		#endregion
 
@@ -508,12 +864,28 @@ namespace Welririx.Core
 		/// <summary>The rule of this collection: whether a stored item belongs to it.</summary>
 		protected virtual bool Accepts(T item)
 		{
-			return true;
+			return m_Owner == null || item.IsOwnedBy(m_Owner);
+		}
+
+		public void SetOrderBy(string property, OrderByDirection direction)
+		{
+			m_OrderBy = property;
+			m_Direction = direction;
 		}
 
 		public virtual Result Load()
 		{
 			return Load(null);
+		}
+
+		public Result LoadByKey()
+		{
+			return Load();
+		}
+
+		public Result LoadByID()
+		{
+			return Load();
 		}
 
 		public virtual Result Load(DBOperativeCollection operatives)
@@ -527,6 +899,15 @@ namespace Welririx.Core
 				if (Accepts(item) && (operatives == null || operatives.Matches(item)))
 					m_Items.Add(item);
 			}
+			if (m_OrderBy != null)
+			{
+				PropertyInfo order = typeof(T).GetProperty(m_OrderBy);
+				m_Items.Sort(delegate(T first, T second)
+				{
+					int compare = System.Collections.Comparer.Default.Compare(order.GetValue(first, null), order.GetValue(second, null));
+					return m_Direction == OrderByDirection.Ascend ? compare : -compare;
+				});
+			}
 			m_IsLoaded = true;
 			return m_Items.Count == 0 ? Result.NoDataFound : Result.Success;
 		}
@@ -535,13 +916,30 @@ namespace Welririx.Core
 		#region Members
 		public Result Add(IComponent component)
 		{
-			m_Items.Add((T)component);
+			Items.Add((T)component);
 			return Result.Success;
 		}
 
 		public Result Remove(IComponent component)
 		{
-			m_Items.Remove((T)component);
+			Items.Remove((T)component);
+			return Result.Success;
+		}
+
+		/// <summary>Takes the item with that key out of the collection (the store keeps it).</summary>
+		public Result RemoveByKey(int key)
+		{
+			Items.RemoveAll(delegate(T item) { return item.KeyValue == key; });
+			return Result.Success;
+		}
+
+		/// <summary>Holds the items of the other collection.</summary>
+		public Result CopyFrom(IComponentCollection other)
+		{
+			m_Items.Clear();
+			foreach (T item in other)
+				m_Items.Add(item);
+			m_IsLoaded = true;
 			return Result.Success;
 		}
 
@@ -554,7 +952,7 @@ namespace Welririx.Core
 
 		public IEnumerator GetEnumerator()
 		{
-			return new List<T>(m_Items).GetEnumerator();
+			return new List<T>(Items).GetEnumerator();
 		}
 
 		public Result BeginTransaction(string name)
@@ -573,6 +971,73 @@ namespace Welririx.Core
 		{
 			ComponentStore.RollBack();
 			return Result.Success;
+		}
+
+		public Result BeginTransaction()
+		{
+			return BeginTransaction("");
+		}
+
+		public Result CommitTransaction()
+		{
+			return CommitTransaction("");
+		}
+
+		public Result RollBackTransaction()
+		{
+			return RollBackTransaction("");
+		}
+		#endregion
+
+		#region As a component
+		public bool ProcessCollectionsRecursively { get; set; }
+
+		public bool IsEffective
+		{
+			get { return true; }
+		}
+
+		public object PrimaryKey { get; set; }
+
+		public Result CheckInDatabase()
+		{
+			return Load();
+		}
+
+		public Result SetProperty(string path, object value)
+		{
+			return new Result(100, ResultSeverity.Error, "A collection has no field " + path);
+		}
+
+		/// <summary>Adds every item that is not stored yet.</summary>
+		public Result Add()
+		{
+			Result result = Result.Success;
+			foreach (T item in Items)
+			{
+				if (item.KeyValue == 0)
+					result += item.Add();
+			}
+			return result;
+		}
+
+		/// <summary>Saves every item.</summary>
+		public Result Update()
+		{
+			Result result = Result.Success;
+			foreach (T item in Items)
+				result += item.KeyValue == 0 ? item.Add() : item.Update();
+			return result;
+		}
+
+		/// <summary>Deletes every item.</summary>
+		public Result Delete()
+		{
+			Result result = Result.Success;
+			foreach (T item in Items)
+				result += item.Delete();
+			m_Items.Clear();
+			return result;
 		}
 		#endregion
 	}

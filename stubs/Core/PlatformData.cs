@@ -1,5 +1,6 @@
-// Stand-in for the Welririx platform: the platform's configured data that the module names by number.
+// Stand-in for the Welririx platform: the platform's configured data that the module names by number or path.
 using Welririx.Core.AccessControl;
+using Welririx.Core.Business;
 
 namespace Welririx.Core
 {
@@ -7,17 +8,31 @@ namespace Welririx.Core
 	{
 		internal static void Seed()
 		{
-			AddGroup(5030, "Duplicate Per Status Code", 0, false);
-			AddGroup(5031, "Duplicate Per Status Code (Agency)", 5030, true);
+			AddGroup(2000, "CDR", 0, 0, false);
+			AddGroup(2001, "Business License", 2000, 0, false);
+			AddGroup(2252, "Application Types", 2001, 0, false);
+			AddGroup(2002, "Templates", 2001, 0, false);
+			// What a new license type's access group copies: one group for each kind of type under it.
+			AddGroup(2254, "License Type", 2002, 0, false);
+			AddGroup(2260, "Endorsement", 2254, 0, false);
+			AddGroup(2261, "Fee", 2254, 0, false);
+			AddGroup(2262, "Inspection", 2254, 0, false);
+			AddGroup(2263, "Inspection Detail", 2254, 0, false);
+			AddGroup(2264, "License Detail", 2254, 0, false);
+			AddGroup(2265, "Review", 2254, 0, false);
+			AddGroup(5030, "Duplicate Per Status Code", 2001, 0, false);
+			AddGroup(5031, "Duplicate Per Status Code (Agency)", 2001, 5030, true);
 		}
 
-		private static void AddGroup(int key, string name, int source, bool isVirtual)
+		private static void AddGroup(int key, string name, int parent, int source, bool isVirtual)
 		{
 			AccessGroup group = new AccessGroup();
 			group.AccessGroupKey = key;
 			group.AccessGroupName = name;
+			group.AccessGroupParent.AccessGroupKey = parent;
 			group.SourceGroupKey = source;
 			group.IsVirtual = isVirtual;
+			group.Display = true;
 			ComponentStore.Table(typeof(AccessGroup))[key] = group.ToRow();
 		}
 	}

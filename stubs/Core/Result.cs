@@ -3,6 +3,7 @@ using System;
 
 namespace Welririx.Core
 {
+	/// <summary>From the mildest to the worst; several names stand for one level, as the platform's callers spell them.</summary>
 	public enum ResultSeverity
 	{
 		Success = 0,
@@ -10,7 +11,37 @@ namespace Welririx.Core
 		Warning = 2,
 		Confirm = 3,
 		Error = 4,
-		Fatal = 5
+		ERROR = Error,
+		ERR = Error,
+		Fail = Error,
+		Failed = Error,
+		Severe = 5,
+		Critical = 6,
+		Fatal = 7,
+		Abort = 8
+	}
+
+	/// <summary>Codes of the platform's own results.</summary>
+	public static class ErrorCode
+	{
+		public const long UnknownProblem = 100;
+	}
+
+	public enum GenericCoreResults : long
+	{
+		E_AccessDenied = 2934003
+	}
+
+	/// <summary>A failed result thrown as an exception.</summary>
+	public class ResultException : Exception
+	{
+		public ResultException(string message, Result result)
+			: base(message + (result == null ? "" : " " + result.Description))
+		{
+			Result = result;
+		}
+
+		public Result Result { get; private set; }
 	}
 
 	public class Result
@@ -31,6 +62,12 @@ namespace Welririx.Core
 
 		public Result(long code, ResultSeverity severity, string description, Exception exception)
 			: this(code, severity, exception == null ? description : description + " " + exception.Message, false)
+		{
+		}
+
+		/// <summary>A result about one control or grid of the view.</summary>
+		public Result(long code, ResultSeverity severity, string description, string controlId)
+			: this(code, severity, description, false)
 		{
 		}
 

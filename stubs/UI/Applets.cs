@@ -4,8 +4,10 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Web.UI;
 using Welririx.Core;
+using Welririx.Core.Business;
 using Welririx.Core.Security;
 using Welririx.UI.Web.Controls;
+using Welririx.UI.Web.Events;
 
 namespace Welririx.UI.Web
 {
@@ -14,8 +16,20 @@ namespace Welririx.UI.Web
 	{
 		private readonly Hashtable m_ControlValues = new Hashtable();
 		private readonly Hashtable m_Session = new Hashtable();
+		private readonly Hashtable m_Data = new Hashtable();
 
 		public string SourceID { get; set; }
+
+		/// <summary>Identifies the applet instance; keys in the session are made from it.</summary>
+		public string InstanceId { get; set; }
+
+		/// <summary>The page of the request.</summary>
+		public Welririx.UI.Web.Controls.Page Page { get; set; }
+
+		public Hashtable Data
+		{
+			get { return m_Data; }
+		}
 
 		public Hashtable ControlValues
 		{
@@ -48,6 +62,25 @@ namespace Welririx.UI.Web
 		{
 			m_Components.Remove(id);
 		}
+
+		public void Remove(object component, string id)
+		{
+			m_Components.Remove(id);
+		}
+
+		public void Remove(object component)
+		{
+			foreach (KeyValuePair<string, object> entry in new Dictionary<string, object>(m_Components))
+			{
+				if (entry.Value == component)
+					m_Components.Remove(entry.Key);
+			}
+		}
+
+		public void Clear()
+		{
+			m_Components.Clear();
+		}
 	}
 
 	public class BusObjPageItem
@@ -68,6 +101,25 @@ namespace Welririx.UI.Web
 	{
 	}
 
+	public enum PageValidationMode
+	{
+		ValidateAll,
+		DontCareAboutValidation
+	}
+
+	/// <summary>What a call to another applet's handler runs in: where it came from, and which applet.</summary>
+	public class VisualContext
+	{
+		public VisualContext(string sourceId, Welririx.UI.Web.Controls.Page page, Hashtable args, object owner, string moniker, Hashtable data, object parent)
+		{
+			SourceID = sourceId;
+			Moniker = moniker;
+		}
+
+		public string SourceID { get; private set; }
+		public string Moniker { get; private set; }
+	}
+
 	/// <summary>A screen: its state, its components, its view and the handlers the user runs.</summary>
 	public class VisualApplet
 	{
@@ -75,6 +127,8 @@ namespace Welririx.UI.Web
 		private readonly Hashtable m_State = new Hashtable();
 		private readonly ComponentList m_CompList = new ComponentList();
 		private AppletRuntime m_Runtime;
+		private Window m_Opener;
+		private EventDelegate m_Callback;
 		#endregion
 
 		#region Runtime
@@ -100,23 +154,60 @@ namespace Welririx.UI.Web
 			return InitialLoad();
 		}
 
+		internal Result Defaults()
+		{
+			return SetDefaultValues();
+		}
+
 		internal Result GridAdd(GridState grid, string comp)
 		{
-			return AddGridRows(grid, comp);
+			bool bContinue;
+			return BindAddedGridRows(grid, out bContinue);
 		}
 
 		internal Result GridUpdate(GridState grid, string comp)
 		{
-			return UpdateGridRows(grid, comp);
+			bool bContinue;
+			return BindUpdatedGridRows(grid, out bContinue);
+		}
+
+		internal Result Retrieve()
+		{
+			return RetrieveStateSettings();
+		}
+
+		internal void Save()
+		{
+			SaveStateSettings(false);
 		}
 
 		internal Result GridDelete(GridState grid, string comp)
 		{
 			return DeleteGridRows(grid, comp);
 		}
+
+		/// <summary>The window this child applet was called from, and the callback that gets its result.</summary>
+		internal void CalledFrom(Window opener, EventDelegate callback)
+		{
+			m_Opener = opener;
+			m_Callback = callback;
+		}
+
+		internal EventDelegate Callback
+		{
+			get { return m_Callback; }
+		}
 		#endregion
 
 		#region Properties
+		/// <summary>Nothing on the page has changed since it was saved.</summary>
+		protected bool IsClean { get; set; }
+
+		protected PageValidationMode PageValidationMode { get; set; }
+
+		/// <summary>The handler's commands go to the window (not to a frame of it).</summary>
+		protected bool PerformToWindow { get; set; }
+
 		public ComponentList CompList
 		{
 			get { return m_CompList; }
@@ -173,6 +264,17 @@ namespace Welririx.UI.Web
 		{
 		}
 
+		/// <summary>Called before a request: the applet takes back what it keeps between requests.</summary>
+		protected virtual Result RetrieveStateSettings()
+		{
+			return Result.Success;
+		}
+
+		/// <summary>Called after a request: the applet keeps what it needs for the next one.</summary>
+		protected virtual void SaveStateSettings(bool final)
+		{
+		}
+
 		public virtual Result GetMainBusObjPageCollection(out BusObjPageCollection BusObjColl)
 		{
 			BusObjColl = new BusObjPageCollection();
@@ -190,6 +292,65 @@ namespace Welririx.UI.Web
 			CleanUpStateSettings();
 			return m_Runtime.CloseWindowsOf(this);
 		}
+		/// <summary>Opens a view of this applet as a modal window over the current one.</summary>
+		protected Result OpenModalWindow(string url, int width, int height, string title)
+		{
+			return m_Runtime.OpenWindow(this, url, title);
+		}
+
+		/// <summary>
+		/// Closes the top window. A child applet's callback gets the arguments; otherwise, when the first
+		/// argument names a public handler of this applet, that handler runs with the rest.
+		/// </summary>
+		public Result CloseModalView(params object[] args)
+		{
+			return m_Runtime.CloseTop(this, args);
+		}
+
+		/// <summary>Makes the child applet and calls its InitView with the arguments.</summary>
+		protected Result CallChildApplet(string moniker, EventDelegate callback, params object[] args)
+		{
+			return m_Runtime.CallChild(this, moniker, callback, args);
+		}
+
+		/// <summary>The same, with the callback named by a handler of this applet.</summary>
+		protected Result CallChildApplet(string moniker, string callback, params object[] args)
+		{
+			return m_Runtime.CallChild(this, moniker, (EventDelegate)Delegate.CreateDelegate(typeof(EventDelegate), this, callback), args);
+		}
+
+		/// <summary>Runs a handler of another applet class, as the platform does for a server-side event.</summary>
+		public static Result CallEventProc(VisualContext context, string handler, object sender, object[] args)
+		{
+			return AppletRuntime.Current.CallEventProc(context.Moniker, handler, args);
+		}
+
+		/// <summary>The platform's search popup: the components of the moniker's class, picked by the field.</summary>
+		protected Result SystemPopupSearch(string moniker, string field, EventDelegate callback)
+		{
+			return CallChildApplet(typeof(SystemSearchApplet).FullName, callback, moniker, field);
+		}
+
+		protected Result OpenGenericSearchWindow(EventDelegate callback, bool modal, bool effectiveOnly, string moniker, string field)
+		{
+			return SystemPopupSearch(moniker, field, callback);
+		}
+
+		/// <summary>Loads a user control into a container of the applet's view.</summary>
+		protected Result SwapView(string containerId, string url)
+		{
+			CmdSwapView command;
+			return SwapView(containerId, url, out command);
+		}
+
+		protected Result SwapView(string containerId, string url, out CmdSwapView command)
+		{
+			command = new CmdSwapView(containerId, url);
+			Window window = m_Runtime.WindowOf(this);
+			if (window == null || !(window.View is Welririx.UI.Web.Controls.Page))
+				return new Result(100, ResultSeverity.Error, "No view to swap " + url + " into.");
+			return ((Welririx.UI.Web.Controls.Page)window.View).AddCommand(command);
+		}
 		#endregion
 
 		#region State
@@ -203,6 +364,12 @@ namespace Welririx.UI.Web
 			return m_State[name];
 		}
 
+		protected T GetStateValue<T>(string name)
+		{
+			object value = m_State[name];
+			return value == null ? default(T) : (T)value;
+		}
+
 		protected void ClearStateValue(string name)
 		{
 			m_State.Remove(name);
@@ -210,12 +377,19 @@ namespace Welririx.UI.Web
 		#endregion
 
 		#region Components
-		protected object NewComponent(string moniker)
+		protected IComponent NewComponent(string moniker)
 		{
 			return ServerApplication.NewComponent(moniker, this, CurrentUser);
 		}
 
-		protected object NewComponent(string moniker, WelririxUser user)
+		/// <summary>Makes the component whose interface is T.</summary>
+		protected T NewComponent<T>()
+		{
+			Type type = typeof(T).IsInterface ? ServerApplication.FindType(typeof(T).Namespace + "." + typeof(T).Name.Substring(1)) : typeof(T);
+			return (T)ServerApplication.NewComponent(type.FullName, this, CurrentUser);
+		}
+
+		protected IComponent NewComponent(string moniker, object user)
 		{
 			return ServerApplication.NewComponent(moniker, this, user);
 		}
@@ -225,6 +399,41 @@ namespace Welririx.UI.Web
 		protected Control FindControl(string id)
 		{
 			return m_Runtime.FindControl(this, id);
+		}
+
+		/// <summary>The decorated name of a control: its id, prefixed by the containers it was swapped into.</summary>
+		protected string GetDecoratedName(string id)
+		{
+			foreach (KeyValuePair<string, Control> control in m_Runtime.ControlsOf(this))
+			{
+				if (control.Value.ID == id)
+					return control.Key;
+			}
+			return id;
+		}
+
+		/// <summary>The value of the first control whose decorated name contains the text.</summary>
+		protected object GetControlValueContaining(string part)
+		{
+			foreach (KeyValuePair<string, Control> control in m_Runtime.ControlsOf(this))
+			{
+				if (control.Key.IndexOf(part) >= 0 && control.Value is BaseControl)
+					return ((BaseControl)control.Value).Value;
+			}
+			return null;
+		}
+
+		protected Result SetControlValueContaining(string part, object value)
+		{
+			foreach (KeyValuePair<string, Control> control in m_Runtime.ControlsOf(this))
+			{
+				if (control.Key.IndexOf(part) >= 0 && control.Value is BaseControl)
+				{
+					((BaseControl)control.Value).Value = value;
+					return Result.Success;
+				}
+			}
+			return new Result(100, ResultSeverity.Error, "Control " + part + " not found.");
 		}
 
 		protected T FindControl<T>(string id) where T : Control
@@ -279,9 +488,10 @@ namespace Welririx.UI.Web
 		#endregion
 
 		#region Messages
-		protected void SetValidationMessage(string controlId, string message)
+		protected Result SetValidationMessage(string controlId, string message)
 		{
 			m_Runtime.Messages.Add("Validation " + controlId + ": " + message);
+			return Result.Success;
 		}
 
 		protected void OpenErrorBox(Exception exception)
@@ -289,14 +499,57 @@ namespace Welririx.UI.Web
 			m_Runtime.Messages.Add("Error: " + exception.Message);
 		}
 
+		protected Result OpenMessageBox(string message)
+		{
+			m_Runtime.Messages.Add("Message: " + message);
+			return Result.Success;
+		}
+
+		/// <summary>Asks the user; the callback gets the button the user answers with ("Yes", "No", ...).</summary>
+		protected Result OpenMessageBox(string message, CmdShowMessageBox.MessageBoxType type, EventDelegate callback, CmdShowMessageBox.MessageBoxButton defaultButton)
+		{
+			m_Runtime.Ask(message, type, callback);
+			return Result.Success;
+		}
+
+		protected Result LoadLocalString(ref string text, string key)
+		{
+			text = LoadLocalString(key);
+			return Result.Success;
+		}
+
 		/// <summary>The platform's localised text of a key; the stand-in holds no translations and shows the key.</summary>
 		protected string LoadLocalString(string key)
 		{
 			return key;
 		}
+
+		protected string LoadLocalString(string key, params object[] args)
+		{
+			string text = key;
+			foreach (object arg in args)
+			{
+				if (!(arg is Type))
+					text += " " + arg;
+			}
+			return text;
+		}
 		#endregion
 
 		#region Grids
+		/// <summary>The platform hands the rows the user added to the applet.</summary>
+		protected virtual Result BindAddedGridRows(GridState grid, out bool bContinue)
+		{
+			bContinue = true;
+			return AddGridRows(grid, grid.Grid.Bind);
+		}
+
+		protected virtual Result BindUpdatedGridRows(GridState grid, out bool bContinue)
+		{
+			bContinue = true;
+			return UpdateGridRows(grid, grid.Grid.Bind);
+		}
+
 		protected virtual Result AddGridRows(GridState grid, string comp)
 		{
 			return AddGridRows(grid);

@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using Welririx.Core;
+using Welririx.Core.Business;
 
 namespace Welririx.UI.Web.Controls
 {
@@ -18,7 +19,10 @@ namespace Welririx.UI.Web.Controls
 			set { m_Value = value == null ? "" : value; }
 		}
 
-		public string DataField { get; set; }
+		/// <summary>The component field the control shows: "ComponentId.Property.Path".</summary>
+		public string Bind { get; set; }
+
+		public string Moniker { get; set; }
 
 		public bool Required { get; set; }
 
@@ -37,6 +41,20 @@ namespace Welririx.UI.Web.Controls
 
 	public class EditBox : BaseControl
 	{
+		/// <summary>Raised when the user changes the text.</summary>
+		public event System.EventHandler TextChanged;
+
+		public override object Value
+		{
+			get { return base.Value; }
+			set
+			{
+				bool changed = !Equals(base.Value, value);
+				base.Value = value;
+				if (changed && TextChanged != null)
+					TextChanged(this, EventArgs.Empty);
+			}
+		}
 	}
 
 	public class Label : BaseControl
@@ -48,6 +66,12 @@ namespace Welririx.UI.Web.Controls
 		public CheckBox()
 		{
 			Value = false;
+		}
+
+		public bool Checked
+		{
+			get { return Convert.ToBoolean(Value); }
+			set { Value = value; }
 		}
 
 		public override object Parse(string text)
@@ -77,6 +101,27 @@ namespace Welririx.UI.Web.Controls
 			set { Value = value; }
 		}
 
+		public void AddItem(DropDownItem item)
+		{
+			m_Items.Add(item);
+		}
+
+		/// <summary>Selects the item with that text.</summary>
+		public string SelectedText
+		{
+			get
+			{
+				DropDownItem item = m_Items.Find(delegate(DropDownItem candidate) { return candidate.Value == Value.ToString(); });
+				return item == null ? "" : item.Text;
+			}
+			set
+			{
+				DropDownItem item = m_Items.Find(delegate(DropDownItem candidate) { return candidate.Text == value; });
+				if (item != null)
+					Value = item.Value;
+			}
+		}
+
 		/// <summary>The user can pick only one of the items.</summary>
 		public override object Parse(string text)
 		{
@@ -90,7 +135,54 @@ namespace Welririx.UI.Web.Controls
 	{
 	}
 
+	/// <summary>Comments written into the page for the designer.</summary>
+	public class HTMLComments : System.Web.UI.Control
+	{
+	}
+
+	public class Button : System.Web.UI.Control
+	{
+		public enum PredefinedButtons
+		{
+			None,
+			Save,
+			Cancel,
+			Close,
+			Finish
+		}
+
+		public PredefinedButtons PredefinedType { get; set; }
+		public int ViewAccessId { get; set; }
+
+		/// <summary>The handler the button runs.</summary>
+		public string Command { get; set; }
+	}
+
 	public class NavigationBar : System.Web.UI.Control
+	{
+		/// <summary>The buttons of the bar.</summary>
+		public List<Button> Items
+		{
+			get
+			{
+				List<Button> buttons = new List<Button>();
+				foreach (System.Web.UI.Control control in Controls)
+				{
+					if (control is Button)
+						buttons.Add((Button)control);
+				}
+				return buttons;
+			}
+		}
+	}
+
+	/// <summary>Holds the user control swapped into it.</summary>
+	public class UserControlContainer : System.Web.UI.Control
+	{
+		public string Url { get; set; }
+	}
+
+	public class InfoViewerPage : Page
 	{
 	}
 
@@ -98,30 +190,104 @@ namespace Welririx.UI.Web.Controls
 	{
 	}
 
-	public class GridColumn : System.Web.UI.Control
+	/// <summary>A column of a grid: its id and the component field it shows, relative to the row's component.</summary>
+	public class Column : System.Web.UI.Control
 	{
-		public string DataField { get; set; }
+		public string Bind { get; set; }
+	}
+
+	public class GridColumn : Column
+	{
+	}
+
+	public class ColumnCollection : List<Column>
+	{
+		public Column this[string id]
+		{
+			get { return Find(delegate(Column column) { return column.ID == id; }); }
+		}
 	}
 
 	/// <summary>Rows in a DataTable, one column per GridColumn; a bound grid shows the collection named by DataSource.</summary>
 	public class Grid : BaseControl
 	{
-		private readonly List<GridColumn> m_Columns = new List<GridColumn>();
-		private DataTable m_Rows = new DataTable();
+		private readonly GridState m_State;
 
-		public List<GridColumn> Columns
+		public Grid()
+		{
+			m_State = new GridState(this);
+		}
+
+		/// <summary>The grid's value is its state: what the user selected and edited.</summary>
+		public override object Value
+		{
+			get { return m_State; }
+			set { }
+		}
+
+		private readonly ColumnCollection m_Columns = new ColumnCollection();
+		private DataTable m_Rows = new DataTable();
+		private readonly Dictionary<string, object> m_Editor = new Dictionary<string, object>();
+
+		public ColumnCollection Columns
 		{
 			get { return m_Columns; }
 		}
 
-		/// <summary>Id in the applet's component list of the collection that the grid shows.</summary>
-		public string DataSource { get; set; }
-
 		public string KeyColumn { get; set; }
+
+		public string SortColumn { get; set; }
+
+		public bool SortAscending { get; set; }
 
 		public DataTable Rows
 		{
 			get { return m_Rows; }
+		}
+
+		/// <summary>The values of the row the user is editing, as the applet set them.</summary>
+		public Dictionary<string, object> Editor
+		{
+			get { return m_Editor; }
+		}
+
+		/// <summary>Empties the rows that the applet filled itself.</summary>
+		public void ClearData()
+		{
+			m_Rows = NewTable();
+		}
+
+		/// <summary>Adds an empty row; its key is its number.</summary>
+		public string AddRow()
+		{
+			if (m_Rows.Columns.Count == 0)
+				m_Rows = NewTable();
+			string rowKey = (m_Rows.Rows.Count + 1).ToString();
+			DataRow row = m_Rows.NewRow();
+			row[string.IsNullOrEmpty(KeyColumn) ? m_Columns[0].ID : KeyColumn] = rowKey;
+			m_Rows.Rows.Add(row);
+			return rowKey;
+		}
+
+		public void SetCellData(string rowKey, string column, object value)
+		{
+			DataRow row = FindRow(rowKey);
+			if (row != null)
+				row[column] = Binding.Format(value);
+		}
+
+		/// <summary>Sets a cell that the user picks from a list of values.</summary>
+		public void SetCellValueList(string rowKey, string column, object values, string value)
+		{
+			SetCellData(rowKey, column, value);
+		}
+
+		private DataTable NewTable()
+		{
+			DataTable table = new DataTable();
+			foreach (Column column in m_Columns)
+				table.Columns.Add(column.ID, typeof(string));
+			return table;
 		}
 
 		public string KeyOf(DataRow row)
@@ -140,18 +306,16 @@ namespace Welririx.UI.Web.Controls
 		}
 
 		/// <summary>Fills the rows from the components, one row each.</summary>
-		public void Bind(IEnumerable components)
+		public void Fill(IEnumerable components)
 		{
-			DataTable table = new DataTable();
-			foreach (GridColumn column in m_Columns)
-				table.Columns.Add(column.ID, typeof(string));
+			DataTable table = NewTable();
 			if (components != null)
 			{
 				foreach (object component in components)
 				{
 					DataRow row = table.NewRow();
-					foreach (GridColumn column in m_Columns)
-						row[column.ID] = Binding.Format(Binding.Read(component, column.DataField));
+					foreach (Column column in m_Columns)
+						row[column.ID] = string.IsNullOrEmpty(column.Bind) ? "" : Binding.Format(Binding.Read(component, column.Bind));
 					table.Rows.Add(row);
 				}
 			}
@@ -166,11 +330,19 @@ namespace Welririx.UI.Web.Controls
 		public class GridCell
 		{
 			public object Value { get; set; }
+			public Column Column { get; set; }
 		}
 
-		public class GridCellCollection
+		public class GridCellCollection : IEnumerable
 		{
 			private readonly Dictionary<string, GridCell> m_Cells = new Dictionary<string, GridCell>();
+			private readonly List<GridCell> m_Order = new List<GridCell>();
+
+			/// <summary>The cell of the column at that position.</summary>
+			public GridCell this[int index]
+			{
+				get { return m_Order[index]; }
+			}
 
 			public GridCell this[string column]
 			{
@@ -181,10 +353,18 @@ namespace Welririx.UI.Web.Controls
 					{
 						cell = new GridCell();
 						cell.Value = "";
+						cell.Column = new Column();
+						cell.Column.ID = column;
 						m_Cells.Add(column, cell);
+						m_Order.Add(cell);
 					}
 					return cell;
 				}
+			}
+
+			public IEnumerator GetEnumerator()
+			{
+				return m_Order.GetEnumerator();
 			}
 		}
 
@@ -196,6 +376,8 @@ namespace Welririx.UI.Web.Controls
 			{
 				get { return m_Cells; }
 			}
+
+			public string Key { get; set; }
 		}
 		#endregion
 
@@ -203,6 +385,7 @@ namespace Welririx.UI.Web.Controls
 		private readonly List<GridRow> m_AddedRows = new List<GridRow>();
 		private readonly List<GridRow> m_UpdatedRows = new List<GridRow>();
 		private readonly ArrayList m_DeletedKeys = new ArrayList();
+		private readonly List<GridRow> m_SelectedRows = new List<GridRow>();
 
 		public GridState(Grid grid)
 		{
@@ -212,6 +395,88 @@ namespace Welririx.UI.Web.Controls
 		public Grid Grid
 		{
 			get { return m_Grid; }
+		}
+
+		public string ID
+		{
+			get { return m_Grid.ID; }
+		}
+
+		/// <summary>What the grid shows: the component path of its rows.</summary>
+		public string Bind
+		{
+			get { return m_Grid.Bind; }
+		}
+
+		/// <summary>Starts a new request: no rows added, changed or deleted yet.</summary>
+		internal void Reset()
+		{
+			m_AddedRows.Clear();
+			m_UpdatedRows.Clear();
+			m_DeletedKeys.Clear();
+		}
+
+		public ColumnCollection Columns
+		{
+			get { return m_Grid.Columns; }
+		}
+
+		/// <summary>The key of the row the user picked.</summary>
+		public object SelectedKey { get; set; }
+
+		public List<GridRow> SelectedRows
+		{
+			get { return m_SelectedRows; }
+		}
+
+		/// <summary>Sets a cell of a row; "_EDITOR_RECORD_" is the row the user is editing.</summary>
+		public void SetCellValue(string rowKey, Column column, object value)
+		{
+			if (rowKey == "_EDITOR_RECORD_")
+				m_Grid.Editor[column.ID] = value;
+			else
+				m_Grid.SetCellData(rowKey, column.ID, value);
+		}
+
+		public void SetCellData(string rowKey, string column, object value)
+		{
+			m_Grid.SetCellData(rowKey, column, value);
+		}
+
+		public void SetCellValueList(string rowKey, string column, object values, string value)
+		{
+			m_Grid.SetCellValueList(rowKey, column, values, value);
+		}
+
+		public string AddRow()
+		{
+			return m_Grid.AddRow();
+		}
+
+		public void ClearData()
+		{
+			m_Grid.ClearData();
+		}
+
+		/// <summary>The edits are taken: the rows stay as the user left them.</summary>
+		public void AcceptEdits()
+		{
+		}
+
+		/// <summary>The component of the collection whose key is the selected row's key.</summary>
+		public Result FindSelectedComponent(object key, IEnumerable components, out IComponent component)
+		{
+			component = null;
+			foreach (object candidate in components)
+			{
+				Component item = candidate as Component;
+				if (item != null && item.KeyValue.ToString() == Convert.ToString(key))
+				{
+					component = item;
+					return Result.Success;
+				}
+			}
+			return Result.NoDataFound;
 		}
 
 		public List<GridRow> AddedRows
@@ -230,8 +495,9 @@ namespace Welririx.UI.Web.Controls
 		}
 
 		/// <summary>Shows the grid again from what it is bound to: a bound grid is bound again whenever its view is shown.</summary>
-		public void Refresh(bool reload)
+		public Result Refresh(bool reload)
 		{
+			return Result.Success;
 		}
 	}
 
@@ -263,8 +529,93 @@ namespace Welririx.UI.Web.Controls
 		}
 	}
 
+	/// <summary>Loads a user control into a container of the page.</summary>
+	public class CmdSwapView : Command
+	{
+		public CmdSwapView(string containerId, string url)
+		{
+			ContainerId = containerId;
+			Url = url;
+		}
+
+		public string ContainerId { get; private set; }
+		public string Url { get; private set; }
+
+		public override Result Execute(Page page)
+		{
+			UserControlContainer container = ControlTree.Find(page, ContainerId) as UserControlContainer;
+			if (container == null)
+				return new Result(100, ResultSeverity.Error, "Container " + ContainerId + " not found.");
+			container.Controls.Clear();
+			System.Web.UI.Control view = ViewLoader.Load(Url);
+			container.Url = Url;
+			container.Controls.Add(view);
+			return Result.Success;
+		}
+	}
+
+	public class CmdShowMessageBox
+	{
+		public enum MessageBoxType
+		{
+			Ok,
+			YesNo,
+			YesNoCancel
+		}
+
+		public enum MessageBoxButton
+		{
+			Ok,
+			Yes,
+			No,
+			Cancel
+		}
+	}
+
+	/// <summary>Sets an attribute of a control: "enabled" or "visible".</summary>
+	public class CmdSetControlAttribute : Command
+	{
+		private readonly string m_ControlId;
+		private readonly string m_Attribute;
+		private readonly object m_Value;
+
+		public CmdSetControlAttribute(string controlId, string attribute, object value)
+		{
+			m_ControlId = controlId;
+			m_Attribute = attribute;
+			m_Value = value;
+		}
+
+		public override Result Execute(Page page)
+		{
+			System.Web.UI.Control control = ControlTree.Find(page, m_ControlId);
+			if (control == null)
+				return new Result(100, ResultSeverity.Error, "Control " + m_ControlId + " not found.");
+			if (m_Attribute == "enabled" && control is System.Web.UI.WebControls.WebControl)
+				((System.Web.UI.WebControls.WebControl)control).Enabled = Convert.ToBoolean(m_Value);
+			else if (m_Attribute == "visible")
+				control.Visible = Convert.ToBoolean(m_Value);
+			return Result.Success;
+		}
+	}
+
+	/// <summary>Puts the cursor in a control; nothing to show without a browser.</summary>
+	public class CmdSetFocus : Command
+	{
+		public CmdSetFocus(string clientId)
+		{
+		}
+
+		public override Result Execute(Page page)
+		{
+			return Result.Success;
+		}
+	}
+
 	public class Page : System.Web.UI.Page
 	{
+		public string HeaderTitle { get; set; }
+
 		public Result AddCommand(Command command)
 		{
 			return command.Execute(this);

@@ -329,7 +329,7 @@ namespace Welririx.CDR.BusinessLicense
                                             {
                                                 oInspTypeUpd.MaximumInspectionFee.LicenseType.LicenseTypeKey = nLicTypeKey;
                                                 oInspTypeUpd.MaximumInspectionFee.LicenseType.LoadByKey();
-                                                oInspTypeUpd.MaximumInspectionFee.FeeLibraryType.CDRProductFamily = CDRProductFamily.Licenses;
+                                                oInspTypeUpd.MaximumInspectionFee.FeeLibraryType.CDRProductFamily = CDRProductFamily.CDRBusinessLicensing;
                                                 oInspTypeUpd.MaximumInspectionFee.FeeLibraryType.FeeCode = feeCodeF;
                                                 oInspTypeUpd.MaximumInspectionFee.FeeLibraryType.FeeDescription = feeDescF;
                                                 oInspTypeUpd.MaximumInspectionFee.FeeLibraryType.FeeTypeKey = 0;
@@ -341,7 +341,7 @@ namespace Welririx.CDR.BusinessLicense
                                             {
                                                 oInspTypeUpd.ReInspectionFee.LicenseType.LicenseTypeKey = nLicTypeKey;
                                                 oInspTypeUpd.ReInspectionFee.LicenseType.LoadByKey();
-                                                oInspTypeUpd.ReInspectionFee.FeeLibraryType.CDRProductFamily = CDRProductFamily.Licenses;
+                                                oInspTypeUpd.ReInspectionFee.FeeLibraryType.CDRProductFamily = CDRProductFamily.CDRBusinessLicensing;
                                                 oInspTypeUpd.ReInspectionFee.FeeLibraryType.FeeCode = feeCodeR;
                                                 oInspTypeUpd.ReInspectionFee.FeeLibraryType.FeeDescription = feeDescR;
                                                 oInspTypeUpd.ReInspectionFee.FeeLibraryType.FeeTypeKey = 0;

@@ -269,7 +269,7 @@ namespace Welririx.CDR.BusinessLicense
 							(IFeeType) ServerApplication.NewComponent("Welririx.CDR.BusinessLicense.FeeType", null, CurrentUser);
 						if (feeType != null)
 						{
-							feeType.FeeLibraryType.CDRProductFamily = CDR.CDRProductFamily.CDRBusinessLicense;
+							feeType.FeeLibraryType.CDRProductFamily = CDR.CDRProductFamily.CDRBusinessLicensing;
 							CompList.Add(feeType, m_FeeType);
 						}
 					}
@@ -281,7 +281,7 @@ namespace Welririx.CDR.BusinessLicense
 						if (feeTypeLib != null)
 						{
 							feeTypeLib.AutoLoad = false;
-							feeTypeLib.CDRProductFamily = CDR.CDRProductFamily.CDRBusinessLicense;
+							feeTypeLib.CDRProductFamily = CDR.CDRProductFamily.CDRBusinessLicensing;
 							CompList.Add(feeTypeLib, m_FeeTypeLib);
 						}
 					}

@@ -77,7 +77,7 @@ namespace Welririx.CDR.BusinessLicense
                     fee.AddOnProcessState.ProcessStateKey = stateKey;
                     fee.LicenseType.LicenseTypeKey = typeKey;
                     fee.FeeTypeKey = 1;
-                    fee.FeeLibraryType.CDRProductFamily = CDRProductFamily.BusinessLicense;
+                    fee.FeeLibraryType.CDRProductFamily = CDRProductFamily.CDRBusinessLicensing;
                     iResult = fee.AddOnProcessState.LoadByKey();
 
                     if (iResult.IsSuccess)
@@ -438,9 +438,9 @@ namespace Welririx.CDR.BusinessLicense
             string strCode = "";
             string strDescription = "";
             ApplicationFeeType iFeeTypeClass = GetFeeTypeClass();
-            strCode = (string)GetControlValContaining("ebFeeCode");
-            strDescription = (string)GetControlValContaining("ebFeeDescription");
-            iResult = CallChildApplet("Welririx.CDR.FeeLibraryPopupApplet", new EventDelegate(OnFeeLibraryPopupClosed), new object[] { CDRProductFamily.BusinessLicense, iFeeTypeClass, strCode, strDescription });
+            strCode = (string)GetControlValueContaining("ebFeeCode");
+            strDescription = (string)GetControlValueContaining("ebFeeDescription");
+            iResult = CallChildApplet("Welririx.CDR.FeeLibraryPopupApplet", new EventDelegate(OnFeeLibraryPopupClosed), new object[] { CDRProductFamily.CDRBusinessLicensing, iFeeTypeClass, strCode, strDescription });
 
             return iResult;
         }

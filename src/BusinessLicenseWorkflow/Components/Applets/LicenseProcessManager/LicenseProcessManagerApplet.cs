@@ -3,7 +3,6 @@ using Welririx.Core;
 using Welririx.Core.Business;
 using Welririx.Core.AccessControl;
 using Welririx.UI.Web;
-using Welririx.CDR.Core;
 using Welririx.UI.Web.Controls;
 using Welririx.CDR.BusinessLicense;
 using Welririx.CDR.CDRCommonApplet;

@@ -613,7 +613,7 @@ namespace Welririx.CDR.BusinessLicense
                             feeStatusCheck.FeeType.FeeLibraryType.Clear();
                             feeStatusCheck.FeeType.Clear();
 
-                            feeStatusCheck.FeeType.FeeLibraryType.CDRProductFamily = CDRProductFamily.BS;
+                            feeStatusCheck.FeeType.FeeLibraryType.CDRProductFamily = CDRProductFamily.CDRBusinessLicensing;
                             feeStatusCheck.FeeType.FeeLibraryType.FeeCode = grvRow.Cells["gcFeeCode"].Value.ToString();
                             feeStatusCheck.FeeType.FeeLibraryType.FeeDescription = grvRow.Cells["gcFeeType"].Value.ToString();
 

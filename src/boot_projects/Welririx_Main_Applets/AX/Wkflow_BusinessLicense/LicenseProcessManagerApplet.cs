@@ -428,14 +428,14 @@ namespace Welririx.CDR.BusinessLicense {
         foreach (IProcessStateConditionStatusCheck oTemp in obj.ProcessStateConditionStatusChecks) {
           if ((!bAdd && oTemp.ProcessStateConditionStatusCheckKey != oCond.ProcessStateConditionStatusCheckKey) || bAdd) {
             if (oTemp.ConditionType.ConditionTypeKey == oCond.ConditionType.ConditionTypeKey) {
-              if (obj.CheckType == ProcessStateCheckType.ConditionType) {
+              if (obj.CheckType == LicenseProcessStateCheckType.ConditionUnapproved) {
                 rRes = new Result(21, ResultSeverity.Info, "Found existing Condition Type check");
                 string sGridName = GetGridName("gCheckTypeCond");
                 string sFieldName = sGridName + "!gcConditionType";
                 SetValidationMessage(sFieldName, "Found existing Condition Type check");
                 break;
               }
-              else if (obj.CheckType == ProcessStateCheckType.ConditionTypeAppCode &&
+              else if (obj.CheckType == LicenseProcessStateCheckType.ConditionApproved &&
                 ((oCond.ApprovalCode.Code.Length == 0 && (oTemp.ApprovalCode.Code.Length == 0 || oTemp.ApprovalCode.Code.CompareTo(" ") == 0)) ||
                 (oCond.ApprovalCode.Code.Length > 0 && oTemp.ApprovalCode.Code.ToUpper() == oCond.ApprovalCode.Code.ToUpper()))
                 ) {

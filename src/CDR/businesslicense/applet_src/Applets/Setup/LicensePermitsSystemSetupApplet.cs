@@ -68,7 +68,7 @@ namespace Welririx.CDR.BusinessLicense
 
                 if (setup != null)
                 {
-                    setup.CDRProductFamily = CDRProductFamily.bl;
+                    setup.CDRProductFamily = CDRProductFamily.CDRBusinessLicensing;
                     result = setup.LoadByKey();
                     if (result.IsNoDataFound)
                     {

@@ -382,7 +382,7 @@ namespace Welririx.CDR.BusinessLicense
                                         {
                                             newInspType.MaximumInspectionFee.LicenseType.LicenseTypeKey = nLicTypeKey;
                                             newInspType.MaximumInspectionFee.LicenseType.LoadByKey();
-                                            newInspType.MaximumInspectionFee.FeeLibraryType.CDRProductFamily = CDRProductFamily.Business_Licensing;
+                                            newInspType.MaximumInspectionFee.FeeLibraryType.CDRProductFamily = CDRProductFamily.CDRBusinessLicensing;
                                             newInspType.MaximumInspectionFee.FeeLibraryType.FeeCode = maxFeeCode;
                                             newInspType.MaximumInspectionFee.FeeLibraryType.FeeDescription = maxFeeDesc;
                                             newInspType.MaximumInspectionFee.FeeLibraryType.FeeTypeKey = 0;
@@ -394,7 +394,7 @@ namespace Welririx.CDR.BusinessLicense
                                         {
                                             newInspType.ReInspectionFee.LicenseType.LicenseTypeKey = nLicTypeKey;
                                             newInspType.ReInspectionFee.LicenseType.LoadByKey();
-                                            newInspType.ReInspectionFee.FeeLibraryType.CDRProductFamily = CDRProductFamily.Business_Licensing;
+                                            newInspType.ReInspectionFee.FeeLibraryType.CDRProductFamily = CDRProductFamily.CDRBusinessLicensing;
                                             newInspType.ReInspectionFee.FeeLibraryType.FeeCode = reInspFeeCode;
                                             newInspType.ReInspectionFee.FeeLibraryType.FeeDescription = reInspFeeDesc;
                                             newInspType.ReInspectionFee.FeeLibraryType.FeeTypeKey = 0;

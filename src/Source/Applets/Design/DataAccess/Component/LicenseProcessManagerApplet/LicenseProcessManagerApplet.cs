@@ -505,7 +505,7 @@ namespace Welririx.CDR.BusinessLicense
 					}
 					appId = ft.LicenseType.LicenseTypeKey;
 					Result rResult = Result.Success;
-					ft.FeeLibraryType.CDRProductFamily = CDRProductFamily.ApplicationMgt;
+					ft.FeeLibraryType.CDRProductFamily = CDRProductFamily.CDRBusinessLicensing;
 					rResult = ft.FeeLibraryType.LoadByID();
 					if (rResult.IsSuccess && (!rResult.IsNoDataFound))
 					{

@@ -1,0 +1,112 @@
+using System;
+using Welririx.Core;
+using Welririx.Core.AccessControl;
+using Welririx.Core.Business;
+
+namespace Welririx.CDR.BusinessLicense
+{
+	/// <summary>
+	/// A page of details that licenses of a license type (or of one of its milestones) carry, with the access
+	/// item that grants it.
+	/// </summary>
+	public interface ILicenseDetailType : IComponent
+	{
+		int LicenseDetailTypeKey { get; set; }
+		ILicenseType LicenseType { get; set; }
+		ILicenseProcessState AddOnProcessState { get; set; }
+		DateTime EffectiveDate { get; set; }
+		DateTime ExpireDate { get; set; }
+		IAccessItem AccessItem { get; set; }
+	}
+
+	public class LicenseDetailType : Component, ILicenseDetailType
+	{
+		public int LicenseDetailTypeKey { get; set; }
+		public ILicenseType LicenseType { get; set; }
+		public ILicenseProcessState AddOnProcessState { get; set; }
+		public DateTime EffectiveDate { get; set; }
+		public DateTime ExpireDate { get; set; }
+		public IAccessItem AccessItem { get; set; }
+	}
+
+	/// <summary>
+	/// The detail types of a license type, or of one of its milestones (AddOnProcessState).
+	/// </summary>
+	public interface ILicenseDetailTypeCollection : IComponentCollection
+	{
+		int LicenseType { get; set; }
+		int AddOnProcessState { get; set; }
+	}
+
+	public class LicenseDetailTypeCollection : ComponentCollection<LicenseDetailType>, ILicenseDetailTypeCollection
+	{
+		public int LicenseType { get; set; }
+		public int AddOnProcessState { get; set; }
+
+		protected override bool Accepts(LicenseDetailType item)
+		{
+			if (LicenseType == 0 && AddOnProcessState == 0)
+				return base.Accepts(item);
+			return (LicenseType == 0 || item.LicenseType.LicenseTypeKey == LicenseType)
+				&& (AddOnProcessState == 0 || item.AddOnProcessState.ProcessStateKey == AddOnProcessState);
+		}
+	}
+
+	/// <summary>
+	/// A page of details that reviews of a review type carry.
+	/// </summary>
+	public interface IReviewDetailType : IComponent
+	{
+		int ReviewDetailTypeKey { get; set; }
+		IReviewType ReviewType { get; set; }
+		DateTime EffectiveDate { get; set; }
+		DateTime ExpireDate { get; set; }
+		IAccessItem AccessItem { get; set; }
+	}
+
+	public class ReviewDetailType : Component, IReviewDetailType
+	{
+		public int ReviewDetailTypeKey { get; set; }
+		public IReviewType ReviewType { get; set; }
+		public DateTime EffectiveDate { get; set; }
+		public DateTime ExpireDate { get; set; }
+		public IAccessItem AccessItem { get; set; }
+	}
+
+	public interface IReviewDetailTypeCollection : IComponentCollection
+	{
+	}
+
+	public class ReviewDetailTypeCollection : ComponentCollection<ReviewDetailType>, IReviewDetailTypeCollection
+	{
+	}
+
+	/// <summary>
+	/// A page of details that inspections of an inspection type carry.
+	/// </summary>
+	public interface IInspectionDetailType : IComponent
+	{
+		int InspectionDetailTypeKey { get; set; }
+		IInspectionType InspectionType { get; set; }
+		DateTime EffectiveDate { get; set; }
+		DateTime ExpireDate { get; set; }
+		IAccessItem AccessItem { get; set; }
+	}
+
+	public class InspectionDetailType : Component, IInspectionDetailType
+	{
+		public int InspectionDetailTypeKey { get; set; }
+		public IInspectionType InspectionType { get; set; }
+		public DateTime EffectiveDate { get; set; }
+		public DateTime ExpireDate { get; set; }
+		public IAccessItem AccessItem { get; set; }
+	}
+
+	public interface IInspectionDetailTypeCollection : IComponentCollection
+	{
+	}
+
+	public class InspectionDetailTypeCollection : ComponentCollection<InspectionDetailType>, IInspectionDetailTypeCollection
+	{
+	}
+}

@@ -1,0 +1,175 @@
+using System;
+using System.Data;
+using Welririx.Core;
+using Welririx.Core.Business;
+
+namespace Welririx.CDR.BusinessLicense
+{
+	/// <summary>
+	/// A fee that licenses of a license type (or of one of its milestones) are charged: an entry of the CDR fee
+	/// library, with its class, its formulas and the milestones it depends on.
+	/// </summary>
+	public interface IFeeType : IComponent
+	{
+		int FeeTypeKey { get; set; }
+		ILicenseType LicenseType { get; set; }
+		ILicenseProcessState AddOnProcessState { get; set; }
+		ILicenseProcessState AdditionalDepositMilestone { get; set; }
+		ILicenseProcessState PayFeeMilestone { get; set; }
+		Welririx.CDR.IFeeType FeeLibraryType { get; set; }
+		Welririx.CDR.IFeeType InitialDepositFeeLibraryType { get; set; }
+		IEventHandler AddOnConditionFormula { get; set; }
+		IEventHandler QuantityFormula { get; set; }
+		IEventHandler ValueFormula { get; set; }
+		IEventHandler MinimumBalanceFormula { get; set; }
+		string FeeCode { get; set; }
+		string FeeDescription { get; set; }
+		ApplicationFeeType FeeClass { get; set; }
+		FeeTypeUsedFor UsedFor { get; set; }
+		DateTime EffectiveDate { get; set; }
+		DateTime ExpireDate { get; set; }
+		IFeeInspectionTypeLinkCollection InspectionTypes { get; set; }
+		IFeeReviewTypeLinkCollection ReviewTypes { get; set; }
+	}
+
+	public class FeeType : Component, IFeeType
+	{
+		#region Public Properties
+		public int FeeTypeKey { get; set; }
+		public ILicenseType LicenseType { get; set; }
+		public ILicenseProcessState AddOnProcessState { get; set; }
+		public ILicenseProcessState AdditionalDepositMilestone { get; set; }
+		public ILicenseProcessState PayFeeMilestone { get; set; }
+		public Welririx.CDR.IFeeType FeeLibraryType { get; set; }
+		public Welririx.CDR.IFeeType InitialDepositFeeLibraryType { get; set; }
+		public IEventHandler AddOnConditionFormula { get; set; }
+		public IEventHandler QuantityFormula { get; set; }
+		public IEventHandler ValueFormula { get; set; }
+		public IEventHandler MinimumBalanceFormula { get; set; }
+		public string FeeCode { get; set; }
+		public string FeeDescription { get; set; }
+		public ApplicationFeeType FeeClass { get; set; }
+		public FeeTypeUsedFor UsedFor { get; set; }
+		public DateTime EffectiveDate { get; set; }
+		public DateTime ExpireDate { get; set; }
+		public IFeeInspectionTypeLinkCollection InspectionTypes { get; set; }
+		public IFeeReviewTypeLinkCollection ReviewTypes { get; set; }
+		#endregion
+	}
+
+	/// <summary>
+	/// The fee types of a license type, or of one of its milestones (AddOnProcessState).
+	/// </summary>
+	public interface IFeeTypeCollection : IComponentCollection
+	{
+		int LicenseType { get; set; }
+		int AddOnProcessState { get; set; }
+	}
+
+	public class FeeTypeCollection : ComponentCollection<FeeType>, IFeeTypeCollection
+	{
+		public int LicenseType { get; set; }
+		public int AddOnProcessState { get; set; }
+
+		protected override bool Accepts(FeeType item)
+		{
+			if (LicenseType == 0 && AddOnProcessState == 0)
+				return base.Accepts(item);
+			return (LicenseType == 0 || item.LicenseType.LicenseTypeKey == LicenseType)
+				&& (AddOnProcessState == 0 || item.AddOnProcessState.ProcessStateKey == AddOnProcessState);
+		}
+	}
+
+	/// <summary>
+	/// An inspection type whose inspections an at-cost fee charges for.
+	/// </summary>
+	public interface IFeeInspectionTypeLink : IComponent
+	{
+		int FeeInspectionTypeLinkKey { get; set; }
+		IFeeType FeeType { get; set; }
+		IInspectionType InspectionType { get; set; }
+	}
+
+	public class FeeInspectionTypeLink : Component, IFeeInspectionTypeLink
+	{
+		public int FeeInspectionTypeLinkKey { get; set; }
+		public IFeeType FeeType { get; set; }
+		public IInspectionType InspectionType { get; set; }
+	}
+
+	public interface IFeeInspectionTypeLinkCollection : IComponentCollection
+	{
+	}
+
+	public class FeeInspectionTypeLinkCollection : ComponentCollection<FeeInspectionTypeLink>, IFeeInspectionTypeLinkCollection
+	{
+	}
+
+	/// <summary>
+	/// A review type whose reviews an at-cost fee charges for.
+	/// </summary>
+	public interface IFeeReviewTypeLink : IComponent
+	{
+		int FeeReviewTypeLinkKey { get; set; }
+		IFeeType FeeType { get; set; }
+		IReviewType ReviewType { get; set; }
+	}
+
+	public class FeeReviewTypeLink : Component, IFeeReviewTypeLink
+	{
+		public int FeeReviewTypeLinkKey { get; set; }
+		public IFeeType FeeType { get; set; }
+		public IReviewType ReviewType { get; set; }
+	}
+
+	public interface IFeeReviewTypeLinkCollection : IComponentCollection
+	{
+	}
+
+	public class FeeReviewTypeLinkCollection : ComponentCollection<FeeReviewTypeLink>, IFeeReviewTypeLinkCollection
+	{
+	}
+
+	/// <summary>
+	/// A group of fee types.
+	/// </summary>
+	public interface IFeeGroup : IComponent
+	{
+		int FeeGroupKey { get; set; }
+		string Code { get; set; }
+		string Description { get; set; }
+		Result GetFeeGroupsByApplicationType(ref DataSet feeGroups, string licenseTypeKey);
+	}
+
+	public class FeeGroup : Component, IFeeGroup
+	{
+		public int FeeGroupKey { get; set; }
+		public string Code { get; set; }
+		public string Description { get; set; }
+
+		/// <summary>
+		/// The fee groups, one row each (key, code, description).
+		/// </summary>
+		public Result GetFeeGroupsByApplicationType(ref DataSet feeGroups, string licenseTypeKey)
+		{
+			feeGroups = new DataSet();
+			DataTable table = feeGroups.Tables.Add();
+			table.Columns.Add("FeeGroupKey", typeof(int));
+			table.Columns.Add("Code", typeof(string));
+			table.Columns.Add("Description", typeof(string));
+			FeeGroupCollection groups = new FeeGroupCollection();
+			groups.Load();
+			foreach (FeeGroup group in groups)
+				table.Rows.Add(group.FeeGroupKey, group.Code, group.Description);
+			return table.Rows.Count == 0 ? Result.NoDataFound : Result.Success;
+		}
+	}
+
+	public interface IFeeGroupCollection : IComponentCollection
+	{
+	}
+
+	public class FeeGroupCollection : ComponentCollection<FeeGroup>, IFeeGroupCollection
+	{
+	}
+}

@@ -1,0 +1,182 @@
+using System;
+using Welririx.Core;
+using Welririx.Core.Business;
+
+namespace Welririx.CDR.BusinessLicense
+{
+	/// <summary>
+	/// A license type: its category, milestones, fees, and the inspection, review, condition, endorsement
+	/// and detail types of its licenses.
+	/// </summary>
+	public interface ILicenseTypeBase : IComponent
+	{
+		int LicenseTypeKey { get; set; }
+		string LicenseType { get; set; }
+		string Description { get; set; }
+		DateTime EffectiveDate { get; set; }
+		DateTime ExpireDate { get; set; }
+		ILicenseTypeCategory LicenseTypeCategory { get; set; }
+		IFeeTypeCollection FeeTypes { get; set; }
+	}
+
+	public interface ILicenseType : ILicenseTypeBase
+	{
+		int BillTypeKey { get; set; }
+		CDRAccountTypeConfiguration AccountTypeConfiguration { get; set; }
+		CDRRespAccountHolder RespAccountHolder { get; set; }
+		DPLevel DynamicPORTALDisplayLevel { get; set; }
+		IEventHandler ExpirationDateFormula { get; set; }
+		IEventHandler NextRenewalDateFormula { get; set; }
+		IInspectionTypeCollection LicenseInspectionTypes { get; set; }
+		IReviewTypeCollection ReviewTypes { get; set; }
+		IConditionTypeCollection LicenseConditionTypes { get; set; }
+		ILicenseDetailTypeCollection LicenseDetailTypes { get; set; }
+		ILicenseProcessStateCollection LicenseProcessStates { get; set; }
+		IEndorsementTypeCollection EndorsementTypes { get; set; }
+		IPeriodicInspectionScheduleSetupCollection PeriodicInspectionScheduleSetups { get; set; }
+		IConstraintCollection Constraints { get; set; }
+		ILicTypeGroupLinkCollection FilterGroupLinks { get; set; }
+		IStatusCodeLinkCollection StatusCodes { get; set; }
+		Result AddStatusCodes();
+		Result AddConstraints();
+		Result CloneLicenseType(CloningRule rule, ref IComponent clone);
+		bool CheckInitialState(ref string code);
+		Result ValidateStatusCode(IStatusCode status);
+	}
+
+	public class LicenseType : Component, ILicenseType
+	{
+		#region Public Properties
+		public int LicenseTypeKey { get; set; }
+
+		/// <summary>The license type's name (the property LicenseType of its interface).</summary>
+		public string Name { get; set; }
+
+		string ILicenseTypeBase.LicenseType
+		{
+			get { return Name; }
+			set { Name = value; }
+		}
+
+		public string Description { get; set; }
+		public DateTime EffectiveDate { get; set; }
+		public DateTime ExpireDate { get; set; }
+		public ILicenseTypeCategory LicenseTypeCategory { get; set; }
+		public int BillTypeKey { get; set; }
+		public CDRAccountTypeConfiguration AccountTypeConfiguration { get; set; }
+		public CDRRespAccountHolder RespAccountHolder { get; set; }
+		public DPLevel DynamicPORTALDisplayLevel { get; set; }
+		public IEventHandler ExpirationDateFormula { get; set; }
+		public IEventHandler NextRenewalDateFormula { get; set; }
+		public IFeeTypeCollection FeeTypes { get; set; }
+		public IInspectionTypeCollection LicenseInspectionTypes { get; set; }
+		public IReviewTypeCollection ReviewTypes { get; set; }
+		public IConditionTypeCollection LicenseConditionTypes { get; set; }
+		public ILicenseDetailTypeCollection LicenseDetailTypes { get; set; }
+		public ILicenseProcessStateCollection LicenseProcessStates { get; set; }
+		public IEndorsementTypeCollection EndorsementTypes { get; set; }
+		public IPeriodicInspectionScheduleSetupCollection PeriodicInspectionScheduleSetups { get; set; }
+		public IConstraintCollection Constraints { get; set; }
+		public ILicTypeGroupLinkCollection FilterGroupLinks { get; set; }
+		public IStatusCodeLinkCollection StatusCodes { get; set; }
+		#endregion
+
+		#region Public Methods
+		/// <summary>
+		/// Links every status code to this license type.
+		/// </summary>
+		public Result AddStatusCodes()
+		{
+			Result result = Result.Success;
+			StatusCodeCollection codes = new StatusCodeCollection();
+			codes.Load();
+			foreach (IStatusCode code in codes)
+			{
+				StatusCodeLink link = new StatusCodeLink();
+				link.LicenseTypeKey.LicenseTypeKey = LicenseTypeKey;
+				link.StatusCode = code;
+				result += link.AddStatusLink();
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Gives the license type its own setting of every constraint, from the defaults (milestone 1).
+		/// </summary>
+		public Result AddConstraints()
+		{
+			Result result = Result.Success;
+			ConstraintCollection defaults = new ConstraintCollection();
+			defaults.LicenseTypeKey = 1;
+			defaults.Milestone = 1;
+			defaults.Load();
+			foreach (Constraint constraint in defaults)
+			{
+				Constraint own = new Constraint();
+				own.ConstraintName = constraint.ConstraintName;
+				own.ConstraintControlType = constraint.ConstraintControlType;
+				own.Setting = constraint.Setting;
+				own.LicenseTypeKey.LicenseTypeKey = LicenseTypeKey;
+				own.Milestone.ProcessStateKey = 1;
+				result += own.Add();
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Copies this license type with the child collections that the rule names.
+		/// </summary>
+		public Result CloneLicenseType(CloningRule rule, ref IComponent clone)
+		{
+			return CloneComponent(rule, ref clone);
+		}
+
+		/// <summary>
+		/// The status code must be one of the license type's status codes.
+		/// </summary>
+		public Result ValidateStatusCode(IStatusCode status)
+		{
+			foreach (IStatusCodeLink link in StatusCodes)
+			{
+				if (link.StatusCode.Code == status.Code)
+					return Result.Success;
+			}
+			return new Result(100, ResultSeverity.Error, "Status Code " + status.Code + " is not a status code of License Type " + Name + ".");
+		}
+
+		/// <summary>
+		/// Whether the license type already has an initial milestone; its code is returned.
+		/// </summary>
+		public bool CheckInitialState(ref string code)
+		{
+			foreach (ILicenseProcessState state in LicenseProcessStates)
+			{
+				if (state.IsInitialProcessState)
+				{
+					code = state.Code;
+					return true;
+				}
+			}
+			return false;
+		}
+		#endregion
+	}
+
+	/// <summary>
+	/// The license types of one category.
+	/// </summary>
+	public interface ILicenseTypeCollection : IComponentCollection
+	{
+		int LicenseTypeCategory { get; set; }
+	}
+
+	public class LicenseTypeCollection : ComponentCollection<LicenseType>, ILicenseTypeCollection
+	{
+		public int LicenseTypeCategory { get; set; }
+
+		protected override bool Accepts(LicenseType item)
+		{
+			return item.LicenseTypeCategory.LicenseTypeCategoryKey == LicenseTypeCategory;
+		}
+	}
+}

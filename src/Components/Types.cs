@@ -1,0 +1,538 @@
+using System;
+using Welririx.Core;
+using Welririx.Core.Business;
+
+namespace Welririx.CDR.BusinessLicense
+{
+	/// <summary>
+	/// An inspection that licenses of a license type (or of one of its milestones) go through.
+	/// </summary>
+	public interface IInspectionType : IComponent
+	{
+		int InspectionTypeKey { get; set; }
+		string Code { get; set; }
+		string Description { get; set; }
+		DateTime EffectiveDate { get; set; }
+		DateTime ExpireDate { get; set; }
+		ILicenseType LicenseType { get; set; }
+		ILicenseProcessState AddOnProcessState { get; set; }
+		IEventHandler AddOnConditionFormula { get; set; }
+		IEventHandler AssignmentGroupFormula { get; set; }
+		IEventHandler ScheduleConditionFormula { get; set; }
+		IEventHandler MaximumInspectionFormula { get; set; }
+		IEventHandler ReInspectionFeeFormula { get; set; }
+		IFeeType MaximumInspectionFee { get; set; }
+		IFeeType ReInspectionFee { get; set; }
+		IInspectionDetailTypeCollection InspectionDetailTypes { get; set; }
+		Result ValidateInspectionType();
+		string CheckCollectionConstraints();
+	}
+
+	public class InspectionType : Component, IInspectionType
+	{
+		#region Public Properties
+		public int InspectionTypeKey { get; set; }
+		public string Code { get; set; }
+		public string Description { get; set; }
+		public DateTime EffectiveDate { get; set; }
+		public DateTime ExpireDate { get; set; }
+		public ILicenseType LicenseType { get; set; }
+		public ILicenseProcessState AddOnProcessState { get; set; }
+		public IEventHandler AddOnConditionFormula { get; set; }
+		public IEventHandler AssignmentGroupFormula { get; set; }
+		public IEventHandler ScheduleConditionFormula { get; set; }
+		public IEventHandler MaximumInspectionFormula { get; set; }
+		public IEventHandler ReInspectionFeeFormula { get; set; }
+		public IFeeType MaximumInspectionFee { get; set; }
+		public IFeeType ReInspectionFee { get; set; }
+		public IInspectionDetailTypeCollection InspectionDetailTypes { get; set; }
+		#endregion
+
+		#region Public Methods
+		/// <summary>
+		/// The inspection type of that code exists for the license type (NoDataFound when not).
+		/// </summary>
+		public Result ValidateInspectionType()
+		{
+			return Load();
+		}
+
+		/// <summary>
+		/// Why the inspection type cannot be deleted: a milestone checks its results.
+		/// </summary>
+		public string CheckCollectionConstraints()
+		{
+			ProcessStateInspectionStatusCheckCollection checks = new ProcessStateInspectionStatusCheckCollection();
+			checks.Load();
+			foreach (ProcessStateInspectionStatusCheck check in checks)
+			{
+				if (check.InspectionType.InspectionTypeKey == InspectionTypeKey)
+					return "Inspection Type " + Code + " is used by a status check of milestone " + check.ProcessStateStatusCheck.ProcessState.Code + ".";
+			}
+			return "";
+		}
+		#endregion
+	}
+
+	/// <summary>
+	/// The inspection types of a license type, or of one of its milestones (AddOnProcessState).
+	/// </summary>
+	public interface IInspectionTypeCollectionBase : IComponentCollection
+	{
+		int LicenseType { get; set; }
+	}
+
+	public interface IInspectionTypeCollection : IInspectionTypeCollectionBase
+	{
+		int AddOnProcessState { get; set; }
+		int MaximumInspectionFee { get; set; }
+	}
+
+	public class InspectionTypeCollection : ComponentCollection<InspectionType>, IInspectionTypeCollection
+	{
+		public int LicenseType { get; set; }
+		public int AddOnProcessState { get; set; }
+		public int MaximumInspectionFee { get; set; }
+
+		protected override bool Accepts(InspectionType item)
+		{
+			if (LicenseType == 0 && AddOnProcessState == 0 && MaximumInspectionFee == 0)
+				return base.Accepts(item);
+			return (LicenseType == 0 || item.LicenseType.LicenseTypeKey == LicenseType)
+				&& (AddOnProcessState == 0 || item.AddOnProcessState.ProcessStateKey == AddOnProcessState)
+				&& (MaximumInspectionFee == 0 || item.MaximumInspectionFee.FeeTypeKey == MaximumInspectionFee);
+		}
+	}
+
+	/// <summary>
+	/// A review that licenses of a license type (or of one of its milestones) go through.
+	/// </summary>
+	public interface IReviewType : IComponent
+	{
+		int ReviewTypeKey { get; set; }
+		string Code { get; set; }
+		string Description { get; set; }
+		DateTime EffectiveDate { get; set; }
+		DateTime ExpireDate { get; set; }
+		ILicenseType LicenseType { get; set; }
+		ILicenseProcessState AddOnProcessState { get; set; }
+		IEventHandler AddOnConditionFormula { get; set; }
+		IEventHandler AssignmentGroupFormula { get; set; }
+		IReviewDetailTypeCollection ReviewDetailTypes { get; set; }
+		Result ValidateReviewType();
+		string CheckCollectionConstraints();
+	}
+
+	public class ReviewType : Component, IReviewType
+	{
+		#region Public Properties
+		public int ReviewTypeKey { get; set; }
+		public string Code { get; set; }
+		public string Description { get; set; }
+		public DateTime EffectiveDate { get; set; }
+		public DateTime ExpireDate { get; set; }
+		public ILicenseType LicenseType { get; set; }
+		public ILicenseProcessState AddOnProcessState { get; set; }
+		public IEventHandler AddOnConditionFormula { get; set; }
+		public IEventHandler AssignmentGroupFormula { get; set; }
+		public IReviewDetailTypeCollection ReviewDetailTypes { get; set; }
+		#endregion
+
+		#region Public Methods
+		/// <summary>
+		/// The review type of that code exists for the license type (NoDataFound when not).
+		/// </summary>
+		public Result ValidateReviewType()
+		{
+			return Load();
+		}
+
+		/// <summary>
+		/// Why the review type cannot be deleted: a milestone checks its results.
+		/// </summary>
+		public string CheckCollectionConstraints()
+		{
+			ProcessStateReviewStatusCheckCollection checks = new ProcessStateReviewStatusCheckCollection();
+			checks.Load();
+			foreach (ProcessStateReviewStatusCheck check in checks)
+			{
+				if (check.ReviewType.ReviewTypeKey == ReviewTypeKey)
+					return "Review Type " + Code + " is used by a status check of milestone " + check.ProcessStateStatusCheck.ProcessState.Code + ".";
+			}
+			return "";
+		}
+		#endregion
+	}
+
+	/// <summary>
+	/// The review types of a license type, or of one of its milestones (AddOnProcessState).
+	/// </summary>
+	public interface IReviewTypeCollectionBase : IComponentCollection
+	{
+		int LicenseType { get; set; }
+	}
+
+	public interface IReviewTypeCollection : IReviewTypeCollectionBase
+	{
+		int AddOnProcessState { get; set; }
+	}
+
+	public class ReviewTypeCollection : ComponentCollection<ReviewType>, IReviewTypeCollection
+	{
+		public int LicenseType { get; set; }
+		public int AddOnProcessState { get; set; }
+
+		protected override bool Accepts(ReviewType item)
+		{
+			if (LicenseType == 0 && AddOnProcessState == 0)
+				return base.Accepts(item);
+			return (LicenseType == 0 || item.LicenseType.LicenseTypeKey == LicenseType)
+				&& (AddOnProcessState == 0 || item.AddOnProcessState.ProcessStateKey == AddOnProcessState);
+		}
+	}
+
+	/// <summary>
+	/// A condition that can be put on licenses of a license type (or of one of its milestones).
+	/// </summary>
+	public interface IConditionTypeBase : IComponent
+	{
+		int ConditionTypeKey { get; set; }
+	}
+
+	public interface IConditionType : IConditionTypeBase
+	{
+		string Code { get; set; }
+		string Description { get; set; }
+		DateTime EffectiveDate { get; set; }
+		DateTime ExpireDate { get; set; }
+		ILicenseType LicenseType { get; set; }
+		ILicenseProcessState AddOnProcessState { get; set; }
+		IEventHandler AddOnConditionFormula { get; set; }
+		Result ValidateConditionType();
+	}
+
+	public class ConditionType : Component, IConditionType
+	{
+		#region Public Properties
+		public int ConditionTypeKey { get; set; }
+		public string Code { get; set; }
+		public string Description { get; set; }
+		public DateTime EffectiveDate { get; set; }
+		public DateTime ExpireDate { get; set; }
+		public ILicenseType LicenseType { get; set; }
+		public ILicenseProcessState AddOnProcessState { get; set; }
+		public IEventHandler AddOnConditionFormula { get; set; }
+		#endregion
+
+		/// <summary>
+		/// The condition type of that code exists for the license type (NoDataFound when not).
+		/// </summary>
+		public Result ValidateConditionType()
+		{
+			return Load();
+		}
+	}
+
+	/// <summary>
+	/// The condition types of a license type, or of one of its milestones (AddOnProcessState).
+	/// </summary>
+	public interface IConditionTypeCollectionBase : IComponentCollection
+	{
+		int LicenseType { get; set; }
+	}
+
+	public interface IConditionTypeCollection : IConditionTypeCollectionBase
+	{
+		int AddOnProcessState { get; set; }
+	}
+
+	public class ConditionTypeCollection : ComponentCollection<ConditionType>, IConditionTypeCollection
+	{
+		public int LicenseType { get; set; }
+		public int AddOnProcessState { get; set; }
+
+		protected override bool Accepts(ConditionType item)
+		{
+			if (LicenseType == 0 && AddOnProcessState == 0)
+				return base.Accepts(item);
+			return (LicenseType == 0 || item.LicenseType.LicenseTypeKey == LicenseType)
+				&& (AddOnProcessState == 0 || item.AddOnProcessState.ProcessStateKey == AddOnProcessState);
+		}
+	}
+
+	/// <summary>
+	/// A condition put on a license.
+	/// </summary>
+	public interface ICondition : IComponent
+	{
+		int ConditionKey { get; set; }
+		IConditionType ConditionType { get; set; }
+	}
+
+	public class Condition : Component, ICondition
+	{
+		public int ConditionKey { get; set; }
+		public IConditionType ConditionType { get; set; }
+	}
+
+	/// <summary>
+	/// The conditions of one condition type.
+	/// </summary>
+	public interface IConditionCollection : IComponentCollection
+	{
+		int ConditionType { get; set; }
+	}
+
+	public class ConditionCollection : ComponentCollection<Condition>, IConditionCollection
+	{
+		public int ConditionType { get; set; }
+
+		protected override bool Accepts(Condition item)
+		{
+			return item.ConditionType.ConditionTypeKey == ConditionType;
+		}
+	}
+
+	/// <summary>
+	/// The code that approves a condition.
+	/// </summary>
+	public interface IApprovalCode : IComponent
+	{
+		int ApprovalCodeKey { get; set; }
+		string Code { get; set; }
+	}
+
+	public class ApprovalCode : Component, IApprovalCode
+	{
+		public int ApprovalCodeKey { get; set; }
+		public string Code { get; set; }
+	}
+
+	/// <summary>
+	/// A result that an inspection can have.
+	/// </summary>
+	public interface IInspectionResult : IComponent
+	{
+		int InspectionResultKey { get; set; }
+		string Code { get; set; }
+		string Description { get; set; }
+	}
+
+	public class InspectionResult : Component, IInspectionResult
+	{
+		public int InspectionResultKey { get; set; }
+		public string Code { get; set; }
+		public string Description { get; set; }
+	}
+
+	/// <summary>
+	/// A result that a review can have.
+	/// </summary>
+	public interface IReviewResult : IComponent
+	{
+		int ReviewResultKey { get; set; }
+		string Code { get; set; }
+		string Description { get; set; }
+	}
+
+	public class ReviewResult : Component, IReviewResult
+	{
+		public int ReviewResultKey { get; set; }
+		public string Code { get; set; }
+		public string Description { get; set; }
+	}
+
+	/// <summary>
+	/// When a license type's licenses (or a milestone's) are inspected again and again.
+	/// </summary>
+	public interface IPeriodicInspectionScheduleSetup : IComponent
+	{
+		int PeriodicInspectionScheduleSetupKey { get; set; }
+		ILicenseType LicenseType { get; set; }
+		ILicenseProcessState AddOnProcessState { get; set; }
+	}
+
+	public class PeriodicInspectionScheduleSetup : Component, IPeriodicInspectionScheduleSetup
+	{
+		public int PeriodicInspectionScheduleSetupKey { get; set; }
+		public ILicenseType LicenseType { get; set; }
+		public ILicenseProcessState AddOnProcessState { get; set; }
+	}
+
+	public interface IPeriodicInspectionScheduleSetupCollection : IComponentCollection
+	{
+		int LicenseType { get; set; }
+		int AddOnProcessState { get; set; }
+	}
+
+	public class PeriodicInspectionScheduleSetupCollection : ComponentCollection<PeriodicInspectionScheduleSetup>, IPeriodicInspectionScheduleSetupCollection
+	{
+		public int LicenseType { get; set; }
+		public int AddOnProcessState { get; set; }
+
+		protected override bool Accepts(PeriodicInspectionScheduleSetup item)
+		{
+			if (LicenseType == 0 && AddOnProcessState == 0)
+				return base.Accepts(item);
+			return (LicenseType == 0 || item.LicenseType.LicenseTypeKey == LicenseType)
+				&& (AddOnProcessState == 0 || item.AddOnProcessState.ProcessStateKey == AddOnProcessState);
+		}
+	}
+
+	/// <summary>
+	/// A group of code violations that inspections and reviews can find.
+	/// </summary>
+	public interface ICodeViolationGroup : IComponent
+	{
+		int CodeViolationGroupKey { get; set; }
+		string Code { get; set; }
+	}
+
+	public class CodeViolationGroup : Component, ICodeViolationGroup
+	{
+		public int CodeViolationGroupKey { get; set; }
+		public string Code { get; set; }
+	}
+
+	/// <summary>
+	/// An inspection type linked to a code-violation group.
+	/// </summary>
+	public interface IInspectionTypeCodeViolationGroup : IComponent
+	{
+		int InspectionTypeCodeViolationGroupKey { get; set; }
+		IInspectionType InspectionType { get; set; }
+		ICodeViolationGroup CodeViolationGroup { get; set; }
+	}
+
+	public class InspectionTypeCodeViolationGroup : Component, IInspectionTypeCodeViolationGroup
+	{
+		public int InspectionTypeCodeViolationGroupKey { get; set; }
+		public IInspectionType InspectionType { get; set; }
+		public ICodeViolationGroup CodeViolationGroup { get; set; }
+	}
+
+	public interface IInspectionTypeCodeViolationGroupCollection : IComponentCollection
+	{
+		Result LoadByAppType(int licenseTypeKey);
+	}
+
+	public class InspectionTypeCodeViolationGroupCollection : ComponentCollection<InspectionTypeCodeViolationGroup>, IInspectionTypeCodeViolationGroupCollection
+	{
+		private int m_LicenseTypeKey;
+
+		/// <summary>
+		/// Loads the links of the inspection types of the license type.
+		/// </summary>
+		public Result LoadByAppType(int licenseTypeKey)
+		{
+			m_LicenseTypeKey = licenseTypeKey;
+			return Load();
+		}
+
+		protected override bool Accepts(InspectionTypeCodeViolationGroup item)
+		{
+			return item.InspectionType.LicenseType.LicenseTypeKey == m_LicenseTypeKey;
+		}
+	}
+
+	/// <summary>
+	/// A review type linked to a code-violation group.
+	/// </summary>
+	public interface IReviewTypeCodeViolationGroup : IComponent
+	{
+		int ReviewTypeCodeViolationGroupKey { get; set; }
+		IReviewType ReviewType { get; set; }
+		ICodeViolationGroup CodeViolationGroup { get; set; }
+	}
+
+	public class ReviewTypeCodeViolationGroup : Component, IReviewTypeCodeViolationGroup
+	{
+		public int ReviewTypeCodeViolationGroupKey { get; set; }
+		public IReviewType ReviewType { get; set; }
+		public ICodeViolationGroup CodeViolationGroup { get; set; }
+	}
+
+	public interface IReviewTypeCodeViolationGroupCollection : IComponentCollection
+	{
+		Result LoadByAppType(int licenseTypeKey);
+	}
+
+	public class ReviewTypeCodeViolationGroupCollection : ComponentCollection<ReviewTypeCodeViolationGroup>, IReviewTypeCodeViolationGroupCollection
+	{
+		private int m_LicenseTypeKey;
+
+		/// <summary>
+		/// Loads the links of the review types of the license type.
+		/// </summary>
+		public Result LoadByAppType(int licenseTypeKey)
+		{
+			m_LicenseTypeKey = licenseTypeKey;
+			return Load();
+		}
+
+		protected override bool Accepts(ReviewTypeCodeViolationGroup item)
+		{
+			return item.ReviewType.LicenseType.LicenseTypeKey == m_LicenseTypeKey;
+		}
+	}
+
+	/// <summary>
+	/// A license type linked to a filter group.
+	/// </summary>
+	public interface ILicTypeGroupLink : IComponent
+	{
+		int LicTypeGroupLinkKey { get; set; }
+		ILicenseType LicenseType { get; set; }
+	}
+
+	public class LicTypeGroupLink : Component, ILicTypeGroupLink
+	{
+		public int LicTypeGroupLinkKey { get; set; }
+		public ILicenseType LicenseType { get; set; }
+	}
+
+	public interface ILicTypeGroupLinkCollection : IComponentCollection
+	{
+	}
+
+	public class LicTypeGroupLinkCollection : ComponentCollection<LicTypeGroupLink>, ILicTypeGroupLinkCollection
+	{
+	}
+
+	/// <summary>
+	/// A license, applied for under a license type.
+	/// </summary>
+	public interface ILicenseApplication : IComponent
+	{
+		int LicenseApplicationKey { get; set; }
+		ILicenseType LicenseType { get; set; }
+	}
+
+	public class LicenseApplication : Component, ILicenseApplication
+	{
+		public int LicenseApplicationKey { get; set; }
+		public ILicenseType LicenseType { get; set; }
+	}
+
+	/// <summary>
+	/// The licenses of one license type.
+	/// </summary>
+	public interface ILicenseApplicationCollectionBase : IComponentCollection
+	{
+		int LicenseType { get; set; }
+	}
+
+	public interface ILicenseApplicationCollection : ILicenseApplicationCollectionBase
+	{
+	}
+
+	public class LicenseApplicationCollection : ComponentCollection<LicenseApplication>, ILicenseApplicationCollection
+	{
+		public int LicenseType { get; set; }
+
+		protected override bool Accepts(LicenseApplication item)
+		{
+			return item.LicenseType.LicenseTypeKey == LicenseType;
+		}
+	}
+}

@@ -1,0 +1,61 @@
+// Stand-in for the Welririx platform: business events and the handlers (formulas) written for them.
+using Welririx.Core.Business;
+
+namespace Welririx.Core
+{
+	/// <summary>A handler of an event: a formula the user codes and names.</summary>
+	public interface IEventHandler : IComponent
+	{
+		int HandlerKey { get; set; }
+		string HandlerDisplayName { get; set; }
+		IWelririxEvent WelririxEvent { get; set; }
+	}
+
+	public class EventHandler : Component, IEventHandler
+	{
+		protected override string KeyName
+		{
+			get { return "HandlerKey"; }
+		}
+
+		public int HandlerKey { get; set; }
+		public string HandlerDisplayName { get; set; }
+		public IWelririxEvent WelririxEvent { get; set; }
+	}
+
+	public interface IEventHandlerCollection : IComponentCollection
+	{
+	}
+
+	public class EventHandlerCollection : ComponentCollection<EventHandler>, IEventHandlerCollection
+	{
+	}
+
+	/// <summary>An event of a business object, found by family, object and name; its handlers are the formulas for it.</summary>
+	public interface IWelririxEvent : IComponent
+	{
+		int WelririxEventKey { get; set; }
+		string ProductFamilyName { get; set; }
+		string BusinessObjectName { get; set; }
+		string Name { get; set; }
+		IEventHandlerCollection AssociatedEvents { get; set; }
+	}
+
+	public class WelririxEvent : Component, IWelririxEvent
+	{
+		public int WelririxEventKey { get; set; }
+		public string ProductFamilyName { get; set; }
+		public string BusinessObjectName { get; set; }
+		public string Name { get; set; }
+		public IEventHandlerCollection AssociatedEvents { get; set; }
+
+		/// <summary>Loads the event; an event the platform has not met yet is registered.</summary>
+		public override Result Load()
+		{
+			Result result = base.Load();
+			if (result.IsNoDataFound)
+				result = Add();
+			return result;
+		}
+	}
+}
