@@ -10,8 +10,11 @@ namespace Welririx.Example
 	public static class Program
 	{
 		private const string m_Help =
-			"open <Applet> | set <control> <value> | field <Component.Field> <value> | run <Handler> [args] |\n" +
-			"add <grid> col=value... | change <grid> <key> col=value... | delete <grid> <key> | show | help | quit";
+			"open <Applet> | expand <node> | select <node> | menu <node> <command> | set <control> <value> |\n" +
+			"field <Component.Field> <value> | run <Handler> [args] | add <grid> col=value... |\n" +
+			"change <grid> <key> col=value... | delete <grid> <key> | pick <grid> <key>... | answer <button> |\n" +
+			"close | show | help | quit";
+
 
 		public static int Main(string[] args)
 		{
@@ -46,6 +49,12 @@ namespace Welririx.Example
 				switch (verb)
 				{
 					case "open": runtime.Open(words[0]); break;
+					case "expand": runtime.TreeAction(Tree(runtime), words[0], "expand"); break;
+					case "select": runtime.TreeAction(Tree(runtime), words[0], "select"); break;
+					case "menu": runtime.TreeAction(Tree(runtime), words[0], Rest(words, 1)); break;
+					case "pick": runtime.SelectRows(words[0], words.GetRange(1, words.Count - 1).ToArray()); break;
+					case "answer": runtime.Answer(words[0]); break;
+					case "close": runtime.Close(); break;
 					case "set": runtime.SetControl(words[0], Rest(words, 1)); break;
 					case "field": runtime.Messages.Add(Message(runtime.SetField(words[0], Rest(words, 1)))); break;
 					case "run": runtime.Run(words[0], words.GetRange(1, words.Count - 1).ToArray()); break;
@@ -62,6 +71,12 @@ namespace Welririx.Example
 			}
 			runtime.Messages.RemoveAll(delegate(string message) { return message == null; });
 			Console.Write(runtime.Show());
+		}
+
+		/// <summary>The tree of the top window.</summary>
+		private static string Tree(AppletRuntime runtime)
+		{
+			return runtime.TreeId();
 		}
 
 		private static string Message(Welririx.Core.Result result)

@@ -60,7 +60,6 @@ namespace Welririx.Core.DataProvider { internal class NamespaceMarker { } }
 namespace Welririx.Core.DataflowOperatives { internal class NamespaceMarker { } }
 namespace Welririx.Core.Diagnostics { internal class NamespaceMarker { } }
 namespace Welririx.Core.EventDef { internal class NamespaceMarker { } }
-namespace Welririx.Core.EventHandlers { internal class NamespaceMarker { } }
 namespace Welririx.Core.EventHandlers.ProcessorHandlerService { internal class NamespaceMarker { } }
 namespace Welririx.Core.EventHandlers.UMSConfiguration { internal class NamespaceMarker { } }
 namespace Welririx.Core.Expressions { internal class NamespaceMarker { } }

@@ -83,7 +83,7 @@ namespace Welririx.CDR.BusinessLicense
 
 		#region Public Methods
 		/// <summary>
-		/// Links every status code to this license type.
+		/// Gives the license type every status code; they are saved with it.
 		/// </summary>
 		public Result AddStatusCodes()
 		{
@@ -93,15 +93,15 @@ namespace Welririx.CDR.BusinessLicense
 			foreach (IStatusCode code in codes)
 			{
 				StatusCodeLink link = new StatusCodeLink();
-				link.LicenseTypeKey.LicenseTypeKey = LicenseTypeKey;
 				link.StatusCode = code;
-				result += link.AddStatusLink();
+				result += StatusCodes.Add(link);
 			}
 			return result;
 		}
 
 		/// <summary>
-		/// Gives the license type its own setting of every constraint, from the defaults (milestone 1).
+		/// Gives the license type its own setting of every constraint, from the defaults (license type 1,
+		/// milestone 1); they are saved with it.
 		/// </summary>
 		public Result AddConstraints()
 		{
@@ -116,9 +116,8 @@ namespace Welririx.CDR.BusinessLicense
 				own.ConstraintName = constraint.ConstraintName;
 				own.ConstraintControlType = constraint.ConstraintControlType;
 				own.Setting = constraint.Setting;
-				own.LicenseTypeKey.LicenseTypeKey = LicenseTypeKey;
 				own.Milestone.ProcessStateKey = 1;
-				result += own.Add();
+				result += Constraints.Add(own);
 			}
 			return result;
 		}

@@ -68,6 +68,8 @@ namespace Welririx.Core
 		public static Type FindType(string name)
 		{
 			LoadAssemblies();
+			if (name == "Welririx.Core.EventHandler")
+				return typeof(Welririx.Core.EventHandlers.EventHandler);
 			Type byName = null;
 			foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
 			{
@@ -269,7 +271,10 @@ namespace Welririx.Core.Business
 		[ThreadStatic]
 		private static int m_LoadDepth;
 
-		/// <summary>Makes each referenced component, but not one whose class is being made already.</summary>
+		/// <summary>
+		/// Makes each referenced component. A component made while its own class is being made (a category's
+		/// parent category) gets no references of its own: they would never end.
+		/// </summary>
 		protected Component()
 		{
 			if (m_Constructing == null)
@@ -284,7 +289,7 @@ namespace Welririx.Core.Business
 					if (IsReference(property) && property.GetValue(this, null) == null)
 					{
 						Type type = ComponentType(property.PropertyType);
-						if (type != null && !m_Constructing.Contains(type))
+						if (type != null)
 							property.SetValue(this, Activator.CreateInstance(type), null);
 					}
 				}
@@ -914,9 +919,11 @@ namespace Welririx.Core.Business
 		#endregion
 
 		#region Members
+		/// <summary>Adds the item to the collection; the owner saves it with ProcessCollectionsRecursively.</summary>
 		public Result Add(IComponent component)
 		{
 			Items.Add((T)component);
+			m_IsLoaded = true;
 			return Result.Success;
 		}
 

@@ -1,5 +1,6 @@
 // Stand-in for the Welririx platform: business events and the handlers (formulas) written for them.
 using Welririx.Core.Business;
+using Welririx.Core.EventHandlers;
 
 namespace Welririx.Core
 {
@@ -9,18 +10,6 @@ namespace Welririx.Core
 		int HandlerKey { get; set; }
 		string HandlerDisplayName { get; set; }
 		IWelririxEvent WelririxEvent { get; set; }
-	}
-
-	public class EventHandler : Component, IEventHandler
-	{
-		protected override string KeyName
-		{
-			get { return "HandlerKey"; }
-		}
-
-		public int HandlerKey { get; set; }
-		public string HandlerDisplayName { get; set; }
-		public IWelririxEvent WelririxEvent { get; set; }
 	}
 
 	public interface IEventHandlerCollection : IComponentCollection
@@ -57,5 +46,24 @@ namespace Welririx.Core
 				result = Add();
 			return result;
 		}
+	}
+}
+
+namespace Welririx.Core.EventHandlers
+{
+	/// <summary>
+	/// The component of moniker "Welririx.Core.EventHandler". Its class is not named so: views of the module write
+	/// "new EventHandler(...)" under "using System; using Welririx.Core;", which such a class would make ambiguous.
+	/// </summary>
+	public class EventHandler : Component, IEventHandler
+	{
+		protected override string KeyName
+		{
+			get { return "HandlerKey"; }
+		}
+
+		public int HandlerKey { get; set; }
+		public string HandlerDisplayName { get; set; }
+		public IWelririxEvent WelririxEvent { get; set; }
 	}
 }

@@ -496,6 +496,7 @@ namespace Welririx.UI.Web
 
 		protected void OpenErrorBox(Exception exception)
 		{
+			Console.Error.WriteLine(exception);
 			m_Runtime.Messages.Add("Error: " + exception.Message);
 		}
 
@@ -580,5 +581,13 @@ namespace Welririx.UI.Web
 			return Result.Success;
 		}
 		#endregion
+	}
+}
+
+namespace Welririx.UI.Web
+{
+	/// <summary>An applet that another applet calls: it opens over its caller and hands its result back when it closes.</summary>
+	public class ChildVisualApplet : VisualApplet
+	{
 	}
 }

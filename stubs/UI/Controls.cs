@@ -135,6 +135,11 @@ namespace Welririx.UI.Web.Controls
 	{
 	}
 
+	/// <summary>Divides the page into panes.</summary>
+	public class Splitter : System.Web.UI.Control
+	{
+	}
+
 	/// <summary>Comments written into the page for the designer.</summary>
 	public class HTMLComments : System.Web.UI.Control
 	{

@@ -5,8 +5,12 @@ using Welririx.Core;
 namespace Welririx.UI.Web.Controls
 {
 	/// <summary>A context-menu entry: its text and the applet handler it runs.</summary>
-	public class MenuCommand
+	public class MenuCommand : System.Web.UI.Control
 	{
+		public MenuCommand()
+		{
+		}
+
 		public MenuCommand(string text, string handler)
 		{
 			Text = text;
@@ -55,6 +59,11 @@ namespace Welririx.UI.Web.Controls
 	public class TreeSelectionState
 	{
 		private readonly List<string> m_SelectedNodeIds = new List<string>();
+
+		public TreeSelectionState()
+		{
+			ActionNodeId = "";
+		}
 
 		public string ActionNodeId { get; set; }
 
