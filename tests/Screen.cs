@@ -25,6 +25,32 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Runtime.Open(applet);
 		}
 
+		/// <summary>Expands, selects or runs a context-menu command of a node of the screen's tree.</summary>
+		public Screen Tree(string nodeId, string action)
+		{
+			Runtime.TreeAction(Runtime.TreeId(), nodeId, action);
+			return this;
+		}
+
+		/// <summary>The ids of the children of a tree node.</summary>
+		public List<string> Children(string nodeId)
+		{
+			List<string> children = new List<string>();
+			Tree tree = Control<Tree>(Runtime.TreeId());
+			System.Web.UI.Control node = nodeId == tree.ID ? (System.Web.UI.Control)tree : tree.FindNode(nodeId);
+			foreach (System.Web.UI.Control child in node.Controls)
+				children.Add(child.ID + " " + ((TreeNodeWeb)child).Text);
+			return children;
+		}
+
+		/// <summary>Types into a control, then runs a handler, as a dialog's button does.</summary>
+		public Screen Submit(string control, string value, string handler)
+		{
+			Runtime.SetControl(control, value);
+			Runtime.Run(handler);
+			return this;
+		}
+
 		public T Control<T>(string id) where T : class
 		{
 			Runtime.Bind();

@@ -442,7 +442,9 @@ namespace Welririx.Core.Business
 			{
 				foreach (PropertyInfo property in Children())
 				{
-					IComponentCollection children = (IComponentCollection)property.GetValue(this, null);
+					IComponentCollection children = property.GetValue(this, null) as IComponentCollection;
+					if (children == null)
+						continue;
 					foreach (IComponent child in children)
 						child.Delete();
 				}
@@ -612,7 +614,11 @@ namespace Welririx.Core.Business
 		public virtual Result Clear()
 		{
 			foreach (PropertyInfo property in Children())
-				((IComponentCollection)property.GetValue(this, null)).Clear();
+			{
+				IComponentCollection children = property.GetValue(this, null) as IComponentCollection;
+				if (children != null)
+					children.Clear();
+			}
 			foreach (PropertyInfo property in Fields())
 			{
 				if (IsReference(property))
@@ -761,7 +767,7 @@ namespace Welririx.Core.Business
 
 		private static bool IsReference(PropertyInfo property)
 		{
-			return typeof(IComponent).IsAssignableFrom(property.PropertyType) || typeof(Component).IsAssignableFrom(property.PropertyType);
+			return typeof(IComponent).IsAssignableFrom(property.PropertyType) && !typeof(IComponentCollection).IsAssignableFrom(property.PropertyType);
 		}
 
 		private static bool IsScalar(Type type)
