@@ -106,7 +106,6 @@ namespace Welririx.Persistence { internal class NamespaceMarker { } }
 namespace Welririx.ProcessStates { internal class NamespaceMarker { } }
 namespace Welririx.Query { internal class NamespaceMarker { } }
 namespace Welririx.SPF { internal class NamespaceMarker { } }
-namespace Welririx.Search { internal class NamespaceMarker { } }
 namespace Welririx.Security { internal class NamespaceMarker { } }
 namespace Welririx.Services { internal class NamespaceMarker { } }
 namespace Welririx.Threading { internal class NamespaceMarker { } }

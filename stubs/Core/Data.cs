@@ -58,6 +58,12 @@ namespace Welririx.Core.Data
 	{
 		internal Concatinator Join = Concatinator.And;
 
+		/// <summary>The value compared with (none for a group).</summary>
+		public virtual object Value
+		{
+			get { return null; }
+		}
+
 		internal abstract bool Matches(object item);
 	}
 
@@ -78,6 +84,11 @@ namespace Welririx.Core.Data
 		internal string Path
 		{
 			get { return m_Path; }
+		}
+
+		public override object Value
+		{
+			get { return m_Value; }
 		}
 
 		internal override bool Matches(object item)
@@ -198,6 +209,11 @@ namespace Welririx.Core.Data
 		public int Add(DBOperative operative)
 		{
 			return List.Add(operative);
+		}
+
+		public DBOperative this[int index]
+		{
+			get { return (DBOperative)List[index]; }
 		}
 
 		/// <summary>Each condition joins the ones before it by its own concatenator.</summary>

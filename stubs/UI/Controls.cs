@@ -191,8 +191,10 @@ namespace Welririx.UI.Web.Controls
 	{
 	}
 
+	/// <summary>The layout of a search view: the component class it searches.</summary>
 	public class SearchGridLayout : System.Web.UI.Control
 	{
+		public string Moniker { get; set; }
 	}
 
 	/// <summary>A column of a grid: its id and the component field it shows, relative to the row's component.</summary>
