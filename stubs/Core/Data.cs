@@ -70,7 +70,7 @@ namespace Welririx.Core.Data
 	/// <summary>One condition: "Class.Property.Path" compared with a value.</summary>
 	public class IDOperativeByCommonID : DBOperative
 	{
-		private readonly string m_Path;
+		private string m_Path;
 		private readonly ComparisonOperator m_Operator;
 		private readonly object m_Value;
 
@@ -81,9 +81,11 @@ namespace Welririx.Core.Data
 			m_Value = value;
 		}
 
-		internal string Path
+		/// <summary>The "Class.Property.Path" compared.</summary>
+		public string QualifiedCommonID
 		{
 			get { return m_Path; }
+			set { m_Path = value; }
 		}
 
 		public override object Value

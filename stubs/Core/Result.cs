@@ -55,6 +55,10 @@ namespace Welririx.Core
 		#endregion
 
 		#region Constructors
+		public Result()
+			: this(0, ResultSeverity.Success, "", false)
+		{
+		}
 		public Result(long code, ResultSeverity severity, string description)
 			: this(code, severity, description, false)
 		{

@@ -94,6 +94,18 @@ namespace Welririx.Core.Security
 			return 0;
 		}
 
+		/// <summary>Whether the user holds the access item at each path: it must exist, and the administrator holds it.</summary>
+		public bool HaveAccRight(params string[] paths)
+		{
+			foreach (string path in paths)
+			{
+				Result result = Result.Success;
+				if (GetAccessId(path, ref result) == 0)
+					return false;
+			}
+			return true;
+		}
+
 		/// <summary>The same, with the path given as its parts.</summary>
 		public int GetAccessId(string[] path, ref Result result)
 		{

@@ -243,7 +243,33 @@ namespace Welririx.UI.Web.Controls
 
 		public string KeyColumn { get; set; }
 
+		/// <summary>Handlers the platform runs when the user adds, changes or deletes rows (else the applet's grid methods run).</summary>
+		public string OnAdd { get; set; }
+		public string OnUpdate { get; set; }
+		public string OnDelete { get; set; }
+
 		public string SortColumn { get; set; }
+
+		/// <summary>The access rights that let the user add, change or delete rows.</summary>
+		public int AddAccessID { get; set; }
+		public int EditAccessID { get; set; }
+		public int DeleteAccessID { get; set; }
+
+		/// <summary>Shows the rows of the table, by the grid's column ids.</summary>
+		public void AddData(DataTable data)
+		{
+			ClearData();
+			foreach (DataRow source in data.Rows)
+			{
+				DataRow row = m_Rows.NewRow();
+				foreach (Column column in m_Columns)
+				{
+					if (data.Columns.Contains(column.ID))
+						row[column.ID] = Binding.Format(source[column.ID]);
+				}
+				m_Rows.Rows.Add(row);
+			}
+		}
 
 		public bool SortAscending { get; set; }
 
@@ -463,6 +489,25 @@ namespace Welririx.UI.Web.Controls
 		public void ClearData()
 		{
 			m_Grid.ClearData();
+		}
+
+		public void AddData(DataTable data)
+		{
+			m_Grid.AddData(data);
+		}
+
+		/// <summary>Shows the rows of the table, after the grid's own rows or in their place.</summary>
+		public void AddData(DataTable data, bool append)
+		{
+			if (!append)
+				m_Grid.AddData(data);
+			else
+			{
+				DataTable rows = m_Grid.Rows.Copy();
+				m_Grid.AddData(data);
+				foreach (DataRow row in rows.Rows)
+					m_Grid.Rows.ImportRow(row);
+			}
 		}
 
 		/// <summary>The edits are taken: the rows stay as the user left them.</summary>

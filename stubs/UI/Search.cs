@@ -1,6 +1,9 @@
 // Stand-in for the Welririx platform: the generic search popup over the components of a class.
 using System;
+using System.Collections.Generic;
+using System.Data;
 using Welririx.Core;
+using Welririx.Core.Data;
 using Welririx.Core.Business;
 using Welririx.UI.Web.Controls;
 
@@ -9,7 +12,6 @@ namespace Welririx.UI.Web
 	/// <summary>Lists the stored components of a class by one field; the user picks a row and selects it.</summary>
 	public class SystemSearchApplet : VisualApplet
 	{
-		private const string m_Results = "Results";
 		private const string m_Grid = "gdSearch";
 
 		public Result InitView(string moniker, string field)
@@ -17,16 +19,21 @@ namespace Welririx.UI.Web
 			Type type = ServerApplication.FindType(moniker);
 			if (type == null)
 				return new Result(100, ResultSeverity.Error, "No component " + moniker);
-			CompList.Add(ComponentStore.All(type), m_Results);
 			Welririx.UI.Web.Controls.Page page = new Welririx.UI.Web.Controls.Page();
 			Grid grid = new Grid();
 			grid.ID = m_Grid;
-			grid.Bind = m_Results;
+			grid.KeyColumn = "gcKey";
 			GridColumn column = new GridColumn();
 			column.ID = "gcKey";
-			column.Bind = field.Substring(field.IndexOf('.') + 1);
+			column.Bind = field;
 			grid.Columns.Add(column);
 			page.Controls.Add(grid);
+			List<Component> found = ComponentStore.All(type);
+			DataTable rows = new DataTable();
+			rows.Columns.Add("gcKey");
+			foreach (Component component in found)
+				rows.Rows.Add(Binding.Format(IDOperativeByCommonID.Read(component, field)));
+			grid.AddData(rows);
 			return Runtime.OpenWindow(this, "Search " + moniker, page);
 		}
 
@@ -54,6 +61,8 @@ namespace Welririx.Search
 	/// </summary>
 	public class SearchApplet : ChildVisualApplet
 	{
+		/// <summary>The title of the search window.</summary>
+		protected string DefaultTitle { get; set; }
 		public Result InitView(bool modal, string url)
 		{
 			return InitView(modal, true, url, null);
@@ -67,7 +76,7 @@ namespace Welririx.Search
 		/// <summary>Opens the search view; criteria given here are searched with at once.</summary>
 		public Result InitView(bool modal, bool showCriteria, string url, DBOperativeCollection wheres)
 		{
-			Result result = OpenModalWindow(url, 600, 400, "Search");
+			Result result = OpenModalWindow(url, 600, 400, DefaultTitle);
 			if (result.IsSuccess && wheres != null)
 				result = PerformSearch(wheres, false);
 			return result;
@@ -100,7 +109,7 @@ namespace Welririx.Search
 					continue;
 				DataRow row = table.NewRow();
 				foreach (Column column in grid.Columns)
-					row[column.ID] = string.IsNullOrEmpty(column.Bind) ? "" : Binding.Format(Binding.Read(component, column.Bind));
+					row[column.ID] = string.IsNullOrEmpty(column.Bind) ? "" : Binding.Format(IDOperativeByCommonID.Read(component, column.Bind));
 				table.Rows.Add(row);
 			}
 			return LoadGridData(table, (GridState)grid.Value);
