@@ -31,7 +31,7 @@ namespace Welririx.CDR.BusinessLicense
 
 					int accessGroupKey = applicationDetailType.AccessItem.AccessGroup.AccessGroupKey;
 							
-					rlt = DeleteGridRows(state, "ApplicationDetailTypes");
+					rlt = DeleteGridRows(state, m_APPLICATIONDETAILTYPECOLLECTION_ID);
 					if (rlt.IsSuccess) 
 					{
 						rlt = accessGrp.DeleteAccessGrp(accessGroupKey);

@@ -2,6 +2,8 @@ using System;
 using Welririx.Core;
 using Welririx.Core.AccessControl;
 using Welririx.Core.Business;
+using Welririx.Core.EventHandlers;
+using Welririx.Core.Security;
 
 namespace Welririx.CDR.BusinessLicense
 {
@@ -12,18 +14,31 @@ namespace Welririx.CDR.BusinessLicense
 	public interface ILicenseDetailType : IComponent
 	{
 		int LicenseDetailTypeKey { get; set; }
+		string Description { get; set; }
+		string ClassName { get; set; }
+		string PagePath { get; set; }
+		int DisplayOrder { get; set; }
+		bool IsShownInStartApplication { get; set; }
 		ILicenseType LicenseType { get; set; }
 		ILicenseProcessState AddOnProcessState { get; set; }
+		IEventHandler AddOnConditionFormula { get; set; }
 		DateTime EffectiveDate { get; set; }
 		DateTime ExpireDate { get; set; }
 		IAccessItem AccessItem { get; set; }
+		WelririxUser UserInfo { get; }
 	}
 
 	public class LicenseDetailType : Component, ILicenseDetailType
 	{
 		public int LicenseDetailTypeKey { get; set; }
+		public string Description { get; set; }
+		public string ClassName { get; set; }
+		public string PagePath { get; set; }
+		public int DisplayOrder { get; set; }
+		public bool IsShownInStartApplication { get; set; }
 		public ILicenseType LicenseType { get; set; }
 		public ILicenseProcessState AddOnProcessState { get; set; }
+		public IEventHandler AddOnConditionFormula { get; set; }
 		public DateTime EffectiveDate { get; set; }
 		public DateTime ExpireDate { get; set; }
 		public IAccessItem AccessItem { get; set; }
@@ -58,7 +73,10 @@ namespace Welririx.CDR.BusinessLicense
 	public interface IReviewDetailType : IComponent
 	{
 		int ReviewDetailTypeKey { get; set; }
+		string Description { get; set; }
+		string ClassName { get; set; }
 		IReviewType ReviewType { get; set; }
+		IEventHandler AddOnConditionFormula { get; set; }
 		DateTime EffectiveDate { get; set; }
 		DateTime ExpireDate { get; set; }
 		IAccessItem AccessItem { get; set; }
@@ -67,7 +85,10 @@ namespace Welririx.CDR.BusinessLicense
 	public class ReviewDetailType : Component, IReviewDetailType
 	{
 		public int ReviewDetailTypeKey { get; set; }
+		public string Description { get; set; }
+		public string ClassName { get; set; }
 		public IReviewType ReviewType { get; set; }
+		public IEventHandler AddOnConditionFormula { get; set; }
 		public DateTime EffectiveDate { get; set; }
 		public DateTime ExpireDate { get; set; }
 		public IAccessItem AccessItem { get; set; }
@@ -87,7 +108,10 @@ namespace Welririx.CDR.BusinessLicense
 	public interface IInspectionDetailType : IComponent
 	{
 		int InspectionDetailTypeKey { get; set; }
+		string Description { get; set; }
+		string ClassName { get; set; }
 		IInspectionType InspectionType { get; set; }
+		IEventHandler AddOnConditionFormula { get; set; }
 		DateTime EffectiveDate { get; set; }
 		DateTime ExpireDate { get; set; }
 		IAccessItem AccessItem { get; set; }
@@ -96,7 +120,10 @@ namespace Welririx.CDR.BusinessLicense
 	public class InspectionDetailType : Component, IInspectionDetailType
 	{
 		public int InspectionDetailTypeKey { get; set; }
+		public string Description { get; set; }
+		public string ClassName { get; set; }
 		public IInspectionType InspectionType { get; set; }
+		public IEventHandler AddOnConditionFormula { get; set; }
 		public DateTime EffectiveDate { get; set; }
 		public DateTime ExpireDate { get; set; }
 		public IAccessItem AccessItem { get; set; }
@@ -108,5 +135,18 @@ namespace Welririx.CDR.BusinessLicense
 
 	public class InspectionDetailTypeCollection : ComponentCollection<InspectionDetailType>, IInspectionDetailTypeCollection
 	{
+	}
+
+	/// <summary>
+	/// The details a license carries on the pages of its detail types.
+	/// </summary>
+	public interface ILicenseDetail : IComponent
+	{
+		int LicenseDetailKey { get; set; }
+	}
+
+	public class LicenseDetail : Component, ILicenseDetail
+	{
+		public int LicenseDetailKey { get; set; }
 	}
 }

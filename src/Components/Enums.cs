@@ -107,4 +107,10 @@ namespace Welririx.CDR.BusinessLicense
 	{
 		public const string ENDORSEMENTTYPE = "Welririx.CDR.BusinessLicense.EndorsementType";
 	}
+
+	/// <summary>Key 1 of the milestones: none.</summary>
+	public enum ProcessState
+	{
+		Unknown = 1
+	}
 }

@@ -46,6 +46,9 @@ namespace Welririx.CDR.BusinessLicense
 
 	public class LicenseType : Component, ILicenseType
 	{
+		/// <summary>Key 1 of the license types: none.</summary>
+		public const int Unknown = 1;
+
 		#region Public Properties
 		public int LicenseTypeKey { get; set; }
 

@@ -125,6 +125,7 @@ namespace Welririx.Core.AccessControl
 		IAccessGroup AccessGroup { get; set; }
 		int SourceId { get; set; }
 		bool GroupPermission { get; set; }
+		int AccessNameColumnLength { get; }
 	}
 
 	public class AccessItem : Component, IAccessItem
@@ -139,6 +140,12 @@ namespace Welririx.Core.AccessControl
 		public IAccessGroup AccessGroup { get; set; }
 		public int SourceId { get; set; }
 		public bool GroupPermission { get; set; }
+
+		/// <summary>How long an access name may be.</summary>
+		public int AccessNameColumnLength
+		{
+			get { return 50; }
+		}
 	}
 
 	public interface IAccessItemCollection : IComponentCollection

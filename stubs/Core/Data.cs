@@ -188,8 +188,9 @@ namespace Welririx.Core.Data
 		private readonly DBOperativeCollection m_Operatives;
 		private readonly Concatinator m_Inner;
 
-		public IDOpNestCollection(DBOperativeCollection operatives, Concatinator inner)
-			: this(operatives, inner, Concatinator.And)
+		/// <summary>Alternatives (joined by Or), the group joined to the conditions before it by the concatenator.</summary>
+		public IDOpNestCollection(DBOperativeCollection operatives, Concatinator outer)
+			: this(operatives, Concatinator.Or, outer)
 		{
 		}
 
@@ -286,10 +287,11 @@ namespace Welririx.Core.Data
 			m_Where = operatives;
 		}
 
-		/// <summary>The component class of the table: "Family", "Class".</summary>
+		/// <summary>The component class of the table: "Family", "Class"; the tables added after the first are its joins.</summary>
 		public void AddTableToQuery(string family, string table)
 		{
-			m_Table = ServerApplication.FindType("Welririx." + family + "." + table) ?? ServerApplication.FindType(table);
+			if (m_Table == null)
+				m_Table = ServerApplication.FindType("Welririx." + family + "." + table) ?? ServerApplication.FindType(table);
 		}
 
 		public void AddSelectColumn(string family, string column)
@@ -300,6 +302,12 @@ namespace Welririx.Core.Data
 		public void AddOrderBy(string family, string column, OrderByDirection direction)
 		{
 			m_OrderBy = column;
+		}
+
+		/// <summary>The same, ascending.</summary>
+		public void AddOrderBy(string family, string column)
+		{
+			AddOrderBy(family, column, OrderByDirection.Ascend);
 		}
 
 		public Result ExecuteSql(out DataSetPager results)

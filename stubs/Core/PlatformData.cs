@@ -20,6 +20,16 @@ namespace Welririx.Core
 			AddGroup(2263, "Inspection Detail", 2254, 0, false);
 			AddGroup(2264, "License Detail", 2254, 0, false);
 			AddGroup(2265, "Review", 2254, 0, false);
+			// What the access group of a new license, inspection or review detail type copies.
+			AddGroup(2253, "License Detail Type", 2002, 0, false);
+			AddGroup(2270, "View", 2253, 0, false);
+			AddGroup(2271, "Edit", 2253, 0, false);
+			AddGroup(2255, "Inspection Detail Type", 2002, 0, false);
+			AddGroup(2272, "View", 2255, 0, false);
+			AddGroup(2273, "Edit", 2255, 0, false);
+			AddGroup(2257, "Review Detail Type", 2002, 0, false);
+			AddGroup(2274, "View", 2257, 0, false);
+			AddGroup(2275, "Edit", 2257, 0, false);
 			AddGroup(5030, "Duplicate Per Status Code", 2001, 0, false);
 			AddGroup(5031, "Duplicate Per Status Code (Agency)", 2001, 5030, true);
 		}

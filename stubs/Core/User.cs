@@ -106,6 +106,35 @@ namespace Welririx.Core.Security
 			return true;
 		}
 
+		/// <summary>The administrator holds the access item at the path when it exists.</summary>
+		public bool HasAccess(IList<string> path)
+		{
+			Result result = Result.Success;
+			return GetAccessId(new List<string>(path).ToArray(), ref result) != 0;
+		}
+
+		/// <summary>The names of the groups down to the access item, and the item's own name.</summary>
+		public Result GetAccessPath(int accessId, ref IList<string> path)
+		{
+			AccessItem item = new AccessItem();
+			item.AccessId = accessId;
+			if (item.LoadByKey().IsNoDataFound)
+				return new Result(m_ItemNotFound, ResultSeverity.Error, "Access item " + accessId + " not found.");
+			List<string> names = new List<string>();
+			names.Add(item.AccessName);
+			AccessGroup group = new AccessGroup();
+			group.AccessGroupKey = item.AccessGroup.AccessGroupKey;
+			while (group.AccessGroupKey > 0 && !group.LoadByKey().IsNoDataFound)
+			{
+				names.Insert(0, group.AccessGroupName);
+				int parent = group.AccessGroupParent.AccessGroupKey;
+				group = new AccessGroup();
+				group.AccessGroupKey = parent;
+			}
+			path = names;
+			return Result.Success;
+		}
+
 		/// <summary>The same, with the path given as its parts.</summary>
 		public int GetAccessId(string[] path, ref Result result)
 		{

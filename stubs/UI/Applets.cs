@@ -255,6 +255,12 @@ namespace Welririx.UI.Web
 			return PageUrl.Length > 0 ? SetViewPage(PageUrl) : Result.Success;
 		}
 
+		/// <summary>Opens the applet on the key of a component.</summary>
+		public virtual Result InitView(object key)
+		{
+			return InitView();
+		}
+
 		protected virtual Result InitialLoad()
 		{
 			return Result.Success;
@@ -311,6 +317,12 @@ namespace Welririx.UI.Web
 		protected Result CallChildApplet(string moniker, EventDelegate callback, params object[] args)
 		{
 			return m_Runtime.CallChild(this, moniker, callback, args);
+		}
+
+		/// <summary>The same, with no callback.</summary>
+		protected Result CallChildApplet(string moniker)
+		{
+			return m_Runtime.CallChild(this, moniker, null, new object[0]);
 		}
 
 		/// <summary>The same, with the callback named by a handler of this applet.</summary>
@@ -453,6 +465,9 @@ namespace Welririx.UI.Web
 			if (control == null)
 				return new Result(100, ResultSeverity.Error, "Control " + id + " not found.");
 			control.Value = value;
+			// The page posts the value back: a bound control writes it to its field.
+			if (!string.IsNullOrEmpty(control.Bind) && !(this is Welririx.Search.SearchApplet))
+				return Binding.Write(this, control.Bind, value);
 			return Result.Success;
 		}
 
@@ -571,9 +586,26 @@ namespace Welririx.UI.Web
 			return Result.Success;
 		}
 
+		/// <summary>Deletes the rows' components from the collection the component list holds under the id.</summary>
 		protected virtual Result DeleteGridRows(GridState grid, string comp)
 		{
-			return DeleteGridRows(grid);
+			IComponentCollection collection = CompList.GetByID(comp) as IComponentCollection;
+			if (collection == null)
+				return DeleteGridRows(grid);
+			Result result = Result.Success;
+			foreach (object key in grid.DeletedKeys)
+			{
+				foreach (IComponent item in collection)
+				{
+					if (Convert.ToInt32(item.PrimaryKey) == Convert.ToInt32(key))
+					{
+						result += item.Delete();
+						break;
+					}
+				}
+				collection.RemoveByKey(Convert.ToInt32(key));
+			}
+			return result;
 		}
 
 		protected virtual Result DeleteGridRows(GridState grid)
@@ -589,5 +621,22 @@ namespace Welririx.UI.Web
 	/// <summary>An applet that another applet calls: it opens over its caller and hands its result back when it closes.</summary>
 	public class ChildVisualApplet : VisualApplet
 	{
+	}
+}
+
+namespace Welririx.UI.Web
+{
+	/// <summary>The button that closed a wizard.</summary>
+	public enum WizardButton
+	{
+		Finish = 4
+	}
+
+	/// <summary>Keys of the platform's web strings (labels of popup buttons).</summary>
+	public static class WebStringKeys
+	{
+		public const int AccessInquiry = 3653;
+		public const int AccessExplore = 3654;
+		public const int AccessCancel = 3655;
 	}
 }

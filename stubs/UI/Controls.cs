@@ -161,6 +161,9 @@ namespace Welririx.UI.Web.Controls
 
 		/// <summary>The handler the button runs.</summary>
 		public string Command { get; set; }
+
+		/// <summary>A disabled button cannot be pressed.</summary>
+		public bool Disabled { get; set; }
 	}
 
 	public class NavigationBar : System.Web.UI.Control
@@ -625,6 +628,32 @@ namespace Welririx.UI.Web.Controls
 	}
 
 	/// <summary>Sets an attribute of a control: "enabled" or "visible".</summary>
+	/// <summary>Disables or enables a button of a navigation bar.</summary>
+	public class CmdSetInternalButtonDisabled : Command
+	{
+		private readonly string m_ButtonId;
+		private readonly bool m_Disabled;
+
+		public CmdSetInternalButtonDisabled(string buttonId, bool disabled)
+		{
+			m_ButtonId = buttonId;
+			m_Disabled = disabled;
+		}
+
+		public CmdSetInternalButtonDisabled(string navigationBarId, string buttonId, bool disabled) : this(buttonId, disabled)
+		{
+		}
+
+		public override Result Execute(Page page)
+		{
+			Button button = ControlTree.Find(page, m_ButtonId) as Button;
+			if (button == null)
+				return new Result(100, ResultSeverity.Error, "Button " + m_ButtonId + " not found.");
+			button.Disabled = m_Disabled;
+			return Result.Success;
+		}
+	}
+
 	public class CmdSetControlAttribute : Command
 	{
 		private readonly string m_ControlId;
