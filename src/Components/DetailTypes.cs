@@ -30,9 +30,18 @@ namespace Welririx.CDR.BusinessLicense
 
 	public class LicenseDetailType : Component, ILicenseDetailType
 	{
+		private string m_ClassName = "";
+
 		public int LicenseDetailTypeKey { get; set; }
 		public string Description { get; set; }
-		public string ClassName { get; set; }
+
+		/// <summary>The class of the detail page ("" when the type has none).</summary>
+		public string ClassName
+		{
+			get { return m_ClassName; }
+			set { m_ClassName = value; }
+		}
+
 		public string PagePath { get; set; }
 		public int DisplayOrder { get; set; }
 		public bool IsShownInStartApplication { get; set; }

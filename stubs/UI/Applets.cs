@@ -52,6 +52,12 @@ namespace Welririx.UI.Web
 			m_Components[id] = component;
 		}
 
+		/// <summary>Makes the component of the moniker's class and holds it under the id.</summary>
+		public void Add(string moniker, string id)
+		{
+			m_Components[id] = ServerApplication.NewComponent(moniker, null, AppletRuntime.Current.User);
+		}
+
 		public object GetByID(string id)
 		{
 			object component;
