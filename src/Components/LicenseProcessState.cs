@@ -97,7 +97,8 @@ namespace Welririx.CDR.BusinessLicense
 				own.ConstraintName = constraint.ConstraintName;
 				own.ConstraintControlType = constraint.ConstraintControlType;
 				own.Setting = constraint.Setting;
-				own.LicenseTypeKey.LicenseTypeKey = LicenseType.LicenseTypeKey;
+				// A milestone's constraints are kept under license type 1; their milestone names the license type.
+				own.LicenseTypeKey.LicenseTypeKey = 1;
 				own.Milestone.ProcessStateKey = ProcessStateKey;
 				result += own.Add();
 			}

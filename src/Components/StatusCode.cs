@@ -28,6 +28,14 @@ namespace Welririx.CDR.BusinessLicense
 		public DateTime ExpireDate { get; set; }
 		public IAccessItem AccessItem { get; set; }
 		#endregion
+
+		#region Public Methods
+		/// <summary>Loads the status code by its code, its ID (by its key when that is set).</summary>
+		public override Result LoadByID()
+		{
+			return StatusCodeKey > 0 ? LoadByKey() : Load();
+		}
+		#endregion
 	}
 
 	/// <summary>

@@ -143,11 +143,17 @@ namespace Welririx.Core
 
 		internal static SortedDictionary<int, Dictionary<string, object>> Table(Type type)
 		{
+			return Table(type.FullName);
+		}
+
+		/// <summary>The table of the class of that full name.</summary>
+		internal static SortedDictionary<int, Dictionary<string, object>> Table(string className)
+		{
 			SortedDictionary<int, Dictionary<string, object>> table;
-			if (!m_Tables.TryGetValue(type.FullName, out table))
+			if (!m_Tables.TryGetValue(className, out table))
 			{
 				table = new SortedDictionary<int, Dictionary<string, object>>();
-				m_Tables.Add(type.FullName, table);
+				m_Tables.Add(className, table);
 			}
 			return table;
 		}

@@ -1,4 +1,6 @@
 // Stand-in for the Welririx platform: the platform's configured data that the module names by number or path.
+using System.Collections.Generic;
+using Welririx.CDR;
 using Welririx.Core.AccessControl;
 using Welririx.Core.Business;
 
@@ -32,6 +34,22 @@ namespace Welririx.Core
 			AddGroup(2275, "Edit", 2257, 0, false);
 			AddGroup(5030, "Duplicate Per Status Code", 2001, 0, false);
 			AddGroup(5031, "Duplicate Per Status Code (Agency)", 2001, 5030, true);
+			// The Business License module's default constraints (license type 1, milestone 1): each license type copies them.
+			AddConstraint(2, "Expiration Date", CDRConstraintControlEnum.ccDateText);
+			AddConstraint(3, "Fees", CDRConstraintControlEnum.ccGrid);
+			AddConstraint(4, "Inspections", CDRConstraintControlEnum.ccInspectionListPopup);
+		}
+
+		private static void AddConstraint(int key, string name, CDRConstraintControlEnum controlType)
+		{
+			Dictionary<string, object> row = new Dictionary<string, object>();
+			row["ConstraintKey"] = key;
+			row["ConstraintName"] = name;
+			row["LicenseTypeKey"] = 1;
+			row["Milestone"] = 1;
+			row["Setting"] = CDRConstraintsEnum.AVAILABLE;
+			row["ConstraintControlType"] = controlType;
+			ComponentStore.Table("Welririx.CDR.BusinessLicense.Constraint")[key] = row;
 		}
 
 		private static void AddGroup(int key, string name, int parent, int source, bool isVirtual)

@@ -290,6 +290,7 @@ namespace Welririx.UI.Web.Controls
 		/// <summary>Empties the rows that the applet filled itself.</summary>
 		public void ClearData()
 		{
+			m_AddedRows.Clear();
 			m_Rows = NewTable();
 		}
 
@@ -302,8 +303,12 @@ namespace Welririx.UI.Web.Controls
 			DataRow row = m_Rows.NewRow();
 			row[string.IsNullOrEmpty(KeyColumn) ? m_Columns[0].ID : KeyColumn] = rowKey;
 			m_Rows.Rows.Add(row);
+			m_AddedRows[rowKey] = row;
 			return rowKey;
 		}
+
+		/// <summary>The rows the applet added, by the key AddRow gave them (it stays theirs while their cells are set).</summary>
+		private readonly Dictionary<string, DataRow> m_AddedRows = new Dictionary<string, DataRow>();
 
 		public void SetCellData(string rowKey, string column, object value)
 		{
@@ -333,6 +338,9 @@ namespace Welririx.UI.Web.Controls
 
 		public DataRow FindRow(string key)
 		{
+			DataRow added;
+			if (m_AddedRows.TryGetValue(key, out added) && added.Table == m_Rows && added.RowState != DataRowState.Detached)
+				return added;
 			foreach (DataRow row in m_Rows.Rows)
 			{
 				if (KeyOf(row) == key)
