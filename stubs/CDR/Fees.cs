@@ -108,6 +108,10 @@ namespace Welririx.Billing
 	{
 		int BillTypeKey { get; set; }
 		string Name { get; set; }
+		/// <summary>The bill type's name, as the queries name it.</summary>
+		string BillType { get; set; }
+		int BillingFamily { get; set; }
+		System.DateTime ExpireDate { get; set; }
 	}
 
 	/// <summary>A kind of bill of the billing product.</summary>
@@ -115,5 +119,13 @@ namespace Welririx.Billing
 	{
 		public int BillTypeKey { get; set; }
 		public string Name { get; set; }
+		public int BillingFamily { get; set; }
+		public System.DateTime ExpireDate { get; set; }
+
+		string IBillType.BillType
+		{
+			get { return Name; }
+			set { Name = value; }
+		}
 	}
 }

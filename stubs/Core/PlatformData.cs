@@ -1,5 +1,6 @@
 // Stand-in for the Welririx platform: the platform's configured data that the module names by number or path.
 using System.Collections.Generic;
+using Welririx.Billing;
 using Welririx.CDR;
 using Welririx.Core.AccessControl;
 using Welririx.Core.Business;
@@ -38,6 +39,18 @@ namespace Welririx.Core
 			AddConstraint(2, "Expiration Date", CDRConstraintControlEnum.ccDateText);
 			AddConstraint(3, "Fees", CDRConstraintControlEnum.ccGrid);
 			AddConstraint(4, "Inspections", CDRConstraintControlEnum.ccInspectionListPopup);
+			// The billing product's bill types.
+			AddBillType(2, "Annual License");
+			AddBillType(3, "Monthly License");
+		}
+
+		private static void AddBillType(int key, string name)
+		{
+			BillType billType = new BillType();
+			billType.BillTypeKey = key;
+			billType.Name = name;
+			billType.BillingFamily = 2;
+			ComponentStore.Table(typeof(BillType))[key] = billType.ToRow();
 		}
 
 		private static void AddConstraint(int key, string name, CDRConstraintControlEnum controlType)
