@@ -962,10 +962,17 @@ namespace Welririx.Core.Business
 			return Result.Success;
 		}
 
+		/// <summary>Empties the collection and resets what it is loaded by (the properties its class adds).</summary>
 		public Result Clear()
 		{
 			m_Items.Clear();
 			m_IsLoaded = false;
+			foreach (PropertyInfo property in GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+			{
+				if (property.DeclaringType != typeof(ComponentCollection<T>) && typeof(ComponentCollection<T>).IsAssignableFrom(property.DeclaringType)
+					&& property.CanWrite && (property.PropertyType.IsValueType || property.PropertyType == typeof(string)))
+					property.SetValue(this, property.PropertyType.IsValueType ? Activator.CreateInstance(property.PropertyType) : null, null);
+			}
 			return Result.Success;
 		}
 

@@ -528,6 +528,7 @@ namespace Welririx.CDR.BusinessLicense
             {
                 int iAccessId = 0;
                 Result result = Result.Success;
+                pLicenseDetailType.LicenseType.LoadByKey();
                 iAccessId = CurrentUser.GetAccessId("CDR/Business License/Application Types/" +
                    pLicenseDetailType.LicenseType.LicenseType + "/License Detail/" +
                    pLicenseDetailType.AccessItem.AccessName + "/" +

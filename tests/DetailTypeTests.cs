@@ -1,0 +1,297 @@
+using System.Collections.Generic;
+using Welririx.Core;
+using Welririx.Core.Security;
+using Welririx.UI.Web.Controls;
+using Xunit;
+
+namespace Welririx.CDR.BusinessLicense.Tests
+{
+	public class DetailTypeTests
+	{
+		private const string m_Types = "treeNodeApplicationTypes";
+		private const string m_BakeryGroup = "CDR/Business License/Application Types/Bakery/";
+
+		/// <summary>The screen with license type "Bakery" (key 2) in category "Retail" and its milestones (keys 2, 3...), expanded.</summary>
+		private static Screen WithBakery(params string[] milestones)
+		{
+			Screen screen = new Screen("LicenseProcessManagerApplet");
+			screen.Tree(m_Types, "Create Category").Submit("ebCatName", "Retail", "OnSaveCategory");
+			screen.Tree("2@AT", "Create License Type").Submit("ebApplicationType", "Bakery", "OnSaveApplicationType");
+			for (int i = 0; i < milestones.Length; i++)
+			{
+				LicenseProcessState milestone = new LicenseProcessState();
+				milestone.Code = milestones[i];
+				milestone.DisplayOrder = i + 1;
+				milestone.LicenseType.LicenseTypeKey = 2;
+				milestone.Add();
+				milestone.AddConstraints();
+			}
+			screen.Tree("TYPE_2@AT", "expand").Tree("IPS_2@PS", "expand");
+			for (int i = 0; i < milestones.Length; i++)
+				screen.Tree("PS@" + (i + 2), "expand");
+			return screen;
+		}
+
+		/// <summary>Adds a license detail type in the open detail grid: its dialog, then its access group's.</summary>
+		private static void AddLicenseDetail(Screen screen, string description, string className)
+		{
+			screen.Runtime.AddRow("gridApplicationDetails", new Dictionary<string, string>());
+			screen.Runtime.SetControl("ebDescription", description);
+			screen.Runtime.SetControl("ClassName", className);
+			screen.Runtime.Run("OnSaveDetailType");
+			screen.Runtime.Run("OnSaveDetailAccessGroup");
+		}
+
+		private static LicenseDetailType StoredDetail(int key)
+		{
+			LicenseDetailType detail = new LicenseDetailType();
+			detail.LicenseDetailTypeKey = key;
+			return detail.LoadByKey().IsNoDataFound ? null : detail;
+		}
+
+		private static LicenseType StoredType(int key)
+		{
+			LicenseType type = new LicenseType();
+			type.LicenseTypeKey = key;
+			type.LoadByKey();
+			return type;
+		}
+
+		private static int AccessId(string path)
+		{
+			Result result = Result.Success;
+			return new WelririxUser().GetAccessId(path, ref result);
+		}
+
+		private static List<string> Column(Screen screen, string grid, string column)
+		{
+			List<string> values = new List<string>();
+			foreach (Dictionary<string, string> row in screen.Rows(grid))
+				values.Add(row[column]);
+			return values;
+		}
+
+		/// <summary>Codes a new handler in the open calculation popup and selects it.</summary>
+		private static void PickNewFormula(Screen screen, string name, string key)
+		{
+			screen.Runtime.Run("CodeNewCalculation");
+			screen.Submit("ebHandlerName", name, "OnSave");
+			screen.Runtime.SelectRows("CalcGrid", key);
+			screen.Runtime.Run("OnNavSelect");
+		}
+
+		[Fact]
+		public void LicenseDetailTypesAreAddedEditedAndDeletedWithTheirAccessGroups()
+		{
+			Screen screen = WithBakery();
+			screen.Tree("LICENSEDETAILS_2@LICENSETYPE", "select");
+
+			AddLicenseDetail(screen, "Ovens", "");
+			AddLicenseDetail(screen, "Kitchen", "");
+			Assert.Equal(new[] { "Ovens", "Kitchen" }, Column(screen, "gridApplicationDetails", "gridColumn2"));
+			Assert.Equal(2, StoredDetail(3).LicenseType.LicenseTypeKey);
+			Assert.True(AccessId(m_BakeryGroup + "License Detail/Ovens/Ovens") > 0);
+			Assert.True(AccessId(m_BakeryGroup + "License Detail/Ovens/Edit/Edit") > 0);
+
+			screen.Runtime.Run("OnEditApplicationDetailType", "3");
+			screen.Submit("ebDescription", "Big Kitchen", "OnSaveDetailType");
+			Assert.Equal("Big Kitchen", StoredDetail(3).Description);
+
+			screen.Runtime.DeleteRow("gridApplicationDetails", "2");
+			Assert.Equal(new[] { "Big Kitchen" }, Column(screen, "gridApplicationDetails", "gridColumn2"));
+			Assert.Null(StoredDetail(2));
+			Assert.Equal(0, AccessId(m_BakeryGroup + "License Detail/Ovens/Ovens"));
+			Assert.Empty(screen.Runtime.Messages);
+		}
+
+		[Fact]
+		public void AnAccessGroupNameIsUsedOnceInALicenseType()
+		{
+			Screen screen = WithBakery();
+			screen.Tree("LICENSEDETAILS_2@LICENSETYPE", "select");
+			AddLicenseDetail(screen, "Ovens", "");
+
+			AddLicenseDetail(screen, "Ovens", "");
+
+			Assert.Equal(new[] { "Validation ebAccessGroupName: The access group name already exists for another license detail type for this application type." }, screen.Runtime.Messages);
+			screen.Submit("ebAccessGroupName", "Ovens 2", "OnSaveDetailAccessGroup");
+			Assert.Equal(new[] { "Ovens", "Ovens" }, Column(screen, "gridApplicationDetails", "gridColumn2"));
+			Assert.True(AccessId(m_BakeryGroup + "License Detail/Ovens 2/Ovens 2") > 0);
+		}
+
+		[Fact]
+		public void ADetailTypeTakesItsConditionFormulaAndAnotherTypesPageAndKeepsAPageInUse()
+		{
+			Screen screen = WithBakery();
+			screen.Tree("LICENSEDETAILS_2@LICENSETYPE", "select");
+			AddLicenseDetail(screen, "Ovens", "Welririx.CDR.BusinessLicense.OvenPage");
+			screen.Runtime.AddRow("gridApplicationDetails", new Dictionary<string, string>());
+			screen.Runtime.SetControl("ebDescription", "Kitchen");
+
+			screen.Runtime.SetControl("ebConditionFormula", "");
+			screen.Runtime.Run("OnDetailConditionFormulaPopup");
+			PickNewFormula(screen, "HasKitchen", "2");
+			screen.Runtime.Run("OnPage");
+			screen.Submit("rbaLicenseDetail1", "3", "OnNext");
+			Assert.Equal(new[] { "Ovens" }, Column(screen, "DetailTypeGrid", "LicenseDetailType.Description"));
+			screen.Runtime.SelectRows("DetailTypeGrid", "2");
+			screen.Runtime.Run("OnSelect");
+			Assert.Equal("HasKitchen", screen.Control<EditBox>("ebConditionFormula").Value);
+			screen.Runtime.Run("OnSaveDetailType");
+			screen.Runtime.Run("OnSaveDetailAccessGroup");
+
+			LicenseDetailType kitchen = StoredDetail(3);
+			Assert.Equal("Welririx.CDR.BusinessLicense.OvenPage", kitchen.ClassName);
+			Assert.Equal(2, kitchen.AddOnConditionFormula.HandlerKey);
+
+			screen.Runtime.Run("OnEditApplicationDetailType", "3");
+			screen.Runtime.Run("OnPage");
+			screen.Submit("rbaLicenseDetail1", "4", "OnNext");
+			Assert.Equal(new[] { "Message: Page is used by: \r\n\r\nLicense Type:\tBakery\r\nDetail Type:\tOvens\r\n" }, screen.Runtime.Messages);
+			screen.Runtime.Run("OnSaveDetailType");
+			Assert.Equal("Welririx.CDR.BusinessLicense.OvenPage", StoredDetail(3).ClassName);
+		}
+
+		[Fact]
+		public void AMilestonesDetailTypeIsAddedAtItsNodeOrPickedForTheLicenseType()
+		{
+			Screen screen = WithBakery("APPLIED", "ISSUED");
+			int applied = 2;
+			int issued = 3;
+
+			screen.Tree("LICENSEDETAILS_" + applied + "@PROCESSSTATE", "select");
+			screen.Runtime.AddRow("gridApplicationDetails", new Dictionary<string, string>());
+			Assert.False(screen.Control<EditBox>("ebProcessState").Enabled);
+			screen.Submit("ebDescription", "Ovens", "OnSaveDetailType");
+			screen.Runtime.Run("OnSaveDetailAccessGroup");
+			Assert.Equal(new[] { "Ovens" }, Column(screen, "gridApplicationDetails", "gridColumn2"));
+
+			screen.Tree("LICENSEDETAILS_2@LICENSETYPE", "select");
+			screen.Runtime.AddRow("gridApplicationDetails", new Dictionary<string, string>());
+			screen.Runtime.SetControl("ebDescription", "Permit");
+			screen.Runtime.SetControl("ebProcessState", "");
+			screen.Runtime.Run("ProcessStatePopup");
+			screen.Runtime.Run("OnSearch");
+			screen.Runtime.SelectRows("gdSearch", issued.ToString());
+			screen.Runtime.Run("OnSelect");
+			screen.Runtime.Run("OnSaveDetailType");
+			screen.Runtime.Run("OnSaveDetailAccessGroup");
+
+			screen.Tree("LICENSEDETAILS_2@LICENSETYPE", "select");
+			Assert.Equal(new[] { "APPLIED", "ISSUED" }, Column(screen, "gridApplicationDetails", "gridColumn5"));
+			Assert.Equal(applied, StoredDetail(2).AddOnProcessState.ProcessStateKey);
+			Assert.Equal(issued, StoredDetail(3).AddOnProcessState.ProcessStateKey);
+		}
+
+		[Fact]
+		public void ADetailTypeIsAddedOnlyFromItsGrid()
+		{
+			Screen screen = WithBakery();
+			screen.Tree("CSAT_2@AT", "select");
+
+			screen.Runtime.Run("OnCreateApplicationDetailType");
+
+			Assert.Equal(new[] { "Error: Invalid Node Selection" }, screen.Runtime.Messages);
+			Assert.Null(StoredDetail(2));
+		}
+
+		[Fact]
+		public void AConstraintSettingChangesForTheLicenseTypeAndCascadesToLaterMilestones()
+		{
+			Screen screen = WithBakery("APPLIED", "ISSUED", "EXPIRED");
+			screen.Tree("CSCAT_2@AT", "select");
+			Assert.Equal(new[] { "Expiration Date", "Fees", "Inspections" }, Column(screen, "gConstraintsGrid", "gcConstraint"));
+
+			screen.Runtime.ChangeRow("gConstraintsGrid", "5", Screen.Cells("gcSetting", "Required"));
+			Assert.Equal(new[] { "REQUIRED", "AVAILABLE", "AVAILABLE" }, Column(screen, "gConstraintsGrid", "gcSetting"));
+
+			screen.Tree("PSCS_2@3", "select");
+			Assert.Equal(new[] { "AVAILABLE", "AVAILABLE", "AVAILABLE" }, Column(screen, "gConstraintsGrid", "gcSetting"));
+			string fees = screen.Rows("gConstraintsGrid")[1]["gcConstraintKey"];
+			screen.Runtime.ChangeRow("gConstraintsGrid", fees, Screen.Cells("gcSetting", "NotPresent"));
+
+			ConstraintCollection later = new ConstraintCollection();
+			later.Load();
+			List<string> settings = new List<string>();
+			foreach (Constraint constraint in later)
+			{
+				if (constraint.ConstraintName == "Fees" && constraint.LicenseTypeKey.LicenseTypeKey == 1)
+					settings.Add(constraint.Milestone.Code + "=" + constraint.Setting);
+			}
+			Assert.Equal(new[] { "=AVAILABLE", "APPLIED=AVAILABLE", "ISSUED=NOTPRESENT", "EXPIRED=NOTPRESENT" }, settings);
+			Assert.Empty(screen.Runtime.Messages);
+		}
+
+		[Fact]
+		public void StatusCodesOfALicenseTypeAreRemovedAndAddedBackOnceEach()
+		{
+			Screen screen = new Screen("LicenseStatusCodeApplet");
+			screen.Runtime.AddRow("gStatusCode", Screen.Cells("gcStatus", "ACT"));
+			screen.Runtime.AddRow("gStatusCode", Screen.Cells("gcStatus", "SUS"));
+			screen.Runtime.Open("LicenseProcessManagerApplet");
+			screen.Tree(m_Types, "Create Category").Submit("ebCatName", "Retail", "OnSaveCategory");
+			screen.Tree("2@AT", "Create License Type").Submit("ebApplicationType", "Bakery", "OnSaveApplicationType");
+			screen.Tree("TYPE_2@AT", "expand").Tree("CSAT_2@AT", "select");
+			Assert.Equal(new[] { "ACT", "SUS" }, Column(screen, "gStatusCodes", "gcCode"));
+
+			screen.Runtime.DeleteRow("gStatusCodes", "SUS");
+			Assert.Equal(new[] { "ACT" }, Column(screen, "gStatusCodes", "gcCode"));
+			Assert.Single(StoredType(2).StatusCodes);
+
+			screen.Runtime.AddRow("gStatusCodes", Screen.Cells("gcCode", "SUS"));
+			screen.Runtime.AddRow("gStatusCodes", Screen.Cells("gcCode", "SUS"));
+			screen.Runtime.AddRow("gStatusCodes", Screen.Cells("gcCode", "XYZ"));
+			Assert.Equal(new[] { "ACT", "SUS" }, Column(screen, "gStatusCodes", "gcCode"));
+			Assert.Equal(2, StoredType(2).StatusCodes.Count);
+			Assert.Equal(new[]
+			{
+				"Validation gStatusCodes!gcCode: The Status Code has already been defined for this License Type",
+				"Validation gStatusCodes!gcCode: Invalid Status Code"
+			}, screen.Runtime.Messages);
+		}
+
+		[Fact]
+		public void TheLicenseTypePageSetsItsDateFormulasAndCategoryFromTheirLookups()
+		{
+			Screen screen = WithBakery();
+			screen.Tree(m_Types, "Create Category").Submit("ebCatName", "Food", "OnSaveCategory");
+			screen.Tree("2@AT", "expand").Tree("TYPE_2@AT", "Open License Type");
+
+			screen.Runtime.SetControl("ebExpireDateFormula", "");
+			screen.Runtime.Run("OnExpireDateFormulaPopup");
+			PickNewFormula(screen, "OneYear", "2");
+			screen.Runtime.SetControl("ebNextRenewalDateFormula", "");
+			screen.Runtime.Run("OnNextRenewalDateFormulaPopup");
+			PickNewFormula(screen, "ElevenMonths", "3");
+			screen.Runtime.Run("OnCategoryPopup");
+			screen.Tree("Root", "expand").Tree("3@AT", "select");
+			screen.Runtime.Run("OnSelect");
+			Assert.Equal("OneYear", screen.Control<EditBox>("ebExpireDateFormula").Value);
+			Assert.Equal("ElevenMonths", screen.Control<EditBox>("ebNextRenewalDateFormula").Value);
+			screen.Runtime.Run("OnSaveApplicationType");
+
+			LicenseType bakery = StoredType(2);
+			Assert.Equal(2, bakery.ExpirationDateFormula.HandlerKey);
+			Assert.Equal(3, bakery.NextRenewalDateFormula.HandlerKey);
+			Assert.Equal(3, bakery.LicenseTypeCategory.LicenseTypeCategoryKey);
+		}
+
+		[Fact]
+		public void WithTheBillingLicenceTheBillTypeIsPickedAndSaved()
+		{
+			Screen screen = new Screen("LicenseProcessManagerApplet", "CDR Billing");
+			screen.Tree(m_Types, "Create License Type").Submit("ebApplicationType", "Bakery", "OnSaveApplicationType");
+			Assert.Equal(new[] { "Validation ebBillType: Invalid bill type" }, screen.Runtime.Messages);
+			screen.Runtime.Messages.Clear();
+
+			screen.Runtime.Run("OnBillTypePopup");
+			screen.Runtime.SelectRows("gdBillType", "3");
+			screen.Runtime.Run("OnSelect");
+			Assert.Equal("Monthly License", screen.Control<EditBox>("ebBillType").Value);
+			screen.Runtime.Run("OnSaveApplicationType");
+
+			Assert.Equal(3, StoredType(2).BillTypeKey);
+			Assert.Empty(screen.Runtime.Messages);
+		}
+	}
+}
