@@ -10,7 +10,7 @@ namespace Welririx.Example
 	public static class Program
 	{
 		private const string m_Help =
-			"open <Applet> | expand <node> | select <node> | menu <node> <command> | set <control> <value> |\n" +
+			"open <Applet> [InitView args] | expand <node> | select <node> | menu <node> <command> | set <control> <value> |\n" +
 			"field <Component.Field> <value> | run <Handler> [args] | add <grid> col=value... |\n" +
 			"change <grid> <key> col=value... | delete <grid> <key> | pick <grid> <key>... | answer <button> |\n" +
 			"close | show | help | quit";
@@ -48,7 +48,7 @@ namespace Welririx.Example
 			{
 				switch (verb)
 				{
-					case "open": runtime.Open(words[0]); break;
+					case "open": runtime.Open(words[0], words.GetRange(1, words.Count - 1).ToArray()); break;
 					case "expand": runtime.TreeAction(Tree(runtime), words[0], "expand"); break;
 					case "select": runtime.TreeAction(Tree(runtime), words[0], "select"); break;
 					case "menu": runtime.TreeAction(Tree(runtime), words[0], Rest(words, 1)); break;

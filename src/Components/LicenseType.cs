@@ -158,6 +158,16 @@ namespace Welririx.CDR.BusinessLicense
 			}
 			return false;
 		}
+
+		/// <summary>The license type's name is its ID; with no name, it loads by key.</summary>
+		public override Result LoadByID()
+		{
+			if (Name == null || Name.Length == 0)
+				return LoadByKey();
+			Welririx.Core.Data.DBOperativeCollection byName = new Welririx.Core.Data.DBOperativeCollection();
+			byName.Add(new Welririx.Core.Data.IDOperativeByCommonID("CDR.BusinessLicense", "LicenseType.Name", Welririx.Core.Data.ComparisonOperator.Equal, Name));
+			return Load(byName);
+		}
 		#endregion
 	}
 

@@ -316,13 +316,17 @@ namespace Welririx.CDR.BusinessLicense
 		int InspectionResultKey { get; set; }
 		string Code { get; set; }
 		string Description { get; set; }
+		DateTime EffectiveDate { get; set; }
+		DateTime ExpireDate { get; set; }
 	}
 
-	public class InspectionResult : Component, IInspectionResult
+	public class InspectionResult : FilterCode, IInspectionResult
 	{
 		public int InspectionResultKey { get; set; }
-		public string Code { get; set; }
-		public string Description { get; set; }
+	}
+
+	public class InspectionResultCollection : FilterCodeCollection<InspectionResult>
+	{
 	}
 
 	/// <summary>
@@ -333,13 +337,17 @@ namespace Welririx.CDR.BusinessLicense
 		int ReviewResultKey { get; set; }
 		string Code { get; set; }
 		string Description { get; set; }
+		DateTime EffectiveDate { get; set; }
+		DateTime ExpireDate { get; set; }
 	}
 
-	public class ReviewResult : Component, IReviewResult
+	public class ReviewResult : FilterCode, IReviewResult
 	{
 		public int ReviewResultKey { get; set; }
-		public string Code { get; set; }
-		public string Description { get; set; }
+	}
+
+	public class ReviewResultCollection : FilterCodeCollection<ReviewResult>
+	{
 	}
 
 	/// <summary>
@@ -482,20 +490,27 @@ namespace Welririx.CDR.BusinessLicense
 	public interface ILicTypeGroupLink : IComponent
 	{
 		int LicTypeGroupLinkKey { get; set; }
+		IFilterGroup FilterGroup { get; set; }
 		ILicenseType LicenseType { get; set; }
 	}
 
-	public class LicTypeGroupLink : Component, ILicTypeGroupLink
+	public class LicTypeGroupLink : GroupLink, ILicTypeGroupLink
 	{
 		public int LicTypeGroupLinkKey { get; set; }
 		public ILicenseType LicenseType { get; set; }
+
+		protected override IComponent Linked
+		{
+			get { return LicenseType; }
+		}
 	}
 
 	public interface ILicTypeGroupLinkCollection : IComponentCollection
 	{
+		int FilterGroup { get; set; }
 	}
 
-	public class LicTypeGroupLinkCollection : ComponentCollection<LicTypeGroupLink>, ILicTypeGroupLinkCollection
+	public class LicTypeGroupLinkCollection : GroupLinkCollection<LicTypeGroupLink>, ILicTypeGroupLinkCollection
 	{
 	}
 

@@ -247,6 +247,9 @@ namespace Welririx.Core.Business
 		Result Add(IComponent component);
 		Result Remove(IComponent component);
 		Result RemoveByKey(int key);
+		Result RemoveByKey(object key);
+		/// <summary>The item of that key, if the collection holds one (NoDataFound when not).</summary>
+		Result FindByKey(object key, ref IComponent component);
 		Result CopyFrom(IComponentCollection other);
 		void SetOrderBy(string property, OrderByDirection direction);
 		Result BeginTransaction(string name);
@@ -944,6 +947,26 @@ namespace Welririx.Core.Business
 		{
 			Items.RemoveAll(delegate(T item) { return item.KeyValue == key; });
 			return Result.Success;
+		}
+
+		/// <summary>The same, with the key as a component hands it (PrimaryKey).</summary>
+		public Result RemoveByKey(object key)
+		{
+			return RemoveByKey(System.Convert.ToInt32(key));
+		}
+
+		/// <summary>The item whose key is the key given.</summary>
+		public virtual Result FindByKey(object key, ref IComponent component)
+		{
+			foreach (T item in Items)
+			{
+				if (item.KeyValue.ToString() == System.Convert.ToString(key))
+				{
+					component = item;
+					return Result.Success;
+				}
+			}
+			return Result.NoDataFound;
 		}
 
 		/// <summary>Holds the items of the other collection.</summary>

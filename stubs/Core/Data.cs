@@ -74,6 +74,15 @@ namespace Welririx.Core.Data
 		private readonly ComparisonOperator m_Operator;
 		private readonly object m_Value;
 
+		private readonly bool m_AnyValue;
+
+		/// <summary>A field named without a condition: it meets any value.</summary>
+		public IDOperativeByCommonID(string family, string path)
+			: this(family, path, ComparisonOperator.Equal, null)
+		{
+			m_AnyValue = true;
+		}
+
 		public IDOperativeByCommonID(string family, string path, ComparisonOperator comparison, object value)
 		{
 			m_Path = path;
@@ -93,9 +102,40 @@ namespace Welririx.Core.Data
 			get { return m_Value; }
 		}
 
+		/// <summary>Whether the value at the path meets the condition; through a collection, whether any item's does.</summary>
 		internal override bool Matches(object item)
 		{
-			object value = Read(item, m_Path);
+			if (m_AnyValue)
+				return true;
+			List<object> values = new List<object>();
+			Collect(item, m_Path.Split('.'), 1, values);
+			foreach (object value in values)
+			{
+				if (MatchesValue(value))
+					return true;
+			}
+			return false;
+		}
+
+		/// <summary>The values at the path from the step on; a step through a collection reads each of its items.</summary>
+		private static void Collect(object value, string[] names, int from, List<object> values)
+		{
+			for (int i = from; i < names.Length && value != null; i++)
+			{
+				if (value is IComponentCollection)
+				{
+					foreach (object child in (IComponentCollection)value)
+						Collect(child, names, i, values);
+					return;
+				}
+				PropertyInfo property = Reflect.Property(value.GetType(), names[i]);
+				value = property == null ? null : property.GetValue(value, null);
+			}
+			values.Add(value is Component ? ((Component)value).KeyValue : value);
+		}
+
+		private bool MatchesValue(object value)
+		{
 			bool isNull = value == null || (value is DateTime && (DateTime)value == DateTime.MinValue) || (value is string && ((string)value).Length == 0);
 			switch (m_Operator)
 			{

@@ -52,6 +52,12 @@ namespace Welririx.UI.Web
 			m_Components[id] = component;
 		}
 
+		/// <summary>Makes the component of the moniker and adds it under the id.</summary>
+		public void Add(string moniker, string id)
+		{
+			m_Components[id] = ServerApplication.NewComponent(moniker, null, null);
+		}
+
 		public object GetByID(string id)
 		{
 			object component;
@@ -423,6 +429,12 @@ namespace Welririx.UI.Web
 			return null;
 		}
 
+		/// <summary>The same, as some callers spell it.</summary>
+		protected object GetControlValContaining(string part)
+		{
+			return GetControlValueContaining(part);
+		}
+
 		protected Result SetControlValueContaining(string part, object value)
 		{
 			foreach (KeyValuePair<string, Control> control in m_Runtime.ControlsOf(this))
@@ -508,6 +520,13 @@ namespace Welririx.UI.Web
 
 		/// <summary>Asks the user; the callback gets the button the user answers with ("Yes", "No", ...).</summary>
 		protected Result OpenMessageBox(string message, CmdShowMessageBox.MessageBoxType type, EventDelegate callback, CmdShowMessageBox.MessageBoxButton defaultButton)
+		{
+			m_Runtime.Ask(message, type, callback);
+			return Result.Success;
+		}
+
+		/// <summary>The same, with the default button among several.</summary>
+		protected Result OpenMessageBox(string message, CmdShowMessageBox.MessageBoxType type, EventDelegate callback, CmdShowMessageBox.MessageBoxButton[] defaultButtons)
 		{
 			m_Runtime.Ask(message, type, callback);
 			return Result.Success;

@@ -44,6 +44,12 @@ namespace Welririx.UI.Web.Controls
 		/// <summary>Raised when the user changes the text.</summary>
 		public event System.EventHandler TextChanged;
 
+		public string Text
+		{
+			get { return Value.ToString(); }
+			set { Value = value; }
+		}
+
 		public override object Value
 		{
 			get { return base.Value; }
@@ -511,8 +517,9 @@ namespace Welririx.UI.Web.Controls
 		}
 
 		/// <summary>The edits are taken: the rows stay as the user left them.</summary>
-		public void AcceptEdits()
+		public Result AcceptEdits()
 		{
+			return Result.Success;
 		}
 
 		/// <summary>The component of the collection whose key is the selected row's key.</summary>
@@ -599,6 +606,10 @@ namespace Welririx.UI.Web.Controls
 			if (container == null)
 				return new Result(100, ResultSeverity.Error, "Container " + ContainerId + " not found.");
 			container.Controls.Clear();
+			container.Url = Url;
+			// No view: the container is left empty.
+			if (Url == null)
+				return Result.Success;
 			System.Web.UI.Control view = ViewLoader.Load(Url);
 			container.Url = Url;
 			container.Controls.Add(view);
@@ -664,9 +675,27 @@ namespace Welririx.UI.Web.Controls
 		}
 	}
 
+	/// <summary>The scripts a page asks the browser to load.</summary>
+	public class PageScripts
+	{
+		private readonly List<string> m_Includes = new List<string>();
+
+		public List<string> Includes
+		{
+			get { return m_Includes; }
+		}
+	}
+
 	public class Page : System.Web.UI.Page
 	{
+		private readonly PageScripts m_ScriptMgr = new PageScripts();
+
 		public string HeaderTitle { get; set; }
+
+		public PageScripts ScriptMgr
+		{
+			get { return m_ScriptMgr; }
+		}
 
 		public Result AddCommand(Command command)
 		{

@@ -42,6 +42,12 @@ namespace Welririx.UI.Web.Controls
 
 		public string Text { get; set; }
 		public string IconUrl { get; set; }
+		public bool IsInitiallyExpanded { get; set; }
+
+		public string NodeId
+		{
+			get { return ID; }
+		}
 
 		public MenuCommandCollection ContextMenu
 		{
@@ -146,6 +152,31 @@ namespace Welririx.UI.Web.Controls
 			if (existing != null)
 				existing.Parent.Controls.Remove(existing);
 			parent.Controls.Add(m_Node);
+		}
+	}
+
+	/// <summary>Adds a node at the top of the tree (replacing a node of the same id).</summary>
+	public class CmdAddRootTreeNode : Command
+	{
+		private readonly string m_TreeId;
+		private readonly TreeNodeWeb m_Node;
+
+		public CmdAddRootTreeNode(string treeId, TreeNodeWeb node)
+		{
+			m_TreeId = treeId;
+			m_Node = node;
+		}
+
+		public override Result Execute(Page page)
+		{
+			Tree tree = ControlTree.Find(page, m_TreeId) as Tree;
+			if (tree == null)
+				return new Result(100, ResultSeverity.Error, "Tree " + m_TreeId + " not found.");
+			TreeNodeWeb existing = tree.FindNode(m_Node.ID);
+			if (existing != null)
+				existing.Parent.Controls.Remove(existing);
+			tree.Controls.Add(m_Node);
+			return Result.Success;
 		}
 	}
 
