@@ -1,0 +1,58 @@
+using Welririx.Core;
+using Welririx.Core.Data;
+using Welririx.Search;
+
+namespace Welririx.CDR.BusinessLicense
+{
+	/// <summary>
+	/// Search popup over the fee types of the license type of the fee type the opener gives, by fee code and
+	/// description; a description set on that fee type is searched with at once. The opener gets the results grid.
+	/// </summary>
+	public class LicenseFeeDescPopupApplet : SearchApplet
+	{
+		#region Private Declarations
+		private const string m_LicenseTypeKey = "LicenseTypeKey";
+		#endregion
+
+		public LicenseFeeDescPopupApplet()
+		{
+			DefaultTitle = "Fee Type Popup";
+		}
+
+		#region Main Methods
+		public Result InitView(IFeeType oFeeType)
+		{
+			SaveStateValue(m_LicenseTypeKey, oFeeType.LicenseType.LicenseTypeKey);
+			DBOperativeCollection wheres = null;
+			if (oFeeType.FeeDescription != null && oFeeType.FeeDescription.Length > 0)
+			{
+				wheres = new DBOperativeCollection();
+				wheres.Add(new IDOperativeByCommonID("CDR.BusinessLicense", "FeeType.FeeLibraryType.FeeDescription", ComparisonOperator.STARTS_WITH, oFeeType.FeeDescription));
+			}
+			return base.InitView(true, true, PagePath + "/LicenseFeeDescPopup.ascx", wheres);
+		}
+
+		/// <summary>From the status-check setup: the flag asks for every fee type of the license type.</summary>
+		public Result InitView(IFeeType oFeeType, string sStatusCheck)
+		{
+			return InitView(oFeeType);
+		}
+
+		protected override Result PerformSearch(DBOperativeCollection wheres, bool substitute)
+		{
+			if (wheres == null)
+				wheres = new DBOperativeCollection();
+			int nLicenseTypeKey = (int)GetStateValue(m_LicenseTypeKey);
+			if (nLicenseTypeKey > 1)
+				wheres.Add(new IDOperativeByCommonID("CDR.BusinessLicense", "FeeType.LicenseType.LicenseTypeKey", ComparisonOperator.EQUAL_TO, nLicenseTypeKey));
+			return base.PerformSearch(wheres, substitute);
+		}
+
+		protected override void CleanUpStateSettings()
+		{
+			base.CleanUpStateSettings();
+			ClearStateValue(m_LicenseTypeKey);
+		}
+		#endregion
+	}
+}
