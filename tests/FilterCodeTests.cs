@@ -197,6 +197,47 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		}
 
 		[Fact]
+		public void TypesArePickedWithTheirLookupAndLinkedToAGroup()
+		{
+			Screen screen = WithGroup("CAT_IRRoot", "Fire");
+			InspectionType fire = new InspectionType();
+			fire.Code = "FIRE";
+			fire.Add();
+			InspectionType gas = new InspectionType();
+			gas.Code = "GAS";
+			gas.Add();
+			screen.Tree("CODE_Fire¯InspectionTypeIR", "select");
+
+			screen.Runtime.Run("OnInspectionTypePopup");
+			screen.Runtime.Run("OnSearch");
+			screen.Runtime.SelectRows("gdSearch", fire.InspectionTypeKey.ToString(), gas.InspectionTypeKey.ToString());
+			screen.Runtime.Run("OnSelect");
+			Assert.Equal(new[] { "FIRE", "GAS" }, Column(screen, "grInspectionTypeGroupLink", "gcInspectionType"));
+
+			screen.Runtime.Run("OnInspectionTypePopup");
+			screen.Runtime.Run("OnSearch");
+			screen.Runtime.SelectRows("gdSearch", fire.InspectionTypeKey.ToString(), gas.InspectionTypeKey.ToString());
+			gas.Delete();
+			screen.Runtime.Run("OnSelect");
+			Assert.Equal(new[] { "Message: Duplicate found.", "Message: Invalid Inspection type." }, screen.Runtime.Messages);
+			screen.Runtime.DeleteRow("grInspectionTypeGroupLink", fire.InspectionTypeKey.ToString());
+			Assert.Single(screen.Rows("grInspectionTypeGroupLink"));
+
+			CreateGroup(screen, "CAT_RRRoot", "Zoning");
+			ReviewType zoning = new ReviewType();
+			zoning.Code = "ZONE";
+			zoning.Add();
+			screen.Tree("GROUP_Zoning¯RR", "expand").Tree("CODE_Zoning¯ReviewTypeRR", "select");
+			screen.Runtime.Run("OnReviewTypePopup");
+			screen.Runtime.Run("OnSearch");
+			screen.Runtime.SelectRows("gdSearch", zoning.ReviewTypeKey.ToString());
+			screen.Runtime.Run("OnSelect");
+			Assert.Equal(new[] { "ZONE" }, Column(screen, "grReviewTypeGroupLink", "gcReviewType"));
+			screen.Runtime.DeleteRow("grReviewTypeGroupLink", zoning.ReviewTypeKey.ToString());
+			Assert.Empty(screen.Rows("grReviewTypeGroupLink"));
+		}
+
+		[Fact]
 		public void CodesOfAGroupNeedAGroupOpen()
 		{
 			Screen screen = WithGroup("CAT_LLRoot", "Retail");
