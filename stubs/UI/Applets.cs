@@ -441,6 +441,12 @@ namespace Welririx.UI.Web
 			return null;
 		}
 
+		/// <summary>The same, as some callers spell it.</summary>
+		protected object GetControlValContaining(string part)
+		{
+			return GetControlValueContaining(part);
+		}
+
 		protected Result SetControlValueContaining(string part, object value)
 		{
 			foreach (KeyValuePair<string, Control> control in m_Runtime.ControlsOf(this))
@@ -529,6 +535,13 @@ namespace Welririx.UI.Web
 
 		/// <summary>Asks the user; the callback gets the button the user answers with ("Yes", "No", ...).</summary>
 		protected Result OpenMessageBox(string message, CmdShowMessageBox.MessageBoxType type, EventDelegate callback, CmdShowMessageBox.MessageBoxButton defaultButton)
+		{
+			m_Runtime.Ask(message, type, callback);
+			return Result.Success;
+		}
+
+		/// <summary>The same, with the default button among several.</summary>
+		protected Result OpenMessageBox(string message, CmdShowMessageBox.MessageBoxType type, EventDelegate callback, CmdShowMessageBox.MessageBoxButton[] defaultButtons)
 		{
 			m_Runtime.Ask(message, type, callback);
 			return Result.Success;
