@@ -184,6 +184,22 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		}
 
 		[Fact]
+		public void AClonedLicenseTypesDetailTypesGetAccessGroupsOfTheirOwn()
+		{
+			Screen screen = WithBakery();
+			screen.Tree("LICENSEDETAILS_2@LICENSETYPE", "select");
+			AddLicenseDetail(screen, "Ovens", "");
+
+			screen.Tree("TYPE_2@AT", "Create License Type based on Bakery").Submit("ebApplicationType", "Cakes", "OnSaveApplicationType");
+
+			Assert.Empty(screen.Runtime.Messages);
+			LicenseDetailType copy = StoredDetail(3);
+			Assert.Equal(3, copy.LicenseType.LicenseTypeKey);
+			Assert.Equal(AccessId("CDR/Business License/Application Types/Cakes/License Detail/Ovens/Ovens"), copy.AccessItem.AccessId);
+			Assert.NotEqual(StoredDetail(2).AccessItem.AccessId, copy.AccessItem.AccessId);
+		}
+
+		[Fact]
 		public void ADetailTypeIsAddedOnlyFromItsGrid()
 		{
 			Screen screen = WithBakery();

@@ -30,6 +30,9 @@ namespace Welririx.Core
 			AddGroup(2255, "Inspection Detail Type", 2002, 0, false);
 			AddGroup(2272, "View", 2255, 0, false);
 			AddGroup(2273, "Edit", 2255, 0, false);
+			// An inspection or review type's access group holds its detail types' groups.
+			AddGroup(2276, "Inspection Detail", 2256, 0, false);
+			AddGroup(2277, "Review Detail", 2258, 0, false);
 			AddGroup(2257, "Review Detail Type", 2002, 0, false);
 			AddGroup(2274, "View", 2257, 0, false);
 			AddGroup(2275, "Edit", 2257, 0, false);
