@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using Welririx.Core;
+using Welririx.Core.AccessControl;
+using Welririx.Core.Business;
 using Welririx.Core.Security;
 using Welririx.UI.Web.Controls;
 using Xunit;
@@ -38,6 +40,42 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Runtime.AddRow("gridApplicationDetails", new Dictionary<string, string>());
 			screen.Runtime.SetControl("ebDescription", description);
 			screen.Runtime.SetControl("ClassName", className);
+			screen.Runtime.Run("OnSaveDetailType");
+			screen.Runtime.Run("OnSaveDetailAccessGroup");
+		}
+
+		/// <summary>
+		/// An inspection or review type of Bakery (at a milestone when one is given) with its access group, as the
+		/// type's own job makes them: a group under the license type's, copying the type template (2256 / 2258).
+		/// </summary>
+		private static void StoreType(string kind, string code, int milestone)
+		{
+			Component type = kind == "Inspection" ? (Component)new InspectionType() : new ReviewType();
+			type.SetProperty("Code", code);
+			type.SetProperty("LicenseType.LicenseTypeKey", 2);
+			type.SetProperty("AddOnProcessState.ProcessStateKey", milestone);
+			type.Add();
+			AccessItem parent = new AccessItem();
+			parent.AccessId = AccessId(m_BakeryGroup + kind + "/" + kind);
+			parent.LoadByKey();
+			AccessGroup group = new AccessGroup();
+			group.AccessGroupName = code;
+			group.AccessGroupParent.AccessGroupKey = parent.AccessGroup.AccessGroupKey;
+			int id = 0;
+			group.addAccessGrp(ref id);
+			new AccessGroupCollection().CopyGroups(kind == "Inspection" ? 2256 : 2258, group.AccessGroupKey, ref id);
+		}
+
+		/// <summary>Adds an inspection or review detail type in the open grid, its type picked in the lookup.</summary>
+		private static void AddTypeDetail(Screen screen, string kind, string description, string typeKey)
+		{
+			screen.Runtime.AddRow("grid" + kind + "Details", new Dictionary<string, string>());
+			screen.Runtime.SetControl("ebDescription", description);
+			screen.Runtime.SetControl("eb" + kind + "Type", "");
+			screen.Runtime.Run("On" + kind + "TypePopup");
+			screen.Runtime.Run("OnSearch");
+			screen.Runtime.SelectRows("gdSearch", typeKey);
+			screen.Runtime.Run("OnSelect");
 			screen.Runtime.Run("OnSaveDetailType");
 			screen.Runtime.Run("OnSaveDetailAccessGroup");
 		}
@@ -181,6 +219,85 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Assert.Equal(new[] { "APPLIED", "ISSUED" }, Column(screen, "gridApplicationDetails", "gridColumn5"));
 			Assert.Equal(applied, StoredDetail(2).AddOnProcessState.ProcessStateKey);
 			Assert.Equal(issued, StoredDetail(3).AddOnProcessState.ProcessStateKey);
+		}
+
+		[Fact]
+		public void InspectionDetailTypesTakeTheirInspectionTypeAndGoWithTheirAccessGroups()
+		{
+			Screen screen = WithBakery();
+			StoreType("Inspection", "FIRE", 0);
+			StoreType("Inspection", "HEALTH", 0);
+			screen.Tree("INSPECTIONDETAILS_2@LICENSETYPE", "select");
+
+			AddTypeDetail(screen, "Inspection", "Smoke", "2");
+			AddTypeDetail(screen, "Inspection", "Kitchen", "3");
+			Assert.Equal(new[] { "Smoke FIRE", "Kitchen HEALTH" }, screen.Rows("gridInspectionDetails").ConvertAll(delegate(Dictionary<string, string> row) { return row["gridColumn2"] + " " + row["gridColumn3"]; }));
+			Assert.True(AccessId(m_BakeryGroup + "Inspection/FIRE/Inspection Detail/Smoke/Smoke") > 0);
+			Assert.True(AccessId(m_BakeryGroup + "Inspection/HEALTH/Inspection Detail/Kitchen/View/View") > 0);
+
+			screen.Runtime.Run("OnEditInspectionDetailType", "3");
+			screen.Submit("ebDescription", "Clean Kitchen", "OnSaveDetailType");
+			InspectionDetailType kitchen = new InspectionDetailType();
+			kitchen.InspectionDetailTypeKey = 3;
+			kitchen.LoadByKey();
+			Assert.Equal("Clean Kitchen", kitchen.Description);
+
+			screen.Runtime.DeleteRow("gridInspectionDetails", "2");
+			Assert.Equal(new[] { "Clean Kitchen" }, Column(screen, "gridInspectionDetails", "gridColumn2"));
+			Assert.Equal(0, AccessId(m_BakeryGroup + "Inspection/FIRE/Inspection Detail/Smoke/Smoke"));
+			Assert.Empty(screen.Runtime.Messages);
+		}
+
+		[Fact]
+		public void AnInspectionDetailTypeTakesThePageOfAnother()
+		{
+			Screen screen = WithBakery();
+			StoreType("Inspection", "FIRE", 0);
+			screen.Tree("INSPECTIONDETAILS_2@LICENSETYPE", "select");
+			AddTypeDetail(screen, "Inspection", "Smoke", "2");
+			InspectionDetailType smoke = new InspectionDetailType();
+			smoke.InspectionDetailTypeKey = 2;
+			smoke.LoadByKey();
+			smoke.ClassName = "Welririx.CDR.BusinessLicense.SmokePage";
+			smoke.Update();
+			AddTypeDetail(screen, "Inspection", "Alarms", "2");
+
+			screen.Runtime.Run("OnEditInspectionDetailType", "3");
+			screen.Runtime.Run("OnPage");
+			screen.Submit("rbaLicenseDetail1", "3", "OnNext");
+			screen.Runtime.SelectRows("DetailTypeGrid", "2");
+			screen.Runtime.Run("OnSelect");
+			Assert.Equal("Welririx.CDR.BusinessLicense.SmokePage", screen.Control<EditBox>("DetailPageEditBox").Value);
+			screen.Runtime.Run("OnSaveDetailType");
+
+			InspectionDetailType alarms = new InspectionDetailType();
+			alarms.InspectionDetailTypeKey = 3;
+			alarms.LoadByKey();
+			Assert.Equal("Welririx.CDR.BusinessLicense.SmokePage", alarms.ClassName);
+		}
+
+		[Fact]
+		public void ReviewDetailTypesAreListedAtTheirReviewTypesMilestoneAndGoWithTheirAccessGroups()
+		{
+			Screen screen = WithBakery("APPLIED");
+			StoreType("Review", "PLANS", 2);
+			screen.Tree("REVIEWDETAILS_2@LICENSETYPE", "select");
+
+			AddTypeDetail(screen, "Review", "Floor Plan", "2");
+			AddTypeDetail(screen, "Review", "Floor Plan", "2");
+			Assert.Equal(new[] { "Validation ebAccessGroupName: The access group name already exists for another review detail type for this review type." }, screen.Runtime.Messages);
+			screen.Submit("ebAccessGroupName", "Site Plan", "OnSaveDetailAccessGroup");
+
+			screen.Tree("REVIEWDETAILS_2@PROCESSSTATE", "select");
+			Assert.Equal(new[] { "PLANS", "PLANS" }, Column(screen, "gridReviewDetails", "gridColumn3"));
+			Assert.True(AccessId(m_BakeryGroup + "Review/PLANS/Review Detail/Site Plan/Site Plan") > 0);
+
+			screen.Runtime.DeleteRow("gridReviewDetails", "2");
+			Assert.Single(screen.Rows("gridReviewDetails"));
+			Assert.Equal(0, AccessId(m_BakeryGroup + "Review/PLANS/Review Detail/Floor Plan/Floor Plan"));
+			ReviewDetailTypeCollection stored = new ReviewDetailTypeCollection();
+			stored.Load();
+			Assert.Single(stored);
 		}
 
 		[Fact]
