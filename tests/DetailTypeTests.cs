@@ -353,6 +353,10 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			}
 			Assert.Equal(new[] { "=AVAILABLE", "APPLIED=AVAILABLE", "ISSUED=NOTPRESENT", "EXPIRED=NOTPRESENT" }, settings);
 			Assert.Empty(screen.Runtime.Messages);
+
+			screen.Tree("CSAT_2@AT", "select");
+			screen.Runtime.Run("OnUpdateConstraint");
+			Assert.Equal(new[] { "Error: Could not find grid or updated rows in control list" }, screen.Runtime.Messages);
 		}
 
 		[Fact]
