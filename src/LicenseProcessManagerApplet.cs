@@ -228,6 +228,10 @@ namespace Welririx.CDR.BusinessLicense
                 {
                     oPostResult = GetFeeScheduleChildNodes(strNodeId);
                 }
+                else if (strNodeId == m_FEESCHEDULES_ID)
+                {
+                    oPostResult = LoadFeeSchedules(strNodeId);
+                }
                 else if (strNodeId.StartsWith("GRP_"))
                 {
                     oPostResult = PopulateCodeViolationGroup(strNodeId);

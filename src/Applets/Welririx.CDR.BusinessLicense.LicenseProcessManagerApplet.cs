@@ -677,6 +677,13 @@ namespace Welririx.CDR.BusinessLicense
 		private Result LoadFeeSchedules(string NodeId)
 		{
 			Result resObj	= Result.Success;
+			Page.AddCommand(new CmdResetNode(m_PROCESSMANAGER_TREE_ID, NodeId));
+			IFeeGroupCollection oFeeGroups = (IFeeGroupCollection)this.NewComponent("Welririx.CDR.BusinessLicense.FeeGroupCollection");
+			resObj = oFeeGroups.Load();
+			foreach (IFeeGroup oFeeGroup in oFeeGroups)
+			{
+				AddFeeGroupTreeCommands(oFeeGroup.Description.Length > 0 ? oFeeGroup.Code + " - " + oFeeGroup.Description : oFeeGroup.Code, oFeeGroup.Code);
+			}
 			return resObj;
 		}
 

@@ -147,6 +147,20 @@ namespace Welririx.CDR.BusinessLicense
 		public string Code { get; set; }
 		public string Description { get; set; }
 
+		/// <summary>A fee group is known by its code.</summary>
+		public override Result LoadByID()
+		{
+			FeeGroup wanted = new FeeGroup();
+			wanted.Code = Code;
+			Result result = Code.Length == 0 ? Result.NoDataFound : wanted.Load();
+			if (result.IsSuccess && !result.IsNoDataFound)
+			{
+				FeeGroupKey = wanted.FeeGroupKey;
+				result = LoadByKey();
+			}
+			return result;
+		}
+
 		/// <summary>
 		/// The fee groups, one row each (key, code, description).
 		/// </summary>

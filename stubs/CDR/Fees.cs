@@ -69,6 +69,23 @@ namespace Welririx.CDR
 		public string FeeDescription { get; set; }
 		public ApplicationFeeType FeeClass { get; set; }
 		public bool AutoLoad { get; set; }
+
+		/// <summary>An entry is known by its code in its product family (by its key when it has no code).</summary>
+		public override Result LoadByID()
+		{
+			if (FeeCode.Length == 0)
+				return LoadByKey();
+			FeeType wanted = new FeeType();
+			wanted.CDRProductFamily = CDRProductFamily;
+			wanted.FeeCode = FeeCode;
+			Result result = wanted.Load();
+			if (result.IsSuccess && !result.IsNoDataFound)
+			{
+				FeeTypeKey = wanted.FeeTypeKey;
+				result = LoadByKey();
+			}
+			return result;
+		}
 	}
 
 	/// <summary>A fee charged on a license.</summary>

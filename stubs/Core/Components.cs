@@ -292,6 +292,8 @@ namespace Welririx.Core.Business
 						if (type != null)
 							property.SetValue(this, Activator.CreateInstance(type), null);
 					}
+					else if (property.PropertyType == typeof(string) && property.GetValue(this, null) == null)
+						property.SetValue(this, "", null);
 				}
 				foreach (PropertyInfo property in Children())
 				{
@@ -639,7 +641,7 @@ namespace Welririx.Core.Business
 				}
 				else
 				{
-					property.SetValue(this, property.PropertyType.IsValueType ? Activator.CreateInstance(property.PropertyType) : null, null);
+					property.SetValue(this, property.PropertyType.IsValueType ? Activator.CreateInstance(property.PropertyType) : property.PropertyType == typeof(string) ? "" : null, null);
 				}
 			}
 			m_IsLoaded = false;

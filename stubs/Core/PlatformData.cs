@@ -1,4 +1,5 @@
 // Stand-in for the Welririx platform: the platform's configured data that the module names by number or path.
+using Welririx.CDR;
 using Welririx.Core.AccessControl;
 using Welririx.Core.Business;
 
@@ -20,8 +21,27 @@ namespace Welririx.Core
 			AddGroup(2263, "Inspection Detail", 2254, 0, false);
 			AddGroup(2264, "License Detail", 2254, 0, false);
 			AddGroup(2265, "Review", 2254, 0, false);
+			// What a new fee type's access group copies (source group 12351).
+			AddGroup(12351, "Fee Type", 2002, 0, false);
 			AddGroup(5030, "Duplicate Per Status Code", 2001, 0, false);
 			AddGroup(5031, "Duplicate Per Status Code (Agency)", 2001, 5030, true);
+			// The CDR fee library: the fees a license type's fee types are made from, one class each.
+			AddFee(2, "LIC", "License Fee", ApplicationFeeType.Standard);
+			AddFee(3, "APP", "Application Fee", ApplicationFeeType.Standard);
+			AddFee(4, "DEP", "Initial Deposit", ApplicationFeeType.InitialDeposit);
+			AddFee(5, "INSP", "Inspection At Cost", ApplicationFeeType.AtCost);
+			AddFee(6, "ADEP", "Additional Deposit", ApplicationFeeType.AdditionalDeposit);
+		}
+
+		private static void AddFee(int key, string code, string description, ApplicationFeeType feeClass)
+		{
+			FeeType fee = new FeeType();
+			fee.FeeTypeKey = key;
+			fee.CDRProductFamily = CDRProductFamily.CDRBusinessLicensing;
+			fee.FeeCode = code;
+			fee.FeeDescription = description;
+			fee.FeeClass = feeClass;
+			ComponentStore.Table(typeof(FeeType))[key] = fee.ToRow();
 		}
 
 		private static void AddGroup(int key, string name, int parent, int source, bool isVirtual)

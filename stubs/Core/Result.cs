@@ -52,6 +52,7 @@ namespace Welririx.Core
 		private readonly ResultSeverity m_Severity;
 		private readonly string m_Description;
 		private readonly bool m_NoDataFound;
+		private static readonly Result m_NoData = new Result(m_NoDataFoundCode, ResultSeverity.Success, "", true);
 		#endregion
 
 		#region Constructors
@@ -95,10 +96,10 @@ namespace Welririx.Core
 			get { return new Result(0, ResultSeverity.Success, ""); }
 		}
 
-		/// <summary>A success that found nothing.</summary>
+		/// <summary>A success that found nothing: one object, as callers compare to it by reference.</summary>
 		public static Result NoDataFound
 		{
-			get { return new Result(m_NoDataFoundCode, ResultSeverity.Success, "", true); }
+			get { return m_NoData; }
 		}
 
 		public long Code

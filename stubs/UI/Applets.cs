@@ -453,6 +453,9 @@ namespace Welririx.UI.Web
 			if (control == null)
 				return new Result(100, ResultSeverity.Error, "Control " + id + " not found.");
 			control.Value = value;
+			// The page posts the value back: a bound box writes it to its field, as the user's typing does.
+			if (!string.IsNullOrEmpty(control.Bind) && !(control is Grid) && !(this is Welririx.Search.SearchApplet))
+				return Binding.Write(this, control.Bind, value);
 			return Result.Success;
 		}
 
