@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using Welririx.Core;
 using Welririx.Core.Business;
@@ -54,7 +55,29 @@ namespace Welririx.CDR.BusinessLicense
 		public DateTime ExpireDate { get; set; }
 		public IFeeInspectionTypeLinkCollection InspectionTypes { get; set; }
 		public IFeeReviewTypeLinkCollection ReviewTypes { get; set; }
+
+		/// <summary>The quantity, value and minimum balance when they are decimals rather than formulas.</summary>
+		public decimal Quantity { get; set; }
+		public decimal Value { get; set; }
+		public decimal MinimumBalance { get; set; }
 		#endregion
+
+		/// <summary>A fee type is known by its license type, its milestone's code and its fee-library entry.</summary>
+		public override Result LoadByID()
+		{
+			FeeTypeCollection fees = new FeeTypeCollection();
+			fees.LicenseType = LicenseType.LicenseTypeKey;
+			fees.Load();
+			foreach (FeeType fee in fees)
+			{
+				if (fee.AddOnProcessState.Code == AddOnProcessState.Code && fee.FeeLibraryType.FeeTypeKey == FeeLibraryType.FeeTypeKey)
+				{
+					FeeTypeKey = fee.FeeTypeKey;
+					return LoadByKey();
+				}
+			}
+			return Result.NoDataFound;
+		}
 	}
 
 	/// <summary>
@@ -71,12 +94,54 @@ namespace Welririx.CDR.BusinessLicense
 		public int LicenseType { get; set; }
 		public int AddOnProcessState { get; set; }
 
+		#region Fee classes
+		/// <summary>The standard fee types of the collection (what the standard grids show).</summary>
+		public List<FeeType> StandardFees
+		{
+			get { return OfClass(ApplicationFeeType.Standard); }
+		}
+
+		public List<FeeType> InitialDepositFees
+		{
+			get { return OfClass(ApplicationFeeType.InitialDeposit); }
+		}
+
+		public List<FeeType> AtCostFees
+		{
+			get { return OfClass(ApplicationFeeType.AtCost); }
+		}
+
+		public List<FeeType> AdditionalDeposits
+		{
+			get { return OfClass(ApplicationFeeType.AdditionalDeposit); }
+		}
+		#endregion
+
+		/// <summary>Empties the collection and forgets its license type and milestone.</summary>
+		public override Result Clear()
+		{
+			LicenseType = 0;
+			AddOnProcessState = 0;
+			return base.Clear();
+		}
+
 		protected override bool Accepts(FeeType item)
 		{
 			if (LicenseType == 0 && AddOnProcessState == 0)
 				return base.Accepts(item);
 			return (LicenseType == 0 || item.LicenseType.LicenseTypeKey == LicenseType)
 				&& (AddOnProcessState == 0 || item.AddOnProcessState.ProcessStateKey == AddOnProcessState);
+		}
+
+		private List<FeeType> OfClass(ApplicationFeeType feeClass)
+		{
+			List<FeeType> fees = new List<FeeType>();
+			foreach (FeeType fee in this)
+			{
+				if (fee.FeeLibraryType.FeeClass == feeClass)
+					fees.Add(fee);
+			}
+			return fees;
 		}
 	}
 

@@ -70,14 +70,16 @@ namespace Welririx.CDR
 		public ApplicationFeeType FeeClass { get; set; }
 		public bool AutoLoad { get; set; }
 
-		/// <summary>An entry is known by its code in its product family (by its key when it has no code).</summary>
+		/// <summary>An entry is known by its code in its product family, else by its description, else by its key.</summary>
 		public override Result LoadByID()
 		{
-			if (FeeCode.Length == 0)
+			if (FeeCode.Length == 0 && FeeDescription.Length == 0)
 				return LoadByKey();
 			FeeType wanted = new FeeType();
 			wanted.CDRProductFamily = CDRProductFamily;
 			wanted.FeeCode = FeeCode;
+			if (FeeCode.Length == 0)
+				wanted.FeeDescription = FeeDescription;
 			Result result = wanted.Load();
 			if (result.IsSuccess && !result.IsNoDataFound)
 			{

@@ -958,7 +958,7 @@ namespace Welririx.Core.Business
 			return Result.Success;
 		}
 
-		public Result Clear()
+		public virtual Result Clear()
 		{
 			m_Items.Clear();
 			m_IsLoaded = false;

@@ -1,0 +1,28 @@
+<%@ Page Language="C#" Inherits="Welririx.CDR.BusinessLicense.LicenseFeeAtcost" %>
+<%@ Register TagPrefix="wx" Namespace="Welririx.UI.Web.Controls" Assembly="Welririx" %>
+<wx:EditBox id="ebFeeCode" Bind="FeeType.FeeLibraryType.FeeCode" Required="true" runat="server" />
+<wx:EditBox id="ebFeeDescription" Bind="FeeType.FeeLibraryType.FeeDescription" runat="server" />
+<wx:EditBox id="ebProcessState" Bind="FeeType.AddOnProcessState.Code" runat="server" />
+<wx:EditBox id="ebConditionFormula" Bind="FeeType.AddOnConditionFormula.HandlerDisplayName" runat="server" />
+<wx:EditBox id="ebEffectiveDate" Bind="FeeType.EffectiveDate" runat="server" />
+<wx:EditBox id="ebExpireDate" Bind="FeeType.ExpireDate" runat="server" />
+<wx:EditBox id="ebInitialDepositFee" Bind="FeeType.InitialDepositFeeLibraryType.FeeDescription" runat="server" />
+<wx:DropDownBox id="ddbTestUsedFor" Bind="FeeType.UsedFor" runat="server">
+	<wx:DropDownItem Text="Inspection" Value="Inspection" runat="server" />
+	<wx:DropDownItem Text="Review" Value="Review" runat="server" />
+</wx:DropDownBox>
+<wx:EditBox id="ebUsedFor" Bind="FeeType.UsedFor" Visible="false" runat="server" />
+<wx:UserControlContainer id="uccSwapInspectionReview" runat="server" />
+<wx:DropDownBox id="ddbFeeQty" runat="server">
+	<wx:DropDownItem Text="Decimal" Value="QtyDecimalValue" runat="server" />
+	<wx:DropDownItem Text="Formula" Value="QtyCalculationID" runat="server" />
+</wx:DropDownBox>
+<wx:UserControlContainer id="uccQtySwap" runat="server" />
+<wx:DropDownBox id="ddbFeeValue" runat="server">
+	<wx:DropDownItem Text="Decimal" Value="ValDecimalValue" runat="server" />
+	<wx:DropDownItem Text="Formula" Value="ValCalculationID" runat="server" />
+</wx:DropDownBox>
+<wx:UserControlContainer id="uccValueSwap" runat="server" />
+<wx:NavigationBar id="Navigationbar1" runat="server">
+	<wx:Button id="btn1" PredefinedType="Save" Command="OnSaveFeeType" runat="server" />
+</wx:NavigationBar>

@@ -1,0 +1,19 @@
+<%@ Page Language="C#" Inherits="Welririx.CDR.BusinessLicense.LicenseFeeInitialDeposit" %>
+<%@ Register TagPrefix="wx" Namespace="Welririx.UI.Web.Controls" Assembly="Welririx" %>
+<wx:EditBox id="ebFeeCode" Bind="FeeType.FeeLibraryType.FeeCode" Required="true" runat="server" />
+<wx:EditBox id="ebFeeDescription" Bind="FeeType.FeeLibraryType.FeeDescription" runat="server" />
+<wx:EditBox id="ebProcessState" Bind="FeeType.AddOnProcessState.Code" runat="server" />
+<wx:EditBox id="ebConditionFormula" Bind="FeeType.AddOnConditionFormula.HandlerDisplayName" runat="server" />
+<wx:EditBox id="ebEffectiveDate" Bind="FeeType.EffectiveDate" runat="server" />
+<wx:EditBox id="ebExpireDate" Bind="FeeType.ExpireDate" runat="server" />
+<wx:EditBox id="edAdditionalMilestone" Bind="FeeType.AdditionalDepositMilestone.ProcessStateKey" runat="server" />
+<wx:EditBox id="ebPayFeeMilestone" Bind="FeeType.PayFeeMilestone.ProcessStateKey" runat="server" />
+<wx:CheckBox id="cbDelinquencyExempt" Visible="false" runat="server" />
+<wx:DropDownBox id="ddMinBalance" runat="server">
+	<wx:DropDownItem Text="Decimal" Value="QtyDecimalValue" runat="server" />
+	<wx:DropDownItem Text="Formula" Value="QtyCalculationID" runat="server" />
+</wx:DropDownBox>
+<wx:UserControlContainer id="uccMinBal" runat="server" />
+<wx:NavigationBar id="Navigationbar1" runat="server">
+	<wx:Button id="btn1" PredefinedType="Save" Command="OnSaveFeeType" runat="server" />
+</wx:NavigationBar>
