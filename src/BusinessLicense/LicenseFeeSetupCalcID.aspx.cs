@@ -152,6 +152,10 @@ namespace Welririx.CDR.BusinessLicense
             res = InitView(true, owner, evtName, -1, sPopupTitle);
             return res;
         }
+        public Result InitView(string owner, string evtName, string sPopupTitle, Guid nAddAccess, Guid nUpdAccess, Guid nDelAccess)
+        {
+            return InitView(owner, evtName, sPopupTitle, 0, 0, 0);
+        }
         public Result InitView(bool bUseTitle, string owner, string evtName, int selectedIdent, string sPopupTitle, int nAddAccess, int nUpdAccess, int nDelAccess)
         {
             Result res = Result.Success;

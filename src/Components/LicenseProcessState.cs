@@ -81,6 +81,25 @@ namespace Welririx.CDR.BusinessLicense
 		#endregion
 
 		#region Public Methods
+		/// <summary>A milestone is known by its code within its license type (by its key when it has no code).</summary>
+		public override Result LoadByID()
+		{
+			if (Code.Length == 0)
+				return LoadByKey();
+			LicenseProcessStateCollection milestones = new LicenseProcessStateCollection();
+			milestones.LicenseType = LicenseType.LicenseTypeKey;
+			milestones.Load();
+			foreach (LicenseProcessState milestone in milestones)
+			{
+				if (milestone.Code == Code)
+				{
+					ProcessStateKey = milestone.ProcessStateKey;
+					return LoadByKey();
+				}
+			}
+			return Result.NoDataFound;
+		}
+
 		/// <summary>
 		/// Gives the milestone its own setting of each of its license type's constraints.
 		/// </summary>

@@ -106,10 +106,13 @@ namespace Welririx.Core.Security
 			return true;
 		}
 
-		/// <summary>The same, with the path given as its parts.</summary>
+		/// <summary>The same, with the path given as its parts: looked up as a whole, a path not found is an item not found.</summary>
 		public int GetAccessId(string[] path, ref Result result)
 		{
-			return GetAccessId(string.Join("/", path), ref result);
+			int accessId = GetAccessId(string.Join("/", path), ref result);
+			if (accessId == 0)
+				result = new Result(m_ItemNotFound, ResultSeverity.Error, "Access item " + string.Join("/", path) + " not found.");
+			return accessId;
 		}
 
 		private static AccessGroup FindGroup(string[] names, int count)

@@ -6,8 +6,8 @@
 <wx:EditBox id="ebConditionFormula" Bind="FeeType.AddOnConditionFormula.HandlerDisplayName" runat="server" />
 <wx:EditBox id="ebEffectiveDate" Bind="FeeType.EffectiveDate" runat="server" />
 <wx:EditBox id="ebExpireDate" Bind="FeeType.ExpireDate" runat="server" />
-<wx:EditBox id="edAdditionalMilestone" Bind="FeeType.AdditionalDepositMilestone.ProcessStateKey" runat="server" />
-<wx:EditBox id="ebPayFeeMilestone" Bind="FeeType.PayFeeMilestone.ProcessStateKey" runat="server" />
+<wx:EditBox id="edAdditionalMilestone" Bind="FeeType.AdditionalDepositMilestone.Code" runat="server" />
+<wx:EditBox id="ebPayFeeMilestone" Bind="FeeType.PayFeeMilestone.Code" runat="server" />
 <wx:CheckBox id="cbDelinquencyExempt" Visible="false" runat="server" />
 <wx:DropDownBox id="ddMinBalance" runat="server">
 	<wx:DropDownItem Text="Decimal" Value="QtyDecimalValue" runat="server" />

@@ -1,0 +1,321 @@
+using System.Collections.Generic;
+using Welririx.Core;
+using Welririx.Core.Security;
+using Welririx.UI.Web.Controls;
+using Xunit;
+
+namespace Welririx.CDR.BusinessLicense.Tests
+{
+	public class FeeTests
+	{
+		private const string m_Fees = "treeNodeFeeSchedules";
+
+		/// <summary>The screen with license type "Bakery" (key 2) in category "Retail", expanded down to its fee classes.</summary>
+		private static Screen WithBakery(params string[] milestones)
+		{
+			Screen screen = new Screen("LicenseProcessManagerApplet");
+			screen.Tree("treeNodeApplicationTypes", "Create Category").Submit("ebCatName", "Retail", "OnSaveCategory");
+			screen.Tree("2@AT", "Create License Type").Submit("ebApplicationType", "Bakery", "OnSaveApplicationType");
+			foreach (string code in milestones)
+			{
+				LicenseProcessState milestone = new LicenseProcessState();
+				milestone.Code = code;
+				milestone.LicenseType.LicenseTypeKey = 2;
+				milestone.Add();
+			}
+			screen.Tree("TYPE_2@AT", "expand");
+			return screen;
+		}
+
+		/// <summary>Opens the add page of the fee-class node's grid and picks the fee-library entry.</summary>
+		private static void AddFeeType(Screen screen, string node, string handler, string library)
+		{
+			screen.Tree(node, "select");
+			screen.Runtime.Run(handler);
+			screen.Runtime.Run("OnFeeLibraryPopup");
+			screen.Runtime.SelectRows("gdFeeLibrary", library);
+			screen.Runtime.Run("OnSelect");
+		}
+
+		/// <summary>Picks the first row of the popup's search grid.</summary>
+		private static void PickFirst(Screen screen, string grid, string handler)
+		{
+			screen.Runtime.SelectRows(grid, screen.Rows(grid)[0][screen.Control<Grid>(grid).KeyColumn]);
+			screen.Runtime.Run(handler);
+		}
+
+		/// <summary>Searches in the search popup and picks the first row found.</summary>
+		private static void SearchAndPick(Screen screen)
+		{
+			screen.Runtime.Run("OnSearch");
+			PickFirst(screen, "gdSearch", "OnSelect");
+		}
+
+		private static FeeType Stored(int key)
+		{
+			FeeType fee = new FeeType();
+			fee.FeeTypeKey = key;
+			return fee.LoadByKey().IsNoDataFound ? null : fee;
+		}
+
+		private static int AccessId(string path)
+		{
+			Result result = Result.Success;
+			return new WelririxUser().GetAccessId(path, ref result);
+		}
+
+		private static List<string> Column(Screen screen, string grid, string column)
+		{
+			List<string> values = new List<string>();
+			foreach (Dictionary<string, string> row in screen.Rows(grid))
+				values.Add(row[column]);
+			return values;
+		}
+
+		private static int Count(Welririx.Core.Business.IComponentCollection collection)
+		{
+			collection.Load();
+			return collection.Count;
+		}
+
+		[Fact]
+		public void FeeGroupsAreCreatedRenamedAndDeletedInTheTree()
+		{
+			Screen screen = new Screen("LicenseProcessManagerApplet");
+			screen.Tree(m_Fees, "Create Fee Group");
+			screen.Runtime.SetControl("ebDescription", "License fees");
+			screen.Submit("ebFeeGroup", "LIC", "OnSaveFeeGroup");
+			screen.Tree(m_Fees, "Create Fee Group").Submit("ebFeeGroup", "INS", "OnSaveFeeGroup");
+			Assert.Equal(new[] { "LIC@FS LIC - License fees", "INS@FS INS" }, screen.Children(m_Fees));
+
+			screen.Tree("LIC@FS", "Rename Fee Group");
+			Assert.False(screen.Control<EditBox>("ebFeeGroup").Enabled);
+			screen.Submit("ebDescription", "Licence fees", "OnSaveFeeGroup");
+			screen.Tree("INS@FS", "Delete Fee Group");
+
+			Assert.Equal(new[] { "LIC@FS LIC - Licence fees" }, screen.Children(m_Fees));
+			Assert.Equal(1, Count(new FeeGroupCollection()));
+			screen.Tree(m_Fees, "expand");
+			Assert.Equal(new[] { "LIC@FS LIC - Licence fees" }, screen.Children(m_Fees));
+		}
+
+		[Fact]
+		public void AFeeGroupCodeIsUniqueAndGroupsStayWhileFeeTypesExist()
+		{
+			Screen screen = WithBakery();
+			screen.Tree(m_Fees, "Create Fee Group").Submit("ebFeeGroup", "LIC", "OnSaveFeeGroup");
+			screen.Tree(m_Fees, "Create Fee Group").Submit("ebFeeGroup", "LIC", "OnSaveFeeGroup");
+			screen.Runtime.Close();
+			AddFeeType(screen, "REGULAR_2@LICENSETYPE", "OnAddRegularFeeType", "2");
+			screen.Runtime.Run("OnSaveFeeType");
+
+			screen.Tree("LIC@FS", "Open Fee Group");
+			screen.Tree("LIC@FS", "Delete Fee Group");
+
+			Assert.Equal(new[]
+			{
+				"Message: Fee Group LIC already exists.",
+				"Message: The selected fee group has fee(s).",
+				"Message: Remove the child nodes before deleting this fee group."
+			}, screen.Runtime.Messages);
+			Assert.Equal(1, Count(new FeeGroupCollection()));
+		}
+
+		[Fact]
+		public void AStandardFeeTypeIsMadeFromTheFeeLibraryWithItsAccessGroup()
+		{
+			Screen screen = WithBakery();
+			AddFeeType(screen, "REGULAR_2@LICENSETYPE", "OnAddRegularFeeType", "2");
+			Assert.Equal("License Fee", screen.Control<EditBox>("ebFeeDescription").Value);
+			screen.Runtime.Run("OnSaveFeeType");
+
+			Assert.Equal(new[] { "LIC" }, Column(screen, "gridFeeTypes", "gcFeeCode"));
+			Assert.Equal("LIC", Stored(2).FeeLibraryType.FeeCode);
+			Assert.Equal(2, Stored(2).LicenseType.LicenseTypeKey);
+			Assert.True(AccessId("CDR/Business License/Application Types/Bakery/Fee/LIC - License Fee/LIC - License Fee") > 0);
+			screen.Tree("ATCOST_2@LICENSETYPE", "select");
+			Assert.Empty(screen.Rows("gridFeeTypes"));
+		}
+
+		[Fact]
+		public void AFeeTypeIsOpenedAndChangedWithItsAccessGroup()
+		{
+			Screen screen = WithBakery();
+			AddFeeType(screen, "REGULAR_2@LICENSETYPE", "OnAddRegularFeeType", "2");
+			screen.Runtime.Run("OnSaveFeeType");
+
+			screen.Runtime.Run("OnUpdateFeeType", "2");
+			Assert.Equal("LIC", screen.Control<EditBox>("ebFeeCode").Value);
+			screen.Runtime.SetControl("ebExpireDate", "2027-12-31");
+			screen.Submit("ebFeeCode", "APP", "OnSaveFeeType");
+
+			Assert.Equal(new[] { "APP" }, Column(screen, "gridFeeTypes", "gcFeeCode"));
+			Assert.Equal(new System.DateTime(2027, 12, 31), Stored(2).ExpireDate);
+			Assert.Equal("Application Fee", Stored(2).FeeLibraryType.FeeDescription);
+			Assert.True(AccessId("CDR/Business License/Application Types/Bakery/Fee/APP - Application Fee/APP - Application Fee") > 0);
+			Assert.Equal(0, AccessId("CDR/Business License/Application Types/Bakery/Fee/LIC - License Fee/LIC - License Fee"));
+		}
+
+		[Fact]
+		public void AFeeTypeInUseStaysAndAFreeOneIsDeletedWithItsAccessGroup()
+		{
+			Screen screen = WithBakery();
+			AddFeeType(screen, "REGULAR_2@LICENSETYPE", "OnAddRegularFeeType", "2");
+			screen.Runtime.Run("OnSaveFeeType");
+			Fee fee = new Fee();
+			fee.FeeTypeKey = 2;
+			fee.Add();
+
+			screen.Runtime.DeleteRow("gridFeeTypes", "2");
+			Assert.Equal(new[] { "Message: CannotDeleteFeeTypeMessage Fees" }, screen.Runtime.Messages);
+			Assert.NotNull(Stored(2));
+			fee.Delete();
+			screen.Runtime.DeleteRow("gridFeeTypes", "2");
+
+			Assert.Null(Stored(2));
+			Assert.Empty(screen.Rows("gridFeeTypes"));
+			Assert.Equal(0, AccessId("CDR/Business License/Application Types/Bakery/Fee/LIC - License Fee/LIC - License Fee"));
+		}
+
+		[Fact]
+		public void AFeeTypeIsUniqueAndItsLibraryEntryMustBeOfThePagesClass()
+		{
+			Screen screen = WithBakery();
+			AddFeeType(screen, "REGULAR_2@LICENSETYPE", "OnAddRegularFeeType", "2");
+			screen.Runtime.Run("OnSaveFeeType");
+
+			screen.Runtime.Run("OnAddRegularFeeType");
+			screen.Runtime.SetControl("ebFeeDescription", "License Fee");
+			screen.Submit("ebFeeCode", "LIC", "OnSaveFeeType");
+			screen.Submit("ebFeeCode", "DEP", "OnSaveFeeType");
+
+			Assert.Equal(new[] { "Message: Fee Type License Fee already exists.", "Validation ebFeeCode: InvalidFeeLibraryTypeMsg" }, screen.Runtime.Messages);
+			Assert.Equal(1, Count(new FeeTypeCollection()));
+		}
+
+		[Fact]
+		public void AnInitialDepositFeeTypeOfAMilestoneTakesItsPayFeeMilestone()
+		{
+			Screen screen = WithBakery("PAY");
+			screen.Tree("IPS_2@PS", "expand").Tree("PS@2", "expand");
+			AddFeeType(screen, "INITIALDEPOSIT_2*2@PROCESSSTATE", "OnAddInitialFeeType", "4");
+			Assert.False(screen.Control<EditBox>("ebProcessState").Enabled);
+			screen.Runtime.SetControl("ebPayFeeMilestone", "");
+			screen.Runtime.Run("OnProcessStateInitialFeePopup");
+			SearchAndPick(screen);
+			Assert.Equal("2", screen.Control<EditBox>("ebPayFeeMilestone").Value);
+			screen.Submit("ebPayFeeMilestone", "PAY", "OnSaveFeeType");
+
+			Assert.Equal(new[] { "DEP" }, Column(screen, "gridFeeTypes", "gcFeeCode"));
+			Assert.Equal(2, Stored(2).AddOnProcessState.ProcessStateKey);
+			Assert.Equal(2, Stored(2).PayFeeMilestone.ProcessStateKey);
+			screen.Tree("INITIALDEPOSIT_2@LICENSETYPE", "select");
+			Assert.Equal(new[] { "PAY" }, Column(screen, "gridFeeTypes", "gcProcess1"));
+		}
+
+		[Fact]
+		public void AnAtCostFeeTypeLinksEachInspectionTypeOnce()
+		{
+			Screen screen = WithBakery();
+			InspectionType fire = new InspectionType();
+			fire.Code = "FIRE";
+			fire.LicenseType.LicenseTypeKey = 2;
+			fire.Add();
+			AddFeeType(screen, "ATCOST_2@LICENSETYPE", "OnAddAtCostFeeType", "5");
+			screen.Runtime.SetControl("ddbTestUsedFor", "Inspection");
+			screen.Runtime.Run("SwapAtCostSetup");
+			for (int i = 0; i < 2; i++)
+			{
+				screen.Runtime.AddRow("gridFeeTypeInspection", new Dictionary<string, string>());
+				SearchAndPick(screen);
+			}
+			Assert.Equal(new[] { fire.InspectionTypeKey.ToString() }, Column(screen, "gridFeeTypeInspection", "gcInspectionTypeKey"));
+			screen.Runtime.Run("OnSaveFeeType");
+
+			Assert.Equal(new[] { "Message: Inspection Type already exists within this Fee Type." }, screen.Runtime.Messages);
+			Assert.Equal(FeeTypeUsedFor.Inspection, Stored(2).UsedFor);
+			Assert.Equal("FIRE", ((FeeInspectionTypeLink)((FeeInspectionTypeLinkCollection)Stored(2).InspectionTypes)[0]).InspectionType.Code);
+			Assert.Equal(new[] { "INSP" }, Column(screen, "gridFeeTypes", "gcFeeCode"));
+		}
+
+		[Fact]
+		public void AnAdditionalDepositFeeTypeTakesAnInitialDepositFeeOfItsLicenseType()
+		{
+			Screen screen = WithBakery();
+			AddFeeType(screen, "INITIALDEPOSIT_2@LICENSETYPE", "OnAddInitialFeeType", "4");
+			screen.Runtime.Run("OnSaveFeeType");
+			AddFeeType(screen, "ADDITIONALDEPOSIT_2@LICENSETYPE", "OnAddAdditionalFeeType", "6");
+			screen.Runtime.SetControl("ebInitialDepositFee", "");
+			screen.Runtime.Run("OnInitialDepositFeeTypePopup");
+			SearchAndPick(screen);
+			Assert.Equal("Initial Deposit", screen.Control<EditBox>("ebInitialDepositFee").Value);
+			screen.Runtime.Run("OnSaveFeeType");
+
+			Assert.Equal(4, Stored(3).InitialDepositFeeLibraryType.FeeTypeKey);
+			Assert.Equal(new[] { "ADEP" }, Column(screen, "gridFeeTypes", "gcFeeCode"));
+		}
+
+		[Fact]
+		public void QuantityAndValueAreDecimalsOrFormulasChosenInTheCalculationPopup()
+		{
+			Screen screen = WithBakery();
+			AddFeeType(screen, "REGULAR_2@LICENSETYPE", "OnAddRegularFeeType", "2");
+			screen.Runtime.SetControl("ddbFeeValue", "ValDecimalValue");
+			screen.Runtime.Run("OnFeeValueSelect");
+			screen.Runtime.SetControl("ebValue", "25");
+			screen.Runtime.SetControl("ddbFeeQty", "QtyCalculationID");
+			screen.Runtime.Run("OnFeeQtySelect");
+			screen.Runtime.SetControl("ebQtyCalcID", "");
+			screen.Runtime.Run("OnFeeQtyCalcIDPopup");
+			screen.Runtime.Run("CodeNewCalculation");
+			screen.Submit("ebHandlerName", "Per employee", "OnSave");
+			PickFirst(screen, "CalcGrid", "OnNavSelect");
+			Assert.Equal("Per employee", screen.Control<EditBox>("ebQtyCalcID").Value);
+			screen.Runtime.SetControl("ebConditionFormula", "");
+			screen.Runtime.Run("OnFeeConditionFormulaPopup");
+			screen.Runtime.Run("CodeNewCalculation");
+			screen.Submit("ebHandlerName", "Has staff", "OnSave");
+			PickFirst(screen, "CalcGrid", "OnNavSelect");
+			screen.Runtime.Run("OnSaveFeeType");
+
+			FeeType fee = Stored(2);
+			Assert.Equal(25m, fee.Value);
+			Assert.Equal("Per employee", fee.QuantityFormula.HandlerDisplayName);
+			Assert.Equal("Has staff", fee.AddOnConditionFormula.HandlerDisplayName);
+		}
+
+		[Fact]
+		public void TheMinimumBalanceIsADecimalOrAFormula()
+		{
+			Screen screen = WithBakery();
+			AddFeeType(screen, "INITIALDEPOSIT_2@LICENSETYPE", "OnAddInitialFeeType", "4");
+			screen.Runtime.SetControl("ddMinBalance", "QtyCalculationID");
+			screen.Runtime.Run("OnFeeMinBalanceSelect");
+			screen.Runtime.SetControl("ebMinBalanceCalcID", "");
+			screen.Runtime.Run("OnFeeMinBalanceValueCalcIDPopup");
+			screen.Runtime.Run("CodeNewCalculation");
+			screen.Submit("ebHandlerName", "Half the deposit", "OnSave");
+			PickFirst(screen, "CalcGrid", "OnNavSelect");
+			screen.Runtime.Run("OnSaveFeeType");
+
+			Assert.Equal("Half the deposit", Stored(2).MinimumBalanceFormula.HandlerDisplayName);
+		}
+
+		[Fact]
+		public void PenaltyCodeAndDelinquencyAreOfferedOnlyWithTheBillingLicence()
+		{
+			Screen screen = WithBakery();
+			screen.Tree("REGULAR_2@LICENSETYPE", "select");
+			screen.Runtime.Run("OnAddRegularFeeType");
+			Assert.False(screen.Control<EditBox>("ebPenaltyAssessmentCode").Visible);
+			Assert.False(screen.Control<CheckBox>("cbDelinquencyExempt").Visible);
+
+			Screen billing = WithBakery();
+			billing.Runtime.User.PurchaseServerLicense("CDR Billing");
+			billing.Tree("REGULAR_2@LICENSETYPE", "select");
+			billing.Runtime.Run("OnAddRegularFeeType");
+			Assert.True(billing.Control<EditBox>("ebPenaltyAssessmentCode").Visible);
+			Assert.True(billing.Control<CheckBox>("cbDelinquencyExempt").Visible);
+		}
+	}
+}
