@@ -138,6 +138,42 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		}
 
 		[Fact]
+		public void AStandardFeeTypeIsAddedFromTheFeesNodeOfALicenseTypeOrOfAMilestone()
+		{
+			Screen screen = WithBakery("PAY");
+			AddFeeType(screen, "AF_2@AT", "OnAddFeeType", "2");
+			screen.Runtime.Run("OnSaveFeeType");
+			screen.Tree("IPS_2@PS", "expand").Tree("PS@2", "expand");
+			AddFeeType(screen, "PF_2*2@AT", "OnAddFeeType", "3");
+			Assert.Equal("PAY", screen.Control<EditBox>("ebProcessState").Value);
+			screen.Runtime.Run("OnSaveFeeType");
+
+			Assert.Equal(new[] { "APP" }, Column(screen, "gridFeeTypes", "gcFeeCode"));
+			Assert.Equal(0, Stored(2).AddOnProcessState.ProcessStateKey);
+			Assert.Equal(2, Stored(3).AddOnProcessState.ProcessStateKey);
+			screen.Tree("REGULAR_2@LICENSETYPE", "select");
+			Assert.Equal(new[] { "LIC", "APP" }, Column(screen, "gridFeeTypes", "gcFeeCode"));
+		}
+
+		[Fact]
+		public void AFeeTypeOpensOnThePageOfItsGridsClass()
+		{
+			Screen screen = WithBakery();
+			AddFeeType(screen, "ATCOST_2@LICENSETYPE", "OnAddAtCostFeeType", "5");
+			screen.Runtime.Run("OnSaveFeeType");
+			AddFeeType(screen, "ADDITIONALDEPOSIT_2@LICENSETYPE", "OnAddAdditionalFeeType", "6");
+			screen.Runtime.Run("OnSaveFeeType");
+
+			screen.Runtime.Run("OnUpdateFeeType", "3");
+			Assert.Equal("LicenseFeeAdditionalDeposit.aspx", System.IO.Path.GetFileName(screen.Runtime.Top.Url));
+			screen.Runtime.Close();
+			screen.Tree("ATCOST_2@LICENSETYPE", "select");
+			screen.Runtime.Run("OnUpdateFeeType", "2");
+			Assert.Equal("LicenseFeeAtCost.aspx", System.IO.Path.GetFileName(screen.Runtime.Top.Url));
+			Assert.Equal("INSP", screen.Control<EditBox>("ebFeeCode").Value);
+		}
+
+		[Fact]
 		public void AFeeTypeIsOpenedAndChangedWithItsAccessGroup()
 		{
 			Screen screen = WithBakery();
@@ -239,6 +275,42 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		}
 
 		[Fact]
+		public void AnAtCostFeeTypeForReviewsLinksReviewTypesAndTakesReviewFormulas()
+		{
+			Screen screen = WithBakery();
+			ReviewType plans = new ReviewType();
+			plans.Code = "PLANS";
+			plans.LicenseType.LicenseTypeKey = 2;
+			plans.Add();
+			AddFeeType(screen, "INITIALDEPOSIT_2@LICENSETYPE", "OnAddInitialFeeType", "4");
+			screen.Runtime.Run("OnSaveFeeType");
+			AddFeeType(screen, "ATCOST_2@LICENSETYPE", "OnAddAtCostFeeType", "5");
+			screen.Runtime.SetControl("ddbTestUsedFor", "Review");
+			screen.Runtime.Run("SwapAtCostSetup");
+			screen.Runtime.AddRow("gridFeeTypeReview", new Dictionary<string, string>());
+			SearchAndPick(screen);
+			screen.Runtime.SetControl("ddbFeeQty", "QtyDecimalValue");
+			screen.Runtime.SetControl("ddbFeeValue", "ValCalculationID");
+			screen.Runtime.Run("OnAtCostFeeQtyValueSwap");
+			Assert.Equal("LicenseFeeAtCostQtyDecimal.ascx", System.IO.Path.GetFileName(screen.Control<UserControlContainer>("uccQtySwap").Url));
+			screen.Runtime.SetControl("ebReviewValueCalcID", "");
+			screen.Runtime.Run("OnFeeReviewValueCalcIDPopup");
+			screen.Runtime.Run("CodeNewCalculation");
+			screen.Submit("ebHandlerName", "Hours spent", "OnSave");
+			PickFirst(screen, "CalcGrid", "OnNavSelect");
+			screen.Runtime.SetControl("ebInitialDepositFee", "");
+			screen.Runtime.Run("OnAtCostFeeTypePopup");
+			SearchAndPick(screen);
+			screen.Runtime.Run("OnSaveFeeType");
+
+			FeeType fee = Stored(3);
+			Assert.Equal(FeeTypeUsedFor.Review, fee.UsedFor);
+			Assert.Equal("PLANS", ((FeeReviewTypeLink)((FeeReviewTypeLinkCollection)fee.ReviewTypes)[0]).ReviewType.Code);
+			Assert.Equal("Hours spent", fee.ValueFormula.HandlerDisplayName);
+			Assert.Equal(4, fee.InitialDepositFeeLibraryType.FeeTypeKey);
+		}
+
+		[Fact]
 		public void AnAdditionalDepositFeeTypeTakesAnInitialDepositFeeOfItsLicenseType()
 		{
 			Screen screen = WithBakery();
@@ -249,9 +321,20 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Runtime.Run("OnInitialDepositFeeTypePopup");
 			SearchAndPick(screen);
 			Assert.Equal("Initial Deposit", screen.Control<EditBox>("ebInitialDepositFee").Value);
+			screen.Runtime.SetControl("ddbFeeQty", "QtyDecimalValue");
+			screen.Runtime.SetControl("ddbFeeValue", "ValCalculationID");
+			screen.Runtime.Run("OnAdditionalDepositQtyValueSwap");
+			screen.Runtime.SetControl("ebQuantity", "2");
+			screen.Runtime.SetControl("ebValueCalcID", "");
+			screen.Runtime.Run("OnFeeValueCalcIDPopup");
+			screen.Runtime.Run("CodeNewCalculation");
+			screen.Submit("ebHandlerName", "Top up", "OnSave");
+			PickFirst(screen, "CalcGrid", "OnNavSelect");
 			screen.Runtime.Run("OnSaveFeeType");
 
 			Assert.Equal(4, Stored(3).InitialDepositFeeLibraryType.FeeTypeKey);
+			Assert.Equal(2m, Stored(3).Quantity);
+			Assert.Equal("Top up", Stored(3).ValueFormula.HandlerDisplayName);
 			Assert.Equal(new[] { "ADEP" }, Column(screen, "gridFeeTypes", "gcFeeCode"));
 		}
 
@@ -316,6 +399,10 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			billing.Runtime.Run("OnAddRegularFeeType");
 			Assert.True(billing.Control<EditBox>("ebPenaltyAssessmentCode").Visible);
 			Assert.True(billing.Control<CheckBox>("cbDelinquencyExempt").Visible);
+			billing.Runtime.SetControl("ebPenaltyAssessmentCode", "N");
+			billing.Runtime.Run("OnPenaltyCodePopupOpen");
+			PickFirst(billing, "gdPenaltyCodes", "OnSelect");
+			Assert.Equal("NSF", billing.Control<EditBox>("ebPenaltyAssessmentCode").Value);
 		}
 	}
 }

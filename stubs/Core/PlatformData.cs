@@ -31,6 +31,18 @@ namespace Welririx.Core
 			AddFee(4, "DEP", "Initial Deposit", ApplicationFeeType.InitialDeposit);
 			AddFee(5, "INSP", "Inspection At Cost", ApplicationFeeType.AtCost);
 			AddFee(6, "ADEP", "Additional Deposit", ApplicationFeeType.AdditionalDeposit);
+			// The billing product's penalty codes.
+			AddPenalty(2, "LATE", "Late payment");
+			AddPenalty(3, "NSF", "Returned payment");
+		}
+
+		private static void AddPenalty(int key, string code, string description)
+		{
+			Welririx.Billing.PenaltyCode penalty = new Welririx.Billing.PenaltyCode();
+			penalty.PenaltyCodeKey = key;
+			penalty.Code = code;
+			penalty.Description = description;
+			ComponentStore.Table(typeof(Welririx.Billing.PenaltyCode))[key] = penalty.ToRow();
 		}
 
 		private static void AddFee(int key, string code, string description, ApplicationFeeType feeClass)
