@@ -10,7 +10,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 	{
 		private const string m_Fees = "treeNodeFeeSchedules";
 
-		/// <summary>The screen with license type "Bakery" (key 2) in category "Retail", expanded down to its fee classes.</summary>
+		/// <summary>The screen with license type "Bakery" (key 2) in category "Retail", with the milestones named (keys from 2), expanded down to its fee classes.</summary>
 		private static Screen WithBakery(params string[] milestones)
 		{
 			Screen screen = new Screen("LicenseProcessManagerApplet");
@@ -37,7 +37,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Runtime.Run("OnSelect");
 		}
 
-		/// <summary>Picks the first row of the popup's search grid.</summary>
+		/// <summary>Picks the first row of the popup's grid and runs the popup's select handler.</summary>
 		private static void PickFirst(Screen screen, string grid, string handler)
 		{
 			screen.Runtime.SelectRows(grid, screen.Rows(grid)[0][screen.Control<Grid>(grid).KeyColumn]);
