@@ -25,13 +25,17 @@ namespace Welririx.CDR.BusinessLicense
 		ILicenseProcessState AddOnProcessState { get; set; }
 		IEventHandler AddOnConditionFormula { get; set; }
 		IEndorsementProcessStateCollection ProcessStates { get; set; }
+		Welririx.Core.Security.WelririxUser UserInfo { get; }
 		Result ValidateEndorsementType();
+		Result AddEndorsementType();
 		Result UpdateEndorsementType();
 		Result DeleteEndorsementType();
 	}
 
 	public class EndorsementType : Component, IEndorsementType
 	{
+		private ILicenseType m_LicenseType;
+
 		#region Public Properties
 		public int EndorsementTypeKey { get; set; }
 		public string Code { get; set; }
@@ -39,7 +43,19 @@ namespace Welririx.CDR.BusinessLicense
 		public DateTime EffectiveDate { get; set; }
 		public DateTime ExpireDate { get; set; }
 		public string DetailPageName { get; set; }
-		public ILicenseType LicenseType { get; set; }
+
+		/// <summary>The license type, read from the store when only its key is set.</summary>
+		public ILicenseType LicenseType
+		{
+			get
+			{
+				if (m_LicenseType != null && !m_LicenseType.IsLoaded && m_LicenseType.LicenseTypeKey > 1)
+					m_LicenseType.LoadByKey();
+				return m_LicenseType;
+			}
+			set { m_LicenseType = value; }
+		}
+
 		public ILicenseProcessState InitialProcessState { get; set; }
 		public ILicenseProcessState FinalProcessState { get; set; }
 		public ILicenseProcessState AddOnProcessState { get; set; }
@@ -54,6 +70,22 @@ namespace Welririx.CDR.BusinessLicense
 		public Result ValidateEndorsementType()
 		{
 			return Load();
+		}
+
+		/// <summary>
+		/// Finds the endorsement type by its code within its license type (NoDataFound when none).
+		/// </summary>
+		public override Result LoadByID()
+		{
+			return Load();
+		}
+
+		/// <summary>
+		/// Adds the new endorsement type.
+		/// </summary>
+		public Result AddEndorsementType()
+		{
+			return Add();
 		}
 
 		/// <summary>
@@ -126,9 +158,30 @@ namespace Welririx.CDR.BusinessLicense
 		#endregion
 
 		#region Public Methods
+		/// <summary>
+		/// Stores the link: added when new, else updated (a link made with a milestone is already stored).
+		/// </summary>
 		public Result AddEndorsementProcessState()
 		{
-			return Add();
+			return EndorsementProcessStateKey > 1 ? Update() : Add();
+		}
+
+		/// <summary>
+		/// Finds the link of the milestone and the endorsement type (NoDataFound when none).
+		/// </summary>
+		public override Result LoadByID()
+		{
+			EndorsementProcessStateCollection links = new EndorsementProcessStateCollection();
+			links.Load();
+			foreach (EndorsementProcessState link in links)
+			{
+				if (link.ProcessState.ProcessStateKey == ProcessState.ProcessStateKey && link.EndorsementType.EndorsementTypeKey == EndorsementType.EndorsementTypeKey)
+				{
+					EndorsementProcessStateKey = link.EndorsementProcessStateKey;
+					return LoadByKey();
+				}
+			}
+			return Result.NoDataFound;
 		}
 
 		public Result UpdateEndorsementProcessState()

@@ -84,7 +84,7 @@ namespace Welririx.CDR.BusinessLicense
 
 	public static class AppletConstants
 	{
-		public const string strBusinessLicenseProdFamilyName = "CDR/Business License";
+		public const string strBusinessLicenseProdFamilyName = "Business License";
 		public const string strComponentName = "Welririx.CDR.BusinessLicense";
 		public const string strEndorTypeGrid = "gridEndorsementTypes";
 		public const string strReviewTypeGrid = "gridReviewTypes";

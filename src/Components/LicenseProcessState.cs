@@ -33,6 +33,7 @@ namespace Welririx.CDR.BusinessLicense
 		bool IsLicenseNextRenewalDateCalculationRequired { get; set; }
 		LicenseEndorsementStatus EndorsementStatus { get; set; }
 		LicenseEndorsementStatusDate EndorsementStatusDate { get; set; }
+		bool AddsLicensedProfessionalLicense { get; set; }
 		string AddedBy { get; set; }
 		DateTime AddedDateTime { get; set; }
 		IEndorsementProcessStateCollection Endorsements { get; set; }
@@ -41,6 +42,9 @@ namespace Welririx.CDR.BusinessLicense
 		IReviewTypeCollection ReviewTypes { get; set; }
 		Result AddConstraints();
 		bool DoesEndorsementTypeExist(int endorsementTypeKey);
+		Result AddProcessState();
+		Result UpdateProcessState();
+		Result DeleteProcessState();
 	}
 
 	public class LicenseProcessState : Component, ILicenseProcessState
@@ -72,6 +76,7 @@ namespace Welririx.CDR.BusinessLicense
 		public bool IsLicenseNextRenewalDateCalculationRequired { get; set; }
 		public LicenseEndorsementStatus EndorsementStatus { get; set; }
 		public LicenseEndorsementStatusDate EndorsementStatusDate { get; set; }
+		public bool AddsLicensedProfessionalLicense { get; set; }
 		public string AddedBy { get; set; }
 		public DateTime AddedDateTime { get; set; }
 		public IEndorsementProcessStateCollection Endorsements { get; set; }
@@ -102,6 +107,24 @@ namespace Welririx.CDR.BusinessLicense
 				result += own.Add();
 			}
 			return result;
+		}
+
+		/// <summary>
+		/// Adds the new milestone.
+		/// </summary>
+		public Result AddProcessState()
+		{
+			return Add();
+		}
+
+		public Result UpdateProcessState()
+		{
+			return Update();
+		}
+
+		public Result DeleteProcessState()
+		{
+			return Delete();
 		}
 
 		/// <summary>

@@ -42,6 +42,7 @@ namespace Welririx.CDR.BusinessLicense
 		Result CloneLicenseType(CloningRule rule, ref IComponent clone);
 		bool CheckInitialState(ref string code);
 		Result ValidateStatusCode(IStatusCode status);
+		bool CheckProcessStateAddLicenseOption(ILicenseProcessState state);
 	}
 
 	public class LicenseType : Component, ILicenseType
@@ -141,6 +142,20 @@ namespace Welririx.CDR.BusinessLicense
 					return Result.Success;
 			}
 			return new Result(100, ResultSeverity.Error, "Status Code " + status.Code + " is not a status code of License Type " + Name + ".");
+		}
+
+		/// <summary>
+		/// Whether the milestone may add a license for a licensed professional: no other milestone of the
+		/// license type does.
+		/// </summary>
+		public bool CheckProcessStateAddLicenseOption(ILicenseProcessState state)
+		{
+			foreach (ILicenseProcessState other in LicenseProcessStates)
+			{
+				if (other.AddsLicensedProfessionalLicense && other.ProcessStateKey != state.ProcessStateKey)
+					return false;
+			}
+			return true;
 		}
 
 		/// <summary>

@@ -286,6 +286,8 @@ namespace Welririx.Core.Business
 			{
 				foreach (PropertyInfo property in Fields())
 				{
+					if (property.PropertyType == typeof(string))
+						property.SetValue(this, "", null);
 					if (IsReference(property) && property.GetValue(this, null) == null)
 					{
 						Type type = ComponentType(property.PropertyType);
@@ -623,23 +625,14 @@ namespace Welririx.Core.Business
 			{
 				if (IsReference(property))
 				{
-					Component reference = property.GetValue(this, null) as Component;
-					if (reference != null && m_LoadDepth < 6)
-					{
-						m_LoadDepth++;
-						try
-						{
-							reference.Clear();
-						}
-						finally
-						{
-							m_LoadDepth--;
-						}
-					}
+					// The reference points at no component again; a component it pointed at (maybe shared) stays.
+					Type type = ComponentType(property.PropertyType);
+					if (type != null && property.GetValue(this, null) != null)
+						property.SetValue(this, Activator.CreateInstance(type), null);
 				}
 				else
 				{
-					property.SetValue(this, property.PropertyType.IsValueType ? Activator.CreateInstance(property.PropertyType) : null, null);
+					property.SetValue(this, property.PropertyType.IsValueType ? Activator.CreateInstance(property.PropertyType) : property.PropertyType == typeof(string) ? "" : null, null);
 				}
 			}
 			m_IsLoaded = false;
@@ -738,7 +731,7 @@ namespace Welririx.Core.Business
 				}
 				else
 				{
-					property.SetValue(this, value, null);
+					property.SetValue(this, value == null && property.PropertyType == typeof(string) ? "" : value, null);
 				}
 			}
 			m_IsLoaded = true;

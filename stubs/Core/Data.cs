@@ -302,6 +302,11 @@ namespace Welririx.Core.Data
 			m_OrderBy = column;
 		}
 
+		public void AddOrderBy(string family, string column)
+		{
+			AddOrderBy(family, column, OrderByDirection.Ascend);
+		}
+
 		public Result ExecuteSql(out DataSetPager results)
 		{
 			results = new DataSetPager();

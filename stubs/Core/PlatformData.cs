@@ -20,6 +20,11 @@ namespace Welririx.Core
 			AddGroup(2263, "Inspection Detail", 2254, 0, false);
 			AddGroup(2264, "License Detail", 2254, 0, false);
 			AddGroup(2265, "Review", 2254, 0, false);
+			// What the access group of a new inspection, review or endorsement type copies.
+			AddGroup(2256, "Inspection Type", 2002, 0, false);
+			AddGroup(2258, "Review Type", 2002, 0, false);
+			AddGroup(3411, "Endorsement Type", 2002, 0, false);
+			AddGroup(3412, "Create Endorsement", 3411, 0, false);
 			AddGroup(5030, "Duplicate Per Status Code", 2001, 0, false);
 			AddGroup(5031, "Duplicate Per Status Code (Agency)", 2001, 5030, true);
 		}

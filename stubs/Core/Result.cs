@@ -21,6 +21,14 @@ namespace Welririx.Core
 		Abort = 8
 	}
 
+	/// <summary>Codes of the application's results, as its applets name them.</summary>
+	public enum AppErrorCodes : long
+	{
+		NotFound = 6010,
+		DBInvalidConcurrency = 6012,
+		ArgumentsInvalidCount = 6020
+	}
+
 	/// <summary>Codes of the platform's own results.</summary>
 	public static class ErrorCode
 	{

@@ -52,6 +52,15 @@ namespace Welririx.UI.Web
 			m_Components[id] = component;
 		}
 
+		/// <summary>The user the applet's components work for.</summary>
+		internal WelririxUser User { get; set; }
+
+		/// <summary>Adds a new component of the moniker's class under the id.</summary>
+		public void Add(string moniker, string id)
+		{
+			m_Components[id] = ServerApplication.NewComponent(moniker, null, User);
+		}
+
 		public object GetByID(string id)
 		{
 			object component;
@@ -149,7 +158,7 @@ namespace Welririx.UI.Web
 			return result;
 		}
 
-		internal Result Load()
+		internal virtual Result Load()
 		{
 			return InitialLoad();
 		}
@@ -210,7 +219,12 @@ namespace Welririx.UI.Web
 
 		public ComponentList CompList
 		{
-			get { return m_CompList; }
+			get
+			{
+				if (m_Runtime != null)
+					m_CompList.User = m_Runtime.User;
+				return m_CompList;
+			}
 		}
 
 		public WelririxUser CurrentUser
@@ -253,6 +267,12 @@ namespace Welririx.UI.Web
 		public virtual Result InitView()
 		{
 			return PageUrl.Length > 0 ? SetViewPage(PageUrl) : Result.Success;
+		}
+
+		/// <summary>The start of a child applet called with one argument (e.g. a list of what it works on).</summary>
+		public virtual Result InitView(object parameters)
+		{
+			return InitView();
 		}
 
 		protected virtual Result InitialLoad()
@@ -311,6 +331,12 @@ namespace Welririx.UI.Web
 		protected Result CallChildApplet(string moniker, EventDelegate callback, params object[] args)
 		{
 			return m_Runtime.CallChild(this, moniker, callback, args);
+		}
+
+		/// <summary>Makes the child applet with no callback and no arguments.</summary>
+		protected Result CallChildApplet(string moniker)
+		{
+			return m_Runtime.CallChild(this, moniker, null, new object[0]);
 		}
 
 		/// <summary>The same, with the callback named by a handler of this applet.</summary>
@@ -453,6 +479,9 @@ namespace Welririx.UI.Web
 			if (control == null)
 				return new Result(100, ResultSeverity.Error, "Control " + id + " not found.");
 			control.Value = value;
+			// The browser posts the value back: a bound control writes its field.
+			if (!string.IsNullOrEmpty(control.Bind) && !(this is Welririx.Search.SearchApplet))
+				return Binding.Write(this, control.Bind, value);
 			return Result.Success;
 		}
 

@@ -68,6 +68,13 @@ namespace Welririx.UI.Web.Controls
 			Value = false;
 		}
 
+		/// <summary>A check box holds a flag, also when its field is shown as text.</summary>
+		public override object Value
+		{
+			get { return base.Value; }
+			set { base.Value = value is string ? (object)(string.Compare((string)value, "true", StringComparison.OrdinalIgnoreCase) == 0 || (string)value == "Y") : value; }
+		}
+
 		public bool Checked
 		{
 			get { return Convert.ToBoolean(Value); }
@@ -122,6 +129,13 @@ namespace Welririx.UI.Web.Controls
 			}
 		}
 
+		/// <summary>Selects the item at that place.</summary>
+		public int SelectedIndex
+		{
+			get { return m_Items.FindIndex(delegate(DropDownItem item) { return item.Value == Value.ToString(); }); }
+			set { Value = m_Items[value].Value; }
+		}
+
 		/// <summary>The user can pick only one of the items.</summary>
 		public override object Parse(string text)
 		{
@@ -161,6 +175,9 @@ namespace Welririx.UI.Web.Controls
 
 		/// <summary>The handler the button runs.</summary>
 		public string Command { get; set; }
+
+		/// <summary>The user cannot press it.</summary>
+		public bool Disabled { get; set; }
 	}
 
 	public class NavigationBar : System.Web.UI.Control
@@ -649,6 +666,34 @@ namespace Welririx.UI.Web.Controls
 				control.Visible = Convert.ToBoolean(m_Value);
 			return Result.Success;
 		}
+	}
+
+	/// <summary>Disables (or enables) a button of the page's navigation bars.</summary>
+	public class CmdSetInternalButtonDisabled : Command
+	{
+		private readonly string m_ButtonId;
+		private readonly bool m_Disabled;
+
+		public CmdSetInternalButtonDisabled(string buttonId, bool disabled)
+		{
+			m_ButtonId = buttonId;
+			m_Disabled = disabled;
+		}
+
+		public override Result Execute(Page page)
+		{
+			Button button = ControlTree.Find(page, m_ButtonId) as Button;
+			if (button == null)
+				return new Result(100, ResultSeverity.Error, "Button " + m_ButtonId + " not found.");
+			button.Disabled = m_Disabled;
+			return Result.Success;
+		}
+	}
+
+	/// <summary>How the user left a dialog.</summary>
+	public enum DialogResult
+	{
+		Delete = 4
 	}
 
 	/// <summary>Puts the cursor in a control; nothing to show without a browser.</summary>

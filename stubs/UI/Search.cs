@@ -73,10 +73,20 @@ namespace Welririx.Search
 			return InitView(modal, showCriteria, url, null);
 		}
 
-		/// <summary>Opens the search view; criteria given here are searched with at once.</summary>
+		private DBOperativeCollection m_FirstSearch;
+
+		/// <summary>Opens the search view; criteria given here are searched with when the view loads.</summary>
 		public Result InitView(bool modal, bool showCriteria, string url, DBOperativeCollection wheres)
 		{
-			Result result = OpenModalWindow(url, 600, 400, DefaultTitle);
+			m_FirstSearch = wheres;
+			return OpenModalWindow(url, 600, 400, DefaultTitle);
+		}
+
+		internal override Result Load()
+		{
+			Result result = base.Load();
+			DBOperativeCollection wheres = m_FirstSearch;
+			m_FirstSearch = null;
 			if (result.IsSuccess && wheres != null)
 				result = PerformSearch(wheres, false);
 			return result;

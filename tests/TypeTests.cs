@@ -1,0 +1,206 @@
+using System.Collections.Generic;
+using Welririx.Core;
+using Welririx.Core.Security;
+using Welririx.UI.Web.Controls;
+using Xunit;
+
+namespace Welririx.CDR.BusinessLicense.Tests
+{
+	/// <summary>The endorsement, inspection, review and condition types of a license type, and what hangs on them.</summary>
+	public class TypeTests
+	{
+		private const string m_Endorsements = "gridEndorsementTypes";
+		private const string m_AccessRoot = "CDR/Business License/Application Types/Bakery/";
+
+		/// <summary>The screen with license type "Bakery" (key 2) under category "Retail", expanded.</summary>
+		private static Screen WithBakery()
+		{
+			Screen screen = new Screen("LicenseProcessManagerApplet");
+			screen.Tree("treeNodeApplicationTypes", "Create Category").Submit("ebCatName", "Retail", "OnSaveCategory");
+			screen.Tree("2@AT", "Create License Type").Submit("ebApplicationType", "Bakery", "OnSaveApplicationType");
+			screen.Tree("2@AT", "expand").Tree("TYPE_2@AT", "expand");
+			return screen;
+		}
+
+		/// <summary>Adds an endorsement type from the Endorsement node's grid.</summary>
+		private static void AddEndorsement(Screen screen, string code, string description)
+		{
+			screen.Tree("ECAT_2@AT", "select");
+			screen.Runtime.Run("OnAddEndorsementType");
+			screen.Runtime.SetControl("ebDescription", description);
+			screen.Submit("EndorsementTypeEditBox", code, "OnSaveEndorsementType");
+		}
+
+		/// <summary>The values of one column of a grid, row by row.</summary>
+		private static List<string> Column(Screen screen, string grid, string column)
+		{
+			List<string> values = new List<string>();
+			foreach (Dictionary<string, string> row in screen.Rows(grid))
+				values.Add(row[column]);
+			return values;
+		}
+
+		private static int AccessId(string path)
+		{
+			Result result = Result.Success;
+			return new WelririxUser().GetAccessId(path, ref result);
+		}
+
+		private static EndorsementType StoredEndorsement(int key)
+		{
+			EndorsementType type = new EndorsementType();
+			type.EndorsementTypeKey = key;
+			return type.LoadByKey().IsNoDataFound ? null : type;
+		}
+
+		#region Endorsement types
+		[Fact]
+		public void EndorsementTypesAreAddedWithTheirAccessGroupsAndAnExistingCodeIsRefused()
+		{
+			Screen screen = WithBakery();
+
+			AddEndorsement(screen, "LIQ", "Liquor");
+			AddEndorsement(screen, "MUS", "Live music");
+			AddEndorsement(screen, "LIQ", "Liquor again");
+
+			Assert.Equal(new[] { "LIQ", "MUS" }, Column(screen, m_Endorsements, "gcCode"));
+			Assert.Equal(new[] { "Message: Endorsement type LIQ with License type Bakery already exists." }, screen.Runtime.Messages);
+			Assert.True(AccessId(m_AccessRoot + "Endorsement/LIQ/LIQ") > 0);
+			Assert.True(AccessId(m_AccessRoot + "Endorsement/MUS/Create Endorsement/Create Endorsement") > 0);
+		}
+
+		[Fact]
+		public void AnEndorsementTypeIsEditedAndDeletedWithItsAccessGroup()
+		{
+			Screen screen = WithBakery();
+			AddEndorsement(screen, "LIQ", "Liquor");
+			AddEndorsement(screen, "MUS", "Live music");
+
+			screen.Runtime.Run("OnEditEndorsementType", "2");
+			screen.Submit("EndorsementTypeEditBox", "WINE", "OnSaveEndorsementType");
+			Assert.Equal(new[] { "WINE", "MUS" }, Column(screen, m_Endorsements, "gcCode"));
+			Assert.True(AccessId(m_AccessRoot + "Endorsement/WINE/WINE") > 0);
+			Assert.Equal(0, AccessId(m_AccessRoot + "Endorsement/LIQ/LIQ"));
+
+			screen.Runtime.Run("OnEditEndorsementType", "3");
+			screen.Submit("EndorsementTypeEditBox", "WINE", "OnSaveEndorsementType");
+			Assert.Equal(new[] { "Message: Endorsement type WINE with License type Bakery already exists.", "Error: Duplicate Endorsement Type" }, screen.Runtime.Messages);
+			Assert.Equal("MUS", StoredEndorsement(3).Code);
+
+			screen.Runtime.DeleteRow(m_Endorsements, "2");
+			Assert.Equal(new[] { "MUS" }, Column(screen, m_Endorsements, "gcCode"));
+			Assert.Null(StoredEndorsement(2));
+			Assert.Equal(0, AccessId(m_AccessRoot + "Endorsement/WINE/WINE"));
+		}
+
+		[Fact]
+		public void AMilestoneEndorsementTypeIsAddedAndEditedAtItsMilestone()
+		{
+			Screen screen = WithBakery();
+			screen.Tree("IPS_2@PS", "Create a Milestone").Submit("ebProcessState", "APP", "OnProcessStateSave");
+			screen.Tree("PS@2", "expand").Tree("ESI_2@ES2", "select");
+
+			screen.Runtime.Run("OnAddEndorsementTypeAddOn");
+			Assert.False(screen.Control<EditBox>("ebAddOnMilestone").Enabled);
+			screen.Submit("EndorsementTypeEditBox", "LIQ", "OnSaveEndorsementType");
+			Assert.Equal(new[] { "APP" }, Column(screen, m_Endorsements, "gcAddOnMilestone"));
+
+			screen.Runtime.Run("OnEditEndorsementTypeAddOn", "2");
+			screen.Submit("ebDescription", "Liquor", "OnSaveEndorsementType");
+			Assert.Equal(new[] { "Liquor" }, Column(screen, m_Endorsements, "gcDescription"));
+			Assert.Equal(2, StoredEndorsement(2).AddOnProcessState.ProcessStateKey);
+		}
+
+		[Fact]
+		public void AnEndorsementTypeGetsItsMilestonesAndPicksItsMilestonesAndFormula()
+		{
+			Screen screen = WithBakery();
+			AddEndorsement(screen, "LIQ", "Liquor");
+			screen.Runtime.Run("OnEditEndorsementType", "2");
+
+			screen.Runtime.Run("OnAddMilestone");
+			screen.Runtime.SetControl("ebDescription", "Police check");
+			screen.Submit("ebProcessState", "POL", "OnProcessStateSave");
+			screen.Runtime.Run("OnZoomMilestone", "2");
+			screen.Submit("ebDescription", "Police review", "OnProcessStateSave");
+			Assert.Equal(new[] { "POL Police review" }, Milestones(screen));
+
+			screen.Runtime.SetControl("ebInitialProcessState", "PO");
+			screen.Runtime.Run("ProcessStateEndorsementPopup");
+			screen.Runtime.SelectRows("gdSearch", "2");
+			screen.Runtime.Run("OnSelect");
+			Assert.Equal("POL", screen.Control<EditBox>("ebInitialProcessState").Value);
+
+			screen.Runtime.SetControl("ebConditionFormula", "");
+			screen.Runtime.Run("OnConditionFormulaPopup");
+			screen.Runtime.Run("CodeNewCalculation");
+			screen.Submit("ebHandlerName", "Adults only", "OnSave");
+			screen.Runtime.SelectRows("CalcGrid", "2");
+			screen.Runtime.Run("OnNavSelect");
+			Assert.Equal("Adults only", screen.Control<EditBox>("ebConditionFormula").Value);
+
+			screen.Runtime.Run("OnSaveEndorsementType");
+			EndorsementType stored = StoredEndorsement(2);
+			Assert.Equal("POL", stored.InitialProcessState.Code);
+			Assert.Equal(2, stored.AddOnConditionFormula.HandlerKey);
+			Assert.Single(stored.ProcessStates);
+		}
+
+		private static List<string> Milestones(Screen screen)
+		{
+			List<string> milestones = new List<string>();
+			foreach (Dictionary<string, string> row in screen.Rows("gdMilestone"))
+				milestones.Add(row["gcCode"] + " " + row["gcDescription"]);
+			return milestones;
+		}
+
+		[Fact]
+		public void MilestonesAddedToANewEndorsementTypeGoWhenItIsCancelled()
+		{
+			Screen screen = WithBakery();
+			screen.Tree("ECAT_2@AT", "select");
+			screen.Runtime.Run("OnAddEndorsementType");
+			screen.Runtime.Run("OnAddMilestone");
+			screen.Submit("ebProcessState", "POL", "OnProcessStateSave");
+			Assert.Equal(new[] { "POL " }, Milestones(screen));
+
+			screen.Runtime.Run("OnCloseEndorsementType");
+
+			Assert.Empty(new LicenseProcessStateCollection());
+			Assert.Empty(new EndorsementProcessStateCollection());
+			Assert.Empty(screen.Rows(m_Endorsements));
+		}
+
+		[Fact]
+		public void AnEndorsementTypesDetailPageIsCreatedEditedOrPickedFromAnother()
+		{
+			Screen screen = WithBakery();
+			AddEndorsement(screen, "LIQ", "Liquor");
+			AddEndorsement(screen, "MUS", "Live music");
+
+			screen.Runtime.Run("OnEditEndorsementType", "2");
+			screen.Runtime.Run("OnPage");
+			screen.Runtime.Run("OnNext");
+			screen.Submit("ebPageName", "LiquorPage", "OnFinish");
+			Assert.Equal("Welririx.CDR.BusinessLicense.LiquorPage", screen.Control<EditBox>("DetailPageEditBox").Value);
+			screen.Runtime.Run("OnPage");
+			Assert.Equal("2", screen.Control<DropDownBox>("rbaLicenseDetail1").Value);
+			screen.Runtime.Run("OnNext");
+			Assert.Equal("Welririx.CDR.BusinessLicense.LiquorPage", screen.Control<Label>("lblPageName").Value);
+			screen.Runtime.Run("OnClose");
+			screen.Runtime.Close();
+			screen.Runtime.Run("OnSaveEndorsementType");
+
+			screen.Runtime.Run("OnEditEndorsementType", "3");
+			screen.Runtime.Run("OnPage");
+			screen.Runtime.SetControl("rbaLicenseDetail1", "3");
+			screen.Runtime.Run("OnNext");
+			screen.Runtime.SelectRows("EndorsementTypeGrid", "2");
+			screen.Runtime.Run("OnSelect");
+			screen.Runtime.Run("OnSaveEndorsementType");
+
+			Assert.Equal("Welririx.CDR.BusinessLicense.LiquorPage", StoredEndorsement(3).DetailPageName);
+		}
+		#endregion
+	}
+}
