@@ -77,7 +77,18 @@ namespace Welririx.CDR.BusinessLicense
 		/// </summary>
 		public override Result LoadByID()
 		{
-			return Load();
+			EndorsementTypeCollection types = new EndorsementTypeCollection();
+			types.LicenseType = LicenseType.LicenseTypeKey;
+			types.Load();
+			foreach (EndorsementType type in types)
+			{
+				if (type.Code == Code)
+				{
+					EndorsementTypeKey = type.EndorsementTypeKey;
+					return LoadByKey();
+				}
+			}
+			return Result.NoDataFound;
 		}
 
 		/// <summary>

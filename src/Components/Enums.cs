@@ -88,7 +88,7 @@ namespace Welririx.CDR.BusinessLicense
 		public const string strComponentName = "Welririx.CDR.BusinessLicense";
 		public const string strEndorTypeGrid = "gridEndorsementTypes";
 		public const string strReviewTypeGrid = "gridReviewTypes";
-		public const string strReviewTypeComponent = "ReviewType";
+		public const string strReviewTypeComponent = "Welririx.CDR.BusinessLicense.ReviewType";
 	}
 
 	public static class BusinessLicenseErr

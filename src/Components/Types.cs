@@ -50,6 +50,25 @@ namespace Welririx.CDR.BusinessLicense
 
 		#region Public Methods
 		/// <summary>
+		/// Finds the inspection type by its code within its license type (NoDataFound when none).
+		/// </summary>
+		public override Result LoadByID()
+		{
+			InspectionTypeCollection types = new InspectionTypeCollection();
+			types.LicenseType = LicenseType.LicenseTypeKey;
+			types.Load();
+			foreach (InspectionType type in types)
+			{
+				if (type.Code == Code)
+				{
+					InspectionTypeKey = type.InspectionTypeKey;
+					return LoadByKey();
+				}
+			}
+			return Result.NoDataFound;
+		}
+
+		/// <summary>
 		/// The inspection type of that code exists for the license type (NoDataFound when not).
 		/// </summary>
 		public Result ValidateInspectionType()
@@ -140,6 +159,25 @@ namespace Welririx.CDR.BusinessLicense
 
 		#region Public Methods
 		/// <summary>
+		/// Finds the review type by its code within its license type (NoDataFound when none).
+		/// </summary>
+		public override Result LoadByID()
+		{
+			ReviewTypeCollection types = new ReviewTypeCollection();
+			types.LicenseType = LicenseType.LicenseTypeKey;
+			types.Load();
+			foreach (ReviewType type in types)
+			{
+				if (type.Code == Code)
+				{
+					ReviewTypeKey = type.ReviewTypeKey;
+					return LoadByKey();
+				}
+			}
+			return Result.NoDataFound;
+		}
+
+		/// <summary>
 		/// The review type of that code exists for the license type (NoDataFound when not).
 		/// </summary>
 		public Result ValidateReviewType()
@@ -223,6 +261,25 @@ namespace Welririx.CDR.BusinessLicense
 		public ILicenseProcessState AddOnProcessState { get; set; }
 		public IEventHandler AddOnConditionFormula { get; set; }
 		#endregion
+
+		/// <summary>
+		/// Finds the condition type by its code within its license type (NoDataFound when none).
+		/// </summary>
+		public override Result LoadByID()
+		{
+			ConditionTypeCollection types = new ConditionTypeCollection();
+			types.LicenseType = LicenseType.LicenseTypeKey;
+			types.Load();
+			foreach (ConditionType type in types)
+			{
+				if (type.Code == Code)
+				{
+					ConditionTypeKey = type.ConditionTypeKey;
+					return LoadByKey();
+				}
+			}
+			return Result.NoDataFound;
+		}
 
 		/// <summary>
 		/// The condition type of that code exists for the license type (NoDataFound when not).

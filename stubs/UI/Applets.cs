@@ -475,6 +475,13 @@ namespace Welririx.UI.Web
 
 		protected Result SetControlValue(string id, object value)
 		{
+			// "grid!column": a cell of the row the user is editing.
+			Grid grid = id.IndexOf('!') > 0 ? FindControl(id.Substring(0, id.IndexOf('!'))) as Grid : null;
+			if (grid != null)
+			{
+				grid.Editor[id.Substring(id.IndexOf('!') + 1)] = value;
+				return Result.Success;
+			}
 			BaseControl control = FindControl(id) as BaseControl;
 			if (control == null)
 				return new Result(100, ResultSeverity.Error, "Control " + id + " not found.");

@@ -456,7 +456,7 @@ namespace Welririx.CDR.BusinessLicense
             Result oResult = Result.Success;
             VContext.Session[SessionPopupSource] = VContext.SourceID;
 
-            oResult = CallChildApplet("CDR.Licenses.Calc.FormulaPopup", new EventDelegate(ReviewConditionFormulaPopupClosed),
+            oResult = CallChildApplet("Welririx.CDR.BusinessLicense.LicenseFeeSetupCalcIDPopupApplet", new EventDelegate(ReviewConditionFormulaPopupClosed),
                                        new object[] { true, AppletConstants.strComponentName,  // component name
                                                       "AddOnCondition", 
                                                       -1,  
