@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Welririx.Core;
+using Welririx.Core.Business;
 using Welririx.Core.Security;
 using Welririx.UI.Web.Controls;
 using Xunit;
@@ -200,6 +201,139 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Runtime.Run("OnSaveEndorsementType");
 
 			Assert.Equal("Welririx.CDR.BusinessLicense.LiquorPage", StoredEndorsement(3).DetailPageName);
+		}
+		#endregion
+
+		#region Review, inspection and condition types
+		/// <summary>Picks a new formula, coded in the calculation popup, for the cell of the row being edited.</summary>
+		private static void PickNewFormula(Screen screen, string cell, string handler, string formula)
+		{
+			screen.Runtime.SetControl(cell, "");
+			screen.Runtime.Run(handler);
+			screen.Runtime.Run("CodeNewCalculation");
+			screen.Submit("ebHandlerName", formula, "OnSave");
+			string key = screen.Rows("CalcGrid").Find(delegate(Dictionary<string, string> row) { return row["dispName"] == formula; })["intName"];
+			screen.Runtime.SelectRows("CalcGrid", key);
+			screen.Runtime.Run("OnNavSelect");
+		}
+
+		private static T Stored<T>(int key) where T : Component, new()
+		{
+			T component = new T();
+			component.KeyValue = key;
+			return component.LoadByKey().IsNoDataFound ? null : component;
+		}
+
+		[Fact]
+		public void ReviewTypesAreCreatedWithFormulasEditedAndDeletedWithTheirAccessGroups()
+		{
+			Screen screen = WithBakery();
+			screen.Tree("PCAT_2@AT", "select");
+
+			screen.Runtime.AddRow("gridReviewTypes", Screen.Cells("gcType", "ROOF", "gcDescription", "Roof"));
+			PickNewFormula(screen, "gridReviewTypes!gcConditionFormula", "OnReviewConditionRule", "Big roofs");
+			PickNewFormula(screen, "gridReviewTypes!gcAssignGroupFormula", "OnAssignmentGroupFormulaPopup", "Roof team");
+			screen.Runtime.AddRow("gridReviewTypes", Screen.Cells("gcType", "FIRE", "gcDescription", "Fire"));
+			screen.Runtime.AddRow("gridReviewTypes", Screen.Cells("gcType", "ROOF"));
+			Assert.Equal(new[] { "Message: Review type ROOF with License type Bakery already exists." }, screen.Runtime.Messages);
+			screen.Runtime.Messages.Clear();
+			Assert.Equal(new[] { "ROOF", "FIRE" }, Column(screen, "gridReviewTypes", "gcType"));
+			ReviewType fire = Stored<ReviewType>(3);
+			Assert.Equal("Big roofs", fire.AddOnConditionFormula.HandlerDisplayName);
+			Assert.Equal("Roof team", fire.AssignmentGroupFormula.HandlerDisplayName);
+			Assert.True(AccessId(m_AccessRoot + "Review/FIRE/FIRE") > 0);
+
+			screen.Runtime.ChangeRow("gridReviewTypes", "3", Screen.Cells("gcType", "ROOF"));
+			Assert.Equal(new[] { "Message: Review Type already exists" }, screen.Runtime.Messages);
+			screen.Runtime.ChangeRow("gridReviewTypes", "3", Screen.Cells("gcType", "FLUE", "gcConditionFormula", ""));
+			Assert.Equal(new[] { "ROOF", "FLUE" }, Column(screen, "gridReviewTypes", "gcType"));
+			Assert.True(Stored<ReviewType>(3).AddOnConditionFormula.HandlerKey <= 1);
+			Assert.True(AccessId(m_AccessRoot + "Review/FLUE/FLUE") > 0);
+			Assert.Equal(0, AccessId(m_AccessRoot + "Review/FIRE/FIRE"));
+
+			screen.Runtime.DeleteRow("gridReviewTypes", "2");
+			Assert.Equal(new[] { "FLUE" }, Column(screen, "gridReviewTypes", "gcType"));
+			Assert.Null(Stored<ReviewType>(2));
+			Assert.Equal(0, AccessId(m_AccessRoot + "Review/ROOF/ROOF"));
+		}
+
+		[Fact]
+		public void AReviewTypeCheckedByAMilestoneStays()
+		{
+			Screen screen = WithBakery();
+			screen.Tree("PCAT_2@AT", "select");
+			screen.Runtime.AddRow("gridReviewTypes", Screen.Cells("gcType", "ROOF"));
+			ProcessStateReviewStatusCheck check = new ProcessStateReviewStatusCheck();
+			check.ReviewType.ReviewTypeKey = 2;
+			check.Add();
+
+			screen.Runtime.DeleteRow("gridReviewTypes", "2");
+
+			Assert.Single(screen.Runtime.Messages);
+			Assert.StartsWith("Message: Review Type ROOF is used by a status check", screen.Runtime.Messages[0]);
+			Assert.NotNull(Stored<ReviewType>(2));
+		}
+
+		[Fact]
+		public void InspectionTypesAreCreatedWithFormulasEditedAndDeleted()
+		{
+			Screen screen = WithBakery();
+			screen.Tree("ICAT_2@AT", "select");
+
+			screen.Runtime.AddRow("gridInspectionTypes", Screen.Cells("gcType", "FIRE", "gcDescription", "Fire"));
+			PickNewFormula(screen, "gridInspectionTypes!gcConditionFormula", "OnInspectionConditionRule", "Has kitchen");
+			PickNewFormula(screen, "gridInspectionTypes!gcAssignGroupFormula", "OnAssignmentGroupFormulaPopup", "Gas team");
+			PickNewFormula(screen, "gridInspectionTypes!gcScheduleFormula", "OnScheduleConditionFormulaPopup", "Yearly");
+			PickNewFormula(screen, "gridInspectionTypes!gcMaxInspFormula", "OnMaxInspConditionPopup", "Three");
+			PickNewFormula(screen, "gridInspectionTypes!gcReInspectionFeeFormula", "OnReInspectionFeeFormulaPopup", "Double");
+			screen.Runtime.AddRow("gridInspectionTypes", Screen.Cells("gcType", "GAS", "gcDescription", "Gas"));
+			screen.Runtime.AddRow("gridInspectionTypes", Screen.Cells("gcType", "FIRE"));
+			Assert.Equal(new[] { "Message: Inspection type FIRE with License type Bakery already exists." }, screen.Runtime.Messages);
+			screen.Runtime.Messages.Clear();
+			InspectionType gas = Stored<InspectionType>(3);
+			Assert.Equal(new[] { "Has kitchen", "Gas team", "Yearly", "Three", "Double" }, new[]
+			{
+				gas.AddOnConditionFormula.HandlerDisplayName, gas.AssignmentGroupFormula.HandlerDisplayName, gas.ScheduleConditionFormula.HandlerDisplayName,
+				gas.MaximumInspectionFormula.HandlerDisplayName, gas.ReInspectionFeeFormula.HandlerDisplayName
+			});
+			Assert.True(AccessId(m_AccessRoot + "Inspection/GAS/GAS") > 0);
+
+			screen.Runtime.ChangeRow("gridInspectionTypes", "3", Screen.Cells("gcType", "FIRE"));
+			Assert.Equal(new[] { "Message: Inspection Type already exists" }, screen.Runtime.Messages);
+			screen.Runtime.ChangeRow("gridInspectionTypes", "3", Screen.Cells("gcType", "FLUE", "gcScheduleFormula", ""));
+			Assert.Equal(new[] { "FIRE", "FLUE" }, Column(screen, "gridInspectionTypes", "gcType"));
+			InspectionType flue = Stored<InspectionType>(3);
+			Assert.True(flue.ScheduleConditionFormula.HandlerKey <= 1);
+			Assert.True(AccessId(m_AccessRoot + "Inspection/FLUE/FLUE") > 0);
+
+			screen.Runtime.DeleteRow("gridInspectionTypes", "2");
+			Assert.Equal(new[] { "FLUE" }, Column(screen, "gridInspectionTypes", "gcType"));
+			Assert.Null(Stored<InspectionType>(2));
+		}
+
+		[Fact]
+		public void ConditionTypesAreCreatedEditedAndDeletedUnlessInUse()
+		{
+			Screen screen = WithBakery();
+			screen.Tree("CCAT_2@AT", "select");
+
+			screen.Runtime.AddRow("gridConditionTypes", Screen.Cells("gcType", "SIGN", "gcDescription", "Signage"));
+			PickNewFormula(screen, "gridConditionTypes!gcConditionFormula", "OnConditionFormulaRule", "Street front");
+			screen.Runtime.AddRow("gridConditionTypes", Screen.Cells("gcType", "NOISE", "gcDescription", "Noise"));
+			Assert.Equal("Street front", Stored<ConditionType>(3).AddOnConditionFormula.HandlerDisplayName);
+
+			screen.Runtime.ChangeRow("gridConditionTypes", "3", Screen.Cells("gcDescription", "Noise limits", "gcConditionFormula", ""));
+			Assert.Equal(new[] { "Signage", "Noise limits" }, Column(screen, "gridConditionTypes", "gcDescription"));
+			Assert.True(Stored<ConditionType>(3).AddOnConditionFormula.HandlerKey <= 1);
+
+			Condition condition = new Condition();
+			condition.ConditionType.ConditionTypeKey = 2;
+			condition.Add();
+			screen.Runtime.DeleteRow("gridConditionTypes", "2");
+			Assert.Equal(new[] { "Message: SIGN is In Use." }, screen.Runtime.Messages);
+			screen.Runtime.DeleteRow("gridConditionTypes", "3");
+			Assert.Equal(new[] { "SIGN" }, Column(screen, "gridConditionTypes", "gcType"));
+			Assert.Null(Stored<ConditionType>(3));
 		}
 		#endregion
 	}
