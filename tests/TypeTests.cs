@@ -336,5 +336,44 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Assert.Null(Stored<ConditionType>(3));
 		}
 		#endregion
+
+		#region Periodic inspection schedules
+		[Fact]
+		public void PeriodicInspectionSchedulesAreCreatedAndEditedForALicenseTypeAndAMilestone()
+		{
+			Screen screen = WithBakery();
+			screen.Tree("ICAT_2@AT", "select");
+			screen.Runtime.AddRow("gridInspectionTypes", Screen.Cells("gcType", "FIRE"));
+			screen.Tree("SCAT_2@AT", "select");
+
+			screen.Runtime.Run("OnCreateInspectionSchedule");
+			screen.Runtime.SetControl("ebFrequency", "12");
+			screen.Submit("ebInspectionType", "GAS", "OnSaveInspectionSchedule");
+			Assert.Equal(new[] { "Validation ebInspectionType: Inspection type GAS is not an inspection type of License type Bakery." }, screen.Runtime.Messages);
+			screen.Submit("ebInspectionType", "FIRE", "OnSaveInspectionSchedule");
+			screen.Runtime.Run("OnEditInspectionSchedule", "2");
+			screen.Submit("ebFrequency", "6", "OnSaveInspectionSchedule");
+			Assert.Equal(new[] { "FIRE 6 " }, Schedules(screen));
+
+			screen.Tree("IPS_2@PS", "Create a Milestone").Submit("ebProcessState", "APP", "OnProcessStateSave");
+			screen.Tree("PS@2", "expand").Tree("SSL_2@2", "select");
+			Assert.Empty(Schedules(screen));
+			screen.Runtime.Run("OnCreateInspectionSchedule");
+			Assert.True(screen.Control<Label>("lblMilestone").Visible);
+			screen.Runtime.SetControl("ebFrequency", "3");
+			screen.Submit("ebInspectionType", "FIRE", "OnSaveInspectionSchedule");
+
+			Assert.Equal(new[] { "FIRE 3 APP" }, Schedules(screen));
+			Assert.Equal(2, Stored<PeriodicInspectionScheduleSetup>(3).AddOnProcessState.ProcessStateKey);
+		}
+
+		private static List<string> Schedules(Screen screen)
+		{
+			List<string> schedules = new List<string>();
+			foreach (Dictionary<string, string> row in screen.Rows("gridInspectionSchedules"))
+				schedules.Add(row["gcInspectionType"] + " " + row["gcFrequency"] + " " + row["gcMilestone"]);
+			return schedules;
+		}
+		#endregion
 	}
 }

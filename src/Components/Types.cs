@@ -407,6 +407,8 @@ namespace Welririx.CDR.BusinessLicense
 		int PeriodicInspectionScheduleSetupKey { get; set; }
 		ILicenseType LicenseType { get; set; }
 		ILicenseProcessState AddOnProcessState { get; set; }
+		IInspectionType InspectionType { get; set; }
+		int FrequencyMonths { get; set; }
 	}
 
 	public class PeriodicInspectionScheduleSetup : Component, IPeriodicInspectionScheduleSetup
@@ -414,6 +416,8 @@ namespace Welririx.CDR.BusinessLicense
 		public int PeriodicInspectionScheduleSetupKey { get; set; }
 		public ILicenseType LicenseType { get; set; }
 		public ILicenseProcessState AddOnProcessState { get; set; }
+		public IInspectionType InspectionType { get; set; }
+		public int FrequencyMonths { get; set; }
 	}
 
 	public interface IPeriodicInspectionScheduleSetupCollection : IComponentCollection

@@ -710,7 +710,7 @@ namespace Welririx.CDR.BusinessLicense
             {
                 isLicense = true;
                 licenseTypeKey = int.Parse(nodeId.Substring(4, nodeId.LastIndexOf("@") - 4));
-                if (nodeId.LastIndexOf("@") < nodeId.Length - 3)
+                if (nodeId.LastIndexOf("@") < nodeId.Length - 1)
                 {
                     appStateKey = int.Parse(nodeId.Substring(nodeId.LastIndexOf("@") + 1));
                 }

@@ -76,7 +76,7 @@ namespace Welririx.CDR.BusinessLicense
                     if (PISetupColl != null)
                     {
                         SaveStateValue("PROCESSSTATE", m_InspectionScheduleSetupCompId);
-                        if (nodeID.LastIndexOf("@") < nodeID.Length - 3)
+                        if (nodeID.LastIndexOf("@") < nodeID.Length - 1)
                         {
                             PISetupColl.AddOnProcessState = int.Parse(nodeID.Substring(nodeID.LastIndexOf("@") + 1));
                         }
