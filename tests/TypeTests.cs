@@ -375,5 +375,79 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			return schedules;
 		}
 		#endregion
+
+		#region Code-violation groups
+		/// <summary>Picks a type in the lookup of a cell of the row being edited (the type popups list them).</summary>
+		private static void PickType(Screen screen, string cell, string handler, string key)
+		{
+			screen.Runtime.SetControl(cell, "");
+			screen.Runtime.Run(handler);
+			screen.Runtime.Run("OnSearch");
+			screen.Runtime.SelectRows("gdSearch", key);
+			screen.Runtime.Run("OnSelect");
+		}
+
+		private static List<string> Links(Screen screen, string grid, string typeColumn)
+		{
+			List<string> links = new List<string>();
+			foreach (Dictionary<string, string> row in screen.Rows(grid))
+				links.Add(row[typeColumn] + " " + row["gcCVGrp"] + " " + row["gcExpDate"]);
+			return links;
+		}
+
+		[Fact]
+		public void InspectionTypesAreLinkedToCodeViolationGroupsAndTheLinksChanged()
+		{
+			Screen screen = WithBakery();
+			screen.Tree("ICAT_2@AT", "select");
+			screen.Runtime.AddRow("gridInspectionTypes", Screen.Cells("gcType", "FIRE"));
+			screen.Runtime.AddRow("gridInspectionTypes", Screen.Cells("gcType", "GAS"));
+			screen.Tree("GRP_2@AT", "expand");
+			Assert.Equal(new[] { "VCAT_2@AT Inspections", "RCAT_2@AT Reviews" }, screen.Children("GRP_2@AT"));
+			screen.Tree("VCAT_2@AT", "select");
+
+			PickType(screen, "grInspTypeCVGrps!gcInspType", "CVInspTypePopup", "2");
+			screen.Runtime.AddRow("grInspTypeCVGrps", Screen.Cells("gcCVGrp", "HEALTH"));
+			screen.Runtime.AddRow("grInspTypeCVGrps", Screen.Cells("gcInspType", "GAS", "gcCVGrp", "NONE"));
+			screen.Runtime.AddRow("grInspTypeCVGrps", Screen.Cells("gcInspType", "WATER", "gcCVGrp", "HEALTH"));
+			screen.Runtime.AddRow("grInspTypeCVGrps", Screen.Cells("gcInspType", "GAS", "gcCVGrp", "HEALTH"));
+			screen.Runtime.AddRow("grInspTypeCVGrps", Screen.Cells("gcInspType", "GAS", "gcCVGrp", "HEALTH"));
+			screen.Runtime.ChangeRow("grInspTypeCVGrps", "3", Screen.Cells("gcInspType", "FIRE"));
+			screen.Runtime.ChangeRow("grInspTypeCVGrps", "3", Screen.Cells("gcCVGrp", "SAFETY", "gcExpDate", "2030-01-01"));
+
+			Assert.Equal(new[]
+			{
+				"Message: Unable to find Code Violation Group NONE.",
+				"Message: Unable to find WATER Inspection type in this License type or Inspection type has expired.",
+				"Message: Unable to add Inspsection Type. The Inspection Type GAS already exist in Code Violation Group HEALTH.",
+				"Message: Unable to update Inspsection Type. The Inspection Type FIRE already exist in Code Violation Group HEALTH."
+			}, screen.Runtime.Messages);
+			Assert.Equal(new[] { "FIRE HEALTH ", "GAS SAFETY 2030-01-01" }, Links(screen, "grInspTypeCVGrps", "gcInspType"));
+		}
+
+		[Fact]
+		public void ReviewTypesAreLinkedToCodeViolationGroupsAndTheLinksChanged()
+		{
+			Screen screen = WithBakery();
+			screen.Tree("PCAT_2@AT", "select");
+			screen.Runtime.AddRow("gridReviewTypes", Screen.Cells("gcType", "ROOF"));
+			screen.Runtime.AddRow("gridReviewTypes", Screen.Cells("gcType", "FLUE"));
+			screen.Tree("GRP_2@AT", "expand").Tree("RCAT_2@AT", "select");
+
+			PickType(screen, "grReviewTypeCVGrps!gcReviewType", "CVReviewTypePopup", "2");
+			screen.Runtime.AddRow("grReviewTypeCVGrps", Screen.Cells("gcCVGrp", "SAFETY"));
+			screen.Runtime.AddRow("grReviewTypeCVGrps", Screen.Cells("gcReviewType", "FLUE", "gcCVGrp", "SAFETY"));
+			screen.Runtime.AddRow("grReviewTypeCVGrps", Screen.Cells("gcReviewType", "ROOF", "gcCVGrp", "SAFETY"));
+			screen.Runtime.ChangeRow("grReviewTypeCVGrps", "3", Screen.Cells("gcReviewType", "ROOF"));
+			screen.Runtime.ChangeRow("grReviewTypeCVGrps", "3", Screen.Cells("gcCVGrp", "HEALTH"));
+
+			Assert.Equal(new[]
+			{
+				"Message: Unable to add Review Type. The Review Type ROOF already exist in Code Violation Group SAFETY.",
+				"Message: Unable to update Review Type. The Review Type ROOF already exist in Code Violation Group SAFETY."
+			}, screen.Runtime.Messages);
+			Assert.Equal(new[] { "ROOF SAFETY ", "FLUE HEALTH " }, Links(screen, "grReviewTypeCVGrps", "gcReviewType"));
+		}
+		#endregion
 	}
 }

@@ -471,13 +471,65 @@ namespace Welririx.CDR.BusinessLicense
 		int InspectionTypeCodeViolationGroupKey { get; set; }
 		IInspectionType InspectionType { get; set; }
 		ICodeViolationGroup CodeViolationGroup { get; set; }
+		DateTime EffectiveDate { get; set; }
+		DateTime ExpireDate { get; set; }
 	}
 
 	public class InspectionTypeCodeViolationGroup : Component, IInspectionTypeCodeViolationGroup
 	{
+		#region Public Properties
 		public int InspectionTypeCodeViolationGroupKey { get; set; }
 		public IInspectionType InspectionType { get; set; }
 		public ICodeViolationGroup CodeViolationGroup { get; set; }
+		public DateTime EffectiveDate { get; set; }
+		public DateTime ExpireDate { get; set; }
+		#endregion
+
+		#region Public Methods
+		/// <summary>
+		/// Saves the link to the code-violation group of the code it names.
+		/// </summary>
+		public override Result Add()
+		{
+			FindGroup();
+			return base.Add();
+		}
+
+		public override Result Update()
+		{
+			FindGroup();
+			return base.Update();
+		}
+
+		/// <summary>
+		/// Finds the link of the inspection type to the group of that code (NoDataFound when none).
+		/// </summary>
+		public override Result LoadByID()
+		{
+			InspectionTypeCodeViolationGroupCollection links = new InspectionTypeCodeViolationGroupCollection();
+			links.Load();
+			foreach (InspectionTypeCodeViolationGroup link in links)
+			{
+				if (link.InspectionType.InspectionTypeKey == InspectionType.InspectionTypeKey && link.CodeViolationGroup.Code == CodeViolationGroup.Code)
+				{
+					InspectionTypeCodeViolationGroupKey = link.InspectionTypeCodeViolationGroupKey;
+					return LoadByKey();
+				}
+			}
+			return Result.NoDataFound;
+		}
+		#endregion
+
+		/// <summary>
+		/// The group is named by its code: the link points at the stored group of that code.
+		/// </summary>
+		private void FindGroup()
+		{
+			CodeViolationGroup group = new CodeViolationGroup();
+			group.Code = CodeViolationGroup.Code;
+			if (!group.Load().IsNoDataFound)
+				CodeViolationGroup = group;
+		}
 	}
 
 	public interface IInspectionTypeCodeViolationGroupCollection : IComponentCollection
@@ -500,7 +552,7 @@ namespace Welririx.CDR.BusinessLicense
 
 		protected override bool Accepts(InspectionTypeCodeViolationGroup item)
 		{
-			return item.InspectionType.LicenseType.LicenseTypeKey == m_LicenseTypeKey;
+			return m_LicenseTypeKey == 0 || item.InspectionType.LicenseType.LicenseTypeKey == m_LicenseTypeKey;
 		}
 	}
 
@@ -512,13 +564,65 @@ namespace Welririx.CDR.BusinessLicense
 		int ReviewTypeCodeViolationGroupKey { get; set; }
 		IReviewType ReviewType { get; set; }
 		ICodeViolationGroup CodeViolationGroup { get; set; }
+		DateTime EffectiveDate { get; set; }
+		DateTime ExpireDate { get; set; }
 	}
 
 	public class ReviewTypeCodeViolationGroup : Component, IReviewTypeCodeViolationGroup
 	{
+		#region Public Properties
 		public int ReviewTypeCodeViolationGroupKey { get; set; }
 		public IReviewType ReviewType { get; set; }
 		public ICodeViolationGroup CodeViolationGroup { get; set; }
+		public DateTime EffectiveDate { get; set; }
+		public DateTime ExpireDate { get; set; }
+		#endregion
+
+		#region Public Methods
+		/// <summary>
+		/// Saves the link to the code-violation group of the code it names.
+		/// </summary>
+		public override Result Add()
+		{
+			FindGroup();
+			return base.Add();
+		}
+
+		public override Result Update()
+		{
+			FindGroup();
+			return base.Update();
+		}
+
+		/// <summary>
+		/// Finds the link of the review type to the group of that code (NoDataFound when none).
+		/// </summary>
+		public override Result LoadByID()
+		{
+			ReviewTypeCodeViolationGroupCollection links = new ReviewTypeCodeViolationGroupCollection();
+			links.Load();
+			foreach (ReviewTypeCodeViolationGroup link in links)
+			{
+				if (link.ReviewType.ReviewTypeKey == ReviewType.ReviewTypeKey && link.CodeViolationGroup.Code == CodeViolationGroup.Code)
+				{
+					ReviewTypeCodeViolationGroupKey = link.ReviewTypeCodeViolationGroupKey;
+					return LoadByKey();
+				}
+			}
+			return Result.NoDataFound;
+		}
+		#endregion
+
+		/// <summary>
+		/// The group is named by its code: the link points at the stored group of that code.
+		/// </summary>
+		private void FindGroup()
+		{
+			CodeViolationGroup group = new CodeViolationGroup();
+			group.Code = CodeViolationGroup.Code;
+			if (!group.Load().IsNoDataFound)
+				CodeViolationGroup = group;
+		}
 	}
 
 	public interface IReviewTypeCodeViolationGroupCollection : IComponentCollection
@@ -541,7 +645,7 @@ namespace Welririx.CDR.BusinessLicense
 
 		protected override bool Accepts(ReviewTypeCodeViolationGroup item)
 		{
-			return item.ReviewType.LicenseType.LicenseTypeKey == m_LicenseTypeKey;
+			return m_LicenseTypeKey == 0 || item.ReviewType.LicenseType.LicenseTypeKey == m_LicenseTypeKey;
 		}
 	}
 

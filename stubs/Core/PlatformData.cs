@@ -27,6 +27,18 @@ namespace Welririx.Core
 			AddGroup(3412, "Create Endorsement", 3411, 0, false);
 			AddGroup(5030, "Duplicate Per Status Code", 2001, 0, false);
 			AddGroup(5031, "Duplicate Per Status Code (Agency)", 2001, 5030, true);
+			// The code-violation groups that code enforcement keeps; inspection and review types are linked to them.
+			AddComponent("Welririx.CDR.BusinessLicense.CodeViolationGroup", "Code", "HEALTH");
+			AddComponent("Welririx.CDR.BusinessLicense.CodeViolationGroup", "Code", "SAFETY");
+		}
+
+		private static void AddComponent(string moniker, string field, string value)
+		{
+			IComponent component = ServerApplication.NewComponent(moniker, null, null);
+			if (component == null)
+				return;
+			component.SetProperty(field, value);
+			component.Add();
 		}
 
 		private static void AddGroup(int key, string name, int parent, int source, bool isVirtual)

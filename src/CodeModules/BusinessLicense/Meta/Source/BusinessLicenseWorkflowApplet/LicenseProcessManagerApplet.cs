@@ -80,7 +80,7 @@ namespace Welririx.CDR.BusinessLicense
                                         {
                                             inspGrpRef.CodeViolationGroup.Code = (string)row.Cells["gcCVGrp"].Value;
                                             int duplication = doesInspLinkExist(inspGrpRef.InspectionType.InspectionTypeKey, inspGrpRef.CodeViolationGroup.Code);
-                                            if ((duplication == (int)row.Cells["gcKey"].Value) || (duplication == 0))
+                                            if ((duplication == int.Parse(row.Cells["gcKey"].Value.ToString())) || (duplication == 0))
                                             {
                                                 result = inspGrpRef.Update();
                                             }
@@ -395,7 +395,7 @@ namespace Welririx.CDR.BusinessLicense
                                             revGrpRef.CodeViolationGroup.Code = (string)row.Cells["gcCVGrp"].Value;
 
                                             int duplication = doesReviewLinkExist(revGrpRef.ReviewType.ReviewTypeKey, revGrpRef.CodeViolationGroup.Code);
-                                            if ((duplication == (int)row.Cells["gcKey"].Value) || (duplication == 0))
+                                            if ((duplication == int.Parse(row.Cells["gcKey"].Value.ToString())) || (duplication == 0))
                                             {
                                                 result = revGrpRef.Update();
                                             }
