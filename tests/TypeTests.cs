@@ -449,5 +449,38 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Assert.Equal(new[] { "ROOF SAFETY ", "FLUE HEALTH " }, Links(screen, "grReviewTypeCVGrps", "gcReviewType"));
 		}
 		#endregion
+
+		#region Fees of an inspection type
+		[Fact]
+		public void AnInspectionTypeGetsItsMaximumInspectionAndReInspectionFeesFromTheLicenseTypesFees()
+		{
+			Screen screen = WithBakery();
+			Welririx.CDR.FeeType library = new Welririx.CDR.FeeType();
+			library.FeeCode = "REINSP";
+			library.FeeDescription = "Re-inspection";
+			library.Add();
+			FeeType fee = new FeeType();
+			fee.LicenseType.LicenseTypeKey = 2;
+			fee.FeeLibraryType = library;
+			fee.FeeCode = "REINSP";
+			fee.FeeDescription = "Re-inspection";
+			fee.Add();
+			screen.Tree("ICAT_2@AT", "select");
+
+			foreach (string handler in new[] { "OnMaxInspFeePopup", "ReInspectionFeePopup" })
+			{
+				screen.Runtime.Run(handler);
+				screen.Runtime.Run("OnSearch");
+				screen.Runtime.SelectRows("gdSearch", "2");
+				screen.Runtime.Run("OnSelect");
+			}
+			screen.Runtime.AddRow("gridInspectionTypes", Screen.Cells("gcType", "FIRE"));
+
+			InspectionType fire = Stored<InspectionType>(2);
+			Assert.Equal(2, fire.MaximumInspectionFee.FeeTypeKey);
+			Assert.Equal(2, fire.ReInspectionFee.FeeTypeKey);
+			Assert.Equal(new[] { "Re-inspection" }, Column(screen, "gridInspectionTypes", "gcReInspectionFee"));
+		}
+		#endregion
 	}
 }
