@@ -156,6 +156,42 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		}
 
 		[Fact]
+		public void AnEndorsementMilestonePicksItsNextMilestoneAndItsStatus()
+		{
+			Screen screen = new Screen("LicenseStatusCodeApplet");
+			screen.Runtime.AddRow("gStatusCode", Screen.Cells("gcStatus", "ACT"));
+			screen.Runtime.Open("LicenseProcessManagerApplet");
+			screen.Tree("treeNodeApplicationTypes", "Create Category").Submit("ebCatName", "Retail", "OnSaveCategory");
+			screen.Tree("2@AT", "Create License Type").Submit("ebApplicationType", "Bakery", "OnSaveApplicationType");
+			screen.Tree("2@AT", "expand").Tree("TYPE_2@AT", "expand");
+			AddEndorsement(screen, "LIQ", "Liquor");
+			screen.Runtime.Run("OnEditEndorsementType", "2");
+			screen.Runtime.Run("OnAddMilestone");
+			screen.Submit("ebProcessState", "POL", "OnProcessStateSave");
+
+			screen.Runtime.Run("OnAddMilestone");
+			screen.Runtime.SetControl("ebProcessState", "FIN");
+			screen.Runtime.SetControl("ebDefaultNextState", "PO");
+			screen.Runtime.Run("OnApTypePopup");
+			screen.Runtime.SelectRows("gdSearch", "2");
+			screen.Runtime.Run("OnSelect");
+			Assert.Equal("POL", screen.Control<EditBox>("ebDefaultNextState").Value);
+			screen.Runtime.Run("OnProcessStateSave");
+			screen.Runtime.Run("OnZoomMilestone", "3");
+			screen.Runtime.SetControl("ebApplicationStatus", "");
+			screen.Runtime.Run("OnRuleStatusSearch");
+			screen.Runtime.SetControl("cbEffectiveOnly", "false");
+			screen.Runtime.Run("OnSearch");
+			screen.Runtime.SelectRows("gdSearch", "ACT");
+			screen.Runtime.Run("OnSelect");
+
+			Assert.Equal("ACT", screen.Control<EditBox>("ebApplicationStatus").Value);
+			screen.Runtime.Run("OnProcessStateSave");
+			Assert.Equal(new[] { "POL ", "FIN " }, Milestones(screen));
+			Assert.Equal(2, Stored<LicenseProcessState>(3).DefaultNextState.ProcessStateKey);
+		}
+
+		[Fact]
 		public void MilestonesAddedToANewEndorsementTypeGoWhenItIsCancelled()
 		{
 			Screen screen = WithBakery();

@@ -110,6 +110,27 @@ namespace Welririx.CDR.BusinessLicense
 		}
 
 		/// <summary>
+		/// Finds the milestone by its code within its license type (NoDataFound when none); without a code, by its key.
+		/// </summary>
+		public override Result LoadByID()
+		{
+			if (Code.Length == 0)
+				return LoadByKey();
+			LicenseProcessStateCollection states = new LicenseProcessStateCollection();
+			states.LicenseType = LicenseType.LicenseTypeKey;
+			states.Load();
+			foreach (LicenseProcessState state in states)
+			{
+				if (state.Code == Code)
+				{
+					ProcessStateKey = state.ProcessStateKey;
+					return LoadByKey();
+				}
+			}
+			return Result.NoDataFound;
+		}
+
+		/// <summary>
 		/// Adds the new milestone.
 		/// </summary>
 		public Result AddProcessState()

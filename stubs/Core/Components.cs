@@ -280,6 +280,11 @@ namespace Welririx.Core.Business
 		/// </summary>
 		protected Component()
 		{
+			foreach (PropertyInfo property in Fields())
+			{
+				if (property.PropertyType == typeof(string))
+					property.SetValue(this, "", null);
+			}
 			if (m_Constructing == null)
 				m_Constructing = new List<Type>();
 			if (m_Constructing.Contains(GetType()))
@@ -289,8 +294,6 @@ namespace Welririx.Core.Business
 			{
 				foreach (PropertyInfo property in Fields())
 				{
-					if (property.PropertyType == typeof(string))
-						property.SetValue(this, "", null);
 					if (IsReference(property) && property.GetValue(this, null) == null)
 					{
 						Type type = ComponentType(property.PropertyType);
