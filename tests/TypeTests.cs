@@ -348,6 +348,26 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		}
 
 		[Fact]
+		public void TypesCreatedAtAMilestoneBelongToIt()
+		{
+			Screen screen = WithBakery();
+			screen.Tree("IPS_2@PS", "Create a Milestone").Submit("ebProcessState", "APP", "OnProcessStateSave");
+			screen.Tree("PS@2", "expand");
+
+			screen.Tree("PSI_2@PS2", "select");
+			screen.Runtime.AddRow("gridInspectionTypes", Screen.Cells("gcType", "FIRE"));
+			screen.Tree("PSR_2@2", "select");
+			screen.Runtime.AddRow("gridReviewTypes", Screen.Cells("gcType", "ROOF"));
+			screen.Tree("PSC_2@PS2", "select");
+			screen.Runtime.AddRow("gridConditionTypes", Screen.Cells("gcType", "SIGN"));
+
+			Assert.Equal(new[] { "APP" }, Column(screen, "gridConditionTypes", "gcProcessState"));
+			Assert.Equal(2, Stored<InspectionType>(2).AddOnProcessState.ProcessStateKey);
+			Assert.Equal(2, Stored<ReviewType>(2).AddOnProcessState.ProcessStateKey);
+			Assert.Equal(2, Stored<ConditionType>(2).AddOnProcessState.ProcessStateKey);
+		}
+
+		[Fact]
 		public void ConditionTypesAreCreatedEditedAndDeletedUnlessInUse()
 		{
 			Screen screen = WithBakery();

@@ -30,6 +30,8 @@ namespace Welririx.CDR.BusinessLicense
 
 	public class InspectionType : Component, IInspectionType
 	{
+		private ILicenseProcessState m_AddOnProcessState;
+
 		#region Public Properties
 		public int InspectionTypeKey { get; set; }
 		public string Code { get; set; }
@@ -37,7 +39,17 @@ namespace Welririx.CDR.BusinessLicense
 		public DateTime EffectiveDate { get; set; }
 		public DateTime ExpireDate { get; set; }
 		public ILicenseType LicenseType { get; set; }
-		public ILicenseProcessState AddOnProcessState { get; set; }
+		/// <summary>The add-on milestone, read from the store when only its key is set.</summary>
+		public ILicenseProcessState AddOnProcessState
+		{
+			get
+			{
+				if (m_AddOnProcessState != null && !m_AddOnProcessState.IsLoaded && m_AddOnProcessState.ProcessStateKey > 1)
+					m_AddOnProcessState.LoadByKey();
+				return m_AddOnProcessState;
+			}
+			set { m_AddOnProcessState = value; }
+		}
 		public IEventHandler AddOnConditionFormula { get; set; }
 		public IEventHandler AssignmentGroupFormula { get; set; }
 		public IEventHandler ScheduleConditionFormula { get; set; }
@@ -144,6 +156,8 @@ namespace Welririx.CDR.BusinessLicense
 
 	public class ReviewType : Component, IReviewType
 	{
+		private ILicenseProcessState m_AddOnProcessState;
+
 		#region Public Properties
 		public int ReviewTypeKey { get; set; }
 		public string Code { get; set; }
@@ -151,7 +165,17 @@ namespace Welririx.CDR.BusinessLicense
 		public DateTime EffectiveDate { get; set; }
 		public DateTime ExpireDate { get; set; }
 		public ILicenseType LicenseType { get; set; }
-		public ILicenseProcessState AddOnProcessState { get; set; }
+		/// <summary>The add-on milestone, read from the store when only its key is set.</summary>
+		public ILicenseProcessState AddOnProcessState
+		{
+			get
+			{
+				if (m_AddOnProcessState != null && !m_AddOnProcessState.IsLoaded && m_AddOnProcessState.ProcessStateKey > 1)
+					m_AddOnProcessState.LoadByKey();
+				return m_AddOnProcessState;
+			}
+			set { m_AddOnProcessState = value; }
+		}
 		public IEventHandler AddOnConditionFormula { get; set; }
 		public IEventHandler AssignmentGroupFormula { get; set; }
 		public IReviewDetailTypeCollection ReviewDetailTypes { get; set; }
@@ -251,6 +275,8 @@ namespace Welririx.CDR.BusinessLicense
 
 	public class ConditionType : Component, IConditionType
 	{
+		private ILicenseProcessState m_AddOnProcessState;
+
 		#region Public Properties
 		public int ConditionTypeKey { get; set; }
 		public string Code { get; set; }
@@ -258,7 +284,17 @@ namespace Welririx.CDR.BusinessLicense
 		public DateTime EffectiveDate { get; set; }
 		public DateTime ExpireDate { get; set; }
 		public ILicenseType LicenseType { get; set; }
-		public ILicenseProcessState AddOnProcessState { get; set; }
+		/// <summary>The add-on milestone, read from the store when only its key is set.</summary>
+		public ILicenseProcessState AddOnProcessState
+		{
+			get
+			{
+				if (m_AddOnProcessState != null && !m_AddOnProcessState.IsLoaded && m_AddOnProcessState.ProcessStateKey > 1)
+					m_AddOnProcessState.LoadByKey();
+				return m_AddOnProcessState;
+			}
+			set { m_AddOnProcessState = value; }
+		}
 		public IEventHandler AddOnConditionFormula { get; set; }
 		#endregion
 
