@@ -62,9 +62,11 @@ namespace Welririx.CDR.BusinessLicense
 		public decimal MinimumBalance { get; set; }
 		#endregion
 
-		/// <summary>A fee type is known by its license type, its milestone's code and its fee-library entry.</summary>
+		/// <summary>A fee type is known by its key; without one, by its license type, its milestone's code and its fee-library entry.</summary>
 		public override Result LoadByID()
 		{
+			if (FeeTypeKey > 1)
+				return LoadByKey();
 			FeeTypeCollection fees = new FeeTypeCollection();
 			fees.LicenseType = LicenseType.LicenseTypeKey;
 			fees.Load();

@@ -33,6 +33,7 @@ namespace Welririx.CDR.BusinessLicense
 		bool IsLicenseNextRenewalDateCalculationRequired { get; set; }
 		LicenseEndorsementStatus EndorsementStatus { get; set; }
 		LicenseEndorsementStatusDate EndorsementStatusDate { get; set; }
+		bool AddsLicensedProfessionalLicense { get; set; }
 		string AddedBy { get; set; }
 		DateTime AddedDateTime { get; set; }
 		IEndorsementProcessStateCollection Endorsements { get; set; }
@@ -41,6 +42,9 @@ namespace Welririx.CDR.BusinessLicense
 		IReviewTypeCollection ReviewTypes { get; set; }
 		Result AddConstraints();
 		bool DoesEndorsementTypeExist(int endorsementTypeKey);
+		Result AddProcessState();
+		Result UpdateProcessState();
+		Result DeleteProcessState();
 	}
 
 	public class LicenseProcessState : Component, ILicenseProcessState
@@ -72,6 +76,7 @@ namespace Welririx.CDR.BusinessLicense
 		public bool IsLicenseNextRenewalDateCalculationRequired { get; set; }
 		public LicenseEndorsementStatus EndorsementStatus { get; set; }
 		public LicenseEndorsementStatusDate EndorsementStatusDate { get; set; }
+		public bool AddsLicensedProfessionalLicense { get; set; }
 		public string AddedBy { get; set; }
 		public DateTime AddedDateTime { get; set; }
 		public IEndorsementProcessStateCollection Endorsements { get; set; }
@@ -81,25 +86,6 @@ namespace Welririx.CDR.BusinessLicense
 		#endregion
 
 		#region Public Methods
-		/// <summary>A milestone is known by its code within its license type (by its key when it has no code).</summary>
-		public override Result LoadByID()
-		{
-			if (Code.Length == 0)
-				return LoadByKey();
-			LicenseProcessStateCollection milestones = new LicenseProcessStateCollection();
-			milestones.LicenseType = LicenseType.LicenseTypeKey;
-			milestones.Load();
-			foreach (LicenseProcessState milestone in milestones)
-			{
-				if (milestone.Code == Code)
-				{
-					ProcessStateKey = milestone.ProcessStateKey;
-					return LoadByKey();
-				}
-			}
-			return Result.NoDataFound;
-		}
-
 		/// <summary>
 		/// Gives the milestone its own setting of each of its license type's constraints.
 		/// </summary>
@@ -121,6 +107,45 @@ namespace Welririx.CDR.BusinessLicense
 				result += own.Add();
 			}
 			return result;
+		}
+
+		/// <summary>
+		/// Finds the milestone by its code within its license type (NoDataFound when none); without a code, by its key.
+		/// </summary>
+		public override Result LoadByID()
+		{
+			if (Code.Length == 0)
+				return LoadByKey();
+			LicenseProcessStateCollection states = new LicenseProcessStateCollection();
+			states.LicenseType = LicenseType.LicenseTypeKey;
+			states.Load();
+			foreach (LicenseProcessState state in states)
+			{
+				if (state.Code == Code)
+				{
+					ProcessStateKey = state.ProcessStateKey;
+					return LoadByKey();
+				}
+			}
+			return Result.NoDataFound;
+		}
+
+		/// <summary>
+		/// Adds the new milestone.
+		/// </summary>
+		public Result AddProcessState()
+		{
+			return Add();
+		}
+
+		public Result UpdateProcessState()
+		{
+			return Update();
+		}
+
+		public Result DeleteProcessState()
+		{
+			return Delete();
 		}
 
 		/// <summary>

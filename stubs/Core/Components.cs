@@ -280,6 +280,11 @@ namespace Welririx.Core.Business
 		/// </summary>
 		protected Component()
 		{
+			foreach (PropertyInfo property in Fields())
+			{
+				if (property.PropertyType == typeof(string))
+					property.SetValue(this, "", null);
+			}
 			if (m_Constructing == null)
 				m_Constructing = new List<Type>();
 			if (m_Constructing.Contains(GetType()))
@@ -628,19 +633,10 @@ namespace Welririx.Core.Business
 			{
 				if (IsReference(property))
 				{
-					Component reference = property.GetValue(this, null) as Component;
-					if (reference != null && m_LoadDepth < 6)
-					{
-						m_LoadDepth++;
-						try
-						{
-							reference.Clear();
-						}
-						finally
-						{
-							m_LoadDepth--;
-						}
-					}
+					// The reference points at no component again; a component it pointed at (maybe shared) stays.
+					Type type = ComponentType(property.PropertyType);
+					if (type != null && property.GetValue(this, null) != null)
+						property.SetValue(this, Activator.CreateInstance(type), null);
 				}
 				else
 				{
@@ -743,7 +739,7 @@ namespace Welririx.Core.Business
 				}
 				else
 				{
-					property.SetValue(this, value, null);
+					property.SetValue(this, value == null && property.PropertyType == typeof(string) ? "" : value, null);
 				}
 			}
 			m_IsLoaded = true;

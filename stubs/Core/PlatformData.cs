@@ -21,10 +21,18 @@ namespace Welririx.Core
 			AddGroup(2263, "Inspection Detail", 2254, 0, false);
 			AddGroup(2264, "License Detail", 2254, 0, false);
 			AddGroup(2265, "Review", 2254, 0, false);
+			// What the access group of a new inspection, review or endorsement type copies.
+			AddGroup(2256, "Inspection Type", 2002, 0, false);
+			AddGroup(2258, "Review Type", 2002, 0, false);
+			AddGroup(3411, "Endorsement Type", 2002, 0, false);
+			AddGroup(3412, "Create Endorsement", 3411, 0, false);
 			// What a new fee type's access group copies (source group 12351).
 			AddGroup(12351, "Fee Type", 2002, 0, false);
 			AddGroup(5030, "Duplicate Per Status Code", 2001, 0, false);
 			AddGroup(5031, "Duplicate Per Status Code (Agency)", 2001, 5030, true);
+			// The code-violation groups that code enforcement keeps; inspection and review types are linked to them.
+			AddComponent("Welririx.CDR.BusinessLicense.CodeViolationGroup", "Code", "HEALTH");
+			AddComponent("Welririx.CDR.BusinessLicense.CodeViolationGroup", "Code", "SAFETY");
 			// The CDR fee library: the fees a license type's fee types are made from, one class each.
 			AddFee(2, "LIC", "License Fee", ApplicationFeeType.Standard);
 			AddFee(3, "APP", "Application Fee", ApplicationFeeType.Standard);
@@ -54,6 +62,15 @@ namespace Welririx.Core
 			fee.FeeDescription = description;
 			fee.FeeClass = feeClass;
 			ComponentStore.Table(typeof(FeeType))[key] = fee.ToRow();
+		}
+
+		private static void AddComponent(string moniker, string field, string value)
+		{
+			IComponent component = ServerApplication.NewComponent(moniker, null, null);
+			if (component == null)
+				return;
+			component.SetProperty(field, value);
+			component.Add();
 		}
 
 		private static void AddGroup(int key, string name, int parent, int source, bool isVirtual)

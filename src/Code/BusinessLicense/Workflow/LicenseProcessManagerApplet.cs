@@ -278,7 +278,7 @@ namespace Welririx.CDR.BusinessLicense
         // generic find grid that will match the base grid name and any of it's copies on the UI
         GridState FindGridState(string sGridID)
         {
-            string sOtherGridID = "_" + sGridID;
+            string sOtherGridID = ":" + sGridID;
             IDictionaryEnumerator e = VContext.ControlValues.GetEnumerator();
             while (e.MoveNext())
             {
