@@ -30,6 +30,8 @@ namespace Welririx.CDR.BusinessLicense
 
 	public class InspectionType : Component, IInspectionType
 	{
+		private ILicenseProcessState m_AddOnProcessState;
+
 		#region Public Properties
 		public int InspectionTypeKey { get; set; }
 		public string Code { get; set; }
@@ -37,7 +39,17 @@ namespace Welririx.CDR.BusinessLicense
 		public DateTime EffectiveDate { get; set; }
 		public DateTime ExpireDate { get; set; }
 		public ILicenseType LicenseType { get; set; }
-		public ILicenseProcessState AddOnProcessState { get; set; }
+		/// <summary>The add-on milestone, read from the store when only its key is set.</summary>
+		public ILicenseProcessState AddOnProcessState
+		{
+			get
+			{
+				if (m_AddOnProcessState != null && !m_AddOnProcessState.IsLoaded && m_AddOnProcessState.ProcessStateKey > 1)
+					m_AddOnProcessState.LoadByKey();
+				return m_AddOnProcessState;
+			}
+			set { m_AddOnProcessState = value; }
+		}
 		public IEventHandler AddOnConditionFormula { get; set; }
 		public IEventHandler AssignmentGroupFormula { get; set; }
 		public IEventHandler ScheduleConditionFormula { get; set; }
@@ -49,6 +61,25 @@ namespace Welririx.CDR.BusinessLicense
 		#endregion
 
 		#region Public Methods
+		/// <summary>
+		/// Finds the inspection type by its code within its license type (NoDataFound when none).
+		/// </summary>
+		public override Result LoadByID()
+		{
+			InspectionTypeCollection types = new InspectionTypeCollection();
+			types.LicenseType = LicenseType.LicenseTypeKey;
+			types.Load();
+			foreach (InspectionType type in types)
+			{
+				if (type.Code == Code)
+				{
+					InspectionTypeKey = type.InspectionTypeKey;
+					return LoadByKey();
+				}
+			}
+			return Result.NoDataFound;
+		}
+
 		/// <summary>
 		/// The inspection type of that code exists for the license type (NoDataFound when not).
 		/// </summary>
@@ -125,6 +156,8 @@ namespace Welririx.CDR.BusinessLicense
 
 	public class ReviewType : Component, IReviewType
 	{
+		private ILicenseProcessState m_AddOnProcessState;
+
 		#region Public Properties
 		public int ReviewTypeKey { get; set; }
 		public string Code { get; set; }
@@ -132,13 +165,42 @@ namespace Welririx.CDR.BusinessLicense
 		public DateTime EffectiveDate { get; set; }
 		public DateTime ExpireDate { get; set; }
 		public ILicenseType LicenseType { get; set; }
-		public ILicenseProcessState AddOnProcessState { get; set; }
+		/// <summary>The add-on milestone, read from the store when only its key is set.</summary>
+		public ILicenseProcessState AddOnProcessState
+		{
+			get
+			{
+				if (m_AddOnProcessState != null && !m_AddOnProcessState.IsLoaded && m_AddOnProcessState.ProcessStateKey > 1)
+					m_AddOnProcessState.LoadByKey();
+				return m_AddOnProcessState;
+			}
+			set { m_AddOnProcessState = value; }
+		}
 		public IEventHandler AddOnConditionFormula { get; set; }
 		public IEventHandler AssignmentGroupFormula { get; set; }
 		public IReviewDetailTypeCollection ReviewDetailTypes { get; set; }
 		#endregion
 
 		#region Public Methods
+		/// <summary>
+		/// Finds the review type by its code within its license type (NoDataFound when none).
+		/// </summary>
+		public override Result LoadByID()
+		{
+			ReviewTypeCollection types = new ReviewTypeCollection();
+			types.LicenseType = LicenseType.LicenseTypeKey;
+			types.Load();
+			foreach (ReviewType type in types)
+			{
+				if (type.Code == Code)
+				{
+					ReviewTypeKey = type.ReviewTypeKey;
+					return LoadByKey();
+				}
+			}
+			return Result.NoDataFound;
+		}
+
 		/// <summary>
 		/// The review type of that code exists for the license type (NoDataFound when not).
 		/// </summary>
@@ -213,6 +275,8 @@ namespace Welririx.CDR.BusinessLicense
 
 	public class ConditionType : Component, IConditionType
 	{
+		private ILicenseProcessState m_AddOnProcessState;
+
 		#region Public Properties
 		public int ConditionTypeKey { get; set; }
 		public string Code { get; set; }
@@ -220,9 +284,38 @@ namespace Welririx.CDR.BusinessLicense
 		public DateTime EffectiveDate { get; set; }
 		public DateTime ExpireDate { get; set; }
 		public ILicenseType LicenseType { get; set; }
-		public ILicenseProcessState AddOnProcessState { get; set; }
+		/// <summary>The add-on milestone, read from the store when only its key is set.</summary>
+		public ILicenseProcessState AddOnProcessState
+		{
+			get
+			{
+				if (m_AddOnProcessState != null && !m_AddOnProcessState.IsLoaded && m_AddOnProcessState.ProcessStateKey > 1)
+					m_AddOnProcessState.LoadByKey();
+				return m_AddOnProcessState;
+			}
+			set { m_AddOnProcessState = value; }
+		}
 		public IEventHandler AddOnConditionFormula { get; set; }
 		#endregion
+
+		/// <summary>
+		/// Finds the condition type by its code within its license type (NoDataFound when none).
+		/// </summary>
+		public override Result LoadByID()
+		{
+			ConditionTypeCollection types = new ConditionTypeCollection();
+			types.LicenseType = LicenseType.LicenseTypeKey;
+			types.Load();
+			foreach (ConditionType type in types)
+			{
+				if (type.Code == Code)
+				{
+					ConditionTypeKey = type.ConditionTypeKey;
+					return LoadByKey();
+				}
+			}
+			return Result.NoDataFound;
+		}
 
 		/// <summary>
 		/// The condition type of that code exists for the license type (NoDataFound when not).
@@ -358,6 +451,8 @@ namespace Welririx.CDR.BusinessLicense
 		int PeriodicInspectionScheduleSetupKey { get; set; }
 		ILicenseType LicenseType { get; set; }
 		ILicenseProcessState AddOnProcessState { get; set; }
+		IInspectionType InspectionType { get; set; }
+		int FrequencyMonths { get; set; }
 	}
 
 	public class PeriodicInspectionScheduleSetup : Component, IPeriodicInspectionScheduleSetup
@@ -365,6 +460,8 @@ namespace Welririx.CDR.BusinessLicense
 		public int PeriodicInspectionScheduleSetupKey { get; set; }
 		public ILicenseType LicenseType { get; set; }
 		public ILicenseProcessState AddOnProcessState { get; set; }
+		public IInspectionType InspectionType { get; set; }
+		public int FrequencyMonths { get; set; }
 	}
 
 	public interface IPeriodicInspectionScheduleSetupCollection : IComponentCollection
@@ -410,13 +507,65 @@ namespace Welririx.CDR.BusinessLicense
 		int InspectionTypeCodeViolationGroupKey { get; set; }
 		IInspectionType InspectionType { get; set; }
 		ICodeViolationGroup CodeViolationGroup { get; set; }
+		DateTime EffectiveDate { get; set; }
+		DateTime ExpireDate { get; set; }
 	}
 
 	public class InspectionTypeCodeViolationGroup : Component, IInspectionTypeCodeViolationGroup
 	{
+		#region Public Properties
 		public int InspectionTypeCodeViolationGroupKey { get; set; }
 		public IInspectionType InspectionType { get; set; }
 		public ICodeViolationGroup CodeViolationGroup { get; set; }
+		public DateTime EffectiveDate { get; set; }
+		public DateTime ExpireDate { get; set; }
+		#endregion
+
+		#region Public Methods
+		/// <summary>
+		/// Saves the link to the code-violation group of the code it names.
+		/// </summary>
+		public override Result Add()
+		{
+			FindGroup();
+			return base.Add();
+		}
+
+		public override Result Update()
+		{
+			FindGroup();
+			return base.Update();
+		}
+
+		/// <summary>
+		/// Finds the link of the inspection type to the group of that code (NoDataFound when none).
+		/// </summary>
+		public override Result LoadByID()
+		{
+			InspectionTypeCodeViolationGroupCollection links = new InspectionTypeCodeViolationGroupCollection();
+			links.Load();
+			foreach (InspectionTypeCodeViolationGroup link in links)
+			{
+				if (link.InspectionType.InspectionTypeKey == InspectionType.InspectionTypeKey && link.CodeViolationGroup.Code == CodeViolationGroup.Code)
+				{
+					InspectionTypeCodeViolationGroupKey = link.InspectionTypeCodeViolationGroupKey;
+					return LoadByKey();
+				}
+			}
+			return Result.NoDataFound;
+		}
+		#endregion
+
+		/// <summary>
+		/// The group is named by its code: the link points at the stored group of that code.
+		/// </summary>
+		private void FindGroup()
+		{
+			CodeViolationGroup group = new CodeViolationGroup();
+			group.Code = CodeViolationGroup.Code;
+			if (!group.Load().IsNoDataFound)
+				CodeViolationGroup = group;
+		}
 	}
 
 	public interface IInspectionTypeCodeViolationGroupCollection : IComponentCollection
@@ -439,7 +588,7 @@ namespace Welririx.CDR.BusinessLicense
 
 		protected override bool Accepts(InspectionTypeCodeViolationGroup item)
 		{
-			return item.InspectionType.LicenseType.LicenseTypeKey == m_LicenseTypeKey;
+			return m_LicenseTypeKey == 0 || item.InspectionType.LicenseType.LicenseTypeKey == m_LicenseTypeKey;
 		}
 	}
 
@@ -451,13 +600,65 @@ namespace Welririx.CDR.BusinessLicense
 		int ReviewTypeCodeViolationGroupKey { get; set; }
 		IReviewType ReviewType { get; set; }
 		ICodeViolationGroup CodeViolationGroup { get; set; }
+		DateTime EffectiveDate { get; set; }
+		DateTime ExpireDate { get; set; }
 	}
 
 	public class ReviewTypeCodeViolationGroup : Component, IReviewTypeCodeViolationGroup
 	{
+		#region Public Properties
 		public int ReviewTypeCodeViolationGroupKey { get; set; }
 		public IReviewType ReviewType { get; set; }
 		public ICodeViolationGroup CodeViolationGroup { get; set; }
+		public DateTime EffectiveDate { get; set; }
+		public DateTime ExpireDate { get; set; }
+		#endregion
+
+		#region Public Methods
+		/// <summary>
+		/// Saves the link to the code-violation group of the code it names.
+		/// </summary>
+		public override Result Add()
+		{
+			FindGroup();
+			return base.Add();
+		}
+
+		public override Result Update()
+		{
+			FindGroup();
+			return base.Update();
+		}
+
+		/// <summary>
+		/// Finds the link of the review type to the group of that code (NoDataFound when none).
+		/// </summary>
+		public override Result LoadByID()
+		{
+			ReviewTypeCodeViolationGroupCollection links = new ReviewTypeCodeViolationGroupCollection();
+			links.Load();
+			foreach (ReviewTypeCodeViolationGroup link in links)
+			{
+				if (link.ReviewType.ReviewTypeKey == ReviewType.ReviewTypeKey && link.CodeViolationGroup.Code == CodeViolationGroup.Code)
+				{
+					ReviewTypeCodeViolationGroupKey = link.ReviewTypeCodeViolationGroupKey;
+					return LoadByKey();
+				}
+			}
+			return Result.NoDataFound;
+		}
+		#endregion
+
+		/// <summary>
+		/// The group is named by its code: the link points at the stored group of that code.
+		/// </summary>
+		private void FindGroup()
+		{
+			CodeViolationGroup group = new CodeViolationGroup();
+			group.Code = CodeViolationGroup.Code;
+			if (!group.Load().IsNoDataFound)
+				CodeViolationGroup = group;
+		}
 	}
 
 	public interface IReviewTypeCodeViolationGroupCollection : IComponentCollection
@@ -480,7 +681,7 @@ namespace Welririx.CDR.BusinessLicense
 
 		protected override bool Accepts(ReviewTypeCodeViolationGroup item)
 		{
-			return item.ReviewType.LicenseType.LicenseTypeKey == m_LicenseTypeKey;
+			return m_LicenseTypeKey == 0 || item.ReviewType.LicenseType.LicenseTypeKey == m_LicenseTypeKey;
 		}
 	}
 

@@ -286,6 +286,11 @@ namespace Welririx.Core.Business
 		/// </summary>
 		protected Component()
 		{
+			foreach (PropertyInfo property in Fields())
+			{
+				if (property.PropertyType == typeof(string))
+					property.SetValue(this, "", null);
+			}
 			if (m_Constructing == null)
 				m_Constructing = new List<Type>();
 			if (m_Constructing.Contains(GetType()))
@@ -301,6 +306,8 @@ namespace Welririx.Core.Business
 						if (type != null)
 							property.SetValue(this, Activator.CreateInstance(type), null);
 					}
+					else if (property.PropertyType == typeof(string) && property.GetValue(this, null) == null)
+						property.SetValue(this, "", null);
 				}
 				foreach (PropertyInfo property in Children())
 				{
@@ -632,23 +639,14 @@ namespace Welririx.Core.Business
 			{
 				if (IsReference(property))
 				{
-					Component reference = property.GetValue(this, null) as Component;
-					if (reference != null && m_LoadDepth < 6)
-					{
-						m_LoadDepth++;
-						try
-						{
-							reference.Clear();
-						}
-						finally
-						{
-							m_LoadDepth--;
-						}
-					}
+					// The reference points at no component again; a component it pointed at (maybe shared) stays.
+					Type type = ComponentType(property.PropertyType);
+					if (type != null && property.GetValue(this, null) != null)
+						property.SetValue(this, Activator.CreateInstance(type), null);
 				}
 				else
 				{
-					property.SetValue(this, property.PropertyType.IsValueType ? Activator.CreateInstance(property.PropertyType) : null, null);
+					property.SetValue(this, property.PropertyType.IsValueType ? Activator.CreateInstance(property.PropertyType) : property.PropertyType == typeof(string) ? "" : null, null);
 				}
 			}
 			m_IsLoaded = false;
@@ -747,7 +745,7 @@ namespace Welririx.Core.Business
 				}
 				else
 				{
-					property.SetValue(this, value, null);
+					property.SetValue(this, value == null && property.PropertyType == typeof(string) ? "" : value, null);
 				}
 			}
 			m_IsLoaded = true;
@@ -986,7 +984,7 @@ namespace Welririx.Core.Business
 		}
 
 		/// <summary>Empties the collection and resets what it is loaded by (the properties its class adds).</summary>
-		public Result Clear()
+		public virtual Result Clear()
 		{
 			m_Items.Clear();
 			m_IsLoaded = false;

@@ -23,6 +23,13 @@ namespace Welririx.Core
 			AddGroup(2263, "Inspection Detail", 2254, 0, false);
 			AddGroup(2264, "License Detail", 2254, 0, false);
 			AddGroup(2265, "Review", 2254, 0, false);
+			// What the access group of a new inspection, review or endorsement type copies.
+			AddGroup(2256, "Inspection Type", 2002, 0, false);
+			AddGroup(2258, "Review Type", 2002, 0, false);
+			AddGroup(3411, "Endorsement Type", 2002, 0, false);
+			AddGroup(3412, "Create Endorsement", 3411, 0, false);
+			// What a new fee type's access group copies (source group 12351).
+			AddGroup(12351, "Fee Type", 2002, 0, false);
 			// What the access group of a new license, inspection or review detail type copies.
 			AddGroup(2253, "License Detail Type", 2002, 0, false);
 			AddGroup(2270, "View", 2253, 0, false);
@@ -38,6 +45,18 @@ namespace Welririx.Core
 			AddGroup(2275, "Edit", 2257, 0, false);
 			AddGroup(5030, "Duplicate Per Status Code", 2001, 0, false);
 			AddGroup(5031, "Duplicate Per Status Code (Agency)", 2001, 5030, true);
+			// The code-violation groups that code enforcement keeps; inspection and review types are linked to them.
+			AddComponent("Welririx.CDR.BusinessLicense.CodeViolationGroup", "Code", "HEALTH");
+			AddComponent("Welririx.CDR.BusinessLicense.CodeViolationGroup", "Code", "SAFETY");
+			// The CDR fee library: the fees a license type's fee types are made from, one class each.
+			AddFee(2, "LIC", "License Fee", ApplicationFeeType.Standard);
+			AddFee(3, "APP", "Application Fee", ApplicationFeeType.Standard);
+			AddFee(4, "DEP", "Initial Deposit", ApplicationFeeType.InitialDeposit);
+			AddFee(5, "INSP", "Inspection At Cost", ApplicationFeeType.AtCost);
+			AddFee(6, "ADEP", "Additional Deposit", ApplicationFeeType.AdditionalDeposit);
+			// The billing product's penalty codes.
+			AddPenalty(2, "LATE", "Late payment");
+			AddPenalty(3, "NSF", "Returned payment");
 			// The Business License module's default constraints (license type 1, milestone 1): each license type copies them.
 			AddConstraint(2, "Expiration Date", CDRConstraintControlEnum.ccDateText);
 			AddConstraint(3, "Fees", CDRConstraintControlEnum.ccGrid);
@@ -46,6 +65,36 @@ namespace Welririx.Core
 			AddBillType(2, "Annual License");
 			AddBillType(3, "Monthly License");
 		}
+
+		private static void AddPenalty(int key, string code, string description)
+		{
+			Welririx.Billing.PenaltyCode penalty = new Welririx.Billing.PenaltyCode();
+			penalty.PenaltyCodeKey = key;
+			penalty.Code = code;
+			penalty.Description = description;
+			ComponentStore.Table(typeof(Welririx.Billing.PenaltyCode))[key] = penalty.ToRow();
+		}
+
+		private static void AddFee(int key, string code, string description, ApplicationFeeType feeClass)
+		{
+			FeeType fee = new FeeType();
+			fee.FeeTypeKey = key;
+			fee.CDRProductFamily = CDRProductFamily.CDRBusinessLicensing;
+			fee.FeeCode = code;
+			fee.FeeDescription = description;
+			fee.FeeClass = feeClass;
+			ComponentStore.Table(typeof(FeeType))[key] = fee.ToRow();
+		}
+
+		private static void AddComponent(string moniker, string field, string value)
+		{
+			IComponent component = ServerApplication.NewComponent(moniker, null, null);
+			if (component == null)
+				return;
+			component.SetProperty(field, value);
+			component.Add();
+		}
+
 
 		private static void AddBillType(int key, string name)
 		{

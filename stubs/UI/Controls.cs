@@ -74,6 +74,13 @@ namespace Welririx.UI.Web.Controls
 			Value = false;
 		}
 
+		/// <summary>A check box holds a flag, also when its field is shown as text.</summary>
+		public override object Value
+		{
+			get { return base.Value; }
+			set { base.Value = value is string ? (object)(string.Compare((string)value, "true", StringComparison.OrdinalIgnoreCase) == 0 || (string)value == "Y") : value; }
+		}
+
 		public bool Checked
 		{
 			get { return Convert.ToBoolean(Value); }
@@ -128,6 +135,13 @@ namespace Welririx.UI.Web.Controls
 			}
 		}
 
+		/// <summary>Selects the item at that place.</summary>
+		public int SelectedIndex
+		{
+			get { return m_Items.FindIndex(delegate(DropDownItem item) { return item.Value == Value.ToString(); }); }
+			set { Value = m_Items[value].Value; }
+		}
+
 		/// <summary>The user can pick only one of the items.</summary>
 		public override object Parse(string text)
 		{
@@ -168,7 +182,7 @@ namespace Welririx.UI.Web.Controls
 		/// <summary>The handler the button runs.</summary>
 		public string Command { get; set; }
 
-		/// <summary>A disabled button cannot be pressed.</summary>
+		/// <summary>The user cannot press it.</summary>
 		public bool Disabled { get; set; }
 	}
 
@@ -697,6 +711,12 @@ namespace Welririx.UI.Web.Controls
 				control.Visible = Convert.ToBoolean(m_Value);
 			return Result.Success;
 		}
+	}
+
+	/// <summary>How the user left a dialog.</summary>
+	public enum DialogResult
+	{
+		Delete = 4
 	}
 
 	/// <summary>Puts the cursor in a control; nothing to show without a browser.</summary>
