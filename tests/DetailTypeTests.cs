@@ -19,18 +19,16 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Screen screen = new Screen("LicenseProcessManagerApplet");
 			screen.Tree(m_Types, "Create Category").Submit("ebCatName", "Retail", "OnSaveCategory");
 			screen.Tree("2@AT", "Create License Type").Submit("ebApplicationType", "Bakery", "OnSaveApplicationType");
+			screen.Tree("2@AT", "expand").Tree("TYPE_2@AT", "expand");
 			for (int i = 0; i < milestones.Length; i++)
 			{
-				LicenseProcessState milestone = new LicenseProcessState();
-				milestone.Code = milestones[i];
-				milestone.DisplayOrder = i + 1;
-				milestone.LicenseType.LicenseTypeKey = 2;
-				milestone.Add();
-				milestone.AddConstraints();
+				screen.Tree("IPS_2@PS", "Create a Milestone");
+				screen.Runtime.SetControl("ebDisplayOrder", (i + 1).ToString());
+				screen.Submit("ebProcessState", milestones[i], "OnProcessStateSave");
 			}
-			screen.Tree("TYPE_2@AT", "expand").Tree("IPS_2@PS", "expand");
 			for (int i = 0; i < milestones.Length; i++)
-				screen.Tree("PS@" + (i + 2), "expand");
+				screen.Tree("PS@" + (i + 2), "expand").Tree("DETAILSGROUP_" + (i + 2) + "@PROCESSSTATE", "expand");
+			screen.Runtime.Messages.Clear();
 			return screen;
 		}
 
@@ -44,26 +42,11 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Runtime.Run("OnSaveDetailAccessGroup");
 		}
 
-		/// <summary>
-		/// An inspection or review type of Bakery (at a milestone when one is given) with its access group, as the
-		/// type's own job makes them: a group under the license type's, copying the type template (2256 / 2258).
-		/// </summary>
-		private static void StoreType(string kind, string code, int milestone)
+		/// <summary>An inspection or review type of Bakery, added in its grid at the node given, with its access group.</summary>
+		private static void AddType(Screen screen, string node, string kind, string code)
 		{
-			Component type = kind == "Inspection" ? (Component)new InspectionType() : new ReviewType();
-			type.SetProperty("Code", code);
-			type.SetProperty("LicenseType.LicenseTypeKey", 2);
-			type.SetProperty("AddOnProcessState.ProcessStateKey", milestone);
-			type.Add();
-			AccessItem parent = new AccessItem();
-			parent.AccessId = AccessId(m_BakeryGroup + kind + "/" + kind);
-			parent.LoadByKey();
-			AccessGroup group = new AccessGroup();
-			group.AccessGroupName = code;
-			group.AccessGroupParent.AccessGroupKey = parent.AccessGroup.AccessGroupKey;
-			int id = 0;
-			group.addAccessGrp(ref id);
-			new AccessGroupCollection().CopyGroups(kind == "Inspection" ? 2256 : 2258, group.AccessGroupKey, ref id);
+			screen.Tree(node, "select");
+			screen.Runtime.AddRow("grid" + kind + "Types", Screen.Cells("gcType", code));
 		}
 
 		/// <summary>Adds an inspection or review detail type in the open grid, its type picked in the lookup.</summary>
@@ -225,8 +208,8 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		public void InspectionDetailTypesTakeTheirInspectionTypeAndGoWithTheirAccessGroups()
 		{
 			Screen screen = WithBakery();
-			StoreType("Inspection", "FIRE", 0);
-			StoreType("Inspection", "HEALTH", 0);
+			AddType(screen, "ICAT_2@AT", "Inspection", "FIRE");
+			AddType(screen, "ICAT_2@AT", "Inspection", "HEALTH");
 			screen.Tree("INSPECTIONDETAILS_2@LICENSETYPE", "select");
 
 			AddTypeDetail(screen, "Inspection", "Smoke", "2");
@@ -252,7 +235,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		public void AnInspectionDetailTypeTakesThePageOfAnother()
 		{
 			Screen screen = WithBakery();
-			StoreType("Inspection", "FIRE", 0);
+			AddType(screen, "ICAT_2@AT", "Inspection", "FIRE");
 			screen.Tree("INSPECTIONDETAILS_2@LICENSETYPE", "select");
 			AddTypeDetail(screen, "Inspection", "Smoke", "2");
 			InspectionDetailType smoke = new InspectionDetailType();
@@ -280,7 +263,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		public void ReviewDetailTypesAreListedAtTheirReviewTypesMilestoneAndGoWithTheirAccessGroups()
 		{
 			Screen screen = WithBakery("APPLIED");
-			StoreType("Review", "PLANS", 2);
+			AddType(screen, "PSR_2@2", "Review", "PLANS");
 			screen.Tree("REVIEWDETAILS_2@LICENSETYPE", "select");
 
 			AddTypeDetail(screen, "Review", "Floor Plan", "2");

@@ -40,6 +40,7 @@ namespace Welririx.CDR.BusinessLicense
 		IProcessStateStatusCheckCollection ProcessStateStatusChecks { get; set; }
 		IInspectionTypeCollection LicenseInspectionTypes { get; set; }
 		IReviewTypeCollection ReviewTypes { get; set; }
+		IConstraintCollection Constraints { get; set; }
 		Result AddConstraints();
 		bool DoesEndorsementTypeExist(int endorsementTypeKey);
 		Result AddProcessState();
@@ -83,11 +84,12 @@ namespace Welririx.CDR.BusinessLicense
 		public IProcessStateStatusCheckCollection ProcessStateStatusChecks { get; set; }
 		public IInspectionTypeCollection LicenseInspectionTypes { get; set; }
 		public IReviewTypeCollection ReviewTypes { get; set; }
+		public IConstraintCollection Constraints { get; set; }
 		#endregion
 
 		#region Public Methods
 		/// <summary>
-		/// Gives the milestone its own setting of each of its license type's constraints.
+		/// Gives the milestone its own setting of each of its license type's constraints; they are saved with it.
 		/// </summary>
 		public Result AddConstraints()
 		{
@@ -104,8 +106,7 @@ namespace Welririx.CDR.BusinessLicense
 				own.Setting = constraint.Setting;
 				// A milestone's constraints are kept under license type 1; their milestone names the license type.
 				own.LicenseTypeKey.LicenseTypeKey = 1;
-				own.Milestone.ProcessStateKey = ProcessStateKey;
-				result += own.Add();
+				result += Constraints.Add(own);
 			}
 			return result;
 		}

@@ -2,6 +2,7 @@
 <%@ Register TagPrefix="wx" Namespace="Welririx.UI.Web.Controls" Assembly="Welririx" %>
 <wx:EditBox id="ebProcessState" Bind="LicenseProcessState.Code" Required="true" runat="server" />
 <wx:EditBox id="ebDescription" Bind="LicenseProcessState.Description" runat="server" />
+<wx:EditBox id="ebDisplayOrder" Bind="LicenseProcessState.DisplayOrder" runat="server" />
 <wx:EditBox id="ebNextStateFormula" Bind="LicenseProcessState.NextStateFormula.HandlerDisplayName" runat="server" />
 <wx:EditBox id="ebDefaultNextState" Bind="LicenseProcessState.DefaultNextState.Code" runat="server" />
 <wx:EditBox id="ebApplicationStatus" Bind="LicenseProcessState.BusinessLicenseStatus.Code" runat="server" />
