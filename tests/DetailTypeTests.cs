@@ -118,6 +118,11 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Submit("ebDescription", "Big Kitchen", "OnSaveDetailType");
 			Assert.Equal("Big Kitchen", StoredDetail(3).Description);
 
+			screen.Runtime.AddRow("gridApplicationDetails", new Dictionary<string, string>());
+			screen.Submit("ebDescription", "Pantry", "OnRecordResultCancel");
+			screen.Runtime.Run("OnEditApplicationDetailType", "3");
+			screen.Runtime.Run("OnRecordResultCancel");
+			Assert.Null(StoredDetail(4));
 			screen.Runtime.DeleteRow("gridApplicationDetails", "2");
 			Assert.Equal(new[] { "Big Kitchen" }, Column(screen, "gridApplicationDetails", "gridColumn2"));
 			Assert.Null(StoredDetail(2));
