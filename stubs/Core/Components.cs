@@ -992,7 +992,7 @@ namespace Welririx.Core.Business
 			{
 				if (property.DeclaringType != typeof(ComponentCollection<T>) && typeof(ComponentCollection<T>).IsAssignableFrom(property.DeclaringType)
 					&& property.CanWrite && (property.PropertyType.IsValueType || property.PropertyType == typeof(string)))
-					property.SetValue(this, property.PropertyType.IsValueType ? Activator.CreateInstance(property.PropertyType) : null, null);
+					property.SetValue(this, property.PropertyType.IsValueType ? Activator.CreateInstance(property.PropertyType) : "", null);
 			}
 			return Result.Success;
 		}
