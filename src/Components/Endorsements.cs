@@ -49,6 +49,27 @@ namespace Welririx.CDR.BusinessLicense
 
 		#region Public Methods
 		/// <summary>
+		/// Loads the endorsement type by its code within its license type; by key when no code is set.
+		/// </summary>
+		public override Result LoadByID()
+		{
+			if (Code.Trim().Length == 0)
+				return LoadByKey();
+			EndorsementTypeCollection types = new EndorsementTypeCollection();
+			types.LicenseType = LicenseType.LicenseTypeKey;
+			types.Load();
+			foreach (EndorsementType type in types)
+			{
+				if (type.Code == Code)
+				{
+					EndorsementTypeKey = type.EndorsementTypeKey;
+					return LoadByKey();
+				}
+			}
+			return Result.NoDataFound;
+		}
+
+		/// <summary>
 		/// The endorsement type of that code exists for the license type (NoDataFound when not).
 		/// </summary>
 		public Result ValidateEndorsementType()

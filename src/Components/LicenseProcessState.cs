@@ -82,6 +82,43 @@ namespace Welririx.CDR.BusinessLicense
 
 		#region Public Methods
 		/// <summary>
+		/// Loads the milestone by its code within its license type (any license type when none is set); by key
+		/// when no code is set.
+		/// </summary>
+		public override Result LoadByID()
+		{
+			if (Code.Trim().Length == 0)
+				return LoadByKey();
+			LicenseProcessStateCollection states = new LicenseProcessStateCollection();
+			states.LicenseType = LicenseType.LicenseTypeKey;
+			states.Load();
+			foreach (LicenseProcessState state in states)
+			{
+				if (state.Code == Code)
+				{
+					ProcessStateKey = state.ProcessStateKey;
+					return LoadByKey();
+				}
+			}
+			return Result.NoDataFound;
+		}
+
+		/// <summary>
+		/// Refused (6012) while another milestone has this one as its default next milestone.
+		/// </summary>
+		public override Result Delete()
+		{
+			LicenseProcessStateCollection states = new LicenseProcessStateCollection();
+			states.Load();
+			foreach (LicenseProcessState state in states)
+			{
+				if (state.DefaultNextState.ProcessStateKey == ProcessStateKey)
+					return new Result(6012, ResultSeverity.Error, "Milestone is the default next milestone of " + state.Code + ".");
+			}
+			return base.Delete();
+		}
+
+		/// <summary>
 		/// Gives the milestone its own setting of each of its license type's constraints.
 		/// </summary>
 		public Result AddConstraints()

@@ -286,6 +286,9 @@ namespace Welririx.Core.Business
 			{
 				foreach (PropertyInfo property in Fields())
 				{
+					// Text fields are blank, never null, as the platform's are.
+					if (property.PropertyType == typeof(string) && property.CanWrite)
+						property.SetValue(this, "", null);
 					if (IsReference(property) && property.GetValue(this, null) == null)
 					{
 						Type type = ComponentType(property.PropertyType);
@@ -623,23 +626,18 @@ namespace Welririx.Core.Business
 			{
 				if (IsReference(property))
 				{
+					// A new blank reference: the old one may be shared with another component (a.X = b.X).
 					Component reference = property.GetValue(this, null) as Component;
-					if (reference != null && m_LoadDepth < 6)
+					if (reference != null)
 					{
-						m_LoadDepth++;
-						try
-						{
-							reference.Clear();
-						}
-						finally
-						{
-							m_LoadDepth--;
-						}
+						Component blank = (Component)Activator.CreateInstance(reference.GetType());
+						blank.User = reference.User;
+						property.SetValue(this, blank, null);
 					}
 				}
 				else
 				{
-					property.SetValue(this, property.PropertyType.IsValueType ? Activator.CreateInstance(property.PropertyType) : null, null);
+					property.SetValue(this, property.PropertyType.IsValueType ? Activator.CreateInstance(property.PropertyType) : property.PropertyType == typeof(string) ? "" : null, null);
 				}
 			}
 			m_IsLoaded = false;

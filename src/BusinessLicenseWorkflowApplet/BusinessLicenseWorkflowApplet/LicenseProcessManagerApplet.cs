@@ -223,7 +223,7 @@ namespace Welririx.CDR.BusinessLicense
                     if (pstate != null)
                     {
                         pstate.Code = pstateid;
-                        result = pstate.LoadByKey();
+                        result = pstate.LoadByID();
                         if (result.IsSuccess && result != Result.NoDataFound)
                         {
                             this.OpenMessageBox("Milestone " + pstateid + " already exists.");
