@@ -94,5 +94,139 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Assert.Equal(new[] { "Message: Milestone is being used as a default milestone." }, screen.Runtime.Messages);
 			Assert.NotNull(Stored(2));
 		}
+			/// <summary>Endorsement type "SIGN" of Bakery, as its own screen stores it.</summary>
+		private static EndorsementType Sign()
+		{
+			EndorsementType sign = new EndorsementType();
+			sign.Code = "SIGN";
+			sign.LicenseType.LicenseTypeKey = 2;
+			sign.Add();
+			return sign;
+		}
+
+		/// <summary>Creates an endorsement milestone of an endorsement type, ticked as its initial milestone.</summary>
+		private static Screen CreateForEndorsement(Screen screen, string code, string endorsementType)
+		{
+			screen.Tree(m_Milestones, "Create a Milestone");
+			screen.Runtime.SetControl("ebProcessState", code);
+			screen.Runtime.SetControl("chkUsedForEndorsement", "true");
+			screen.Runtime.Run("OnSelectForEndorsement");
+			screen.Runtime.SetControl("ddbEndorsementType", endorsementType);
+			screen.Runtime.SetControl("cbInitialEndorseProcessState", "true");
+			screen.Runtime.Run("OnInitialEndorsementSelect");
+			screen.Runtime.Run("OnProcessStateSave");
+			return screen;
+		}
+
+		[Fact]
+		public void AnEndorsementMilestoneBecomesItsEndorsementTypesInitialMilestone()
+		{
+			Screen screen = WithBakery();
+			EndorsementType sign = Sign();
+
+			CreateForEndorsement(screen, "SIGNAPPL", "SIGN");
+
+			Assert.Empty(screen.Runtime.Messages);
+			Assert.Equal(new[] { "PS@2 SIGNAPPL" }, screen.Children(m_Milestones));
+			sign.LoadByKey();
+			Assert.Equal(2, sign.InitialProcessState.ProcessStateKey);
+			foreach (EndorsementProcessState link in sign.ProcessStates)
+				Assert.Equal(2, link.ProcessState.ProcessStateKey);
+		}
+
+		[Fact]
+		public void AnInitialEndorsementMilestoneNeedsAnEndorsementTypeWithoutOne()
+		{
+			Screen screen = WithBakery();
+			Sign();
+			CreateForEndorsement(screen, "SIGNAPPL", "SIGN");
+
+			CreateForEndorsement(screen, "SIGNAGAIN", "SIGN");
+			screen.Runtime.Close();
+			CreateForEndorsement(screen, "NOTYPE", "");
+
+			Assert.Equal(new[] { "Message: Endorsement already has an Initial Milestone",
+				"Message: Cannot designate an Initial Milestone without an Endorsement Type" }, screen.Runtime.Messages);
+			Assert.Equal(new[] { "PS@2 SIGNAPPL" }, screen.Children(m_Milestones));
+		}
+			[Fact]
+		public void TheStatusCodeAndTheDefaultNextMilestoneArePickedFromTheirPopups()
+		{
+			Screen screen = new Screen("LicenseStatusCodeApplet");
+			screen.Runtime.AddRow("gStatusCode", Screen.Cells("gcStatus", "ACT"));
+			screen.Runtime.AddRow("gStatusCode", Screen.Cells("gcStatus", "SUS"));
+			screen.Runtime.Open("LicenseProcessManagerApplet");
+			screen.Tree("treeNodeApplicationTypes", "Create Category").Submit("ebCatName", "Retail", "OnSaveCategory");
+			screen.Tree("2@AT", "Create License Type").Submit("ebApplicationType", "Bakery", "OnSaveApplicationType");
+			screen.Tree("TYPE_2@AT", "expand");
+			Create(screen, "APPLIED", null);
+			screen.Tree(m_Milestones, "Create a Milestone");
+			screen.Runtime.SetControl("ebProcessState", "ISSUED");
+
+			screen.Runtime.SetControl("ebApplicationStatus", "");
+			screen.Runtime.Run("OnStatusCodePopup");
+			screen.Runtime.SelectRows("gdSearch", "SUS");
+			screen.Runtime.Run("OnSelect");
+			Assert.Equal("SUS", screen.Control<Welririx.UI.Web.Controls.EditBox>("ebApplicationStatus").Value);
+			screen.Runtime.SetControl("ebApplicationStatus", "");
+			screen.Runtime.Run("OnRuleStatusSearch");
+			screen.Runtime.Run("OnSearch");
+			Assert.Equal(new[] { "ACT", "SUS" }, new[] { screen.Rows("gdSearch")[0]["gcCode"], screen.Rows("gdSearch")[1]["gcCode"] });
+			screen.Runtime.SelectRows("gdSearch", "ACT");
+			screen.Runtime.Run("OnSelect");
+			screen.Runtime.SetControl("ebDefaultNextState", "");
+			screen.Runtime.Run("OnProcessDefaultMileStone");
+			Assert.Single(screen.Rows("gdSearch"));
+			screen.Runtime.SelectRows("gdSearch", "APPLIED");
+			screen.Runtime.Run("OnSelect");
+			screen.Runtime.Run("OnProcessStateSave");
+
+			Assert.Empty(screen.Runtime.Messages);
+			Assert.Equal("ACT", Stored(3).BusinessLicenseStatus.Code);
+			Assert.Equal(2, Stored(3).DefaultNextState.ProcessStateKey);
+		}
+
+		[Fact]
+		public void AStatusCodeThatIsNotTheLicenseTypesKeepsTheDialogOpen()
+		{
+			Screen screen = WithBakery();
+			screen.Tree(m_Milestones, "Create a Milestone");
+			screen.Runtime.SetControl("ebProcessState", "APPLIED");
+			screen.Runtime.SetControl("ebApplicationStatus", "NOPE");
+
+			screen.Runtime.Run("OnProcessStateSave");
+
+			Assert.StartsWith("Validation ebApplicationStatus: Status Code NOPE is not a status code", Assert.Single(screen.Runtime.Messages));
+			Assert.Null(Stored(2));
+		}
+
+		[Fact]
+		public void TheNextStateFormulaIsCodedEditedDeletedAndPickedInTheCalculationPopup()
+		{
+			Screen screen = WithBakery();
+			screen.Tree(m_Milestones, "Create a Milestone");
+			screen.Runtime.SetControl("ebProcessState", "APPLIED");
+			screen.Runtime.SetControl("ebNextStateFormula", "");
+			screen.Runtime.Run("OnNextStateFormulaPopup");
+			screen.Runtime.Run("CodeNewCalculation");
+			screen.Submit("ebHandlerName", "NextIfPaid", "OnSave");
+			screen.Runtime.Run("CodeNewCalculation");
+			screen.Submit("ebHandlerName", "Spare", "OnSave");
+			screen.Runtime.Run("EditCalculation", "3");
+			screen.Submit("ebHandlerName", "Spare2", "OnSave");
+			Assert.Equal("Spare2", screen.Rows("CalcGrid")[1]["dispName"]);
+			screen.Runtime.DeleteRow("CalcGrid", "3");
+			Assert.Single(screen.Rows("CalcGrid"));
+
+			screen.Runtime.SelectRows("CalcGrid", "2");
+			screen.Runtime.Run("OnNavSelect");
+			Assert.Equal("NextIfPaid", screen.Control<Welririx.UI.Web.Controls.EditBox>("ebNextStateFormula").Value);
+			screen.Runtime.Run("OnProcessStateSave");
+
+			Assert.Equal(2, Stored(2).NextStateFormula.HandlerKey);
+			Welririx.Core.EventHandlerCollection handlers = new Welririx.Core.EventHandlerCollection();
+			handlers.Load();
+			Assert.Equal(1, handlers.Count);
+		}
 	}
 }

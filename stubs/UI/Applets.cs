@@ -453,6 +453,9 @@ namespace Welririx.UI.Web
 			if (control == null)
 				return new Result(100, ResultSeverity.Error, "Control " + id + " not found.");
 			control.Value = value;
+			// The value comes back from the page as if typed: a bound control writes its field.
+			if (!string.IsNullOrEmpty(control.Bind) && !(this is Welririx.Search.SearchApplet))
+				return Binding.Write(this, control.Bind, value);
 			return Result.Success;
 		}
 

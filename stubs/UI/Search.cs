@@ -73,13 +73,23 @@ namespace Welririx.Search
 			return InitView(modal, showCriteria, url, null);
 		}
 
-		/// <summary>Opens the search view; criteria given here are searched with at once.</summary>
+		private DBOperativeCollection m_FirstSearch;
+
+		/// <summary>Opens the search view; criteria given here are searched with when the view first loads.</summary>
 		public Result InitView(bool modal, bool showCriteria, string url, DBOperativeCollection wheres)
 		{
-			Result result = OpenModalWindow(url, 600, 400, DefaultTitle);
-			if (result.IsSuccess && wheres != null)
-				result = PerformSearch(wheres, false);
-			return result;
+			m_FirstSearch = wheres;
+			return OpenModalWindow(url, 600, 400, DefaultTitle);
+		}
+
+		/// <summary>The first load of the view runs the search InitView was given (the opener's InitView has finished).</summary>
+		protected override Result InitialLoad()
+		{
+			DBOperativeCollection wheres = m_FirstSearch;
+			m_FirstSearch = null;
+			if (wheres == null)
+				return Result.Success;
+			return PerformSearch(wheres, false);
 		}
 
 		/// <summary>Searches with the criteria the user typed, first to last.</summary>

@@ -192,6 +192,7 @@ namespace Welririx.CDR.BusinessLicense
                         if (validateresult.IsSuccess == false)
                         {
                             this.SetValidationMessage("ebApplicationStatus", validateresult.Description);
+                            return result;
                         }
                         else
                         {
