@@ -228,5 +228,35 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			handlers.Load();
 			Assert.Equal(1, handlers.Count);
 		}
+			[Fact]
+		public void TheMilestonesLicenseTypesGridRefusesUnknownTakenAndSecondInitialTypes()
+		{
+			Screen screen = WithBakery();
+			screen.Tree("2@AT", "Create License Type").Submit("ebApplicationType", "Cafe", "OnSaveApplicationType");
+			screen.Tree("TYPE_2@AT", "expand").Tree("TYPE_3@AT", "expand");
+			Create(screen, "APPLIED", null);
+			screen.Tree("IPS_3@PS", "Create a Milestone").Submit("ebProcessState", "OPEN", "OnSelectInitialMilestone");
+			screen.Submit("cbInitialProcessState", "true", "OnProcessStateSave");
+			screen.Tree("PS@2", "expand").Tree("PSAPTYPE_PS@2", "select");
+			Assert.Equal("Bakery", screen.Rows("gApplicationTypes")[0]["gcType"]);
+
+			screen.Runtime.AddRow("gApplicationTypes", Screen.Cells("gcType", "Nope"));
+			screen.Runtime.AddRow("gApplicationTypes", Screen.Cells("gcType", "Bakery"));
+			screen.Runtime.AddRow("gApplicationTypes", Screen.Cells("gcType", "Cafe", "gcInitial", "true"));
+
+			Assert.Equal(new[] { "Validation uccTypes_gApplicationTypes!gcType: Invalid value for License Type",
+				"Validation uccTypes_gApplicationTypes!gcType: Found existing License Type",
+				"Validation uccTypes_gApplicationTypes!gcType: Another milestone is already an initial state for this License Type" }, screen.Runtime.Messages);
+			Assert.Single(screen.Rows("gApplicationTypes"));
+			screen.Runtime.AddRow("gApplicationTypes", Screen.Cells("gcType", "Cafe"));
+			Assert.Equal("Cafe", screen.Rows("gApplicationTypes")[1]["gcType"]);
+			LicenseProcessState linked = Stored(4);
+			Assert.Equal("APPLIED", linked.Code);
+			Assert.Equal(3, linked.LicenseType.LicenseTypeKey);
+			Assert.False(linked.IsInitialProcessState);
+
+			screen.Runtime.DeleteRow("gApplicationTypes", "4");
+			Assert.Null(Stored(4));
+		}
 	}
 }

@@ -81,7 +81,29 @@ namespace Welririx.CDR.BusinessLicense
 		public IStatusCodeLinkCollection StatusCodes { get; set; }
 		#endregion
 
+		/// <summary>The milestones, as the milestone's license-type grid names them.</summary>
+		public ILicenseProcessStateCollection LicenseTypeProcessStates
+		{
+			get { return LicenseProcessStates; }
+		}
+
 		#region Public Methods
+		/// <summary>
+		/// Loads the license type by its name; by key when no name is set.
+		/// </summary>
+		public override Result LoadByID()
+		{
+			if (Name.Trim().Length == 0)
+				return LoadByKey();
+			LicenseType named = new LicenseType();
+			named.Name = Name;
+			Result result = named.Load();
+			if (result.HasFailed || result.IsNoDataFound)
+				return Result.NoDataFound;
+			LicenseTypeKey = named.LicenseTypeKey;
+			return LoadByKey();
+		}
+
 		/// <summary>
 		/// Gives the license type every status code; they are saved with it.
 		/// </summary>

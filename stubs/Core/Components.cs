@@ -277,6 +277,12 @@ namespace Welririx.Core.Business
 		/// </summary>
 		protected Component()
 		{
+			// Text fields are blank, never null, as the platform's are.
+			foreach (PropertyInfo property in Fields())
+			{
+				if (property.PropertyType == typeof(string))
+					property.SetValue(this, "", null);
+			}
 			if (m_Constructing == null)
 				m_Constructing = new List<Type>();
 			if (m_Constructing.Contains(GetType()))
@@ -286,9 +292,6 @@ namespace Welririx.Core.Business
 			{
 				foreach (PropertyInfo property in Fields())
 				{
-					// Text fields are blank, never null, as the platform's are.
-					if (property.PropertyType == typeof(string) && property.CanWrite)
-						property.SetValue(this, "", null);
 					if (IsReference(property) && property.GetValue(this, null) == null)
 					{
 						Type type = ComponentType(property.PropertyType);

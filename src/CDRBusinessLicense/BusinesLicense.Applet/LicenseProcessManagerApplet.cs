@@ -143,6 +143,7 @@ namespace Welririx.CDR.BusinessLicense
                         }
                         AddDetailsGroupNode(oPS.ProcessStateKey, DetailsParentNodeType.ProcessStateNode, strNodeId, oPS.IsUsedForEndorsement);
                         AddStatusChecksNode(oPS.ProcessStateKey, strNodeId);
+                        AddApplicationTypesNode(strNodeId);
                     }
                 }
             }
@@ -241,7 +242,7 @@ namespace Welririx.CDR.BusinessLicense
 
                 if (sProcessState.StartsWith("PSAPTYPE_"))
                 {
-                    iPSkey = int.Parse(sProcessState.Substring("PSAPTYPE_".Length));
+                    iPSkey = int.Parse(sProcessState.Substring("PSAPTYPE_PS@".Length));
                 }
 
                 if (iPSkey != 1)
