@@ -258,5 +258,54 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Runtime.DeleteRow("gApplicationTypes", "4");
 			Assert.Null(Stored(4));
 		}
+			/// <summary>Bakery with milestone APPLIED (key 2) and its status-check dialog open on a check of that type.</summary>
+		private static Screen StatusCheckOf(string checkType)
+		{
+			Screen screen = Create(WithBakery(), "APPLIED", null);
+			screen.Tree("PS@2", "expand").Tree("PSSTACHK_2", "select");
+			screen.Runtime.Run("OnLicenseStatusCheckAdd");
+			screen.Submit("ddbStatusChecks", checkType, "OnStatusCheckOptionSelect");
+			return screen;
+		}
+
+		private static ProcessStateStatusCheck StoredCheck(int key)
+		{
+			ProcessStateStatusCheck check = new ProcessStateStatusCheck();
+			check.ProcessStateStatusCheckKey = key;
+			return check.LoadByKey().IsNoDataFound ? null : check;
+		}
+
+		[Fact]
+		public void AStatusCheckIsSavedWithItsRowsThenChangedAndDeleted()
+		{
+			Screen screen = StatusCheckOf("CaseInfo");
+			foreach (string code in new[] { "OPEN", "HEARING" })
+			{
+				Welririx.CDR.CodeEnforcement.StatusCode status = new Welririx.CDR.CodeEnforcement.StatusCode();
+				status.Code = code;
+				status.Add();
+			}
+			screen.Runtime.AddRow("gOpenCheckTypeStatus", Screen.Cells("gcStatus", "OPEN"));
+			screen.Runtime.Run("OnProcessStateStatusCheckSave");
+
+			Assert.Equal("CaseInfo", Assert.Single(screen.Rows("gLicenseStatusChecks"))["gcCheckType"]);
+			foreach (ProcessStateCaseStatusCheck row in StoredCheck(2).ProcessStateCaseStatusChecks)
+				Assert.Equal("OPEN", row.CaseInfoStatus);
+
+			screen.Runtime.Run("OnLicenseStatusCheckChange", "2");
+			screen.Runtime.SetControl("gOpenCheckTypeStatus!gcStatus", "");
+			screen.Runtime.Run("OnCaseInfoStatusPopup");
+			screen.Runtime.SelectRows("gdSearch", "HEARING");
+			screen.Runtime.Run("OnSelect");
+			screen.Runtime.AddRow("gOpenCheckTypeStatus", Screen.Cells());
+			Assert.Equal(2, screen.Rows("gOpenCheckTypeStatus").Count);
+			screen.Runtime.DeleteRow("gOpenCheckTypeStatus", "2");
+			Assert.Equal("HEARING", Assert.Single(screen.Rows("gOpenCheckTypeStatus"))["gcStatus"]);
+			screen.Runtime.Run("OnStatusCheckClose");
+			screen.Runtime.DeleteRow("gLicenseStatusChecks", "2");
+
+			Assert.Empty(screen.Runtime.Messages);
+			Assert.Null(StoredCheck(2));
+		}
 	}
 }

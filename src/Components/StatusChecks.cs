@@ -27,6 +27,14 @@ namespace Welririx.CDR.BusinessLicense
 
 	public class ProcessStateStatusCheck : Component, IProcessStateStatusCheck
 	{
+		/// <summary>
+		/// A status check is saved and deleted with its check rows.
+		/// </summary>
+		public ProcessStateStatusCheck()
+		{
+			ProcessCollectionsRecursively = true;
+		}
+
 		#region Public Properties
 		public int ProcessStateStatusCheckKey { get; set; }
 		public ILicenseProcessState ProcessState { get; set; }

@@ -88,3 +88,13 @@ namespace Welririx.CDR.BusinessLicense
 	{
 	}
 }
+
+namespace Welririx.CDR.CodeEnforcement
+{
+	/// <summary>
+	/// A case status of the Code Enforcement module, which open-case status checks name.
+	/// </summary>
+	public class StatusCode : Welririx.CDR.BusinessLicense.StatusCode
+	{
+	}
+}

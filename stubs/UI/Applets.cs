@@ -449,6 +449,15 @@ namespace Welririx.UI.Web
 
 		protected Result SetControlValue(string id, object value)
 		{
+			// "grid!column": the cell of the row the user is editing.
+			if (id.IndexOf('!') > 0)
+			{
+				Grid grid = FindControl(id.Substring(0, id.IndexOf('!'))) as Grid;
+				if (grid == null)
+					return new Result(100, ResultSeverity.Error, "Control " + id + " not found.");
+				grid.Editor[id.Substring(id.IndexOf('!') + 1)] = value;
+				return Result.Success;
+			}
 			BaseControl control = FindControl(id) as BaseControl;
 			if (control == null)
 				return new Result(100, ResultSeverity.Error, "Control " + id + " not found.");

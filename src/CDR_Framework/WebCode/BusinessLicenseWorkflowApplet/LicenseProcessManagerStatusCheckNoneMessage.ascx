@@ -1,0 +1,2 @@
+<%@ Control Language="C#" Inherits="System.Web.UI.UserControl" %>
+<%@ Register TagPrefix="wx" Namespace="Welririx.UI.Web.Controls" Assembly="Welririx" %>
