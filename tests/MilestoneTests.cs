@@ -307,5 +307,85 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Assert.Empty(screen.Runtime.Messages);
 			Assert.Null(StoredCheck(2));
 		}
+			[Fact]
+		public void ConditionCheckRowsArePickedFromTheConditionTypePopupAndCheckedForUnknownAndRepeatedTypes()
+		{
+			Screen screen = StatusCheckOf("ConditionUnapproved");
+			ConditionType fence = new ConditionType();
+			fence.Code = "FENCE";
+			fence.LicenseType.LicenseTypeKey = 2;
+			fence.Add();
+
+			screen.Runtime.SetControl("gCheckTypeCond!gcConditionType", "");
+			screen.Runtime.Run("OnBuildingProcessStateCheckTypesPopup");
+			screen.Runtime.Run("OnSearch");
+			screen.Runtime.SelectRows("gdSearch", "2");
+			screen.Runtime.Run("OnSelect");
+			screen.Runtime.AddRow("gCheckTypeCond", Screen.Cells());
+			screen.Runtime.AddRow("gCheckTypeCond", Screen.Cells("gcConditionType", "FENCE"));
+			screen.Runtime.AddRow("gCheckTypeCond", Screen.Cells("gcConditionType", "NOPE"));
+			screen.Runtime.Run("OnProcessStateStatusCheckSave");
+
+			Assert.Equal(new[] { "Validation uccCheckTypeGridSwap_gCheckTypeCond!gcConditionType: Found existing Condition Type check",
+				"Validation uccCheckTypeGridSwap_gCheckTypeCond!gcConditionType: Invalid value for Condition Type" }, screen.Runtime.Messages);
+			foreach (ProcessStateConditionStatusCheck row in StoredCheck(2).ProcessStateConditionStatusChecks)
+				Assert.Equal(2, row.ConditionType.ConditionTypeKey);
+		}
+			[Fact]
+		public void InspectionCheckRowsArePickedFromTheirPopupAndCheckedForUnknownResultsAndRepeats()
+		{
+			Screen screen = StatusCheckOf("Inspection");
+			InspectionType fire = new InspectionType();
+			fire.Code = "FIRE";
+			fire.LicenseType.LicenseTypeKey = 2;
+			fire.Add();
+			InspectionResult passed = new InspectionResult();
+			passed.Code = "PASS";
+			passed.Add();
+
+			screen.Runtime.SetControl("gCheckTypeInspection!gcInspectionType", "");
+			screen.Runtime.Run("OnBuildingProcessStateCheckTypesPopup");
+			screen.Runtime.Run("OnSearch");
+			screen.Runtime.SelectRows("gdSearch", "2");
+			screen.Runtime.Run("OnSelect");
+			screen.Runtime.AddRow("gCheckTypeInspection", Screen.Cells("gcInspectionResult", "PASS"));
+			screen.Runtime.AddRow("gCheckTypeInspection", Screen.Cells("gcInspectionType", "FIRE", "gcInspectionResult", "PASS"));
+			screen.Runtime.AddRow("gCheckTypeInspection", Screen.Cells("gcInspectionType", "FIRE", "gcInspectionResult", "NOPE"));
+			screen.Runtime.Run("OnProcessStateStatusCheckSave");
+
+			Assert.Equal(new[] { "Validation uccCheckTypeGridSwap_gCheckTypeInspection!gcInspectionType: Found existing Inspection Type and Inspection Result check",
+				"Validation uccCheckTypeGridSwap_gCheckTypeInspection!gcInspectionResult: Invalid value for Inspection Result" }, screen.Runtime.Messages);
+			foreach (ProcessStateInspectionStatusCheck row in StoredCheck(2).ProcessStateInspectionStatusChecks)
+				Assert.Equal("FIRE PASS", row.InspectionType.Code + " " + row.InspectionResult.Code);
+		}
+
+		[Fact]
+		public void ReviewCheckRowsAreAddedChangedAndRefusedForUnknownResults()
+		{
+			Screen screen = StatusCheckOf("Review");
+			ReviewType plans = new ReviewType();
+			plans.Code = "PLANS";
+			plans.LicenseType.LicenseTypeKey = 2;
+			plans.Add();
+			foreach (string code in new[] { "OK", "REJECT" })
+			{
+				ReviewResult result = new ReviewResult();
+				result.Code = code;
+				result.Add();
+			}
+			screen.Runtime.AddRow("gCheckTypeReview", Screen.Cells("gcReviewType", "PLANS", "gcReviewResult", "OK"));
+			screen.Runtime.Run("OnProcessStateStatusCheckSave");
+			screen.Runtime.Run("OnLicenseStatusCheckChange", "2");
+
+			screen.Runtime.ChangeRow("gCheckTypeReview", "2", Screen.Cells("gcReviewResult", "REJECT"));
+			screen.Runtime.AddRow("gCheckTypeReview", Screen.Cells("gcReviewType", "PLANS", "gcReviewResult", "MAYBE"));
+
+			Assert.Equal(new[] { "Validation uccCheckTypeGridSwap_gCheckTypeReview!gcReviewResult: Invalid value for Review Result" }, screen.Runtime.Messages);
+			ProcessStateReviewStatusCheck stored = new ProcessStateReviewStatusCheck();
+			stored.ProcessStateReviewStatusCheckKey = 2;
+			stored.LoadByKey();
+			Assert.Equal("REJECT", stored.ReviewResult.Code);
+			Assert.Single(screen.Rows("gCheckTypeReview"));
+		}
 	}
 }

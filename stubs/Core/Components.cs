@@ -389,7 +389,14 @@ namespace Welririx.Core.Business
 		/// <summary>Whether a stored row matches the fields set on this component (NoDataFound when none).</summary>
 		public Result CheckInDatabase()
 		{
-			return Load();
+			Result result = Load();
+			// A code typed over a loaded reference names another row: look it up without the old key.
+			if (result.IsNoDataFound && KeyValue != 0)
+			{
+				KeyValue = 0;
+				result = Load();
+			}
+			return result;
 		}
 
 		/// <summary>Sets the field at the path ("Property" or "Reference.Property") from a value as the user typed it.</summary>
