@@ -89,22 +89,6 @@ namespace Welririx.CDR.BusinessLicense
 
 		#region Public Methods
 		/// <summary>
-		/// Loads the license type by its name; by key when no name is set.
-		/// </summary>
-		public override Result LoadByID()
-		{
-			if (Name.Trim().Length == 0)
-				return LoadByKey();
-			LicenseType named = new LicenseType();
-			named.Name = Name;
-			Result result = named.Load();
-			if (result.HasFailed || result.IsNoDataFound)
-				return Result.NoDataFound;
-			LicenseTypeKey = named.LicenseTypeKey;
-			return LoadByKey();
-		}
-
-		/// <summary>
 		/// Gives the license type every status code; they are saved with it.
 		/// </summary>
 		public Result AddStatusCodes()
@@ -179,6 +163,16 @@ namespace Welririx.CDR.BusinessLicense
 				}
 			}
 			return false;
+		}
+
+		/// <summary>The license type's name is its ID; with no name, it loads by key.</summary>
+		public override Result LoadByID()
+		{
+			if (Name == null || Name.Length == 0)
+				return LoadByKey();
+			Welririx.Core.Data.DBOperativeCollection byName = new Welririx.Core.Data.DBOperativeCollection();
+			byName.Add(new Welririx.Core.Data.IDOperativeByCommonID("CDR.BusinessLicense", "LicenseType.Name", Welririx.Core.Data.ComparisonOperator.Equal, Name));
+			return Load(byName);
 		}
 		#endregion
 	}
