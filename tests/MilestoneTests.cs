@@ -387,5 +387,26 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Assert.Equal("REJECT", stored.ReviewResult.Code);
 			Assert.Single(screen.Rows("gCheckTypeReview"));
 		}
+			[Fact]
+		public void EndorsementCheckRowsArePickedFromTheEndorsementTypePopupAndNeedAStatus()
+		{
+			Screen screen = StatusCheckOf("Endorsement");
+			EndorsementType sign = Sign();
+
+			screen.Runtime.SetControl("gCheckTypeEndorsement!gcEndorsementType", "");
+			screen.Runtime.Run("OnBuildingProcessStateCheckTypesPopup");
+			screen.Runtime.Run("OnSearch");
+			screen.Runtime.SelectRows("gdSearch", "2");
+			screen.Runtime.Run("OnSelect");
+			screen.Runtime.AddRow("gCheckTypeEndorsement", Screen.Cells("gcEndorsementStatus", "Valid"));
+			screen.Runtime.AddRow("gCheckTypeEndorsement", Screen.Cells("gcEndorsementType", "SIGN", "gcEndorsementStatus", "None"));
+			screen.Runtime.AddRow("gCheckTypeEndorsement", Screen.Cells("gcEndorsementType", "SIGN", "gcEndorsementStatus", "Valid"));
+			screen.Runtime.Run("OnProcessStateStatusCheckSave");
+
+			Assert.Equal(new[] { "Validation gCheckTypeEndorsement!gcEndorsementStatus: Endorsement status is required", "Error: Endorsement status is required",
+				"Validation uccCheckTypeGridSwap_gCheckTypeEndorsement!gcEndorsementType: Found existing Endorsement Type and Endorsement Result check" }, screen.Runtime.Messages);
+			foreach (ProcessStateEndorsementStatusCheck row in StoredCheck(2).ProcessStateEndorsementStatusChecks)
+				Assert.Equal(sign.EndorsementTypeKey, row.EndorsementType.EndorsementTypeKey);
+		}
 	}
 }

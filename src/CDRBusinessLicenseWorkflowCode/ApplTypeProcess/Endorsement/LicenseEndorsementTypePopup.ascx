@@ -6,6 +6,7 @@
 <wx:CheckBox id="ckEffectiveOnly" Value="true" runat="server" />
 <wx:Grid id="gdSearch" KeyColumn="gcKey" runat="server">
 	<wx:GridColumn id="gcKey" Bind="EndorsementType.EndorsementTypeKey" runat="server" />
-	<wx:GridColumn id="gcCode" Bind="EndorsementType.Code" runat="server" />
+	<wx:GridColumn id="ENDRTYPE" Bind="EndorsementType.Code" runat="server" />
+	<wx:GridColumn id="EndorsementType.Code" Bind="EndorsementType.Code" runat="server" />
 	<wx:GridColumn id="gcDescription" Bind="EndorsementType.Description" runat="server" />
 </wx:Grid>
