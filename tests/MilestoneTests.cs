@@ -408,5 +408,32 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			foreach (ProcessStateEndorsementStatusCheck row in StoredCheck(2).ProcessStateEndorsementStatusChecks)
 				Assert.Equal(sign.EndorsementTypeKey, row.EndorsementType.EndorsementTypeKey);
 		}
+			[Fact]
+		public void FeeCheckRowsArePickedFromTheFeePopupAndNeedAKnownFeeAndAStatus()
+		{
+			Screen screen = StatusCheckOf("Fee");
+			FeeType permit = new FeeType();
+			permit.LicenseType.LicenseTypeKey = 2;
+			permit.FeeLibraryType.CDRProductFamily = CDRProductFamily.CDRBusinessLicensing;
+			permit.FeeLibraryType.FeeCode = "PF";
+			permit.FeeLibraryType.FeeDescription = "Permit fee";
+			permit.FeeLibraryType.Add();
+			permit.Add();
+
+			screen.Runtime.Run("OnFeeTypePopup");
+			Assert.Equal("PF", Assert.Single(screen.Rows("gdSearch"))["gcFeeCode"]);
+			screen.Runtime.SelectRows("gdSearch", permit.FeeTypeKey.ToString());
+			screen.Runtime.Run("OnSelect");
+			screen.Runtime.AddRow("gCheckTypeFee", Screen.Cells("gcFeeStatus", "Paid"));
+			screen.Runtime.AddRow("gCheckTypeFee", Screen.Cells("gcFeeCode", "XX", "gcFeeType", "Other", "gcFeeStatus", "Paid"));
+			screen.Runtime.AddRow("gCheckTypeFee", Screen.Cells("gcFeeCode", "PF", "gcFeeType", "Permit fee"));
+			screen.Runtime.Run("OnProcessStateStatusCheckSave");
+
+			Assert.Equal(new[] { "Validation uccCheckTypeGridSwap_gCheckTypeFee!gcFeeCode: Invalid value for Fee Type",
+				"Validation uccCheckTypeGridSwap_gCheckTypeFee!gcFeeType: Invalid value for Fee Type",
+				"Validation uccCheckTypeGridSwap_gCheckTypeFee!gcFeeStatus: Fee Status cannot be None" }, screen.Runtime.Messages);
+			foreach (ProcessStateFeeStatusCheck row in StoredCheck(2).ProcessStateFeeStatusChecks)
+				Assert.Equal(permit.FeeTypeKey, row.FeeType.FeeTypeKey);
+		}
 	}
 }

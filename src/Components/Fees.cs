@@ -46,8 +46,20 @@ namespace Welririx.CDR.BusinessLicense
 		public IEventHandler QuantityFormula { get; set; }
 		public IEventHandler ValueFormula { get; set; }
 		public IEventHandler MinimumBalanceFormula { get; set; }
-		public string FeeCode { get; set; }
-		public string FeeDescription { get; set; }
+		/// <summary>The code of its fee-library entry.</summary>
+		public string FeeCode
+		{
+			get { return FeeLibraryType == null ? "" : FeeLibraryType.FeeCode; }
+			set { if (FeeLibraryType != null) FeeLibraryType.FeeCode = value; }
+		}
+
+		/// <summary>The description of its fee-library entry.</summary>
+		public string FeeDescription
+		{
+			get { return FeeLibraryType == null ? "" : FeeLibraryType.FeeDescription; }
+			set { if (FeeLibraryType != null) FeeLibraryType.FeeDescription = value; }
+		}
+
 		public ApplicationFeeType FeeClass { get; set; }
 		public FeeTypeUsedFor UsedFor { get; set; }
 		public DateTime EffectiveDate { get; set; }
@@ -55,6 +67,12 @@ namespace Welririx.CDR.BusinessLicense
 		public IFeeInspectionTypeLinkCollection InspectionTypes { get; set; }
 		public IFeeReviewTypeLinkCollection ReviewTypes { get; set; }
 		#endregion
+
+		/// <summary>With no key, the fee type of its license type with that fee-library entry.</summary>
+		public override Result LoadByID()
+		{
+			return FeeTypeKey > 0 ? LoadByKey() : Load();
+		}
 	}
 
 	/// <summary>

@@ -69,6 +69,12 @@ namespace Welririx.CDR
 		public string FeeDescription { get; set; }
 		public ApplicationFeeType FeeClass { get; set; }
 		public bool AutoLoad { get; set; }
+
+		/// <summary>With no key, the entry of the family, code and description set.</summary>
+		public override Result LoadByID()
+		{
+			return FeeTypeKey > 0 ? LoadByKey() : Load();
+		}
 	}
 
 	/// <summary>A fee charged on a license.</summary>

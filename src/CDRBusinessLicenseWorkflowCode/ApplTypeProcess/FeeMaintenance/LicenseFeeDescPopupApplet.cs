@@ -6,7 +6,8 @@ namespace Welririx.CDR.BusinessLicense
 {
 	/// <summary>
 	/// Search popup over the fee types of the license type of the fee type the opener gives, by fee code and
-	/// description; a description set on that fee type is searched with at once. The opener gets the results grid.
+	/// description; they are listed at once (those starting with the description set on that fee type, if any).
+	/// The opener gets the results grid.
 	/// </summary>
 	public class LicenseFeeDescPopupApplet : SearchApplet
 	{
@@ -23,10 +24,9 @@ namespace Welririx.CDR.BusinessLicense
 		public Result InitView(IFeeType oFeeType)
 		{
 			SaveStateValue(m_LicenseTypeKey, oFeeType.LicenseType.LicenseTypeKey);
-			DBOperativeCollection wheres = null;
+			DBOperativeCollection wheres = new DBOperativeCollection();
 			if (oFeeType.FeeDescription != null && oFeeType.FeeDescription.Length > 0)
 			{
-				wheres = new DBOperativeCollection();
 				wheres.Add(new IDOperativeByCommonID("CDR.BusinessLicense", "FeeType.FeeLibraryType.FeeDescription", ComparisonOperator.STARTS_WITH, oFeeType.FeeDescription));
 			}
 			return base.InitView(true, true, PagePath + "/LicenseFeeDescPopup.ascx", wheres);
