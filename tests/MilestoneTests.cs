@@ -435,5 +435,46 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			foreach (ProcessStateFeeStatusCheck row in StoredCheck(2).ProcessStateFeeStatusChecks)
 				Assert.Equal(permit.FeeTypeKey, row.FeeType.FeeTypeKey);
 		}
+			[Fact]
+		public void TheCheckTypePopupListsTheMilestonesTypesOfAKindByCodeOncePerCode()
+		{
+			Screen screen = Create(WithBakery(), "APPLIED", null);
+			foreach (string code in new[] { "FENCE", "FENCE", "FIRE", "SIGN" })
+			{
+				ConditionType type = new ConditionType();
+				type.Code = code;
+				type.LicenseType.LicenseTypeKey = 2;
+				type.Add();
+			}
+			ConditionType other = new ConditionType();
+			other.Code = "FLOOR";
+			other.LicenseType.LicenseTypeKey = 9;
+			other.Add();
+
+			screen.Runtime.Open("LicenseProcessManagerCheckTypePopupApplet", "F", "Condition", "Condition Types", "2");
+			Assert.Equal(new[] { "FENCE", "FIRE" }, new[] { screen.Rows("gAllCheckTypes")[0]["gcCode"], screen.Rows("gAllCheckTypes")[1]["gcCode"] });
+			Assert.Equal(2, screen.Rows("gAllCheckTypes").Count);
+			screen.Runtime.SetControl("ebCode", "FI");
+			screen.Runtime.Run("OnCheckTypeSearch");
+			Assert.Equal("FIRE", Assert.Single(screen.Rows("gAllCheckTypes"))["gcCode"]);
+			screen.Runtime.SelectRows("gAllCheckTypes", "4");
+			screen.Runtime.Run("OnCheckTypeSelect");
+			Assert.Equal("LicenseProcessManagerTree.aspx", System.IO.Path.GetFileName(screen.Runtime.Top.Url));
+		}
+
+		[Fact]
+		public void TheStatusCheckTypePopupListsTheCheckTypesOfItsDataFile()
+		{
+			Screen screen = new Screen("LicenseStatusCodeApplet");
+
+			screen.Runtime.Open("LicenseProcessManagerStatusCheckTypePopupApplet", "Welririx.CDR.BusinessLicense.ProcessStateStatusCheck");
+
+			List<Dictionary<string, string>> rows = screen.Rows("gCheckTypes");
+			Assert.Equal(7, rows.Count);
+			Assert.Equal(Screen.Cells("gcCheckTypeId", "8", "gcCheckType", "Inspection", "gcTableName", "ProcessStateInspectionStatusCheck"), rows[5]);
+			screen.Runtime.SelectRows("gCheckTypes", "8");
+			screen.Runtime.Run("OnCheckTypeSelect");
+			Assert.Equal("LicenseStatusCode.aspx", System.IO.Path.GetFileName(screen.Runtime.Top.Url));
+		}
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using Welririx.Core;
 using Welririx.Core.Business;
 
@@ -25,6 +26,7 @@ namespace Welririx.CDR.BusinessLicense
 		IFeeType ReInspectionFee { get; set; }
 		IInspectionDetailTypeCollection InspectionDetailTypes { get; set; }
 		Result ValidateInspectionType();
+		Result GetDistinctInspectionTypes(ref DataSet list, string code, int processStateKey);
 		string CheckCollectionConstraints();
 	}
 
@@ -49,6 +51,20 @@ namespace Welririx.CDR.BusinessLicense
 		#endregion
 
 		#region Public Methods
+		/// <summary>
+		/// The inspection types whose code starts with the text, one row a code, of the milestone's license type.
+		/// </summary>
+		public Result GetDistinctInspectionTypes(ref DataSet list, string code, int processStateKey)
+		{
+			InspectionTypeCollection types = new InspectionTypeCollection();
+			types.LicenseType = DistinctTypes.LicenseTypeOf(processStateKey);
+			types.Load();
+			DataTable table = DistinctTypes.NewTable(ref list);
+			foreach (InspectionType type in types)
+				DistinctTypes.Add(table, code, type.Code, type.EffectiveDate, type.ExpireDate, type.Description, type.InspectionTypeKey);
+			return table.Rows.Count == 0 ? Result.NoDataFound : Result.Success;
+		}
+
 		/// <summary>
 		/// The inspection type of that code exists for the license type (NoDataFound when not).
 		/// </summary>
@@ -120,6 +136,7 @@ namespace Welririx.CDR.BusinessLicense
 		IEventHandler AssignmentGroupFormula { get; set; }
 		IReviewDetailTypeCollection ReviewDetailTypes { get; set; }
 		Result ValidateReviewType();
+		Result GetDistinctReviewTypes(ref DataSet list, string code, int processStateKey);
 		string CheckCollectionConstraints();
 	}
 
@@ -139,6 +156,20 @@ namespace Welririx.CDR.BusinessLicense
 		#endregion
 
 		#region Public Methods
+		/// <summary>
+		/// The review types whose code starts with the text, one row a code, of the milestone's license type.
+		/// </summary>
+		public Result GetDistinctReviewTypes(ref DataSet list, string code, int processStateKey)
+		{
+			ReviewTypeCollection types = new ReviewTypeCollection();
+			types.LicenseType = DistinctTypes.LicenseTypeOf(processStateKey);
+			types.Load();
+			DataTable table = DistinctTypes.NewTable(ref list);
+			foreach (ReviewType type in types)
+				DistinctTypes.Add(table, code, type.Code, type.EffectiveDate, type.ExpireDate, type.Description, type.ReviewTypeKey);
+			return table.Rows.Count == 0 ? Result.NoDataFound : Result.Success;
+		}
+
 		/// <summary>
 		/// The review type of that code exists for the license type (NoDataFound when not).
 		/// </summary>
@@ -209,6 +240,7 @@ namespace Welririx.CDR.BusinessLicense
 		ILicenseProcessState AddOnProcessState { get; set; }
 		IEventHandler AddOnConditionFormula { get; set; }
 		Result ValidateConditionType();
+		Result GetDistinctConditionTypes(ref DataSet list, string code, int processStateKey);
 	}
 
 	public class ConditionType : Component, IConditionType
@@ -223,6 +255,20 @@ namespace Welririx.CDR.BusinessLicense
 		public ILicenseProcessState AddOnProcessState { get; set; }
 		public IEventHandler AddOnConditionFormula { get; set; }
 		#endregion
+
+		/// <summary>
+		/// The condition types whose code starts with the text, one row a code, of the milestone's license type.
+		/// </summary>
+		public Result GetDistinctConditionTypes(ref DataSet list, string code, int processStateKey)
+		{
+			ConditionTypeCollection types = new ConditionTypeCollection();
+			types.LicenseType = DistinctTypes.LicenseTypeOf(processStateKey);
+			types.Load();
+			DataTable table = DistinctTypes.NewTable(ref list);
+			foreach (ConditionType type in types)
+				DistinctTypes.Add(table, code, type.Code, type.EffectiveDate, type.ExpireDate, type.Description, type.ConditionTypeKey);
+			return table.Rows.Count == 0 ? Result.NoDataFound : Result.Success;
+		}
 
 		/// <summary>
 		/// The condition type of that code exists for the license type (NoDataFound when not).
@@ -548,6 +594,48 @@ namespace Welririx.CDR.BusinessLicense
 		protected override bool Accepts(LicenseApplication item)
 		{
 			return item.LicenseType.LicenseTypeKey == LicenseType;
+		}
+	}
+
+	/// <summary>
+	/// The lists of condition, inspection and review types that a status check picks from.
+	/// </summary>
+	internal static class DistinctTypes
+	{
+		/// <summary>The license type of the milestone; 0 (every license type) when there is none.</summary>
+		internal static int LicenseTypeOf(int processStateKey)
+		{
+			LicenseProcessState milestone = new LicenseProcessState();
+			milestone.ProcessStateKey = processStateKey;
+			if (processStateKey <= 1 || milestone.LoadByKey().IsNoDataFound)
+				return 0;
+			return milestone.LicenseType.LicenseTypeKey;
+		}
+
+		/// <summary>A new table of rows Code, EffectiveDate, ExpireDate, Description, Key in a new list.</summary>
+		internal static DataTable NewTable(ref DataSet list)
+		{
+			list = new DataSet();
+			DataTable table = list.Tables.Add();
+			table.Columns.Add("Code", typeof(string));
+			table.Columns.Add("EffectiveDate", typeof(DateTime));
+			table.Columns.Add("ExpireDate", typeof(DateTime));
+			table.Columns.Add("Description", typeof(string));
+			table.Columns.Add("Key", typeof(int));
+			return table;
+		}
+
+		/// <summary>Adds the type when its code starts with the text and no row has its code yet.</summary>
+		internal static void Add(DataTable table, string text, string code, DateTime effective, DateTime expire, string description, int key)
+		{
+			if (!code.StartsWith(text == null ? "" : text.Trim(), StringComparison.OrdinalIgnoreCase))
+				return;
+			foreach (DataRow row in table.Rows)
+			{
+				if ((string)row[0] == code)
+					return;
+			}
+			table.Rows.Add(code, effective, expire, description, key);
 		}
 	}
 }

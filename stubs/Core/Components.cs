@@ -49,6 +49,12 @@ namespace Welririx.Core
 			return (IComponent)instance;
 		}
 
+		/// <summary>The server's folder, where the data files that ship with the code lie.</summary>
+		public static string Path
+		{
+			get { return AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\'); }
+		}
+
 		public static EnumerationsConfig EnumerationsConfig
 		{
 			get { return new EnumerationsConfig(); }

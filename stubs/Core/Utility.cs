@@ -24,6 +24,21 @@ namespace Welririx.Core
 		}
 	}
 
+	public static class XmlUtils
+	{
+		/// <summary>The first node at the path ("A/B/C") whose attribute has that value; null when none.</summary>
+		public static System.Xml.XmlNode FindSubNode(System.Xml.XmlNode root, string path, string attribute, string value)
+		{
+			foreach (System.Xml.XmlNode node in root.SelectNodes(path))
+			{
+				System.Xml.XmlNode named = node.Attributes == null ? null : node.Attributes.GetNamedItem(attribute);
+				if (named != null && named.Value == value)
+					return node;
+			}
+			return null;
+		}
+	}
+
 	/// <summary>Parts of a moniker "Welririx.Family.Name.Component".</summary>
 	public static class Moniker
 	{

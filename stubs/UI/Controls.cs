@@ -41,6 +41,14 @@ namespace Welririx.UI.Web.Controls
 
 	public class EditBox : BaseControl
 	{
+		/// <summary>How a box or a grid column shows its value.</summary>
+		public enum TextFormats
+		{
+			String,
+			Integer,
+			Date
+		}
+
 		/// <summary>Raised when the user changes the text.</summary>
 		public event System.EventHandler TextChanged;
 
@@ -207,10 +215,25 @@ namespace Welririx.UI.Web.Controls
 	public class Column : System.Web.UI.Control
 	{
 		public string Bind { get; set; }
+		public string Caption { get; set; }
+		public EditBox.TextFormats Format { get; set; }
+		public int MaxSize { get; set; }
+		public bool HideAlways { get; set; }
 	}
 
 	public class GridColumn : Column
 	{
+		public GridColumn()
+		{
+		}
+
+		/// <summary>A column made in code: its id, its caption and the field it shows.</summary>
+		public GridColumn(string id, string caption, string bind)
+		{
+			ID = id;
+			Caption = caption;
+			Bind = bind;
+		}
 	}
 
 	public class ColumnCollection : List<Column>
@@ -248,6 +271,15 @@ namespace Welririx.UI.Web.Controls
 		}
 
 		public string KeyColumn { get; set; }
+
+		/// <summary>Columns are named by their ids (not their binds) in what the grid hands back.</summary>
+		public bool UseBindForId { get; set; }
+
+		/// <summary>The picked row goes back with the grid's state.</summary>
+		public bool SendSelectedRow { get; set; }
+
+		/// <summary>The handler a double click on a row runs.</summary>
+		public string OnDoubleClickRuleId { get; set; }
 
 		/// <summary>Handlers the platform runs when the user adds, changes or deletes rows (else the applet's grid methods run).</summary>
 		public string OnAdd { get; set; }
@@ -567,6 +599,38 @@ namespace Welririx.UI.Web.Controls
 	}
 
 	/// <summary>Removes the items of a drop-down whose text is the selection.</summary>
+	/// <summary>Fills a grid of the page with rows, after its own or in their place.</summary>
+	public class CmdModifyGrid : Command
+	{
+		private readonly string m_GridId;
+		private DataTable m_Rows;
+
+		public CmdModifyGrid(string gridId)
+		{
+			m_GridId = gridId;
+		}
+
+		public bool UseCaption { get; set; }
+		public bool ClearFirst { get; set; }
+
+		public void AppendRows(DataTable rows)
+		{
+			m_Rows = rows;
+		}
+
+		public override Result Execute(Page page)
+		{
+			Grid grid = ControlTree.Find(page, m_GridId) as Grid;
+			if (grid == null)
+				return new Result(100, ResultSeverity.Error, "Control " + m_GridId + " not found.");
+			if (ClearFirst)
+				grid.ClearData();
+			if (m_Rows != null)
+				((GridState)grid.Value).AddData(m_Rows, !ClearFirst);
+			return Result.Success;
+		}
+	}
+
 	public class CmdRemoveDropDownSelection : Command
 	{
 		private readonly string m_ControlId;
