@@ -476,5 +476,26 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Runtime.Run("OnCheckTypeSelect");
 			Assert.Equal("LicenseStatusCode.aspx", System.IO.Path.GetFileName(screen.Runtime.Top.Url));
 		}
+			[Fact]
+		public void EndorsementTypesAreLinkedToAnEndorsementMilestoneOnceEach()
+		{
+			Screen screen = WithBakery();
+			Sign();
+			EndorsementType banner = new EndorsementType();
+			banner.Code = "BANNER";
+			banner.LicenseType.LicenseTypeKey = 2;
+			banner.Add();
+			CreateForEndorsement(screen, "SIGNAPPL", "SIGN");
+			screen.Tree("PS@2", "Open Milestone");
+			Assert.Equal("SIGN", Assert.Single(screen.Rows("gridEndorsementProcessState"))["gcEndorsementType"]);
+
+			screen.Runtime.AddRow("gridEndorsementProcessState", Screen.Cells("gcEndorsementKey", "2"));
+			screen.Runtime.AddRow("gridEndorsementProcessState", Screen.Cells("gcEndorsementKey", "3"));
+
+			Assert.Equal(new[] { "Message: Endorsement type already exists for this milestone." }, screen.Runtime.Messages);
+			Assert.Equal("BANNER", screen.Rows("gridEndorsementProcessState")[1]["gcEndorsementType"]);
+			screen.Runtime.DeleteRow("gridEndorsementProcessState", screen.Rows("gridEndorsementProcessState")[1]["gcEndorsementProcessStateKey"]);
+			Assert.Equal("SIGN", Assert.Single(screen.Rows("gridEndorsementProcessState"))["gcEndorsementType"]);
+		}
 	}
 }
