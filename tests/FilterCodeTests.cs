@@ -144,7 +144,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Add(screen, "grLicTypeGroupLink", "gcLicType", "bakery");
 			Add(screen, "grLicTypeGroupLink", "gcLicType", "Florist");
 			Assert.Equal(new[] { "Bakery" }, Column(screen, "grLicTypeGroupLink", "gcLicType"));
-			Assert.Equal(new[] { "Validation uccFilterCodeType_grLicTypeGroupLink!gcLicType: Duplicate found.", "Validation uccFilterCodeType_grLicTypeGroupLink!gcLicType: Invalid application type." },
+			Assert.Equal(new[] { "Validation uccFilterCodeType:grLicTypeGroupLink!gcLicType: Duplicate found.", "Validation uccFilterCodeType:grLicTypeGroupLink!gcLicType: Invalid application type." },
 				screen.Runtime.Messages);
 			screen.Runtime.DeleteRow("grLicTypeGroupLink", bakery.LicenseTypeKey.ToString());
 			Assert.Empty(screen.Rows("grLicTypeGroupLink"));
@@ -153,7 +153,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Add(screen, "grLicenseCategoryGroupLink", "gcLicenseCategory", "RET");
 			Add(screen, "grLicenseCategoryGroupLink", "gcLicenseCategory", "XYZ");
 			Assert.Equal(new[] { "RET" }, Column(screen, "grLicenseCategoryGroupLink", "gcLicenseCategory"));
-			Assert.Contains("Validation uccFilterCodeType_grLicenseCategoryGroupLink!gcLicenseCategory: Invalid work type.", screen.Runtime.Messages);
+			Assert.Contains("Validation uccFilterCodeType:grLicenseCategoryGroupLink!gcLicenseCategory: Invalid work type.", screen.Runtime.Messages);
 			screen.Runtime.DeleteRow("grLicenseCategoryGroupLink", "RET");
 			Assert.Empty(screen.Rows("grLicenseCategoryGroupLink"));
 			Assert.Equal(0, new LicenseCategoryGroupLinkCollection().Count);
@@ -178,7 +178,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Add(screen, "grInspectionResultGroupLink", "gcInspectionResult", "FAIL");
 			Add(screen, "grInspectionResultGroupLink", "gcInspectionResult", "NOPE");
 			Assert.Equal(new[] { "FAIL" }, Column(screen, "grInspectionResultGroupLink", "gcInspectionResult"));
-			Assert.Equal(new[] { "Validation uccFilterCodeType_grInspectionResultGroupLink!gcInspectionResult: Duplicate found.", "Validation uccFilterCodeType_grInspectionResultGroupLink!gcInspectionResult: Invalid inspection result." },
+			Assert.Equal(new[] { "Validation uccFilterCodeType:grInspectionResultGroupLink!gcInspectionResult: Duplicate found.", "Validation uccFilterCodeType:grInspectionResultGroupLink!gcInspectionResult: Invalid inspection result." },
 				screen.Runtime.Messages);
 			screen.Runtime.DeleteRow("grInspectionResultGroupLink", "FAIL");
 			Assert.Empty(screen.Rows("grInspectionResultGroupLink"));

@@ -177,8 +177,10 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Runtime.SetControl("ebDefaultNextState", "");
 			screen.Runtime.Run("OnProcessDefaultMileStone");
 			Assert.Single(screen.Rows("gdSearch"));
-			screen.Runtime.SelectRows("gdSearch", "APPLIED");
+			screen.Runtime.SelectRows("gdSearch", "2");
 			screen.Runtime.Run("OnSelect");
+			Assert.Equal("2", screen.Control<Welririx.UI.Web.Controls.EditBox>("ebDefaultNextState").Value);
+			screen.Runtime.SetControl("ebDefaultNextState", "APPLIED");
 			screen.Runtime.Run("OnProcessStateSave");
 
 			Assert.Empty(screen.Runtime.Messages);
@@ -244,9 +246,9 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Runtime.AddRow("gApplicationTypes", Screen.Cells("gcType", "Bakery"));
 			screen.Runtime.AddRow("gApplicationTypes", Screen.Cells("gcType", "Cafe", "gcInitial", "true"));
 
-			Assert.Equal(new[] { "Validation uccTypes_gApplicationTypes!gcType: Invalid value for License Type",
-				"Validation uccTypes_gApplicationTypes!gcType: Found existing License Type",
-				"Validation uccTypes_gApplicationTypes!gcType: Another milestone is already an initial state for this License Type" }, screen.Runtime.Messages);
+			Assert.Equal(new[] { "Validation uccTypes:gApplicationTypes!gcType: Invalid value for License Type",
+				"Validation uccTypes:gApplicationTypes!gcType: Found existing License Type",
+				"Validation uccTypes:gApplicationTypes!gcType: Another milestone is already an initial state for this License Type" }, screen.Runtime.Messages);
 			Assert.Single(screen.Rows("gApplicationTypes"));
 			screen.Runtime.AddRow("gApplicationTypes", Screen.Cells("gcType", "Cafe"));
 			Assert.Equal("Cafe", screen.Rows("gApplicationTypes")[1]["gcType"]);
@@ -326,8 +328,8 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Runtime.AddRow("gCheckTypeCond", Screen.Cells("gcConditionType", "NOPE"));
 			screen.Runtime.Run("OnProcessStateStatusCheckSave");
 
-			Assert.Equal(new[] { "Validation uccCheckTypeGridSwap_gCheckTypeCond!gcConditionType: Found existing Condition Type check",
-				"Validation uccCheckTypeGridSwap_gCheckTypeCond!gcConditionType: Invalid value for Condition Type" }, screen.Runtime.Messages);
+			Assert.Equal(new[] { "Validation uccCheckTypeGridSwap:gCheckTypeCond!gcConditionType: Found existing Condition Type check",
+				"Validation uccCheckTypeGridSwap:gCheckTypeCond!gcConditionType: Invalid value for Condition Type" }, screen.Runtime.Messages);
 			foreach (ProcessStateConditionStatusCheck row in StoredCheck(2).ProcessStateConditionStatusChecks)
 				Assert.Equal(2, row.ConditionType.ConditionTypeKey);
 		}
@@ -353,8 +355,8 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Runtime.AddRow("gCheckTypeInspection", Screen.Cells("gcInspectionType", "FIRE", "gcInspectionResult", "NOPE"));
 			screen.Runtime.Run("OnProcessStateStatusCheckSave");
 
-			Assert.Equal(new[] { "Validation uccCheckTypeGridSwap_gCheckTypeInspection!gcInspectionType: Found existing Inspection Type and Inspection Result check",
-				"Validation uccCheckTypeGridSwap_gCheckTypeInspection!gcInspectionResult: Invalid value for Inspection Result" }, screen.Runtime.Messages);
+			Assert.Equal(new[] { "Validation uccCheckTypeGridSwap:gCheckTypeInspection!gcInspectionType: Found existing Inspection Type and Inspection Result check",
+				"Validation uccCheckTypeGridSwap:gCheckTypeInspection!gcInspectionResult: Invalid value for Inspection Result" }, screen.Runtime.Messages);
 			foreach (ProcessStateInspectionStatusCheck row in StoredCheck(2).ProcessStateInspectionStatusChecks)
 				Assert.Equal("FIRE PASS", row.InspectionType.Code + " " + row.InspectionResult.Code);
 		}
@@ -380,7 +382,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Runtime.ChangeRow("gCheckTypeReview", "2", Screen.Cells("gcReviewResult", "REJECT"));
 			screen.Runtime.AddRow("gCheckTypeReview", Screen.Cells("gcReviewType", "PLANS", "gcReviewResult", "MAYBE"));
 
-			Assert.Equal(new[] { "Validation uccCheckTypeGridSwap_gCheckTypeReview!gcReviewResult: Invalid value for Review Result" }, screen.Runtime.Messages);
+			Assert.Equal(new[] { "Validation uccCheckTypeGridSwap:gCheckTypeReview!gcReviewResult: Invalid value for Review Result" }, screen.Runtime.Messages);
 			ProcessStateReviewStatusCheck stored = new ProcessStateReviewStatusCheck();
 			stored.ProcessStateReviewStatusCheckKey = 2;
 			stored.LoadByKey();
@@ -404,7 +406,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Runtime.Run("OnProcessStateStatusCheckSave");
 
 			Assert.Equal(new[] { "Validation gCheckTypeEndorsement!gcEndorsementStatus: Endorsement status is required", "Error: Endorsement status is required",
-				"Validation uccCheckTypeGridSwap_gCheckTypeEndorsement!gcEndorsementType: Found existing Endorsement Type and Endorsement Result check" }, screen.Runtime.Messages);
+				"Validation uccCheckTypeGridSwap:gCheckTypeEndorsement!gcEndorsementType: Found existing Endorsement Type and Endorsement Result check" }, screen.Runtime.Messages);
 			foreach (ProcessStateEndorsementStatusCheck row in StoredCheck(2).ProcessStateEndorsementStatusChecks)
 				Assert.Equal(sign.EndorsementTypeKey, row.EndorsementType.EndorsementTypeKey);
 		}
@@ -429,9 +431,9 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Runtime.AddRow("gCheckTypeFee", Screen.Cells("gcFeeCode", "PF", "gcFeeType", "Permit fee"));
 			screen.Runtime.Run("OnProcessStateStatusCheckSave");
 
-			Assert.Equal(new[] { "Validation uccCheckTypeGridSwap_gCheckTypeFee!gcFeeCode: Invalid value for Fee Type",
-				"Validation uccCheckTypeGridSwap_gCheckTypeFee!gcFeeType: Invalid value for Fee Type",
-				"Validation uccCheckTypeGridSwap_gCheckTypeFee!gcFeeStatus: Fee Status cannot be None" }, screen.Runtime.Messages);
+			Assert.Equal(new[] { "Validation uccCheckTypeGridSwap:gCheckTypeFee!gcFeeCode: Invalid value for Fee Type",
+				"Validation uccCheckTypeGridSwap:gCheckTypeFee!gcFeeType: Invalid value for Fee Type",
+				"Validation uccCheckTypeGridSwap:gCheckTypeFee!gcFeeStatus: Fee Status cannot be None" }, screen.Runtime.Messages);
 			foreach (ProcessStateFeeStatusCheck row in StoredCheck(2).ProcessStateFeeStatusChecks)
 				Assert.Equal(permit.FeeTypeKey, row.FeeType.FeeTypeKey);
 		}

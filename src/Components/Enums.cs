@@ -84,11 +84,11 @@ namespace Welririx.CDR.BusinessLicense
 
 	public static class AppletConstants
 	{
-		public const string strBusinessLicenseProdFamilyName = "CDR/Business License";
+		public const string strBusinessLicenseProdFamilyName = "Business License";
 		public const string strComponentName = "Welririx.CDR.BusinessLicense";
 		public const string strEndorTypeGrid = "gridEndorsementTypes";
 		public const string strReviewTypeGrid = "gridReviewTypes";
-		public const string strReviewTypeComponent = "ReviewType";
+		public const string strReviewTypeComponent = "Welririx.CDR.BusinessLicense.ReviewType";
 	}
 
 	public static class BusinessLicenseErr

@@ -32,6 +32,8 @@ namespace Welririx.CDR.BusinessLicense
 
 	public class InspectionType : Component, IInspectionType
 	{
+		private ILicenseProcessState m_AddOnProcessState;
+
 		#region Public Properties
 		public int InspectionTypeKey { get; set; }
 		public string Code { get; set; }
@@ -39,7 +41,17 @@ namespace Welririx.CDR.BusinessLicense
 		public DateTime EffectiveDate { get; set; }
 		public DateTime ExpireDate { get; set; }
 		public ILicenseType LicenseType { get; set; }
-		public ILicenseProcessState AddOnProcessState { get; set; }
+		/// <summary>The add-on milestone, read from the store when only its key is set.</summary>
+		public ILicenseProcessState AddOnProcessState
+		{
+			get
+			{
+				if (m_AddOnProcessState != null && !m_AddOnProcessState.IsLoaded && m_AddOnProcessState.ProcessStateKey > 1)
+					m_AddOnProcessState.LoadByKey();
+				return m_AddOnProcessState;
+			}
+			set { m_AddOnProcessState = value; }
+		}
 		public IEventHandler AddOnConditionFormula { get; set; }
 		public IEventHandler AssignmentGroupFormula { get; set; }
 		public IEventHandler ScheduleConditionFormula { get; set; }
@@ -63,6 +75,25 @@ namespace Welririx.CDR.BusinessLicense
 			foreach (InspectionType type in types)
 				DistinctTypes.Add(table, code, type.Code, type.EffectiveDate, type.ExpireDate, type.Description, type.InspectionTypeKey);
 			return table.Rows.Count == 0 ? Result.NoDataFound : Result.Success;
+		}
+
+		/// <summary>
+		/// Finds the inspection type by its code within its license type (NoDataFound when none).
+		/// </summary>
+		public override Result LoadByID()
+		{
+			InspectionTypeCollection types = new InspectionTypeCollection();
+			types.LicenseType = LicenseType.LicenseTypeKey;
+			types.Load();
+			foreach (InspectionType type in types)
+			{
+				if (type.Code == Code)
+				{
+					InspectionTypeKey = type.InspectionTypeKey;
+					return LoadByKey();
+				}
+			}
+			return Result.NoDataFound;
 		}
 
 		/// <summary>
@@ -142,6 +173,8 @@ namespace Welririx.CDR.BusinessLicense
 
 	public class ReviewType : Component, IReviewType
 	{
+		private ILicenseProcessState m_AddOnProcessState;
+
 		#region Public Properties
 		public int ReviewTypeKey { get; set; }
 		public string Code { get; set; }
@@ -149,7 +182,17 @@ namespace Welririx.CDR.BusinessLicense
 		public DateTime EffectiveDate { get; set; }
 		public DateTime ExpireDate { get; set; }
 		public ILicenseType LicenseType { get; set; }
-		public ILicenseProcessState AddOnProcessState { get; set; }
+		/// <summary>The add-on milestone, read from the store when only its key is set.</summary>
+		public ILicenseProcessState AddOnProcessState
+		{
+			get
+			{
+				if (m_AddOnProcessState != null && !m_AddOnProcessState.IsLoaded && m_AddOnProcessState.ProcessStateKey > 1)
+					m_AddOnProcessState.LoadByKey();
+				return m_AddOnProcessState;
+			}
+			set { m_AddOnProcessState = value; }
+		}
 		public IEventHandler AddOnConditionFormula { get; set; }
 		public IEventHandler AssignmentGroupFormula { get; set; }
 		public IReviewDetailTypeCollection ReviewDetailTypes { get; set; }
@@ -168,6 +211,25 @@ namespace Welririx.CDR.BusinessLicense
 			foreach (ReviewType type in types)
 				DistinctTypes.Add(table, code, type.Code, type.EffectiveDate, type.ExpireDate, type.Description, type.ReviewTypeKey);
 			return table.Rows.Count == 0 ? Result.NoDataFound : Result.Success;
+		}
+
+		/// <summary>
+		/// Finds the review type by its code within its license type (NoDataFound when none).
+		/// </summary>
+		public override Result LoadByID()
+		{
+			ReviewTypeCollection types = new ReviewTypeCollection();
+			types.LicenseType = LicenseType.LicenseTypeKey;
+			types.Load();
+			foreach (ReviewType type in types)
+			{
+				if (type.Code == Code)
+				{
+					ReviewTypeKey = type.ReviewTypeKey;
+					return LoadByKey();
+				}
+			}
+			return Result.NoDataFound;
 		}
 
 		/// <summary>
@@ -245,6 +307,8 @@ namespace Welririx.CDR.BusinessLicense
 
 	public class ConditionType : Component, IConditionType
 	{
+		private ILicenseProcessState m_AddOnProcessState;
+
 		#region Public Properties
 		public int ConditionTypeKey { get; set; }
 		public string Code { get; set; }
@@ -252,7 +316,17 @@ namespace Welririx.CDR.BusinessLicense
 		public DateTime EffectiveDate { get; set; }
 		public DateTime ExpireDate { get; set; }
 		public ILicenseType LicenseType { get; set; }
-		public ILicenseProcessState AddOnProcessState { get; set; }
+		/// <summary>The add-on milestone, read from the store when only its key is set.</summary>
+		public ILicenseProcessState AddOnProcessState
+		{
+			get
+			{
+				if (m_AddOnProcessState != null && !m_AddOnProcessState.IsLoaded && m_AddOnProcessState.ProcessStateKey > 1)
+					m_AddOnProcessState.LoadByKey();
+				return m_AddOnProcessState;
+			}
+			set { m_AddOnProcessState = value; }
+		}
 		public IEventHandler AddOnConditionFormula { get; set; }
 		#endregion
 
@@ -268,6 +342,25 @@ namespace Welririx.CDR.BusinessLicense
 			foreach (ConditionType type in types)
 				DistinctTypes.Add(table, code, type.Code, type.EffectiveDate, type.ExpireDate, type.Description, type.ConditionTypeKey);
 			return table.Rows.Count == 0 ? Result.NoDataFound : Result.Success;
+		}
+
+		/// <summary>
+		/// Finds the condition type by its code within its license type (NoDataFound when none).
+		/// </summary>
+		public override Result LoadByID()
+		{
+			ConditionTypeCollection types = new ConditionTypeCollection();
+			types.LicenseType = LicenseType.LicenseTypeKey;
+			types.Load();
+			foreach (ConditionType type in types)
+			{
+				if (type.Code == Code)
+				{
+					ConditionTypeKey = type.ConditionTypeKey;
+					return LoadByKey();
+				}
+			}
+			return Result.NoDataFound;
 		}
 
 		/// <summary>
@@ -404,6 +497,8 @@ namespace Welririx.CDR.BusinessLicense
 		int PeriodicInspectionScheduleSetupKey { get; set; }
 		ILicenseType LicenseType { get; set; }
 		ILicenseProcessState AddOnProcessState { get; set; }
+		IInspectionType InspectionType { get; set; }
+		int FrequencyMonths { get; set; }
 	}
 
 	public class PeriodicInspectionScheduleSetup : Component, IPeriodicInspectionScheduleSetup
@@ -411,6 +506,8 @@ namespace Welririx.CDR.BusinessLicense
 		public int PeriodicInspectionScheduleSetupKey { get; set; }
 		public ILicenseType LicenseType { get; set; }
 		public ILicenseProcessState AddOnProcessState { get; set; }
+		public IInspectionType InspectionType { get; set; }
+		public int FrequencyMonths { get; set; }
 	}
 
 	public interface IPeriodicInspectionScheduleSetupCollection : IComponentCollection
@@ -456,13 +553,65 @@ namespace Welririx.CDR.BusinessLicense
 		int InspectionTypeCodeViolationGroupKey { get; set; }
 		IInspectionType InspectionType { get; set; }
 		ICodeViolationGroup CodeViolationGroup { get; set; }
+		DateTime EffectiveDate { get; set; }
+		DateTime ExpireDate { get; set; }
 	}
 
 	public class InspectionTypeCodeViolationGroup : Component, IInspectionTypeCodeViolationGroup
 	{
+		#region Public Properties
 		public int InspectionTypeCodeViolationGroupKey { get; set; }
 		public IInspectionType InspectionType { get; set; }
 		public ICodeViolationGroup CodeViolationGroup { get; set; }
+		public DateTime EffectiveDate { get; set; }
+		public DateTime ExpireDate { get; set; }
+		#endregion
+
+		#region Public Methods
+		/// <summary>
+		/// Saves the link to the code-violation group of the code it names.
+		/// </summary>
+		public override Result Add()
+		{
+			FindGroup();
+			return base.Add();
+		}
+
+		public override Result Update()
+		{
+			FindGroup();
+			return base.Update();
+		}
+
+		/// <summary>
+		/// Finds the link of the inspection type to the group of that code (NoDataFound when none).
+		/// </summary>
+		public override Result LoadByID()
+		{
+			InspectionTypeCodeViolationGroupCollection links = new InspectionTypeCodeViolationGroupCollection();
+			links.Load();
+			foreach (InspectionTypeCodeViolationGroup link in links)
+			{
+				if (link.InspectionType.InspectionTypeKey == InspectionType.InspectionTypeKey && link.CodeViolationGroup.Code == CodeViolationGroup.Code)
+				{
+					InspectionTypeCodeViolationGroupKey = link.InspectionTypeCodeViolationGroupKey;
+					return LoadByKey();
+				}
+			}
+			return Result.NoDataFound;
+		}
+		#endregion
+
+		/// <summary>
+		/// The group is named by its code: the link points at the stored group of that code.
+		/// </summary>
+		private void FindGroup()
+		{
+			CodeViolationGroup group = new CodeViolationGroup();
+			group.Code = CodeViolationGroup.Code;
+			if (!group.Load().IsNoDataFound)
+				CodeViolationGroup = group;
+		}
 	}
 
 	public interface IInspectionTypeCodeViolationGroupCollection : IComponentCollection
@@ -485,7 +634,7 @@ namespace Welririx.CDR.BusinessLicense
 
 		protected override bool Accepts(InspectionTypeCodeViolationGroup item)
 		{
-			return item.InspectionType.LicenseType.LicenseTypeKey == m_LicenseTypeKey;
+			return m_LicenseTypeKey == 0 || item.InspectionType.LicenseType.LicenseTypeKey == m_LicenseTypeKey;
 		}
 	}
 
@@ -497,13 +646,65 @@ namespace Welririx.CDR.BusinessLicense
 		int ReviewTypeCodeViolationGroupKey { get; set; }
 		IReviewType ReviewType { get; set; }
 		ICodeViolationGroup CodeViolationGroup { get; set; }
+		DateTime EffectiveDate { get; set; }
+		DateTime ExpireDate { get; set; }
 	}
 
 	public class ReviewTypeCodeViolationGroup : Component, IReviewTypeCodeViolationGroup
 	{
+		#region Public Properties
 		public int ReviewTypeCodeViolationGroupKey { get; set; }
 		public IReviewType ReviewType { get; set; }
 		public ICodeViolationGroup CodeViolationGroup { get; set; }
+		public DateTime EffectiveDate { get; set; }
+		public DateTime ExpireDate { get; set; }
+		#endregion
+
+		#region Public Methods
+		/// <summary>
+		/// Saves the link to the code-violation group of the code it names.
+		/// </summary>
+		public override Result Add()
+		{
+			FindGroup();
+			return base.Add();
+		}
+
+		public override Result Update()
+		{
+			FindGroup();
+			return base.Update();
+		}
+
+		/// <summary>
+		/// Finds the link of the review type to the group of that code (NoDataFound when none).
+		/// </summary>
+		public override Result LoadByID()
+		{
+			ReviewTypeCodeViolationGroupCollection links = new ReviewTypeCodeViolationGroupCollection();
+			links.Load();
+			foreach (ReviewTypeCodeViolationGroup link in links)
+			{
+				if (link.ReviewType.ReviewTypeKey == ReviewType.ReviewTypeKey && link.CodeViolationGroup.Code == CodeViolationGroup.Code)
+				{
+					ReviewTypeCodeViolationGroupKey = link.ReviewTypeCodeViolationGroupKey;
+					return LoadByKey();
+				}
+			}
+			return Result.NoDataFound;
+		}
+		#endregion
+
+		/// <summary>
+		/// The group is named by its code: the link points at the stored group of that code.
+		/// </summary>
+		private void FindGroup()
+		{
+			CodeViolationGroup group = new CodeViolationGroup();
+			group.Code = CodeViolationGroup.Code;
+			if (!group.Load().IsNoDataFound)
+				CodeViolationGroup = group;
+		}
 	}
 
 	public interface IReviewTypeCodeViolationGroupCollection : IComponentCollection
@@ -526,7 +727,7 @@ namespace Welririx.CDR.BusinessLicense
 
 		protected override bool Accepts(ReviewTypeCodeViolationGroup item)
 		{
-			return item.ReviewType.LicenseType.LicenseTypeKey == m_LicenseTypeKey;
+			return m_LicenseTypeKey == 0 || item.ReviewType.LicenseType.LicenseTypeKey == m_LicenseTypeKey;
 		}
 	}
 

@@ -70,10 +70,23 @@ namespace Welririx.CDR
 		public ApplicationFeeType FeeClass { get; set; }
 		public bool AutoLoad { get; set; }
 
-		/// <summary>With no key, the entry of the family, code and description set.</summary>
+		/// <summary>An entry is known by its code in its product family, else by its description, else by its key.</summary>
 		public override Result LoadByID()
 		{
-			return FeeTypeKey > 0 ? LoadByKey() : Load();
+			if (FeeCode.Length == 0 && FeeDescription.Length == 0)
+				return LoadByKey();
+			FeeType wanted = new FeeType();
+			wanted.CDRProductFamily = CDRProductFamily;
+			wanted.FeeCode = FeeCode;
+			if (FeeCode.Length == 0)
+				wanted.FeeDescription = FeeDescription;
+			Result result = wanted.Load();
+			if (result.IsSuccess && !result.IsNoDataFound)
+			{
+				FeeTypeKey = wanted.FeeTypeKey;
+				result = LoadByKey();
+			}
+			return result;
 		}
 	}
 

@@ -286,7 +286,6 @@ namespace Welririx.Core.Business
 		/// </summary>
 		protected Component()
 		{
-			// Text fields are blank, never null, as the platform's are.
 			foreach (PropertyInfo property in Fields())
 			{
 				if (property.PropertyType == typeof(string))
@@ -307,6 +306,8 @@ namespace Welririx.Core.Business
 						if (type != null)
 							property.SetValue(this, Activator.CreateInstance(type), null);
 					}
+					else if (property.PropertyType == typeof(string) && property.GetValue(this, null) == null)
+						property.SetValue(this, "", null);
 				}
 				foreach (PropertyInfo property in Children())
 				{
@@ -645,14 +646,10 @@ namespace Welririx.Core.Business
 			{
 				if (IsReference(property))
 				{
-					// A new blank reference: the old one may be shared with another component (a.X = b.X).
-					Component reference = property.GetValue(this, null) as Component;
-					if (reference != null)
-					{
-						Component blank = (Component)Activator.CreateInstance(reference.GetType());
-						blank.User = reference.User;
-						property.SetValue(this, blank, null);
-					}
+					// The reference points at no component again; a component it pointed at (maybe shared) stays.
+					Type type = ComponentType(property.PropertyType);
+					if (type != null && property.GetValue(this, null) != null)
+						property.SetValue(this, Activator.CreateInstance(type), null);
 				}
 				else
 				{
@@ -755,7 +752,7 @@ namespace Welririx.Core.Business
 				}
 				else
 				{
-					property.SetValue(this, value, null);
+					property.SetValue(this, value == null && property.PropertyType == typeof(string) ? "" : value, null);
 				}
 			}
 			m_IsLoaded = true;
@@ -993,7 +990,7 @@ namespace Welririx.Core.Business
 			return Result.Success;
 		}
 
-		public Result Clear()
+		public virtual Result Clear()
 		{
 			m_Items.Clear();
 			m_IsLoaded = false;

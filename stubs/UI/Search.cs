@@ -75,21 +75,21 @@ namespace Welririx.Search
 
 		private DBOperativeCollection m_FirstSearch;
 
-		/// <summary>Opens the search view; criteria given here are searched with when the view first loads.</summary>
+		/// <summary>Opens the search view; criteria given here are searched with when the view loads.</summary>
 		public Result InitView(bool modal, bool showCriteria, string url, DBOperativeCollection wheres)
 		{
 			m_FirstSearch = wheres;
 			return OpenModalWindow(url, 600, 400, DefaultTitle);
 		}
 
-		/// <summary>The first load of the view runs the search InitView was given (the opener's InitView has finished).</summary>
-		protected override Result InitialLoad()
+		internal override Result Load()
 		{
+			Result result = base.Load();
 			DBOperativeCollection wheres = m_FirstSearch;
 			m_FirstSearch = null;
-			if (wheres == null)
-				return Result.Success;
-			return PerformSearch(wheres, false);
+			if (result.IsSuccess && wheres != null)
+				result = PerformSearch(wheres, false);
+			return result;
 		}
 
 		/// <summary>Searches with the criteria the user typed, first to last.</summary>

@@ -3,7 +3,6 @@
 <wx:DropDownBox id="ddbEndorsementType" Bind="EndorsementType.Code" runat="server" />
 <wx:CheckBox id="cbInitialEndorseProcessState" runat="server" />
 <wx:CheckBox id="cbCompletedEndorseProcessState" runat="server" />
-<wx:DropDownBox id="ddbDefaultStatus" Bind="LicenseProcessState.EndorsementStatus" runat="server" />
 <wx:Grid id="gridEndorsementProcessState" Bind="LicenseProcessState.Endorsements" KeyColumn="gcEndorsementProcessStateKey" OnAdd="OnAddEndorsementTypeProcessState" OnUpdate="OnUpdateEndorsementTypeProcessState" OnDelete="OnDeleteEndorsementTypeProcessState" runat="server">
 	<wx:GridColumn id="gcEndorsementProcessStateKey" Bind="EndorsementProcessStateKey" runat="server" />
 	<wx:GridColumn id="gcEndorsementKey" Bind="EndorsementType.EndorsementTypeKey" runat="server" />
