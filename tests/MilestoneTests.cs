@@ -499,5 +499,24 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Runtime.DeleteRow("gridEndorsementProcessState", screen.Rows("gridEndorsementProcessState")[1]["gcEndorsementProcessStateKey"]);
 			Assert.Equal("SIGN", Assert.Single(screen.Rows("gridEndorsementProcessState"))["gcEndorsementType"]);
 		}
+			[Fact]
+		public void ATypedCheckFormulaIsFoundAmongTheCheckFormulaHandlers()
+		{
+			Screen screen = StatusCheckOf("CaseInfo");
+			Welririx.Core.WelririxEvent checkFormula = new Welririx.Core.WelririxEvent();
+			checkFormula.ProductFamilyName = "CDR.BusinessLicense";
+			checkFormula.BusinessObjectName = "LicenseApplication";
+			checkFormula.Name = "CheckFormula";
+			checkFormula.Load();
+			Welririx.Core.EventHandlers.EventHandler isPaid = new Welririx.Core.EventHandlers.EventHandler();
+			isPaid.HandlerDisplayName = "IsPaid";
+			isPaid.WelririxEvent = checkFormula;
+			isPaid.Add();
+
+			screen.Submit("ebLicenseCheckFormula", "ispaid", "OnFormulaTextChange");
+			screen.Runtime.Run("OnProcessStateStatusCheckSave");
+
+			Assert.Equal(isPaid.HandlerKey, StoredCheck(2).CheckFormula.HandlerKey);
+		}
 	}
 }
