@@ -40,6 +40,7 @@ namespace Welririx.CDR.BusinessLicense
 		IProcessStateStatusCheckCollection ProcessStateStatusChecks { get; set; }
 		IInspectionTypeCollection LicenseInspectionTypes { get; set; }
 		IReviewTypeCollection ReviewTypes { get; set; }
+		IConstraintCollection Constraints { get; set; }
 		Result AddConstraints();
 		bool DoesEndorsementTypeExist(int endorsementTypeKey);
 		Result AddProcessState();
@@ -83,6 +84,7 @@ namespace Welririx.CDR.BusinessLicense
 		public IProcessStateStatusCheckCollection ProcessStateStatusChecks { get; set; }
 		public IInspectionTypeCollection LicenseInspectionTypes { get; set; }
 		public IReviewTypeCollection ReviewTypes { get; set; }
+		public IConstraintCollection Constraints { get; set; }
 		#endregion
 
 		#region Public Methods
@@ -102,7 +104,7 @@ namespace Welririx.CDR.BusinessLicense
 		}
 
 		/// <summary>
-		/// Gives the milestone its own setting of each of its license type's constraints.
+		/// Gives the milestone its own setting of each of its license type's constraints; they are saved with it.
 		/// </summary>
 		public Result AddConstraints()
 		{
@@ -117,9 +119,9 @@ namespace Welririx.CDR.BusinessLicense
 				own.ConstraintName = constraint.ConstraintName;
 				own.ConstraintControlType = constraint.ConstraintControlType;
 				own.Setting = constraint.Setting;
-				own.LicenseTypeKey.LicenseTypeKey = LicenseType.LicenseTypeKey;
-				own.Milestone.ProcessStateKey = ProcessStateKey;
-				result += own.Add();
+				// A milestone's constraints are kept under license type 1; their milestone names the license type.
+				own.LicenseTypeKey.LicenseTypeKey = 1;
+				result += Constraints.Add(own);
 			}
 			return result;
 		}

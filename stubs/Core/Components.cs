@@ -149,11 +149,17 @@ namespace Welririx.Core
 
 		internal static SortedDictionary<int, Dictionary<string, object>> Table(Type type)
 		{
+			return Table(type.FullName);
+		}
+
+		/// <summary>The table of the class of that full name.</summary>
+		internal static SortedDictionary<int, Dictionary<string, object>> Table(string className)
+		{
 			SortedDictionary<int, Dictionary<string, object>> table;
-			if (!m_Tables.TryGetValue(type.FullName, out table))
+			if (!m_Tables.TryGetValue(className, out table))
 			{
 				table = new SortedDictionary<int, Dictionary<string, object>>();
-				m_Tables.Add(type.FullName, table);
+				m_Tables.Add(className, table);
 			}
 			return table;
 		}
@@ -990,10 +996,17 @@ namespace Welririx.Core.Business
 			return Result.Success;
 		}
 
+		/// <summary>Empties the collection and resets what it is loaded by (the properties its class adds).</summary>
 		public virtual Result Clear()
 		{
 			m_Items.Clear();
 			m_IsLoaded = false;
+			foreach (PropertyInfo property in GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+			{
+				if (property.DeclaringType != typeof(ComponentCollection<T>) && typeof(ComponentCollection<T>).IsAssignableFrom(property.DeclaringType)
+					&& property.CanWrite && (property.PropertyType.IsValueType || property.PropertyType == typeof(string)))
+					property.SetValue(this, property.PropertyType.IsValueType ? Activator.CreateInstance(property.PropertyType) : "", null);
+			}
 			return Result.Success;
 		}
 

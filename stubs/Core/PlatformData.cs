@@ -1,4 +1,6 @@
 // Stand-in for the Welririx platform: the platform's configured data that the module names by number or path.
+using System.Collections.Generic;
+using Welririx.Billing;
 using Welririx.CDR;
 using Welririx.Core.AccessControl;
 using Welririx.Core.Business;
@@ -28,6 +30,19 @@ namespace Welririx.Core
 			AddGroup(3412, "Create Endorsement", 3411, 0, false);
 			// What a new fee type's access group copies (source group 12351).
 			AddGroup(12351, "Fee Type", 2002, 0, false);
+			// What the access group of a new license, inspection or review detail type copies.
+			AddGroup(2253, "License Detail Type", 2002, 0, false);
+			AddGroup(2270, "View", 2253, 0, false);
+			AddGroup(2271, "Edit", 2253, 0, false);
+			AddGroup(2255, "Inspection Detail Type", 2002, 0, false);
+			AddGroup(2272, "View", 2255, 0, false);
+			AddGroup(2273, "Edit", 2255, 0, false);
+			// An inspection or review type's access group holds its detail types' groups.
+			AddGroup(2276, "Inspection Detail", 2256, 0, false);
+			AddGroup(2277, "Review Detail", 2258, 0, false);
+			AddGroup(2257, "Review Detail Type", 2002, 0, false);
+			AddGroup(2274, "View", 2257, 0, false);
+			AddGroup(2275, "Edit", 2257, 0, false);
 			AddGroup(5030, "Duplicate Per Status Code", 2001, 0, false);
 			AddGroup(5031, "Duplicate Per Status Code (Agency)", 2001, 5030, true);
 			// The code-violation groups that code enforcement keeps; inspection and review types are linked to them.
@@ -42,6 +57,13 @@ namespace Welririx.Core
 			// The billing product's penalty codes.
 			AddPenalty(2, "LATE", "Late payment");
 			AddPenalty(3, "NSF", "Returned payment");
+			// The Business License module's default constraints (license type 1, milestone 1): each license type copies them.
+			AddConstraint(2, "Expiration Date", CDRConstraintControlEnum.ccDateText);
+			AddConstraint(3, "Fees", CDRConstraintControlEnum.ccGrid);
+			AddConstraint(4, "Inspections", CDRConstraintControlEnum.ccInspectionListPopup);
+			// The billing product's bill types.
+			AddBillType(2, "Annual License");
+			AddBillType(3, "Monthly License");
 		}
 
 		private static void AddPenalty(int key, string code, string description)
@@ -71,6 +93,28 @@ namespace Welririx.Core
 				return;
 			component.SetProperty(field, value);
 			component.Add();
+		}
+
+
+		private static void AddBillType(int key, string name)
+		{
+			BillType billType = new BillType();
+			billType.BillTypeKey = key;
+			billType.Name = name;
+			billType.BillingFamily = 2;
+			ComponentStore.Table(typeof(BillType))[key] = billType.ToRow();
+		}
+
+		private static void AddConstraint(int key, string name, CDRConstraintControlEnum controlType)
+		{
+			Dictionary<string, object> row = new Dictionary<string, object>();
+			row["ConstraintKey"] = key;
+			row["ConstraintName"] = name;
+			row["LicenseTypeKey"] = 1;
+			row["Milestone"] = 1;
+			row["Setting"] = CDRConstraintsEnum.AVAILABLE;
+			row["ConstraintControlType"] = controlType;
+			ComponentStore.Table("Welririx.CDR.BusinessLicense.Constraint")[key] = row;
 		}
 
 		private static void AddGroup(int key, string name, int parent, int source, bool isVirtual)

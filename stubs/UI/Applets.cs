@@ -620,9 +620,26 @@ namespace Welririx.UI.Web
 			return Result.Success;
 		}
 
+		/// <summary>Deletes the rows' components from the collection the component list holds under the id.</summary>
 		protected virtual Result DeleteGridRows(GridState grid, string comp)
 		{
-			return DeleteGridRows(grid);
+			IComponentCollection collection = CompList.GetByID(comp) as IComponentCollection;
+			if (collection == null)
+				return DeleteGridRows(grid);
+			Result result = Result.Success;
+			foreach (object key in grid.DeletedKeys)
+			{
+				foreach (IComponent item in collection)
+				{
+					if (Convert.ToInt32(item.PrimaryKey) == Convert.ToInt32(key))
+					{
+						result += item.Delete();
+						break;
+					}
+				}
+				collection.RemoveByKey(Convert.ToInt32(key));
+			}
+			return result;
 		}
 
 		protected virtual Result DeleteGridRows(GridState grid)
@@ -638,5 +655,22 @@ namespace Welririx.UI.Web
 	/// <summary>An applet that another applet calls: it opens over its caller and hands its result back when it closes.</summary>
 	public class ChildVisualApplet : VisualApplet
 	{
+	}
+}
+
+namespace Welririx.UI.Web
+{
+	/// <summary>The button that closed a wizard.</summary>
+	public enum WizardButton
+	{
+		Finish = 4
+	}
+
+	/// <summary>Keys of the platform's web strings (labels of popup buttons).</summary>
+	public static class WebStringKeys
+	{
+		public const int AccessInquiry = 3653;
+		public const int AccessExplore = 3654;
+		public const int AccessCancel = 3655;
 	}
 }

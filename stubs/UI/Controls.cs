@@ -342,6 +342,7 @@ namespace Welririx.UI.Web.Controls
 		/// <summary>Empties the rows that the applet filled itself.</summary>
 		public void ClearData()
 		{
+			m_AddedRows.Clear();
 			m_Rows = NewTable();
 		}
 
@@ -354,8 +355,12 @@ namespace Welririx.UI.Web.Controls
 			DataRow row = m_Rows.NewRow();
 			row[string.IsNullOrEmpty(KeyColumn) ? m_Columns[0].ID : KeyColumn] = rowKey;
 			m_Rows.Rows.Add(row);
+			m_AddedRows[rowKey] = row;
 			return rowKey;
 		}
+
+		/// <summary>The rows the applet added, by the key AddRow gave them (it stays theirs while their cells are set).</summary>
+		private readonly Dictionary<string, DataRow> m_AddedRows = new Dictionary<string, DataRow>();
 
 		public void SetCellData(string rowKey, string column, object value)
 		{
@@ -385,6 +390,9 @@ namespace Welririx.UI.Web.Controls
 
 		public DataRow FindRow(string key)
 		{
+			DataRow added;
+			if (m_AddedRows.TryGetValue(key, out added) && added.Table == m_Rows && added.RowState != DataRowState.Detached)
+				return added;
 			foreach (DataRow row in m_Rows.Rows)
 			{
 				if (KeyOf(row) == key)
@@ -717,6 +725,32 @@ namespace Welririx.UI.Web.Controls
 	}
 
 	/// <summary>Sets an attribute of a control: "enabled" or "visible".</summary>
+	/// <summary>Disables or enables a button of a navigation bar.</summary>
+	public class CmdSetInternalButtonDisabled : Command
+	{
+		private readonly string m_ButtonId;
+		private readonly bool m_Disabled;
+
+		public CmdSetInternalButtonDisabled(string buttonId, bool disabled)
+		{
+			m_ButtonId = buttonId;
+			m_Disabled = disabled;
+		}
+
+		public CmdSetInternalButtonDisabled(string navigationBarId, string buttonId, bool disabled) : this(buttonId, disabled)
+		{
+		}
+
+		public override Result Execute(Page page)
+		{
+			Button button = ControlTree.Find(page, m_ButtonId) as Button;
+			if (button == null)
+				return new Result(100, ResultSeverity.Error, "Button " + m_ButtonId + " not found.");
+			button.Disabled = m_Disabled;
+			return Result.Success;
+		}
+	}
+
 	public class CmdSetControlAttribute : Command
 	{
 		private readonly string m_ControlId;
@@ -739,28 +773,6 @@ namespace Welririx.UI.Web.Controls
 				((System.Web.UI.WebControls.WebControl)control).Enabled = Convert.ToBoolean(m_Value);
 			else if (m_Attribute == "visible")
 				control.Visible = Convert.ToBoolean(m_Value);
-			return Result.Success;
-		}
-	}
-
-	/// <summary>Disables (or enables) a button of the page's navigation bars.</summary>
-	public class CmdSetInternalButtonDisabled : Command
-	{
-		private readonly string m_ButtonId;
-		private readonly bool m_Disabled;
-
-		public CmdSetInternalButtonDisabled(string buttonId, bool disabled)
-		{
-			m_ButtonId = buttonId;
-			m_Disabled = disabled;
-		}
-
-		public override Result Execute(Page page)
-		{
-			Button button = ControlTree.Find(page, m_ButtonId) as Button;
-			if (button == null)
-				return new Result(100, ResultSeverity.Error, "Button " + m_ButtonId + " not found.");
-			button.Disabled = m_Disabled;
 			return Result.Success;
 		}
 	}
