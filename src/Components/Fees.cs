@@ -47,8 +47,20 @@ namespace Welririx.CDR.BusinessLicense
 		public IEventHandler QuantityFormula { get; set; }
 		public IEventHandler ValueFormula { get; set; }
 		public IEventHandler MinimumBalanceFormula { get; set; }
-		public string FeeCode { get; set; }
-		public string FeeDescription { get; set; }
+		/// <summary>The code of its fee-library entry.</summary>
+		public string FeeCode
+		{
+			get { return FeeLibraryType == null ? "" : FeeLibraryType.FeeCode; }
+			set { if (FeeLibraryType != null) FeeLibraryType.FeeCode = value; }
+		}
+
+		/// <summary>The description of its fee-library entry.</summary>
+		public string FeeDescription
+		{
+			get { return FeeLibraryType == null ? "" : FeeLibraryType.FeeDescription; }
+			set { if (FeeLibraryType != null) FeeLibraryType.FeeDescription = value; }
+		}
+
 		public ApplicationFeeType FeeClass { get; set; }
 		public FeeTypeUsedFor UsedFor { get; set; }
 		public DateTime EffectiveDate { get; set; }

@@ -89,6 +89,21 @@ namespace Welririx.CDR.BusinessLicense
 
 		#region Public Methods
 		/// <summary>
+		/// Refused (6012) while another milestone has this one as its default next milestone.
+		/// </summary>
+		public override Result Delete()
+		{
+			LicenseProcessStateCollection states = new LicenseProcessStateCollection();
+			states.Load();
+			foreach (LicenseProcessState state in states)
+			{
+				if (state.DefaultNextState.ProcessStateKey == ProcessStateKey)
+					return new Result(6012, ResultSeverity.Error, "Milestone is the default next milestone of " + state.Code + ".");
+			}
+			return base.Delete();
+		}
+
+		/// <summary>
 		/// Gives the milestone its own setting of each of its license type's constraints; they are saved with it.
 		/// </summary>
 		public Result AddConstraints()

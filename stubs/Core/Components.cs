@@ -49,6 +49,12 @@ namespace Welririx.Core
 			return (IComponent)instance;
 		}
 
+		/// <summary>The server's folder, where the data files that ship with the code lie.</summary>
+		public static string Path
+		{
+			get { return AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\'); }
+		}
+
 		public static EnumerationsConfig EnumerationsConfig
 		{
 			get { return new EnumerationsConfig(); }
@@ -399,7 +405,14 @@ namespace Welririx.Core.Business
 		/// <summary>Whether a stored row matches the fields set on this component (NoDataFound when none).</summary>
 		public Result CheckInDatabase()
 		{
-			return Load();
+			Result result = Load();
+			// A code typed over a loaded reference names another row: look it up without the old key.
+			if (result.IsNoDataFound && KeyValue != 0)
+			{
+				KeyValue = 0;
+				result = Load();
+			}
+			return result;
 		}
 
 		/// <summary>Sets the field at the path ("Property" or "Reference.Property") from a value as the user typed it.</summary>

@@ -192,6 +192,7 @@ namespace Welririx.CDR.BusinessLicense
                         if (validateresult.IsSuccess == false)
                         {
                             this.SetValidationMessage("ebApplicationStatus", validateresult.Description);
+                            return result;
                         }
                         else
                         {
@@ -223,7 +224,7 @@ namespace Welririx.CDR.BusinessLicense
                     if (pstate != null)
                     {
                         pstate.Code = pstateid;
-                        result = pstate.LoadByKey();
+                        result = pstate.LoadByID();
                         if (result.IsSuccess && result != Result.NoDataFound)
                         {
                             this.OpenMessageBox("Milestone " + pstateid + " already exists.");

@@ -17,6 +17,7 @@
 	<wx:DropDownItem id="ddiExpired" Text="Expired" Value="Expired" runat="server" />
 </wx:DropDownBox>
 <wx:DropDownBox id="ddlEndorsementDate" Enabled="false" runat="server" />
+<wx:UserControlContainer id="uccMilestoneInfo" runat="server" />
 <wx:NavigationBar id="nbLicenseProcessManagerProcessState" runat="server">
 	<wx:Button id="btnSave" PredefinedType="Save" Command="OnProcessStateSave" runat="server" />
 </wx:NavigationBar>
