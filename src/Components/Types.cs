@@ -546,31 +546,24 @@ namespace Welririx.CDR.BusinessLicense
 	}
 
 	/// <summary>
-	/// An inspection type linked to a code-violation group.
+	/// A type linked to a code-violation group. The group is named by its code: the link points at the stored group
+	/// of that code when it is saved.
 	/// </summary>
-	public interface IInspectionTypeCodeViolationGroup : IComponent
-	{
-		int InspectionTypeCodeViolationGroupKey { get; set; }
-		IInspectionType InspectionType { get; set; }
-		ICodeViolationGroup CodeViolationGroup { get; set; }
-		DateTime EffectiveDate { get; set; }
-		DateTime ExpireDate { get; set; }
-	}
-
-	public class InspectionTypeCodeViolationGroup : Component, IInspectionTypeCodeViolationGroup
+	public abstract class CodeViolationGroupLink : Component
 	{
 		#region Public Properties
-		public int InspectionTypeCodeViolationGroupKey { get; set; }
-		public IInspectionType InspectionType { get; set; }
 		public ICodeViolationGroup CodeViolationGroup { get; set; }
 		public DateTime EffectiveDate { get; set; }
 		public DateTime ExpireDate { get; set; }
 		#endregion
 
+		/// <summary>The key of the linked type.</summary>
+		protected abstract int TypeKey { get; }
+
+		/// <summary>A collection of the links of this class.</summary>
+		protected abstract IComponentCollection Links();
+
 		#region Public Methods
-		/// <summary>
-		/// Saves the link to the code-violation group of the code it names.
-		/// </summary>
 		public override Result Add()
 		{
 			FindGroup();
@@ -584,17 +577,17 @@ namespace Welririx.CDR.BusinessLicense
 		}
 
 		/// <summary>
-		/// Finds the link of the inspection type to the group of that code (NoDataFound when none).
+		/// Finds the link of the type to the group of that code (NoDataFound when none).
 		/// </summary>
 		public override Result LoadByID()
 		{
-			InspectionTypeCodeViolationGroupCollection links = new InspectionTypeCodeViolationGroupCollection();
+			IComponentCollection links = Links();
 			links.Load();
-			foreach (InspectionTypeCodeViolationGroup link in links)
+			foreach (CodeViolationGroupLink link in links)
 			{
-				if (link.InspectionType.InspectionTypeKey == InspectionType.InspectionTypeKey && link.CodeViolationGroup.Code == CodeViolationGroup.Code)
+				if (link.TypeKey == TypeKey && link.CodeViolationGroup.Code == CodeViolationGroup.Code)
 				{
-					InspectionTypeCodeViolationGroupKey = link.InspectionTypeCodeViolationGroupKey;
+					KeyValue = link.KeyValue;
 					return LoadByKey();
 				}
 			}
@@ -602,15 +595,42 @@ namespace Welririx.CDR.BusinessLicense
 		}
 		#endregion
 
-		/// <summary>
-		/// The group is named by its code: the link points at the stored group of that code.
-		/// </summary>
 		private void FindGroup()
 		{
 			CodeViolationGroup group = new CodeViolationGroup();
 			group.Code = CodeViolationGroup.Code;
 			if (!group.Load().IsNoDataFound)
 				CodeViolationGroup = group;
+		}
+	}
+
+	/// <summary>
+	/// An inspection type linked to a code-violation group.
+	/// </summary>
+	public interface IInspectionTypeCodeViolationGroup : IComponent
+	{
+		int InspectionTypeCodeViolationGroupKey { get; set; }
+		IInspectionType InspectionType { get; set; }
+		ICodeViolationGroup CodeViolationGroup { get; set; }
+		DateTime EffectiveDate { get; set; }
+		DateTime ExpireDate { get; set; }
+	}
+
+	public class InspectionTypeCodeViolationGroup : CodeViolationGroupLink, IInspectionTypeCodeViolationGroup
+	{
+		#region Public Properties
+		public int InspectionTypeCodeViolationGroupKey { get; set; }
+		public IInspectionType InspectionType { get; set; }
+		#endregion
+
+		protected override int TypeKey
+		{
+			get { return InspectionType.InspectionTypeKey; }
+		}
+
+		protected override IComponentCollection Links()
+		{
+			return new InspectionTypeCodeViolationGroupCollection();
 		}
 	}
 
@@ -650,60 +670,21 @@ namespace Welririx.CDR.BusinessLicense
 		DateTime ExpireDate { get; set; }
 	}
 
-	public class ReviewTypeCodeViolationGroup : Component, IReviewTypeCodeViolationGroup
+	public class ReviewTypeCodeViolationGroup : CodeViolationGroupLink, IReviewTypeCodeViolationGroup
 	{
 		#region Public Properties
 		public int ReviewTypeCodeViolationGroupKey { get; set; }
 		public IReviewType ReviewType { get; set; }
-		public ICodeViolationGroup CodeViolationGroup { get; set; }
-		public DateTime EffectiveDate { get; set; }
-		public DateTime ExpireDate { get; set; }
 		#endregion
 
-		#region Public Methods
-		/// <summary>
-		/// Saves the link to the code-violation group of the code it names.
-		/// </summary>
-		public override Result Add()
+		protected override int TypeKey
 		{
-			FindGroup();
-			return base.Add();
+			get { return ReviewType.ReviewTypeKey; }
 		}
 
-		public override Result Update()
+		protected override IComponentCollection Links()
 		{
-			FindGroup();
-			return base.Update();
-		}
-
-		/// <summary>
-		/// Finds the link of the review type to the group of that code (NoDataFound when none).
-		/// </summary>
-		public override Result LoadByID()
-		{
-			ReviewTypeCodeViolationGroupCollection links = new ReviewTypeCodeViolationGroupCollection();
-			links.Load();
-			foreach (ReviewTypeCodeViolationGroup link in links)
-			{
-				if (link.ReviewType.ReviewTypeKey == ReviewType.ReviewTypeKey && link.CodeViolationGroup.Code == CodeViolationGroup.Code)
-				{
-					ReviewTypeCodeViolationGroupKey = link.ReviewTypeCodeViolationGroupKey;
-					return LoadByKey();
-				}
-			}
-			return Result.NoDataFound;
-		}
-		#endregion
-
-		/// <summary>
-		/// The group is named by its code: the link points at the stored group of that code.
-		/// </summary>
-		private void FindGroup()
-		{
-			CodeViolationGroup group = new CodeViolationGroup();
-			group.Code = CodeViolationGroup.Code;
-			if (!group.Load().IsNoDataFound)
-				CodeViolationGroup = group;
+			return new ReviewTypeCodeViolationGroupCollection();
 		}
 	}
 
