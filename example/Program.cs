@@ -11,7 +11,7 @@ namespace Welririx.Example
 	{
 		private const string m_Help =
 			"open <Applet> [InitView args] | expand <node> | select <node> | menu <node> <command> | set <control> <value> |\n" +
-			"field <Component.Field> <value> | run <Handler> [args] | add <grid> col=value... |\n" +
+			"run <Handler> [args] | add <grid> col=value... |\n" +
 			"change <grid> <key> col=value... | delete <grid> <key> | pick <grid> <key>... | answer <button> |\n" +
 			"close | show | help | quit";
 
@@ -56,7 +56,6 @@ namespace Welririx.Example
 					case "answer": runtime.Answer(words[0]); break;
 					case "close": runtime.Close(); break;
 					case "set": runtime.SetControl(words[0], Rest(words, 1)); break;
-					case "field": runtime.Messages.Add(Message(runtime.SetField(words[0], Rest(words, 1)))); break;
 					case "run": runtime.Run(words[0], words.GetRange(1, words.Count - 1).ToArray()); break;
 					case "add": runtime.AddRow(words[0], Cells(words, 1)); break;
 					case "change": runtime.ChangeRow(words[0], words[1], Cells(words, 2)); break;
@@ -69,7 +68,6 @@ namespace Welririx.Example
 			{
 				Console.WriteLine("? " + exception.Message);
 			}
-			runtime.Messages.RemoveAll(delegate(string message) { return message == null; });
 			Console.Write(runtime.Show());
 		}
 
@@ -77,11 +75,6 @@ namespace Welririx.Example
 		private static string Tree(AppletRuntime runtime)
 		{
 			return runtime.TreeId();
-		}
-
-		private static string Message(Welririx.Core.Result result)
-		{
-			return result.HasFailed ? "Error: " + result.Description : null;
 		}
 
 		/// <summary>Words split on blanks; "double quotes" keep blanks in one word.</summary>

@@ -108,7 +108,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Tree("GROUP_Safety¯IR", "Delete Safety");
 			screen.Runtime.Answer("Yes");
 			Assert.Empty(screen.Children("CAT_IRRoot"));
-			Assert.Equal(0, new FilterGroupCollection().Count);
+			Assert.True(new FilterGroupCollection().Load().IsNoDataFound);
 		}
 
 		[Fact]
@@ -156,7 +156,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Assert.Contains("Validation uccFilterCodeType:grLicenseCategoryGroupLink!gcLicenseCategory: Invalid work type.", screen.Runtime.Messages);
 			screen.Runtime.DeleteRow("grLicenseCategoryGroupLink", "RET");
 			Assert.Empty(screen.Rows("grLicenseCategoryGroupLink"));
-			Assert.Equal(0, new LicenseCategoryGroupLinkCollection().Count);
+			Assert.True(new LicenseCategoryGroupLinkCollection().Load().IsNoDataFound);
 		}
 
 		[Fact]
@@ -319,7 +319,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Assert.Equal(new[] { "Accepted" }, Column(screen, "gFilterCodePopup", "gcDescription"));
 			screen.Runtime.DeleteRow("gFilterCodePopup", "OK");
 			Assert.Empty(screen.Rows("gFilterCodePopup"));
-			Assert.Equal(0, new ReviewResultCollection().Count);
+			Assert.True(new ReviewResultCollection().Load().IsNoDataFound);
 		}
 
 		[Fact]

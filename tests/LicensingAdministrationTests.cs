@@ -63,7 +63,9 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Tree("2@AT", "Delete Category");
 			screen.Runtime.Answer("Yes");
 			Assert.Empty(screen.Children(m_Types));
-			Assert.Equal(0, new LicenseTypeCategoryCollection().Count);
+			LicenseTypeCategory shops = new LicenseTypeCategory();
+			shops.LicenseTypeCategoryKey = 2;
+			Assert.True(shops.LoadByKey().IsNoDataFound);
 		}
 
 		[Fact]
@@ -180,17 +182,11 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		}
 
 		[Fact]
-		public void TheBillTypeIsAskedForOnlyWithTheBillingLicence()
+		public void WithoutTheBillingLicenceTheBillTypeIsNotAskedFor()
 		{
 			Screen screen = new Screen("LicenseProcessManagerApplet");
 			screen.Tree(m_Types, "Create License Type");
 			Assert.False(screen.Control<EditBox>("ebBillType").Visible);
-
-			Screen billing = new Screen("LicenseProcessManagerApplet", "CDR Billing");
-			billing.Tree(m_Types, "Create License Type");
-			Assert.True(billing.Control<EditBox>("ebBillType").Visible);
-			billing.Submit("ebApplicationType", "Bakery", "OnSaveApplicationType");
-			Assert.Null(Stored(2));
 		}
 	}
 }

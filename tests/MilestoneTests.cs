@@ -94,7 +94,8 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Assert.Equal(new[] { "Message: Milestone is being used as a default milestone." }, screen.Runtime.Messages);
 			Assert.NotNull(Stored(2));
 		}
-			/// <summary>Endorsement type "SIGN" of Bakery, as its own screen stores it.</summary>
+
+		/// <summary>Endorsement type "SIGN" of Bakery, as its own screen stores it.</summary>
 		private static EndorsementType Sign()
 		{
 			EndorsementType sign = new EndorsementType();
@@ -149,7 +150,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 				"Message: Cannot designate an Initial Milestone without an Endorsement Type" }, screen.Runtime.Messages);
 			Assert.Equal(new[] { "PS@2 SIGNAPPL" }, screen.Children(m_Milestones));
 		}
-			[Fact]
+		[Fact]
 		public void TheStatusCodeAndTheDefaultNextMilestoneArePickedFromTheirPopups()
 		{
 			Screen screen = new Screen("LicenseStatusCodeApplet");
@@ -230,7 +231,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			handlers.Load();
 			Assert.Equal(1, handlers.Count);
 		}
-			[Fact]
+		[Fact]
 		public void TheMilestonesLicenseTypesGridRefusesUnknownTakenAndSecondInitialTypes()
 		{
 			Screen screen = WithBakery();
@@ -309,7 +310,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Assert.Empty(screen.Runtime.Messages);
 			Assert.Null(StoredCheck(2));
 		}
-			[Fact]
+		[Fact]
 		public void ConditionCheckRowsArePickedFromTheConditionTypePopupAndCheckedForUnknownAndRepeatedTypes()
 		{
 			Screen screen = StatusCheckOf("ConditionUnapproved");
@@ -333,7 +334,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			foreach (ProcessStateConditionStatusCheck row in StoredCheck(2).ProcessStateConditionStatusChecks)
 				Assert.Equal(2, row.ConditionType.ConditionTypeKey);
 		}
-			[Fact]
+		[Fact]
 		public void InspectionCheckRowsArePickedFromTheirPopupAndCheckedForUnknownResultsAndRepeats()
 		{
 			Screen screen = StatusCheckOf("Inspection");
@@ -389,7 +390,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Assert.Equal("REJECT", stored.ReviewResult.Code);
 			Assert.Single(screen.Rows("gCheckTypeReview"));
 		}
-			[Fact]
+		[Fact]
 		public void EndorsementCheckRowsArePickedFromTheEndorsementTypePopupAndNeedAStatus()
 		{
 			Screen screen = StatusCheckOf("Endorsement");
@@ -410,7 +411,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			foreach (ProcessStateEndorsementStatusCheck row in StoredCheck(2).ProcessStateEndorsementStatusChecks)
 				Assert.Equal(sign.EndorsementTypeKey, row.EndorsementType.EndorsementTypeKey);
 		}
-			[Fact]
+		[Fact]
 		public void FeeCheckRowsArePickedFromTheFeePopupAndNeedAKnownFeeAndAStatus()
 		{
 			Screen screen = StatusCheckOf("Fee");
@@ -437,7 +438,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			foreach (ProcessStateFeeStatusCheck row in StoredCheck(2).ProcessStateFeeStatusChecks)
 				Assert.Equal(permit.FeeTypeKey, row.FeeType.FeeTypeKey);
 		}
-			[Fact]
+		[Fact]
 		public void TheCheckTypePopupListsTheMilestonesTypesOfAKindByCodeOncePerCode()
 		{
 			Screen screen = Create(WithBakery(), "APPLIED", null);
@@ -478,7 +479,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Runtime.Run("OnCheckTypeSelect");
 			Assert.Equal("LicenseStatusCode.aspx", System.IO.Path.GetFileName(screen.Runtime.Top.Url));
 		}
-			[Fact]
+		[Fact]
 		public void EndorsementTypesAreLinkedToAnEndorsementMilestoneOnceEach()
 		{
 			Screen screen = WithBakery();
@@ -499,7 +500,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Runtime.DeleteRow("gridEndorsementProcessState", screen.Rows("gridEndorsementProcessState")[1]["gcEndorsementProcessStateKey"]);
 			Assert.Equal("SIGN", Assert.Single(screen.Rows("gridEndorsementProcessState"))["gcEndorsementType"]);
 		}
-			[Fact]
+		[Fact]
 		public void ATypedCheckFormulaIsFoundAmongTheCheckFormulaHandlers()
 		{
 			Screen screen = StatusCheckOf("CaseInfo");

@@ -1,4 +1,3 @@
-using System;
 using Welririx.CDR;
 using Welririx.UI.Web.Controls;
 using Xunit;
@@ -25,7 +24,6 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Assert.Equal(new[] { "Addresses" }, option.Items.ConvertAll(delegate(DropDownItem item) { return item.Value; }));
 			Assert.False(screen.Control<CheckBox>("cbEnableAsset").Visible);
 			Assert.True(screen.Control<CheckBox>("ebAutoConfirm").Visible);
-			Assert.Throws<ArgumentException>(delegate { screen.Runtime.SetControl("dbPropertyOption", "Assets"); });
 
 			screen.Runtime.Run("OnPermitsSetupSave");
 

@@ -623,7 +623,6 @@ namespace Welririx.UI.Web.Controls
 		public abstract Result Execute(Page page);
 	}
 
-	/// <summary>Removes the items of a drop-down whose text is the selection.</summary>
 	/// <summary>Fills a grid of the page with rows, after its own or in their place.</summary>
 	public class CmdModifyGrid : Command
 	{
@@ -724,7 +723,6 @@ namespace Welririx.UI.Web.Controls
 		}
 	}
 
-	/// <summary>Sets an attribute of a control: "enabled" or "visible".</summary>
 	/// <summary>Disables or enables a button of a navigation bar.</summary>
 	public class CmdSetInternalButtonDisabled : Command
 	{
