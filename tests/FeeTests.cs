@@ -100,17 +100,44 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		}
 
 		[Fact]
-		public void AFeeGroupCodeIsUniqueAndGroupsStayWhileFeeTypesExist()
+		public void AFeeTypeIsCreatedInAFeeGroupOrTakesTheGroupPickedInItsLookup()
+		{
+			Screen screen = WithBakery();
+			screen.Tree(m_Fees, "Create Fee Group").Submit("ebFeeGroup", "LIC", "OnSaveFeeGroup");
+			screen.Tree(m_Fees, "Create Fee Group").Submit("ebFeeGroup", "INS", "OnSaveFeeGroup");
+			AddFeeType(screen, "LIC@FS", "OnAddFeeType", "2");
+			Assert.Equal("LIC", screen.Control<EditBox>("ebFeeGroup").Value);
+			screen.Runtime.Run("OnSaveFeeType");
+			AddFeeType(screen, "REGULAR_2@LICENSETYPE", "OnAddRegularFeeType", "3");
+			screen.Runtime.SetControl("ebFeeGroup", "");
+			screen.Runtime.Run("OnFeeGroupPopup");
+			Assert.Equal(new[] { "LIC", "INS" }, Column(screen, "gdSearch", "gcKey"));
+			screen.Runtime.SelectRows("gdSearch", "INS");
+			screen.Runtime.Run("OnSelect");
+			screen.Runtime.Run("OnSaveFeeType");
+
+			Assert.Equal("LIC", Stored(2).FeeGroup.Code);
+			Assert.Equal("INS", Stored(3).FeeGroup.Code);
+			Assert.Equal(new[] { "LIC", "APP" }, Column(screen, "gridFeeTypes", "gcFeeCode"));
+		}
+
+		[Fact]
+		public void AFeeGroupCodeIsUniqueAndAGroupStaysWhileItHasFeeTypes()
 		{
 			Screen screen = WithBakery();
 			screen.Tree(m_Fees, "Create Fee Group").Submit("ebFeeGroup", "LIC", "OnSaveFeeGroup");
 			screen.Tree(m_Fees, "Create Fee Group").Submit("ebFeeGroup", "LIC", "OnSaveFeeGroup");
 			screen.Runtime.Close();
-			AddFeeType(screen, "REGULAR_2@LICENSETYPE", "OnAddRegularFeeType", "2");
+			screen.Tree(m_Fees, "Create Fee Group").Submit("ebFeeGroup", "INS", "OnSaveFeeGroup");
+			AddFeeType(screen, "LIC@FS", "OnAddFeeType", "2");
 			screen.Runtime.Run("OnSaveFeeType");
 
 			screen.Tree("LIC@FS", "Open Fee Group");
 			screen.Tree("LIC@FS", "Delete Fee Group");
+			screen.Tree("INS@FS", "Rename Fee Group");
+			Assert.Equal("LicenseFeeGroup.aspx", System.IO.Path.GetFileName(screen.Runtime.Top.Url));
+			screen.Runtime.Close();
+			screen.Tree("INS@FS", "Delete Fee Group");
 
 			Assert.Equal(new[]
 			{
@@ -119,6 +146,10 @@ namespace Welririx.CDR.BusinessLicense.Tests
 				"Message: Remove the child nodes before deleting this fee group."
 			}, screen.Runtime.Messages);
 			Assert.Equal(1, Count(new FeeGroupCollection()));
+			screen.Runtime.Open("LicenseProcessManagerApplet");
+			screen.Tree(m_Fees, "expand");
+			Assert.Equal(new[] { "LIC@FS LIC" }, screen.Children(m_Fees));
+			Assert.Null(screen.Control<Tree>("trProcessManagerTree").FindNode("LIC@FS").ContextMenu.Find(delegate(MenuCommand command) { return command.Text == "Rename Fee Group"; }));
 		}
 
 		[Fact]
@@ -257,9 +288,12 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			fire.Code = "FIRE";
 			fire.LicenseType.LicenseTypeKey = 2;
 			fire.Add();
-			AddFeeType(screen, "ATCOST_2@LICENSETYPE", "OnAddAtCostFeeType", "5");
+			screen.Tree("ATCOST_2@LICENSETYPE", "select");
+			screen.Runtime.Run("OnAddAtCostFeeType");
 			screen.Runtime.SetControl("ddbTestUsedFor", "Inspection");
-			screen.Runtime.Run("SwapAtCostSetup");
+			screen.Runtime.Run("OnFeeLibraryPopup");
+			screen.Runtime.SelectRows("gdFeeLibrary", "5");
+			screen.Runtime.Run("OnSelect");
 			for (int i = 0; i < 2; i++)
 			{
 				screen.Runtime.AddRow("gridFeeTypeInspection", new Dictionary<string, string>());
@@ -300,7 +334,8 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			PickFirst(screen, "CalcGrid", "OnNavSelect");
 			screen.Runtime.SetControl("ebInitialDepositFee", "");
 			screen.Runtime.Run("OnAtCostFeeTypePopup");
-			SearchAndPick(screen);
+			Assert.Equal(new[] { "DEP" }, Column(screen, "gdSearch", "gcFeeCode"));
+			PickFirst(screen, "gdSearch", "OnSelect");
 			screen.Runtime.Run("OnSaveFeeType");
 
 			FeeType fee = Stored(3);

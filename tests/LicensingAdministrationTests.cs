@@ -185,6 +185,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Screen screen = new Screen("LicenseProcessManagerApplet");
 			screen.Tree(m_Types, "Create License Type");
 			Assert.False(screen.Control<EditBox>("ebBillType").Visible);
+			Assert.Throws<System.InvalidOperationException>(delegate { screen.Runtime.Run("OnBillTypePopup"); });
 
 			Screen billing = new Screen("LicenseProcessManagerApplet", "CDR Billing");
 			billing.Tree(m_Types, "Create License Type");

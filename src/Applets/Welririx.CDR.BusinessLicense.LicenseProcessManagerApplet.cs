@@ -700,6 +700,7 @@ namespace Welririx.CDR.BusinessLicense
 					return ret;
 				}
 
+				oFeeTypeCollection.FeeGroupCode = sGroupCode.EndsWith("@FS") ? sGroupCode.Substring(0, sGroupCode.LastIndexOf("@FS")) : sGroupCode;
 				resObj = oFeeTypeCollection.Load();
 				if( resObj.IsSuccess && !object.ReferenceEquals(resObj, Result.NoDataFound) )
 				{

@@ -19,6 +19,7 @@ namespace Welririx.CDR.BusinessLicense
 		ILicenseProcessState PayFeeMilestone { get; set; }
 		Welririx.CDR.IFeeType FeeLibraryType { get; set; }
 		Welririx.CDR.IFeeType InitialDepositFeeLibraryType { get; set; }
+		IFeeGroup FeeGroup { get; set; }
 		IEventHandler AddOnConditionFormula { get; set; }
 		IEventHandler QuantityFormula { get; set; }
 		IEventHandler ValueFormula { get; set; }
@@ -43,6 +44,8 @@ namespace Welririx.CDR.BusinessLicense
 		public ILicenseProcessState PayFeeMilestone { get; set; }
 		public Welririx.CDR.IFeeType FeeLibraryType { get; set; }
 		public Welririx.CDR.IFeeType InitialDepositFeeLibraryType { get; set; }
+		/// <summary>The fee group it is in, named by its code.</summary>
+		public IFeeGroup FeeGroup { get; set; }
 		public IEventHandler AddOnConditionFormula { get; set; }
 		public IEventHandler QuantityFormula { get; set; }
 		public IEventHandler ValueFormula { get; set; }
@@ -61,7 +64,13 @@ namespace Welririx.CDR.BusinessLicense
 			set { if (FeeLibraryType != null) FeeLibraryType.FeeDescription = value; }
 		}
 
-		public ApplicationFeeType FeeClass { get; set; }
+		/// <summary>The class of its fee-library entry.</summary>
+		public ApplicationFeeType FeeClass
+		{
+			get { return FeeLibraryType == null ? default(ApplicationFeeType) : FeeLibraryType.FeeClass; }
+			set { if (FeeLibraryType != null) FeeLibraryType.FeeClass = value; }
+		}
+
 		public FeeTypeUsedFor UsedFor { get; set; }
 		public DateTime EffectiveDate { get; set; }
 		public DateTime ExpireDate { get; set; }
@@ -92,21 +101,43 @@ namespace Welririx.CDR.BusinessLicense
 			}
 			return Result.NoDataFound;
 		}
+
+		public override Result Add()
+		{
+			FindGroup();
+			return base.Add();
+		}
+
+		public override Result Update()
+		{
+			FindGroup();
+			return base.Update();
+		}
+
+		/// <summary>Points at the stored fee group of the code picked (none when blank or unknown).</summary>
+		private void FindGroup()
+		{
+			FeeGroup group = new FeeGroup();
+			group.Code = FeeGroup.Code;
+			FeeGroup = group.LoadByID().IsNoDataFound ? new FeeGroup() : group;
+		}
 	}
 
 	/// <summary>
-	/// The fee types of a license type, or of one of its milestones (AddOnProcessState).
+	/// The fee types of a license type, or of one of its milestones (AddOnProcessState), or of a fee group (by its code).
 	/// </summary>
 	public interface IFeeTypeCollection : IComponentCollection
 	{
 		int LicenseType { get; set; }
 		int AddOnProcessState { get; set; }
+		string FeeGroupCode { get; set; }
 	}
 
 	public class FeeTypeCollection : ComponentCollection<FeeType>, IFeeTypeCollection
 	{
 		public int LicenseType { get; set; }
 		public int AddOnProcessState { get; set; }
+		public string FeeGroupCode { get; set; }
 
 		#region Fee classes
 		/// <summary>The standard fee types of the collection (what the standard grids show).</summary>
@@ -136,15 +167,17 @@ namespace Welririx.CDR.BusinessLicense
 		{
 			LicenseType = 0;
 			AddOnProcessState = 0;
+			FeeGroupCode = null;
 			return base.Clear();
 		}
 
 		protected override bool Accepts(FeeType item)
 		{
-			if (LicenseType == 0 && AddOnProcessState == 0)
+			if (LicenseType == 0 && AddOnProcessState == 0 && string.IsNullOrEmpty(FeeGroupCode))
 				return base.Accepts(item);
 			return (LicenseType == 0 || item.LicenseType.LicenseTypeKey == LicenseType)
-				&& (AddOnProcessState == 0 || item.AddOnProcessState.ProcessStateKey == AddOnProcessState);
+				&& (AddOnProcessState == 0 || item.AddOnProcessState.ProcessStateKey == AddOnProcessState)
+				&& (string.IsNullOrEmpty(FeeGroupCode) || item.FeeGroup.Code == FeeGroupCode);
 		}
 
 		private List<FeeType> OfClass(ApplicationFeeType feeClass)

@@ -76,6 +76,9 @@ namespace Welririx.Core
 			LoadAssemblies();
 			if (name == "Welririx.Core.EventHandler")
 				return typeof(Welririx.Core.EventHandlers.EventHandler);
+			// The CDR fee group is the Business License module's fee group: one component under two monikers.
+			if (name == "Welririx.CDR.FeeGroup")
+				name = "Welririx.CDR.BusinessLicense.FeeGroup";
 			Type byName = null;
 			foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
 			{

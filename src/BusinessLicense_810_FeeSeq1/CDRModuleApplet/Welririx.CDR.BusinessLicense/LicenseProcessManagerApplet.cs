@@ -58,6 +58,19 @@ namespace Welririx.CDR.BusinessLicense
                     SaveStateValue("CurrentMode", "Add");
                     iResult = OpenModalWindow(PagePath + "/LicenseFeeStandard.aspx", 590, 386, "Fee Type");
                 }
+                else if (mytree.ActionNodeId.EndsWith("@FS"))//fee group node: <code>@FS
+                {
+                    IFeeType feeType = (IFeeType)NewComponent("Welririx.CDR.BusinessLicense.FeeType");
+                    CompList.RemoveByID(m_FeeType);
+                    CompList.Add(feeType, m_FeeType);
+                    feeType.FeeGroup.Code = mytree.ActionNodeId.Substring(0, mytree.ActionNodeId.LastIndexOf("@FS"));
+
+                    SaveStateValue("PROCESSSTATE", "Fees");
+                    IsMileStone = false;
+                    SaveStateValue("CurrentPage", "LicenseFeeStandard.aspx");
+                    SaveStateValue("CurrentMode", "Add");
+                    iResult = OpenModalWindow(PagePath + "/LicenseFeeStandard.aspx", 590, 386, "Fee Type");
+                }
                 else
                 {//AF_@@1@@9@@Welririx.CDR.BusinessLicense.ProcessState
                     int stateKey = int.Parse(mytree.ActionNodeId.Substring(3, mytree.ActionNodeId.IndexOf("*") - 3));

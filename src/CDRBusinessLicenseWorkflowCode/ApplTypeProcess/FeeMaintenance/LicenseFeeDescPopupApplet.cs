@@ -6,8 +6,9 @@ namespace Welririx.CDR.BusinessLicense
 {
 	/// <summary>
 	/// Search popup over the fee types of the license type of the fee type the opener gives, by fee code and
-	/// description; they are listed at once (those starting with the description set on that fee type, if any).
-	/// The opener gets the results grid.
+	/// description; they are listed at once (those starting with the description set on that fee type, if any; when
+	/// it is a fee of its own, with its fee-library entry picked, the pick is for its initial deposit: those starting
+	/// with that one's description). The opener gets the results grid.
 	/// </summary>
 	public class LicenseFeeDescPopupApplet : SearchApplet
 	{
@@ -25,9 +26,10 @@ namespace Welririx.CDR.BusinessLicense
 		{
 			SaveStateValue(m_LicenseTypeKey, oFeeType.LicenseType.LicenseTypeKey);
 			DBOperativeCollection wheres = new DBOperativeCollection();
-			if (oFeeType.FeeDescription != null && oFeeType.FeeDescription.Length > 0)
+			string sDescription = oFeeType.FeeLibraryType.FeeTypeKey > 1 ? oFeeType.InitialDepositFeeLibraryType.FeeDescription : oFeeType.FeeDescription;
+			if (sDescription != null && sDescription.Length > 0)
 			{
-				wheres.Add(new IDOperativeByCommonID("CDR.BusinessLicense", "FeeType.FeeLibraryType.FeeDescription", ComparisonOperator.STARTS_WITH, oFeeType.FeeDescription));
+				wheres.Add(new IDOperativeByCommonID("CDR.BusinessLicense", "FeeType.FeeLibraryType.FeeDescription", ComparisonOperator.STARTS_WITH, sDescription));
 			}
 			return base.InitView(true, true, PagePath + "/LicenseFeeDescPopup.ascx", wheres);
 		}

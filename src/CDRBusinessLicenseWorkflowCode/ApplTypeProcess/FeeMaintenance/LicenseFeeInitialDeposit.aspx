@@ -2,6 +2,9 @@
 <%@ Register TagPrefix="wx" Namespace="Welririx.UI.Web.Controls" Assembly="Welririx" %>
 <wx:EditBox id="ebFeeCode" Bind="FeeType.FeeLibraryType.FeeCode" Required="true" runat="server" />
 <wx:EditBox id="ebFeeDescription" Bind="FeeType.FeeLibraryType.FeeDescription" runat="server" />
+<wx:EditBox id="ebFeeGroup" Bind="FeeType.FeeGroup.Code" runat="server">
+	<wx:Button id="btnFeeGroup" Command="OnFeeGroupPopup" runat="server" />
+</wx:EditBox>
 <wx:EditBox id="ebProcessState" Bind="FeeType.AddOnProcessState.Code" runat="server" />
 <wx:EditBox id="ebConditionFormula" Bind="FeeType.AddOnConditionFormula.HandlerDisplayName" runat="server" />
 <wx:EditBox id="ebEffectiveDate" Bind="FeeType.EffectiveDate" runat="server" />
