@@ -311,7 +311,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		}
 
 		[Fact]
-		public void InspectionTypesAreCreatedWithFormulasEditedAndDeleted()
+		public void InspectionTypesAreCreatedWithFormulasEditedAndDeletedWithTheirAccessGroups()
 		{
 			Screen screen = WithBakery();
 			screen.Tree("ICAT_2@AT", "select");
@@ -345,6 +345,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Runtime.DeleteRow("gridInspectionTypes", "2");
 			Assert.Equal(new[] { "FLUE" }, Column(screen, "gridInspectionTypes", "gcType"));
 			Assert.Null(Stored<InspectionType>(2));
+			Assert.Equal(0, AccessId(m_AccessRoot + "Inspection/FIRE/FIRE"));
 		}
 
 		[Fact]

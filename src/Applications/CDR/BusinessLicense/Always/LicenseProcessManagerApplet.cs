@@ -668,10 +668,11 @@ namespace Welririx.CDR.BusinessLicense
                                     {
                                         string accessItem = "CDR/Business License/Application Types/" +
                                             licTypeCode + "/Inspection/" + origInspCode;
-                                        CurrentUser.GetGroupId(accessItem, ref lresult);
+                                        int groupId = CurrentUser.GetGroupId(accessItem, ref lresult);
                                         if (lresult.IsSuccess)
                                         {
                                             Core.AccessControl.IAccessGroup accessGroup = (Core.AccessControl.IAccessGroup)(NewComponent("Welririx.Core.AccessControl.AccessGroup"));
+                                            lresult = accessGroup.DeleteAccessGrp(groupId);
                                         }
                                     }
                                     if (lresult.IsSuccess)
