@@ -237,17 +237,25 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		}
 
 		[Fact]
-		public void AnInspectionDetailTypeTakesThePageOfAnother()
+		public void AnInspectionDetailTypesPageIsCreatedEditedOrTakenFromAnother()
 		{
 			Screen screen = WithBakery();
 			AddType(screen, "ICAT_2@AT", "Inspection", "FIRE");
 			screen.Tree("INSPECTIONDETAILS_2@LICENSETYPE", "select");
 			AddTypeDetail(screen, "Inspection", "Smoke", "2");
-			InspectionDetailType smoke = new InspectionDetailType();
-			smoke.InspectionDetailTypeKey = 2;
-			smoke.LoadByKey();
-			smoke.ClassName = "Welririx.CDR.BusinessLicense.SmokePage";
-			smoke.Update();
+			screen.Runtime.Run("OnEditInspectionDetailType", "2");
+			screen.Runtime.Run("OnPage");
+			screen.Runtime.Run("OnNext");
+			screen.Submit("ebPageName", "SmokePage", "OnFinish");
+			screen.Runtime.Run("OnSaveDetailType");
+			screen.Runtime.Run("OnEditInspectionDetailType", "2");
+			screen.Runtime.Run("OnPage");
+			Assert.Equal("2", screen.Control<DropDownBox>("rbaLicenseDetail1").Value);
+			screen.Runtime.Run("OnNext");
+			Assert.Equal("Welririx.CDR.BusinessLicense.SmokePage", screen.Control<Label>("lblPageName").Value);
+			screen.Runtime.Run("OnClose");
+			screen.Runtime.Close();
+			screen.Runtime.Run("OnSaveDetailType");
 			AddTypeDetail(screen, "Inspection", "Alarms", "2");
 
 			screen.Runtime.Run("OnEditInspectionDetailType", "3");
