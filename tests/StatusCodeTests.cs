@@ -69,16 +69,26 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		}
 
 		[Fact]
-		public void DeletingACodeRemovesItAndEveryAccessItem()
+		public void DeletingACodeRemovesItAndEveryAccessItemUnlessALicenseTypeUsesIt()
 		{
 			Screen screen = WithCode("ACT");
 			screen.Runtime.AddRow("gStatusCode", Screen.Cells("gcStatus", "SUS"));
+			StatusCodeLink link = new StatusCodeLink();
+			link.StatusCode = new StatusCode();
+			link.StatusCode.Code = "ACT";
+			link.StatusCode.Load();
+			link.Add();
 
 			screen.Runtime.DeleteRow("gStatusCode", "ACT");
+			Assert.Single(screen.Runtime.Messages);
+			Assert.StartsWith("Error: ", screen.Runtime.Messages[0]);
+			Assert.Equal(2, screen.Rows("gStatusCode").Count);
+			Assert.Equal(new[] { "ACT", "SUS" }, ItemNames(5030));
+			screen.Runtime.DeleteRow("gStatusCode", "SUS");
 
 			Assert.Single(screen.Rows("gStatusCode"));
-			Assert.Equal(new[] { "SUS" }, ItemNames(5030));
-			Assert.Equal(new[] { "SUS" }, ItemNames(5031));
+			Assert.Equal(new[] { "ACT" }, ItemNames(5030));
+			Assert.Equal(new[] { "ACT" }, ItemNames(5031));
 			StatusCodeCollection stored = new StatusCodeCollection();
 			stored.Load();
 			Assert.Equal(1, stored.Count);

@@ -35,6 +35,21 @@ namespace Welririx.CDR.BusinessLicense
 		{
 			return StatusCodeKey > 0 ? LoadByKey() : Load();
 		}
+
+		/// <summary>
+		/// Refused (6012) while a license type's status codes name this one.
+		/// </summary>
+		public override Result Delete()
+		{
+			StatusCodeLinkCollection links = new StatusCodeLinkCollection();
+			links.Load();
+			foreach (StatusCodeLink link in links)
+			{
+				if (link.StatusCode != null && link.StatusCode.StatusCodeKey == StatusCodeKey)
+					return new Result(6012, ResultSeverity.Error, "Status code " + Code + " is used by a license type.");
+			}
+			return base.Delete();
+		}
 		#endregion
 	}
 
