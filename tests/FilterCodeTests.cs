@@ -275,6 +275,15 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Runtime.SetControl("ebDesc", "RET");
 			screen.Runtime.Run("OnSearch");
 			Assert.Equal(new[] { "RET" }, Column(screen, "gFilterCodePopup", "gcCode"));
+			screen.Runtime.Close();
+
+			CreateGroup(screen, "CAT_LLRoot", "Markets");
+			screen.Tree("GROUP_Markets¯LL", "expand").Tree("CODE_Markets¯LicenseTypeLL", "select");
+			Add(screen, "grLicTypeGroupLink", "gcLicType", "Bakery");
+			screen.Tree("CODE_Markets¯LicenseCategoryLL", "select");
+			Add(screen, "grLicenseCategoryGroupLink", "gcLicenseCategory", "WHO");
+			screen.Runtime.Open(m_Popup, "LicenseCategory", "Bakery");
+			Assert.Equal(new[] { "RET", "WHO" }, Column(screen, "gFilterCodePopup", "gcCode"));
 		}
 
 		[Fact]

@@ -546,7 +546,7 @@ namespace Welririx.CDR.BusinessLicense
                         }
 
                         dcSearch.Add(new Welririx.Core.Data.IDOpNestCollection(dcTemp,
-                                                                             Concatinator.And,
+                                                                             Concatinator.Or,
                                                                              Concatinator.None));
 
                         if (sCode.Trim() != "")
