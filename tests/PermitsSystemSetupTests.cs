@@ -16,7 +16,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		}
 
 		[Fact]
-		public void WithoutLicencesAssetsAreOffAndTheFirstSaveAddsTheSetup()
+		public void WithoutLicencesAssetsAreOffAndTheFirstSaveAddsTheSetupWithItsAutoConfirm()
 		{
 			Screen screen = new Screen("LicensePermitsSystemSetupApplet");
 
@@ -27,10 +27,14 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Assert.True(screen.Control<CheckBox>("ebAutoConfirm").Visible);
 			Assert.Throws<ArgumentException>(delegate { screen.Runtime.SetControl("dbPropertyOption", "Assets"); });
 
+			screen.Runtime.SetControl("ebAutoConfirm", "true");
 			screen.Runtime.Run("OnPermitsSetupSave");
 
 			Assert.Null(screen.Runtime.Top);
 			Assert.Equal(ApplicationSiteOption.address, Stored().PropertyOption);
+			Assert.True(Stored().AutoConfirm);
+			screen.Runtime.Open("LicensePermitsSystemSetupApplet");
+			Assert.Equal(true, screen.Control<CheckBox>("ebAutoConfirm").Value);
 		}
 
 		[Fact]

@@ -19,6 +19,7 @@ namespace Welririx.CDR
 	{
 		CDRProductFamily CDRProductFamily { get; set; }
 		ApplicationSiteOption PropertyOption { get; set; }
+		bool AutoConfirm { get; set; }
 	}
 
 	/// <summary>One setup per product family: the family is its key.</summary>
@@ -36,5 +37,6 @@ namespace Welririx.CDR
 
 		public CDRProductFamily CDRProductFamily { get; set; }
 		public ApplicationSiteOption PropertyOption { get; set; }
+		public bool AutoConfirm { get; set; }
 	}
 }

@@ -5,4 +5,4 @@
 	<wx:DropDownItem id="property" runat="server" Text="Asset" Value="Assets" />
 </wx:DropDownBox>
 <wx:CheckBox id="cbEnableAsset" runat="server" />
-<wx:CheckBox id="ebAutoConfirm" runat="server" />
+<wx:CheckBox id="ebAutoConfirm" Bind="TemplateSetup.AutoConfirm" runat="server" />
