@@ -15,7 +15,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		}
 
 		[Fact]
-		public void WithoutLicencesAssetsAreOffAndTheFirstSaveAddsTheSetup()
+		public void WithoutLicencesAssetsAreOffAndTheFirstSaveAddsTheSetupWithItsAutoConfirm()
 		{
 			Screen screen = new Screen("LicensePermitsSystemSetupApplet");
 
@@ -25,10 +25,14 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Assert.False(screen.Control<CheckBox>("cbEnableAsset").Visible);
 			Assert.True(screen.Control<CheckBox>("ebAutoConfirm").Visible);
 
+			screen.Runtime.SetControl("ebAutoConfirm", "true");
 			screen.Runtime.Run("OnPermitsSetupSave");
 
 			Assert.Null(screen.Runtime.Top);
 			Assert.Equal(ApplicationSiteOption.address, Stored().PropertyOption);
+			Assert.True(Stored().AutoConfirm);
+			screen.Runtime.Open("LicensePermitsSystemSetupApplet");
+			Assert.Equal(true, screen.Control<CheckBox>("ebAutoConfirm").Value);
 		}
 
 		[Fact]
