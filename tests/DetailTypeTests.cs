@@ -170,12 +170,17 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Assert.Equal("Welririx.CDR.BusinessLicense.OvenPage", kitchen.ClassName);
 			Assert.Equal(2, kitchen.AddOnConditionFormula.HandlerKey);
 
+			Welririx.Core.EventHandlers.EventHandler oven = new Welririx.Core.EventHandlers.EventHandler();
+			oven.HandlerDisplayName = "HasOven";
+			oven.WelririxEvent = kitchen.AddOnConditionFormula.WelririxEvent;
+			oven.Add();
 			screen.Runtime.Run("OnEditApplicationDetailType", "3");
 			screen.Runtime.Run("OnPage");
 			screen.Submit("rbaLicenseDetail1", "4", "OnNext");
 			Assert.Equal(new[] { "Message: Page is used by: \r\n\r\nLicense Type:\tBakery\r\nDetail Type:\tOvens\r\n" }, screen.Runtime.Messages);
-			screen.Runtime.Run("OnSaveDetailType");
+			screen.Submit("ebConditionFormula", "HasOven", "OnSaveDetailType");
 			Assert.Equal("Welririx.CDR.BusinessLicense.OvenPage", StoredDetail(3).ClassName);
+			Assert.Equal(oven.HandlerKey, StoredDetail(3).AddOnConditionFormula.HandlerKey);
 		}
 
 		[Fact]

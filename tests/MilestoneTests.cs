@@ -330,8 +330,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 
 			Assert.Equal(new[] { "Validation uccCheckTypeGridSwap:gCheckTypeCond!gcConditionType: Found existing Condition Type check",
 				"Validation uccCheckTypeGridSwap:gCheckTypeCond!gcConditionType: Invalid value for Condition Type" }, screen.Runtime.Messages);
-			foreach (ProcessStateConditionStatusCheck row in StoredCheck(2).ProcessStateConditionStatusChecks)
-				Assert.Equal(2, row.ConditionType.ConditionTypeKey);
+			Assert.Equal(2, ((ProcessStateConditionStatusCheck)Assert.Single(StoredCheck(2).ProcessStateConditionStatusChecks)).ConditionType.ConditionTypeKey);
 		}
 			[Fact]
 		public void InspectionCheckRowsArePickedFromTheirPopupAndCheckedForUnknownResultsAndRepeats()
@@ -434,8 +433,8 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Assert.Equal(new[] { "Validation uccCheckTypeGridSwap:gCheckTypeFee!gcFeeCode: Invalid value for Fee Type",
 				"Validation uccCheckTypeGridSwap:gCheckTypeFee!gcFeeType: Invalid value for Fee Type",
 				"Validation uccCheckTypeGridSwap:gCheckTypeFee!gcFeeStatus: Fee Status cannot be None" }, screen.Runtime.Messages);
-			foreach (ProcessStateFeeStatusCheck row in StoredCheck(2).ProcessStateFeeStatusChecks)
-				Assert.Equal(permit.FeeTypeKey, row.FeeType.FeeTypeKey);
+			ProcessStateFeeStatusCheck stored = (ProcessStateFeeStatusCheck)Assert.Single(StoredCheck(2).ProcessStateFeeStatusChecks);
+			Assert.Equal(permit.FeeTypeKey + " Paid", stored.FeeType.FeeTypeKey + " " + stored.FeeStatus);
 		}
 			[Fact]
 		public void TheCheckTypePopupListsTheMilestonesTypesOfAKindByCodeOncePerCode()

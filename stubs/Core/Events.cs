@@ -1,4 +1,5 @@
 // Stand-in for the Welririx platform: business events and the handlers (formulas) written for them.
+using System.Collections.Generic;
 using Welririx.Core.Business;
 using Welririx.Core.EventHandlers;
 
@@ -65,5 +66,20 @@ namespace Welririx.Core.EventHandlers
 		public int HandlerKey { get; set; }
 		public string HandlerDisplayName { get; set; }
 		public IWelririxEvent WelririxEvent { get; set; }
+
+		/// <summary>Finds the handler by the display name set, among its event's handlers when the event is set.</summary>
+		public override Result LoadByID()
+		{
+			int eventKey = WelririxEvent == null ? 0 : WelririxEvent.WelririxEventKey;
+			foreach (Dictionary<string, object> row in ComponentStore.Table(GetType()).Values)
+			{
+				if (string.Compare((string)row["HandlerDisplayName"], HandlerDisplayName, true) == 0 && (eventKey == 0 || (int)row["WelririxEvent"] == eventKey))
+				{
+					HandlerKey = (int)row["HandlerKey"];
+					return LoadByKey();
+				}
+			}
+			return Result.NoDataFound;
+		}
 	}
 }

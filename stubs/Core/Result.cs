@@ -125,9 +125,10 @@ namespace Welririx.Core
 			get { return m_Description; }
 		}
 
+		/// <summary>Below Error, except an Info or Warning with a code: the module refuses with those.</summary>
 		public bool IsSuccess
 		{
-			get { return m_Severity < ResultSeverity.Error; }
+			get { return m_Severity < ResultSeverity.Error && (m_Code == 0 || (m_Severity != ResultSeverity.Info && m_Severity != ResultSeverity.Warning)); }
 		}
 
 		public bool HasFailed
