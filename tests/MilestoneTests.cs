@@ -281,12 +281,6 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		public void AStatusCheckIsSavedWithItsRowsThenChangedAndDeleted()
 		{
 			Screen screen = StatusCheckOf("CaseInfo");
-			foreach (string code in new[] { "OPEN", "HEARING" })
-			{
-				Welririx.CDR.CodeEnforcement.StatusCode status = new Welririx.CDR.CodeEnforcement.StatusCode();
-				status.Code = code;
-				status.Add();
-			}
 			screen.Runtime.AddRow("gOpenCheckTypeStatus", Screen.Cells("gcStatus", "OPEN"));
 			screen.Runtime.Run("OnProcessStateStatusCheckSave");
 
@@ -331,6 +325,22 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Assert.Equal(new[] { "Validation uccCheckTypeGridSwap:gCheckTypeCond!gcConditionType: Found existing Condition Type check",
 				"Validation uccCheckTypeGridSwap:gCheckTypeCond!gcConditionType: Invalid value for Condition Type" }, screen.Runtime.Messages);
 			Assert.Equal(2, ((ProcessStateConditionStatusCheck)Assert.Single(StoredCheck(2).ProcessStateConditionStatusChecks)).ConditionType.ConditionTypeKey);
+		}
+		[Fact]
+		public void ApprovedConditionCheckRowsNameAnApprovalCodeThePlatformHolds()
+		{
+			Screen screen = StatusCheckOf("ConditionApproved");
+			ConditionType fence = new ConditionType();
+			fence.Code = "FENCE";
+			fence.LicenseType.LicenseTypeKey = 2;
+			fence.Add();
+
+			screen.Runtime.AddRow("gCheckTypeCond", Screen.Cells("gcConditionType", "FENCE", "gcApproval", "WAIVED"));
+			screen.Runtime.AddRow("gCheckTypeCond", Screen.Cells("gcConditionType", "FENCE", "gcApproval", "NOPE"));
+			screen.Runtime.Run("OnProcessStateStatusCheckSave");
+
+			Assert.Equal(new[] { "Validation uccCheckTypeGridSwap:gCheckTypeCond!gcApproval: Invalid value for Approval Code" }, screen.Runtime.Messages);
+			Assert.Equal("WAIVED", ((ProcessStateConditionStatusCheck)Assert.Single(StoredCheck(2).ProcessStateConditionStatusChecks)).ApprovalCode.Code);
 		}
 			[Fact]
 		public void InspectionCheckRowsArePickedFromTheirPopupAndCheckedForUnknownResultsAndRepeats()

@@ -48,6 +48,13 @@ namespace Welririx.Core
 			// The code-violation groups that code enforcement keeps; inspection and review types are linked to them.
 			AddComponent("Welririx.CDR.BusinessLicense.CodeViolationGroup", "Code", "HEALTH");
 			AddComponent("Welririx.CDR.BusinessLicense.CodeViolationGroup", "Code", "SAFETY");
+			// The case statuses of code enforcement, which open-case status checks name.
+			AddComponent("Welririx.CDR.CodeEnforcement.StatusCode", "Code", "OPEN");
+			AddComponent("Welririx.CDR.CodeEnforcement.StatusCode", "Code", "HEARING");
+			AddComponent("Welririx.CDR.CodeEnforcement.StatusCode", "Code", "CLOSED");
+			// The codes that approve a condition, which approved-condition status checks name.
+			AddComponent("Welririx.CDR.BusinessLicense.ApprovalCode", "Code", "APPROVED");
+			AddComponent("Welririx.CDR.BusinessLicense.ApprovalCode", "Code", "WAIVED");
 			// The CDR fee library: the fees a license type's fee types are made from, one class each.
 			AddFee(2, "LIC", "License Fee", ApplicationFeeType.Standard);
 			AddFee(3, "APP", "Application Fee", ApplicationFeeType.Standard);
