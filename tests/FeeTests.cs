@@ -203,7 +203,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			fee.Add();
 
 			screen.Runtime.DeleteRow("gridFeeTypes", "2");
-			Assert.Equal(new[] { "Message: CannotDeleteFeeTypeMessage Fees" }, screen.Runtime.Messages);
+			Assert.Equal(new[] { "Message: The fee type cannot be deleted because it is used in Fees." }, screen.Runtime.Messages);
 			Assert.NotNull(Stored(2));
 			fee.Delete();
 			screen.Runtime.DeleteRow("gridFeeTypes", "2");
@@ -225,7 +225,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Submit("ebFeeCode", "LIC", "OnSaveFeeType");
 			screen.Submit("ebFeeCode", "DEP", "OnSaveFeeType");
 
-			Assert.Equal(new[] { "Message: Fee Type License Fee already exists.", "Validation ebFeeCode: InvalidFeeLibraryTypeMsg" }, screen.Runtime.Messages);
+			Assert.Equal(new[] { "Message: Fee Type License Fee already exists.", "Validation ebFeeCode: The fee code is not a fee of this kind in the fee library." }, screen.Runtime.Messages);
 			Assert.Equal(1, Count(new FeeTypeCollection()));
 		}
 

@@ -61,6 +61,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Assert.Equal(new[] { "2@AT Shops" }, screen.Children(m_Types));
 
 			screen.Tree("2@AT", "Delete Category");
+			Assert.Equal(new[] { "Question (YesNo): Are you sure you want to delete this category?" }, screen.Runtime.Messages);
 			screen.Runtime.Answer("Yes");
 			Assert.Empty(screen.Children(m_Types));
 			Assert.Equal(0, new LicenseTypeCategoryCollection().Count);
@@ -164,14 +165,14 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			application.LicenseType.LicenseTypeKey = 2;
 			application.Add();
 			screen.Tree("TYPE_2@AT", "Delete License Type");
+			application.Delete();
+			screen.Tree("TYPE_2@AT", "Delete License Type");
 			Assert.Equal(new[]
 			{
 				"Message: Remove child nodes before deleting this application type.",
-				"Message: Unable to delete the record.  BusinessLicense Applications are currently using this type."
+				"Message: Unable to delete the record.  BusinessLicense Applications are currently using this type.",
+				"Question (YesNo): Are you sure you want to delete this license type?"
 			}, screen.Runtime.Messages);
-			application.Delete();
-
-			screen.Tree("TYPE_2@AT", "Delete License Type");
 			screen.Runtime.Answer("Yes");
 
 			Assert.Null(Stored(2));

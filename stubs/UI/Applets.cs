@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Resources;
 using System.Web.UI;
 using Welririx.Core;
 using Welririx.Core.Business;
@@ -568,21 +569,26 @@ namespace Welririx.UI.Web
 			return Result.Success;
 		}
 
-		/// <summary>The platform's localised text of a key; the stand-in holds no translations and shows the key.</summary>
+		/// <summary>The text of a key from the strings shipped with the applet's class (X.resx beside X.cs).</summary>
 		protected string LoadLocalString(string key)
 		{
-			return key;
+			return LoadLocalString(key, new object[0]);
 		}
 
+		/// <summary>The same, its arguments filled in; a Type among them names the class whose strings hold the key.</summary>
 		protected string LoadLocalString(string key, params object[] args)
 		{
-			string text = key;
+			Type owner = GetType();
+			List<object> values = new List<object>();
 			foreach (object arg in args)
 			{
-				if (!(arg is Type))
-					text += " " + arg;
+				if (arg is Type)
+					owner = (Type)arg;
+				else
+					values.Add(arg);
 			}
-			return text;
+			string text = new ResourceManager(owner).GetString(key);
+			return string.Format(text == null ? key : text, values.ToArray());
 		}
 		#endregion
 
