@@ -80,8 +80,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			link.Add();
 
 			screen.Runtime.DeleteRow("gStatusCode", "ACT");
-			Assert.Single(screen.Runtime.Messages);
-			Assert.StartsWith("Error: ", screen.Runtime.Messages[0]);
+			Assert.Equal(new[] { "Error: The status code cannot be deleted because it is in use." }, screen.Runtime.Messages);
 			Assert.Equal(2, screen.Rows("gStatusCode").Count);
 			Assert.Equal(new[] { "ACT", "SUS" }, ItemNames(5030));
 			screen.Runtime.DeleteRow("gStatusCode", "SUS");
