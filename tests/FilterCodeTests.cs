@@ -310,6 +310,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Screen screen = new Screen(m_Manager);
 			screen.Runtime.Open(m_Popup, "ReviewResult");
 			screen.Runtime.AddRow("gFilterCodePopup", Screen.Cells("gcCode", "OK", "gcDescription", "Approved", "gcEffectiveDate", "2020-01-01", "gcExpireDate", "2099-01-01"));
+			Assert.Equal(new[] { "OK" }, Column(screen, "gFilterCodePopup", "gcCode"));
 			screen.Runtime.AddRow("gFilterCodePopup", Screen.Cells("gcCode", " ", "gcDescription", "None", "gcEffectiveDate", "2020-01-01", "gcExpireDate", "2099-01-01"));
 			Assert.Equal(new[] { "Validation grid!gcCode: Enter a code." }, screen.Runtime.Messages);
 			screen.Runtime.Run("OnSearch");

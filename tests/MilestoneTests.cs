@@ -165,6 +165,10 @@ namespace Welririx.CDR.BusinessLicense.Tests
 
 			screen.Runtime.SetControl("ebApplicationStatus", "");
 			screen.Runtime.Run("OnStatusCodePopup");
+			Assert.Throws<System.ArgumentException>(delegate { screen.Runtime.SelectRows("gdSearch", "NOPE"); });
+			screen.Runtime.Run("OnSelect");
+			Assert.Equal("", screen.Control<Welririx.UI.Web.Controls.EditBox>("ebApplicationStatus").Value);
+			screen.Runtime.Run("OnStatusCodePopup");
 			screen.Runtime.SelectRows("gdSearch", "SUS");
 			screen.Runtime.Run("OnSelect");
 			Assert.Equal("SUS", screen.Control<Welririx.UI.Web.Controls.EditBox>("ebApplicationStatus").Value);
@@ -362,6 +366,35 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		}
 
 		[Fact]
+		public void EveryRowAddedBeforeTheStatusCheckIsSavedIsStoredWithIt()
+		{
+			Screen screen = StatusCheckOf("Inspection");
+			foreach (string code in new[] { "FIRE", "HEALTH" })
+			{
+				InspectionType type = new InspectionType();
+				type.Code = code;
+				type.LicenseType.LicenseTypeKey = 2;
+				type.Add();
+			}
+			foreach (string code in new[] { "PASS", "FAIL" })
+			{
+				InspectionResult result = new InspectionResult();
+				result.Code = code;
+				result.Add();
+			}
+			screen.Runtime.AddRow("gCheckTypeInspection", Screen.Cells("gcInspectionType", "FIRE", "gcInspectionResult", "PASS"));
+			screen.Runtime.AddRow("gCheckTypeInspection", Screen.Cells("gcInspectionType", "HEALTH", "gcInspectionResult", "FAIL"));
+			screen.Runtime.Run("OnProcessStateStatusCheckSave");
+			screen.Runtime.Run("OnLicenseStatusCheckChange", "2");
+
+			List<string> rows = new List<string>();
+			foreach (Dictionary<string, string> row in screen.Rows("gCheckTypeInspection"))
+				rows.Add(row["gcInspectionType"] + " " + row["gcInspectionResult"]);
+			Assert.Equal(new[] { "FIRE PASS", "HEALTH FAIL" }, rows);
+			Assert.Empty(screen.Runtime.Messages);
+		}
+
+		[Fact]
 		public void ReviewCheckRowsAreAddedChangedAndRefusedForUnknownResults()
 		{
 			Screen screen = StatusCheckOf("Review");
@@ -373,6 +406,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			{
 				ReviewResult result = new ReviewResult();
 				result.Code = code;
+				result.Description = code.ToLower();
 				result.Add();
 			}
 			screen.Runtime.AddRow("gCheckTypeReview", Screen.Cells("gcReviewType", "PLANS", "gcReviewResult", "OK"));
@@ -387,7 +421,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			stored.ProcessStateReviewStatusCheckKey = 2;
 			stored.LoadByKey();
 			Assert.Equal("REJECT", stored.ReviewResult.Code);
-			Assert.Single(screen.Rows("gCheckTypeReview"));
+			Assert.Equal("REJECT", Assert.Single(screen.Rows("gCheckTypeReview"))["gcReviewResult"]);
 		}
 			[Fact]
 		public void EndorsementCheckRowsArePickedFromTheEndorsementTypePopupAndNeedAStatus()

@@ -405,12 +405,23 @@ namespace Welririx.Core.Business
 		/// <summary>Whether a stored row matches the fields set on this component (NoDataFound when none).</summary>
 		public Result CheckInDatabase()
 		{
-			Result result = Load();
-			// A code typed over a loaded reference names another row: look it up without the old key.
+			Dictionary<string, object> wanted = ToRow();
+			Result result = Match(wanted);
+			// A code typed over a loaded reference names another row: look it up by the fields typed over the
+			// stored row of the old key, without that key.
 			if (result.IsNoDataFound && KeyValue != 0)
 			{
-				KeyValue = 0;
-				result = Load();
+				Dictionary<string, object> stored;
+				wanted.Remove(KeyName);
+				if (ComponentStore.Table(GetType()).TryGetValue(KeyValue, out stored))
+				{
+					foreach (KeyValuePair<string, object> field in stored)
+					{
+						if (Equals(field.Value, wanted.ContainsKey(field.Key) ? wanted[field.Key] : null))
+							wanted.Remove(field.Key);
+					}
+				}
+				result = Match(wanted);
 			}
 			return result;
 		}
@@ -484,12 +495,19 @@ namespace Welririx.Core.Business
 			return Result.Success;
 		}
 
+		/// <summary>Loads the row of the key afresh: the child collections load again when next read.</summary>
 		public virtual Result LoadByKey()
 		{
 			Dictionary<string, object> row;
 			if (!ComponentStore.Table(GetType()).TryGetValue(KeyValue, out row))
 				return Result.NoDataFound;
 			FromRow(row);
+			foreach (PropertyInfo property in Children())
+			{
+				IOwnedCollection children = property.GetValue(this, null) as IOwnedCollection;
+				if (children != null)
+					children.Unload();
+			}
 			return Result.Success;
 		}
 
@@ -498,10 +516,22 @@ namespace Welririx.Core.Business
 			return LoadByKey();
 		}
 
-		/// <summary>Loads the first row that matches every non-default field set on this object.</summary>
+		/// <summary>Loads the row of the key when the key is set, else the first row that matches every non-default field set.</summary>
 		public virtual Result Load()
 		{
-			Dictionary<string, object> wanted = ToRow();
+			if (KeyValue != 0)
+				return LoadByKey();
+			return Match(ToRow());
+		}
+
+		/// <summary>Loads the first row that matches every non-default field wanted (NoDataFound when none is set).</summary>
+		private Result Match(Dictionary<string, object> wanted)
+		{
+			bool any = false;
+			foreach (KeyValuePair<string, object> field in wanted)
+				any = any || !IsDefault(field.Value);
+			if (!any)
+				return Result.NoDataFound;
 			foreach (Dictionary<string, object> row in ComponentStore.Table(GetType()).Values)
 			{
 				bool matches = true;
@@ -537,7 +567,8 @@ namespace Welririx.Core.Business
 				{
 					child.SetOwner(this);
 					child.ProcessCollectionsRecursively = true;
-					result += ComponentStore.Table(child.GetType()).ContainsKey(child.KeyValue) ? child.Update() : child.Add();
+					// A child never stored is added, whatever (temporary) key it holds.
+					result += child.IsLoaded ? child.Update() : child.Add();
 				}
 			}
 			return result;
@@ -824,6 +855,8 @@ namespace Welririx.Core.Business
 	{
 		Component Owner { get; set; }
 		void MarkLoaded();
+		/// <summary>Drops the items: they load again when next read.</summary>
+		void Unload();
 	}
 
 	/// <summary>
@@ -850,6 +883,12 @@ namespace Welririx.Core.Business
 		void IOwnedCollection.MarkLoaded()
 		{
 			m_IsLoaded = true;
+		}
+
+		void IOwnedCollection.Unload()
+		{
+			m_Items.Clear();
+			m_IsLoaded = false;
 		}
 
 		/// <summary>The component this collection belongs to, if any.</summary>

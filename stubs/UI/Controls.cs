@@ -401,7 +401,10 @@ namespace Welririx.UI.Web.Controls
 			return null;
 		}
 
-		/// <summary>Fills the rows from the components, one row each.</summary>
+		/// <summary>The rows as the user left them when the applet accepted the edits: shown until the bound components hold them.</summary>
+		internal readonly List<GridState.GridRow> Accepted = new List<GridState.GridRow>();
+
+		/// <summary>Fills the rows from the components, one row each, then the accepted rows they do not hold yet.</summary>
 		public void Fill(IEnumerable components)
 		{
 			DataTable table = NewTable();
@@ -416,6 +419,36 @@ namespace Welririx.UI.Web.Controls
 				}
 			}
 			m_Rows = table;
+			foreach (GridState.GridRow accepted in new List<GridState.GridRow>(Accepted))
+			{
+				if (Holds(accepted))
+				{
+					Accepted.Remove(accepted);
+					continue;
+				}
+				DataRow row = table.NewRow();
+				foreach (Column column in m_Columns)
+					row[column.ID] = Binding.Format(accepted.Cells[column.ID].Value);
+				table.Rows.Add(row);
+			}
+		}
+
+		/// <summary>Whether a row shows every value the accepted row has.</summary>
+		private bool Holds(GridState.GridRow accepted)
+		{
+			foreach (DataRow row in m_Rows.Rows)
+			{
+				bool holds = true;
+				foreach (Column column in m_Columns)
+				{
+					string value = Binding.Format(accepted.Cells[column.ID].Value);
+					if (value.Trim().Length > 0 && string.Compare(value, row[column.ID].ToString(), StringComparison.OrdinalIgnoreCase) != 0)
+						holds = false;
+				}
+				if (holds)
+					return true;
+			}
+			return false;
 		}
 	}
 
@@ -573,11 +606,27 @@ namespace Welririx.UI.Web.Controls
 			}
 		}
 
-		/// <summary>The edits are taken: the rows stay as the user left them.</summary>
+		/// <summary>The edits are taken: the grid holds its rows as the user left them, changed and added ones included.</summary>
 		public Result AcceptEdits()
 		{
+			m_Grid.Accepted.Clear();
+			foreach (DataRow row in m_Grid.Rows.Rows)
+			{
+				GridRow shown = m_UpdatedRows.Find(delegate(GridRow updated) { return updated.Key == m_Grid.KeyOf(row); });
+				if (shown == null)
+				{
+					shown = new GridRow();
+					foreach (Column column in m_Grid.Columns)
+						shown.Cells[column.ID].Value = row[column.ID];
+				}
+				m_Grid.Accepted.Add(shown);
+			}
+			m_Grid.Accepted.AddRange(m_AddedRows);
+			m_Accepting = true;
 			return Result.Success;
 		}
+
+		private bool m_Accepting;
 
 		/// <summary>The component of the collection whose key is the selected row's key.</summary>
 		public Result FindSelectedComponent(object key, IEnumerable components, out IComponent component)
@@ -610,9 +659,15 @@ namespace Welririx.UI.Web.Controls
 			get { return m_DeletedKeys; }
 		}
 
-		/// <summary>Shows the grid again from what it is bound to: a bound grid is bound again whenever its view is shown.</summary>
+		/// <summary>
+		/// Shows the grid again from what it is bound to (a bound grid is bound again whenever its view is shown), with
+		/// the rows whose edits were just accepted; a refresh without accepted edits shows only what it is bound to.
+		/// </summary>
 		public Result Refresh(bool reload)
 		{
+			if (!m_Accepting)
+				m_Grid.Accepted.Clear();
+			m_Accepting = false;
 			return Result.Success;
 		}
 	}
