@@ -387,10 +387,14 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Runtime.Run("OnProcessStateStatusCheckSave");
 			screen.Runtime.Run("OnLicenseStatusCheckChange", "2");
 
-			List<string> rows = new List<string>();
+			List<string> shown = new List<string>();
 			foreach (Dictionary<string, string> row in screen.Rows("gCheckTypeInspection"))
-				rows.Add(row["gcInspectionType"] + " " + row["gcInspectionResult"]);
-			Assert.Equal(new[] { "FIRE PASS", "HEALTH FAIL" }, rows);
+				shown.Add(row["gcKey"] + " " + row["gcInspectionType"] + " " + row["gcInspectionResult"]);
+			Assert.Equal(new[] { "2 FIRE PASS", "3 HEALTH FAIL" }, shown);
+			List<string> stored = new List<string>();
+			foreach (ProcessStateInspectionStatusCheck row in StoredCheck(2).ProcessStateInspectionStatusChecks)
+				stored.Add(row.InspectionType.Code + " " + row.InspectionResult.Code);
+			Assert.Equal(new[] { "FIRE PASS", "HEALTH FAIL" }, stored);
 			Assert.Empty(screen.Runtime.Messages);
 		}
 

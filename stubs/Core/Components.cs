@@ -568,7 +568,7 @@ namespace Welririx.Core.Business
 					child.SetOwner(this);
 					child.ProcessCollectionsRecursively = true;
 					// A child never stored is added, whatever (temporary) key it holds.
-					result += child.IsLoaded ? child.Update() : child.Add();
+					result += child.IsLoaded && ComponentStore.Table(child.GetType()).ContainsKey(child.KeyValue) ? child.Update() : child.Add();
 				}
 			}
 			return result;
