@@ -55,14 +55,11 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		{
 			Screen screen = new Screen("LicenseProcessManagerApplet");
 			screen.Tree(m_Types, "Create Category").Submit("ebCatName", "Retail", "OnSaveCategory");
-			screen.Tree(m_Types, "Create Category").Submit("ebCatName", "Food", "OnSaveCategory");
-			Assert.Equal(new[] { "2@AT Retail", "3@AT Food" }, screen.Children(m_Types));
+			Assert.Equal(new[] { "2@AT Retail" }, screen.Children(m_Types));
 
 			screen.Tree("2@AT", "Rename Category").Submit("ebCatName", "Shops", "OnSaveCategory");
-			Assert.Equal(new[] { "2@AT Shops", "3@AT Food" }, screen.Children(m_Types));
+			Assert.Equal(new[] { "2@AT Shops" }, screen.Children(m_Types));
 
-			screen.Tree("3@AT", "Delete Category");
-			screen.Runtime.Answer("Yes");
 			screen.Tree("2@AT", "Delete Category");
 			screen.Runtime.Answer("Yes");
 			Assert.Empty(screen.Children(m_Types));
@@ -83,6 +80,19 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Assert.Equal(new[] { "Message: Category Retail already exists.", "Message: Remove child nodes before deleting this category." }, screen.Runtime.Messages);
 			Assert.False(screen.Runtime.IsAsking);
 			Assert.Equal("2@AT Retail", screen.Children(m_Types)[0]);
+		}
+
+		[Fact]
+		public void TheCategoryPickedIsDeletedWhicheverWasSavedLast()
+		{
+			Screen screen = new Screen("LicenseProcessManagerApplet");
+			screen.Tree(m_Types, "Create Category").Submit("ebCatName", "Retail", "OnSaveCategory");
+			screen.Tree(m_Types, "Create Category").Submit("ebCatName", "Food", "OnSaveCategory");
+
+			screen.Tree("2@AT", "Delete Category");
+			screen.Runtime.Answer("Yes");
+
+			Assert.Equal(new[] { "3@AT Food" }, screen.Children(m_Types));
 		}
 
 		[Fact]
