@@ -198,7 +198,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Runtime.SetControl("ebProcessState", "");
 			screen.Runtime.Run("ProcessStatePopup");
 			screen.Runtime.Run("OnSearch");
-			screen.Runtime.SelectRows("gdSearch", issued.ToString());
+			screen.Runtime.SelectRows("gdSearch", "ISSUED");
 			screen.Runtime.Run("OnSelect");
 			screen.Runtime.Run("OnSaveDetailType");
 			screen.Runtime.Run("OnSaveDetailAccessGroup");
@@ -207,6 +207,10 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Assert.Equal(new[] { "APPLIED", "ISSUED" }, Column(screen, "gridApplicationDetails", "gridColumn5"));
 			Assert.Equal(applied, StoredDetail(2).AddOnProcessState.ProcessStateKey);
 			Assert.Equal(issued, StoredDetail(3).AddOnProcessState.ProcessStateKey);
+			screen.Runtime.Run("OnEditApplicationDetailType", "3");
+			Assert.Equal("ISSUED", screen.Control<EditBox>("ebProcessState").Value);
+			screen.Submit("ebProcessState", "APPLIED", "OnSaveDetailType");
+			Assert.Equal(applied, StoredDetail(3).AddOnProcessState.ProcessStateKey);
 		}
 
 		[Fact]

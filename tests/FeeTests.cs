@@ -239,8 +239,8 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Runtime.SetControl("ebPayFeeMilestone", "");
 			screen.Runtime.Run("OnProcessStateInitialFeePopup");
 			SearchAndPick(screen);
-			Assert.Equal("2", screen.Control<EditBox>("ebPayFeeMilestone").Value);
-			screen.Submit("ebPayFeeMilestone", "PAY", "OnSaveFeeType");
+			Assert.Equal("PAY", screen.Control<EditBox>("ebPayFeeMilestone").Value);
+			screen.Runtime.Run("OnSaveFeeType");
 
 			Assert.Equal(new[] { "DEP" }, Column(screen, "gridFeeTypes", "gcFeeCode"));
 			Assert.Equal(2, Stored(2).AddOnProcessState.ProcessStateKey);

@@ -177,11 +177,12 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Runtime.SetControl("ebDefaultNextState", "");
 			screen.Runtime.Run("OnProcessDefaultMileStone");
 			Assert.Single(screen.Rows("gdSearch"));
-			screen.Runtime.SelectRows("gdSearch", "2");
+			screen.Runtime.SelectRows("gdSearch", "APPLIED");
 			screen.Runtime.Run("OnSelect");
-			Assert.Equal("2", screen.Control<Welririx.UI.Web.Controls.EditBox>("ebDefaultNextState").Value);
-			screen.Runtime.SetControl("ebDefaultNextState", "APPLIED");
+			Assert.Equal("APPLIED", screen.Control<Welririx.UI.Web.Controls.EditBox>("ebDefaultNextState").Value);
 			screen.Runtime.Run("OnProcessStateSave");
+			screen.Tree("PS@3", "Open Milestone");
+			Assert.Equal("APPLIED", screen.Control<Welririx.UI.Web.Controls.EditBox>("ebDefaultNextState").Value);
 
 			Assert.Empty(screen.Runtime.Messages);
 			Assert.Equal("ACT", Stored(3).BusinessLicenseStatus.Code);

@@ -128,7 +128,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 
 			screen.Runtime.SetControl("ebInitialProcessState", "PO");
 			screen.Runtime.Run("ProcessStateEndorsementPopup");
-			screen.Runtime.SelectRows("gdSearch", "2");
+			screen.Runtime.SelectRows("gdSearch", "POL");
 			screen.Runtime.Run("OnSelect");
 			Assert.Equal("POL", screen.Control<EditBox>("ebInitialProcessState").Value);
 
@@ -173,7 +173,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Runtime.SetControl("ebProcessState", "FIN");
 			screen.Runtime.SetControl("ebDefaultNextState", "PO");
 			screen.Runtime.Run("OnApTypePopup");
-			screen.Runtime.SelectRows("gdSearch", "2");
+			screen.Runtime.SelectRows("gdSearch", "POL");
 			screen.Runtime.Run("OnSelect");
 			Assert.Equal("POL", screen.Control<EditBox>("ebDefaultNextState").Value);
 			screen.Runtime.Run("OnProcessStateSave");

@@ -446,7 +446,7 @@ namespace Welririx.CDR.BusinessLicense
                     if (grid.SelectedKey != null)
                     {
                         // Save the returned data.
-                        status = SetControlValue(sourceControl, grid.SelectedRows[0].Cells["gcCode"].Value);
+                        status = SetControlValue(sourceControl, Converter.CastToString(grid.SelectedKey));
                     }
                 }
             }

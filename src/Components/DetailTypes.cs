@@ -51,6 +51,14 @@ namespace Welririx.CDR.BusinessLicense
 		public DateTime EffectiveDate { get; set; }
 		public DateTime ExpireDate { get; set; }
 		public IAccessItem AccessItem { get; set; }
+
+		/// <summary>Adds the detail type; an add-on milestone given by its code is found within its license type.</summary>
+		public override Result Add()
+		{
+			if (AddOnProcessState.ProcessStateKey == 0 && AddOnProcessState.Code.Length > 0)
+				AddOnProcessState.LoadByID();
+			return base.Add();
+		}
 	}
 
 	/// <summary>

@@ -1,7 +1,7 @@
 <%@ Page Language="C#" Inherits="Welririx.CDR.Building.LicenseApplicationDetailsEditor" %>
 <%@ Register TagPrefix="wx" Namespace="Welririx.UI.Web.Controls" Assembly="Welririx" %>
 <wx:EditBox id="ebDescription" Bind="LicenseDetailType.Description" Required="true" runat="server" />
-<wx:EditBox id="ebProcessState" Bind="LicenseDetailType.AddOnProcessState.ProcessStateKey" runat="server" />
+<wx:EditBox id="ebProcessState" Bind="LicenseDetailType.AddOnProcessState.Code" runat="server" />
 <wx:EditBox id="ebConditionFormula" Bind="LicenseDetailType.AddOnConditionFormula.HandlerDisplayName" runat="server" />
 <wx:EditBox id="ClassName" Bind="LicenseDetailType.ClassName" runat="server" />
 <wx:EditBox id="ebEffectiveDate" Bind="LicenseDetailType.EffectiveDate" runat="server" />
