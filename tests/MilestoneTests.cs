@@ -149,6 +149,28 @@ namespace Welririx.CDR.BusinessLicense.Tests
 				"Message: Cannot designate an Initial Milestone without an Endorsement Type" }, screen.Runtime.Messages);
 			Assert.Equal(new[] { "PS@2 SIGNAPPL" }, screen.Children(m_Milestones));
 		}
+
+		[Fact]
+		public void AReopenedEndorsementMilestoneKeepsItsOwnEndorsementTypeApartFromTheTypesLinkedToIt()
+		{
+			Screen screen = WithBakery();
+			Sign();
+			EndorsementType banner = new EndorsementType();
+			banner.Code = "BANNER";
+			banner.LicenseType.LicenseTypeKey = 2;
+			banner.Add();
+			CreateForEndorsement(screen, "SIGNAPPL", "SIGN");
+
+			screen.Tree("PS@2", "Open Milestone");
+			Assert.Equal("SIGN", screen.Control<Welririx.UI.Web.Controls.DropDownBox>("ddbEndorsementType").Value);
+			screen.Runtime.AddRow("gridEndorsementProcessState", Screen.Cells("gcEndorsementKey", "3"));
+			screen.Runtime.Run("OnProcessStateSave");
+			screen.Tree("PS@2", "Open Milestone");
+
+			Assert.Empty(screen.Runtime.Messages);
+			Assert.Equal("SIGN", screen.Control<Welririx.UI.Web.Controls.DropDownBox>("ddbEndorsementType").Value);
+			Assert.Equal(new[] { "SIGN", "BANNER" }, screen.Rows("gridEndorsementProcessState").ConvertAll(delegate(Dictionary<string, string> row) { return row["gcEndorsementType"]; }));
+		}
 			[Fact]
 		public void TheStatusCodeAndTheDefaultNextMilestoneArePickedFromTheirPopups()
 		{

@@ -243,7 +243,7 @@ namespace Welririx.CDR.BusinessLicense
 			Result result = Result.Success;
 
 			ILicenseType appType = (ILicenseType)CompList.GetByID(m_AppTypeCompId);
-			IEndorsementType endorsementType = (IEndorsementType)CompList.GetByID(m_EndorTypeCompId);
+			IEndorsementType endorsementType = (IEndorsementType)NewComponent("Welririx.CDR.BusinessLicense.EndorsementType");
 			ILicenseProcessState processState = (ILicenseProcessState)CompList.GetByID(m_LicenseProcessState);
 
 			if (appType != null)
@@ -309,7 +309,7 @@ namespace Welririx.CDR.BusinessLicense
 
 				GridState endorsements = (GridState)GetControlValueContaining("gridEndorsementProcessState");
 
-				IEndorsementType endorsementType = (IEndorsementType) CompList.GetByID(m_EndorTypeCompId);
+				IEndorsementType endorsementType = (IEndorsementType) NewComponent("Welririx.CDR.BusinessLicense.EndorsementType");
 				
 				if(gs.SelectedKey != null && endorsements != null)
 				{

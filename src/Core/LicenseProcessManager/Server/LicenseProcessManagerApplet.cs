@@ -72,6 +72,7 @@ namespace Welririx.CDR.BusinessLicense
                     if ((endorseType != null) && (endorsementTypeProcColl != null) && (lps != null))
                     {
                         endorseType.Clear();
+                        endorsementTypeProcColl.Clear();
                         endorsementTypeProcColl.ProcessState = ((ILicenseProcessStateBase)lps).ProcessStateKey;
                         res += endorsementTypeProcColl.Load();
 
