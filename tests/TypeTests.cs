@@ -176,17 +176,27 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Runtime.SelectRows("gdSearch", "POL");
 			screen.Runtime.Run("OnSelect");
 			Assert.Equal("POL", screen.Control<EditBox>("ebDefaultNextState").Value);
+			screen.Runtime.SetControl("ebApplicationStatus", "");
+			screen.Runtime.Run("OnRuleStatusSearch");
+			screen.Runtime.Run("OnSearch");
+			Assert.Equal("ACT", Assert.Single(screen.Rows("gdSearch"))["gcCode"]);
+			screen.Runtime.Run("OnCancel");
 			screen.Runtime.Run("OnProcessStateSave");
 			screen.Runtime.Run("OnZoomMilestone", "3");
 			screen.Runtime.SetControl("ebApplicationStatus", "");
 			screen.Runtime.Run("OnRuleStatusSearch");
-			screen.Runtime.SetControl("cbEffectiveOnly", "false");
 			screen.Runtime.Run("OnSearch");
 			screen.Runtime.SelectRows("gdSearch", "ACT");
 			screen.Runtime.Run("OnSelect");
-
-			Assert.Equal("ACT", screen.Control<EditBox>("ebApplicationStatus").Value);
 			screen.Runtime.Run("OnProcessStateSave");
+			screen.Runtime.Run("OnZoomMilestone", "3");
+			Assert.Equal("ACT", screen.Control<EditBox>("ebApplicationStatus").Value);
+			screen.Runtime.Close();
+			screen.Runtime.Run("OnAddMilestone");
+			screen.Submit("ebProcessState", "POL", "OnProcessStateSave");
+
+			Assert.Equal(new[] { "Validation ebProcessState: Milestone POL already exists." }, screen.Runtime.Messages);
+			screen.Runtime.Close();
 			Assert.Equal(new[] { "POL ", "FIN " }, Milestones(screen));
 			Assert.Equal(2, Stored<LicenseProcessState>(3).DefaultNextState.ProcessStateKey);
 		}

@@ -227,6 +227,8 @@ namespace Welririx.CDR.BusinessLicense
                 {
                     iLicenseProcessState.DefaultNextState.LicenseType = iLicenseProcessState.LicenseType;
                     iLicenseProcessState.DefaultNextState.LoadByID();
+                    if (iLicenseProcessState.BusinessLicenseStatus.Code.Length > 0)
+                        iLicenseProcessState.BusinessLicenseStatus.CheckInDatabase();
                 }
 
                 if (ValidatePageControls() && CheckProcessStateFlags())
@@ -278,7 +280,7 @@ namespace Welririx.CDR.BusinessLicense
                         if (iTestProcessState != null)
                         {
                             iTestProcessState.Code = sProcessState;
-                            result = iTestProcessState.LoadByKey();
+                            result = iTestProcessState.LoadByID();
 
                             if (result.IsSuccess && result != Result.NoDataFound)
                             {
@@ -420,7 +422,7 @@ namespace Welririx.CDR.BusinessLicense
 
                 VContext.Session[SessionPopupSource] = VContext.SourceID;
                 result = CallChildApplet("Welririx.CDR.BusinessLicense.LicenseStatusCodePopupApplet", new EventDelegate(OnRuleStatusSearchClose),
-                                        true, iLicenseProcessState.LicenseType.LicenseTypeKey);
+                                        true, ((ILicenseType)CompList.GetByID(m_LicenseType)).LicenseTypeKey);
             }
 
             return result;
