@@ -258,6 +258,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		{
 			Screen screen = WithBakery();
 			screen.Tree("2@AT", "Create License Type").Submit("ebApplicationType", "Cafe", "OnSaveApplicationType");
+			screen.Tree("2@AT", "Create License Type").Submit("ebApplicationType", "Deli", "OnSaveApplicationType");
 			screen.Tree("TYPE_2@AT", "expand").Tree("TYPE_3@AT", "expand");
 			Create(screen, "APPLIED", null);
 			screen.Tree("IPS_3@PS", "Create a Milestone").Submit("ebProcessState", "OPEN", "OnSelectInitialMilestone");
@@ -279,6 +280,11 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Assert.Equal("APPLIED", linked.Code);
 			Assert.Equal(3, linked.LicenseType.LicenseTypeKey);
 			Assert.False(linked.IsInitialProcessState);
+			screen.Runtime.AddRow("gApplicationTypes", Screen.Cells("gcType", "Deli"));
+			screen.Tree("PSAPTYPE_PS@2", "select");
+			Assert.Equal(new[] { "Bakery", "Cafe", "Deli" }, screen.Rows("gApplicationTypes").ConvertAll(delegate(Dictionary<string, string> row) { return row["gcType"]; }));
+			screen.Runtime.AddRow("gApplicationTypes", Screen.Cells("gcType", "Deli"));
+			Assert.Equal("Validation uccTypes:gApplicationTypes!gcType: Found existing License Type", screen.Runtime.Messages[3]);
 
 			screen.Runtime.DeleteRow("gApplicationTypes", "4");
 			Assert.Null(Stored(4));

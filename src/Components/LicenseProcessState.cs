@@ -41,6 +41,7 @@ namespace Welririx.CDR.BusinessLicense
 		IInspectionTypeCollection LicenseInspectionTypes { get; set; }
 		IReviewTypeCollection ReviewTypes { get; set; }
 		IConstraintCollection Constraints { get; set; }
+		ILicenseProcessStateCollection LicenseTypeProcessStates { get; }
 		Result AddConstraints();
 		bool DoesEndorsementTypeExist(int endorsementTypeKey);
 		Result AddProcessState();
@@ -85,6 +86,18 @@ namespace Welririx.CDR.BusinessLicense
 		public IInspectionTypeCollection LicenseInspectionTypes { get; set; }
 		public IReviewTypeCollection ReviewTypes { get; set; }
 		public IConstraintCollection Constraints { get; set; }
+
+		/// <summary>The milestones of this code as the store holds them, one a license type the milestone is linked to.</summary>
+		public ILicenseProcessStateCollection LicenseTypeProcessStates
+		{
+			get
+			{
+				LicenseProcessStateCollection states = new LicenseProcessStateCollection();
+				states.Code = Code;
+				states.Load();
+				return states;
+			}
+		}
 		#endregion
 
 		#region Public Methods
@@ -181,7 +194,7 @@ namespace Welririx.CDR.BusinessLicense
 	}
 
 	/// <summary>
-	/// The milestones of one license type.
+	/// The milestones of one license type, or of one code.
 	/// </summary>
 	public interface ILicenseProcessStateCollection : IComponentCollection
 	{
@@ -191,11 +204,14 @@ namespace Welririx.CDR.BusinessLicense
 	public class LicenseProcessStateCollection : ComponentCollection<LicenseProcessState>, ILicenseProcessStateCollection
 	{
 		public int LicenseType { get; set; }
+		public string Code { get; set; }
 
 		protected override bool Accepts(LicenseProcessState item)
 		{
 			if (LicenseType != 0)
 				return item.LicenseType.LicenseTypeKey == LicenseType;
+			if (!string.IsNullOrEmpty(Code))
+				return item.Code == Code;
 			return base.Accepts(item);
 		}
 	}

@@ -85,12 +85,6 @@ namespace Welririx.CDR.BusinessLicense
 		public IStatusCodeLinkCollection StatusCodes { get; set; }
 		#endregion
 
-		/// <summary>The milestones, as the milestone's license-type grid names them.</summary>
-		public ILicenseProcessStateCollection LicenseTypeProcessStates
-		{
-			get { return LicenseProcessStates; }
-		}
-
 		#region Public Methods
 		/// <summary>
 		/// Gives the license type every status code; they are saved with it.

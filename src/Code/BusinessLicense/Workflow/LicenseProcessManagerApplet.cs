@@ -413,7 +413,7 @@ namespace Welririx.CDR.BusinessLicense
 
                 if (oApTypeLicenseProcess != null)
                 {
-                    foreach (ILicenseProcessState oSearch in oApTypeLicenseProcess.LicenseType.LicenseProcessStates)
+                    foreach (ILicenseProcessState oSearch in oApTypeLicenseProcess.LicenseTypeProcessStates)
                     {
                         if (oSearch.LicenseType.LicenseTypeKey == obj.LicenseType.LicenseTypeKey)
                         {
