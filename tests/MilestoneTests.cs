@@ -529,7 +529,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Assert.Equal("SIGN", Assert.Single(screen.Rows("gridEndorsementProcessState"))["gcEndorsementType"]);
 		}
 			[Fact]
-		public void ATypedCheckFormulaIsFoundAmongTheCheckFormulaHandlers()
+		public void ACheckFormulaIsTypedOrPickedAmongTheCheckFormulaHandlersAndLasts()
 		{
 			Screen screen = StatusCheckOf("CaseInfo");
 			Welririx.Core.WelririxEvent checkFormula = new Welririx.Core.WelririxEvent();
@@ -544,8 +544,22 @@ namespace Welririx.CDR.BusinessLicense.Tests
 
 			screen.Submit("ebLicenseCheckFormula", "ispaid", "OnFormulaTextChange");
 			screen.Runtime.Run("OnProcessStateStatusCheckSave");
-
 			Assert.Equal(isPaid.HandlerKey, StoredCheck(2).CheckFormula.HandlerKey);
+
+			screen.Runtime.Run("OnLicenseStatusCheckChange", "2");
+			Assert.Equal("IsPaid", screen.Control<Welririx.UI.Web.Controls.EditBox>("ebLicenseCheckFormula").Value);
+			screen.Runtime.SetControl("ebLicenseCheckFormula", "");
+			screen.Runtime.Run("OnNextStateFormulaPopup");
+			Assert.Equal("IsPaid", Assert.Single(screen.Rows("CalcGrid"))["dispName"]);
+			screen.Runtime.Run("CodeNewCalculation");
+			screen.Submit("ebHandlerName", "IsOpen", "OnSave");
+			screen.Runtime.SelectRows("CalcGrid", "3");
+			screen.Runtime.Run("OnNavSelect");
+			screen.Runtime.Run("OnProcessStateStatusCheckSave");
+			screen.Runtime.Run("OnLicenseStatusCheckChange", "2");
+			Assert.Equal("IsOpen", screen.Control<Welririx.UI.Web.Controls.EditBox>("ebLicenseCheckFormula").Value);
+			screen.Runtime.Run("OnProcessStateStatusCheckSave");
+			Assert.Equal(3, StoredCheck(2).CheckFormula.HandlerKey);
 		}
 	}
 }

@@ -9,7 +9,7 @@
 	<wx:DropDownItem Text="Inspection" Value="Inspection" runat="server" />
 	<wx:DropDownItem Text="Review" Value="Review" runat="server" />
 </wx:DropDownBox>
-<wx:EditBox id="ebLicenseCheckFormula" runat="server" />
+<wx:EditBox id="ebLicenseCheckFormula" Bind="ProcessStateStatusCheck.CheckFormula.HandlerDisplayName" runat="server" />
 <wx:UserControlContainer id="uccCheckTypeGridSwap" runat="server" />
 <wx:NavigationBar id="nbLicenseProcessStateStatusCheck" runat="server">
 	<wx:Button id="btnSave" PredefinedType="Save" Command="OnProcessStateStatusCheckSave" runat="server" />

@@ -162,7 +162,7 @@ namespace Welririx.CDR.BusinessLicense
 
             this.VContext.Session[SessionPopupSource] = this.VContext.SourceID;
 
-            if (this.VContext.SourceID.EndsWith(m_LicenseProcessStateStatusCheck))
+            if (this.VContext.SourceID.EndsWith("CheckFormula"))
             {
                 szPopupID = "CheckFormula";
                 nLabelID = 5022;
