@@ -150,6 +150,29 @@ namespace Welririx.CDR.BusinessLicense.Tests
 				"Message: Cannot designate an Initial Milestone without an Endorsement Type" }, screen.Runtime.Messages);
 			Assert.Equal(new[] { "PS@2 SIGNAPPL" }, screen.Children(m_Milestones));
 		}
+
+		[Fact]
+		public void AReopenedEndorsementMilestoneKeepsItsOwnEndorsementTypeApartFromTheTypesLinkedToIt()
+		{
+			Screen screen = WithBakery();
+			Sign();
+			EndorsementType banner = new EndorsementType();
+			banner.Code = "BANNER";
+			banner.LicenseType.LicenseTypeKey = 2;
+			banner.Add();
+			CreateForEndorsement(screen, "SIGNAPPL", "SIGN");
+
+			screen.Tree("PS@2", "Open Milestone");
+			Assert.Equal("SIGN", screen.Control<Welririx.UI.Web.Controls.DropDownBox>("ddbEndorsementType").Value);
+			screen.Runtime.AddRow("gridEndorsementProcessState", Screen.Cells("gcEndorsementKey", "3"));
+			screen.Runtime.Run("OnProcessStateSave");
+			screen.Tree("PS@2", "Open Milestone");
+
+			Assert.Empty(screen.Runtime.Messages);
+			Assert.Equal("SIGN", screen.Control<Welririx.UI.Web.Controls.DropDownBox>("ddbEndorsementType").Value);
+			Assert.Equal(new[] { "SIGN", "BANNER" }, screen.Rows("gridEndorsementProcessState").ConvertAll(delegate(Dictionary<string, string> row) { return row["gcEndorsementType"]; }));
+		}
+
 		[Fact]
 		public void TheStatusCodeAndTheDefaultNextMilestoneArePickedFromTheirPopups()
 		{
@@ -182,11 +205,12 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Runtime.SetControl("ebDefaultNextState", "");
 			screen.Runtime.Run("OnProcessDefaultMileStone");
 			Assert.Single(screen.Rows("gdSearch"));
-			screen.Runtime.SelectRows("gdSearch", "2");
+			screen.Runtime.SelectRows("gdSearch", "APPLIED");
 			screen.Runtime.Run("OnSelect");
-			Assert.Equal("2", screen.Control<Welririx.UI.Web.Controls.EditBox>("ebDefaultNextState").Value);
-			screen.Runtime.SetControl("ebDefaultNextState", "APPLIED");
+			Assert.Equal("APPLIED", screen.Control<Welririx.UI.Web.Controls.EditBox>("ebDefaultNextState").Value);
 			screen.Runtime.Run("OnProcessStateSave");
+			screen.Tree("PS@3", "Open Milestone");
+			Assert.Equal("APPLIED", screen.Control<Welririx.UI.Web.Controls.EditBox>("ebDefaultNextState").Value);
 
 			Assert.Empty(screen.Runtime.Messages);
 			Assert.Equal("ACT", Stored(3).BusinessLicenseStatus.Code);
@@ -235,11 +259,13 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			handlers.Load();
 			Assert.Equal(1, handlers.Count);
 		}
+
 		[Fact]
 		public void TheMilestonesLicenseTypesGridRefusesUnknownTakenAndSecondInitialTypes()
 		{
 			Screen screen = WithBakery();
 			screen.Tree("2@AT", "Create License Type").Submit("ebApplicationType", "Cafe", "OnSaveApplicationType");
+			screen.Tree("2@AT", "Create License Type").Submit("ebApplicationType", "Deli", "OnSaveApplicationType");
 			screen.Tree("TYPE_2@AT", "expand").Tree("TYPE_3@AT", "expand");
 			Create(screen, "APPLIED", null);
 			screen.Tree("IPS_3@PS", "Create a Milestone").Submit("ebProcessState", "OPEN", "OnSelectInitialMilestone");
@@ -261,6 +287,11 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Assert.Equal("APPLIED", linked.Code);
 			Assert.Equal(3, linked.LicenseType.LicenseTypeKey);
 			Assert.False(linked.IsInitialProcessState);
+			screen.Runtime.AddRow("gApplicationTypes", Screen.Cells("gcType", "Deli"));
+			screen.Tree("PSAPTYPE_PS@2", "select");
+			Assert.Equal(new[] { "Bakery", "Cafe", "Deli" }, screen.Rows("gApplicationTypes").ConvertAll(delegate(Dictionary<string, string> row) { return row["gcType"]; }));
+			screen.Runtime.AddRow("gApplicationTypes", Screen.Cells("gcType", "Deli"));
+			Assert.Equal("Validation uccTypes:gApplicationTypes!gcType: Found existing License Type", screen.Runtime.Messages[3]);
 
 			screen.Runtime.DeleteRow("gApplicationTypes", "4");
 			Assert.Null(Stored(4));
@@ -308,6 +339,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Assert.Empty(screen.Runtime.Messages);
 			Assert.Null(StoredCheck(2));
 		}
+
 		[Fact]
 		public void ConditionCheckRowsArePickedFromTheConditionTypePopupAndCheckedForUnknownAndRepeatedTypes()
 		{
@@ -331,6 +363,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 				"Validation uccCheckTypeGridSwap:gCheckTypeCond!gcConditionType: Invalid value for Condition Type" }, screen.Runtime.Messages);
 			Assert.Equal(2, ((ProcessStateConditionStatusCheck)Assert.Single(StoredCheck(2).ProcessStateConditionStatusChecks)).ConditionType.ConditionTypeKey);
 		}
+
 		[Fact]
 		public void ApprovedConditionCheckRowsNameAnApprovalCodeThePlatformHolds()
 		{
@@ -347,6 +380,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Assert.Equal(new[] { "Validation uccCheckTypeGridSwap:gCheckTypeCond!gcApproval: Invalid value for Approval Code" }, screen.Runtime.Messages);
 			Assert.Equal("WAIVED", ((ProcessStateConditionStatusCheck)Assert.Single(StoredCheck(2).ProcessStateConditionStatusChecks)).ApprovalCode.Code);
 		}
+
 		[Fact]
 		public void InspectionCheckRowsArePickedFromTheirPopupAndCheckedForUnknownResultsAndRepeats()
 		{
@@ -437,6 +471,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Assert.Equal("REJECT", stored.ReviewResult.Code);
 			Assert.Equal("REJECT", Assert.Single(screen.Rows("gCheckTypeReview"))["gcReviewResult"]);
 		}
+
 		[Fact]
 		public void EndorsementCheckRowsArePickedFromTheEndorsementTypePopupAndNeedAStatus()
 		{
@@ -458,6 +493,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			foreach (ProcessStateEndorsementStatusCheck row in StoredCheck(2).ProcessStateEndorsementStatusChecks)
 				Assert.Equal(sign.EndorsementTypeKey, row.EndorsementType.EndorsementTypeKey);
 		}
+
 		[Fact]
 		public void FeeCheckRowsArePickedFromTheFeePopupAndNeedAKnownFeeAndAStatus()
 		{
@@ -485,6 +521,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			ProcessStateFeeStatusCheck stored = (ProcessStateFeeStatusCheck)Assert.Single(StoredCheck(2).ProcessStateFeeStatusChecks);
 			Assert.Equal(permit.FeeTypeKey + " Paid", stored.FeeType.FeeTypeKey + " " + stored.FeeStatus);
 		}
+
 		[Fact]
 		public void TheCheckTypePopupListsTheMilestonesTypesOfAKindByCodeOncePerCode()
 		{
@@ -526,6 +563,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Runtime.Run("OnCheckTypeSelect");
 			Assert.Equal("LicenseStatusCode.aspx", System.IO.Path.GetFileName(screen.Runtime.Top.Url));
 		}
+
 		[Fact]
 		public void EndorsementTypesAreLinkedToAnEndorsementMilestoneOnceEach()
 		{
@@ -547,8 +585,9 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Runtime.DeleteRow("gridEndorsementProcessState", screen.Rows("gridEndorsementProcessState")[1]["gcEndorsementProcessStateKey"]);
 			Assert.Equal("SIGN", Assert.Single(screen.Rows("gridEndorsementProcessState"))["gcEndorsementType"]);
 		}
+
 		[Fact]
-		public void ATypedCheckFormulaIsFoundAmongTheCheckFormulaHandlers()
+		public void ACheckFormulaIsTypedOrPickedAmongTheCheckFormulaHandlersAndLasts()
 		{
 			Screen screen = StatusCheckOf("CaseInfo");
 			Welririx.Core.WelririxEvent checkFormula = new Welririx.Core.WelririxEvent();
@@ -563,8 +602,22 @@ namespace Welririx.CDR.BusinessLicense.Tests
 
 			screen.Submit("ebLicenseCheckFormula", "ispaid", "OnFormulaTextChange");
 			screen.Runtime.Run("OnProcessStateStatusCheckSave");
-
 			Assert.Equal(isPaid.HandlerKey, StoredCheck(2).CheckFormula.HandlerKey);
+
+			screen.Runtime.Run("OnLicenseStatusCheckChange", "2");
+			Assert.Equal("IsPaid", screen.Control<Welririx.UI.Web.Controls.EditBox>("ebLicenseCheckFormula").Value);
+			screen.Runtime.SetControl("ebLicenseCheckFormula", "");
+			screen.Runtime.Run("OnNextStateFormulaPopup");
+			Assert.Equal("IsPaid", Assert.Single(screen.Rows("CalcGrid"))["dispName"]);
+			screen.Runtime.Run("CodeNewCalculation");
+			screen.Submit("ebHandlerName", "IsOpen", "OnSave");
+			screen.Runtime.SelectRows("CalcGrid", "3");
+			screen.Runtime.Run("OnNavSelect");
+			screen.Runtime.Run("OnProcessStateStatusCheckSave");
+			screen.Runtime.Run("OnLicenseStatusCheckChange", "2");
+			Assert.Equal("IsOpen", screen.Control<Welririx.UI.Web.Controls.EditBox>("ebLicenseCheckFormula").Value);
+			screen.Runtime.Run("OnProcessStateStatusCheckSave");
+			Assert.Equal(3, StoredCheck(2).CheckFormula.HandlerKey);
 		}
 	}
 }
