@@ -152,28 +152,6 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		}
 
 		[Fact]
-		public void AReopenedEndorsementMilestoneKeepsItsOwnEndorsementTypeApartFromTheTypesLinkedToIt()
-		{
-			Screen screen = WithBakery();
-			Sign();
-			EndorsementType banner = new EndorsementType();
-			banner.Code = "BANNER";
-			banner.LicenseType.LicenseTypeKey = 2;
-			banner.Add();
-			CreateForEndorsement(screen, "SIGNAPPL", "SIGN");
-
-			screen.Tree("PS@2", "Open Milestone");
-			Assert.Equal("SIGN", screen.Control<Welririx.UI.Web.Controls.DropDownBox>("ddbEndorsementType").Value);
-			screen.Runtime.AddRow("gridEndorsementProcessState", Screen.Cells("gcEndorsementKey", "3"));
-			screen.Runtime.Run("OnProcessStateSave");
-			screen.Tree("PS@2", "Open Milestone");
-
-			Assert.Empty(screen.Runtime.Messages);
-			Assert.Equal("SIGN", screen.Control<Welririx.UI.Web.Controls.DropDownBox>("ddbEndorsementType").Value);
-			Assert.Equal(new[] { "SIGN", "BANNER" }, screen.Rows("gridEndorsementProcessState").ConvertAll(delegate(Dictionary<string, string> row) { return row["gcEndorsementType"]; }));
-		}
-
-		[Fact]
 		public void TheStatusCodeAndTheDefaultNextMilestoneArePickedFromTheirPopups()
 		{
 			Screen screen = new Screen("LicenseStatusCodeApplet");
@@ -565,7 +543,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		}
 
 		[Fact]
-		public void EndorsementTypesAreLinkedToAnEndorsementMilestoneOnceEach()
+		public void EndorsementTypesAreLinkedToAnEndorsementMilestoneOnceEachApartFromItsOwnType()
 		{
 			Screen screen = WithBakery();
 			Sign();
@@ -575,12 +553,18 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			banner.Add();
 			CreateForEndorsement(screen, "SIGNAPPL", "SIGN");
 			screen.Tree("PS@2", "Open Milestone");
+			Assert.Equal("SIGN", screen.Control<Welririx.UI.Web.Controls.DropDownBox>("ddbEndorsementType").Value);
 			Assert.Equal("SIGN", Assert.Single(screen.Rows("gridEndorsementProcessState"))["gcEndorsementType"]);
 
 			screen.Runtime.AddRow("gridEndorsementProcessState", Screen.Cells("gcEndorsementKey", "2"));
 			screen.Runtime.AddRow("gridEndorsementProcessState", Screen.Cells("gcEndorsementKey", "3"));
-
 			Assert.Equal(new[] { "Message: Endorsement type already exists for this milestone." }, screen.Runtime.Messages);
+			screen.Runtime.Messages.Clear();
+			screen.Runtime.Run("OnProcessStateSave");
+			screen.Tree("PS@2", "Open Milestone");
+
+			Assert.Empty(screen.Runtime.Messages);
+			Assert.Equal("SIGN", screen.Control<Welririx.UI.Web.Controls.DropDownBox>("ddbEndorsementType").Value);
 			Assert.Equal("BANNER", screen.Rows("gridEndorsementProcessState")[1]["gcEndorsementType"]);
 			screen.Runtime.DeleteRow("gridEndorsementProcessState", screen.Rows("gridEndorsementProcessState")[1]["gcEndorsementProcessStateKey"]);
 			Assert.Equal("SIGN", Assert.Single(screen.Rows("gridEndorsementProcessState"))["gcEndorsementType"]);
