@@ -105,6 +105,15 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			return sign;
 		}
 
+		/// <summary>Condition type "FENCE" of Bakery.</summary>
+		private static void Fence()
+		{
+			ConditionType fence = new ConditionType();
+			fence.Code = "FENCE";
+			fence.LicenseType.LicenseTypeKey = 2;
+			fence.Add();
+		}
+
 		/// <summary>Creates an endorsement milestone of an endorsement type, ticked as its initial milestone.</summary>
 		private static Screen CreateForEndorsement(Screen screen, string code, string endorsementType)
 		{
@@ -322,10 +331,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		public void ConditionCheckRowsArePickedFromTheConditionTypePopupAndCheckedForUnknownAndRepeatedTypes()
 		{
 			Screen screen = StatusCheckOf("ConditionUnapproved");
-			ConditionType fence = new ConditionType();
-			fence.Code = "FENCE";
-			fence.LicenseType.LicenseTypeKey = 2;
-			fence.Add();
+			Fence();
 
 			screen.Runtime.SetControl("gCheckTypeCond!gcConditionType", "");
 			screen.Runtime.Run("OnBuildingProcessStateCheckTypesPopup");
@@ -346,10 +352,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		public void ApprovedConditionCheckRowsNameAnApprovalCodeThePlatformHolds()
 		{
 			Screen screen = StatusCheckOf("ConditionApproved");
-			ConditionType fence = new ConditionType();
-			fence.Code = "FENCE";
-			fence.LicenseType.LicenseTypeKey = 2;
-			fence.Add();
+			Fence();
 
 			screen.Runtime.AddRow("gCheckTypeCond", Screen.Cells("gcConditionType", "FENCE", "gcApproval", "WAIVED"));
 			screen.Runtime.AddRow("gCheckTypeCond", Screen.Cells("gcConditionType", "FENCE", "gcApproval", "NOPE"));
