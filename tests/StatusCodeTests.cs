@@ -66,6 +66,28 @@ namespace Welririx.CDR.BusinessLicense.Tests
 
 			Assert.Equal("ACTIVE", screen.Rows("gStatusCode")[0]["gcStatus"]);
 			Assert.Equal(new[] { "ACTIVE" }, ItemNames(5030));
+			Assert.Equal(new[] { "ACTIVE" }, ItemNames(5031));
+		}
+
+		[Fact]
+		public void ARenameWhoseAccessItemIsGoneFailsAndKeepsTheCode()
+		{
+			Screen screen = WithCode("ACT");
+			AccessItemCollection items = new AccessItemCollection();
+			items.Load();
+			foreach (AccessItem item in items)
+			{
+				if (item.AccessGroup.AccessGroupKey == 5030)
+					item.Delete();
+			}
+
+			screen.Runtime.ChangeRow("gStatusCode", "ACT", Screen.Cells("gcStatus", "ACTIVE"));
+
+			Assert.Equal(new[] { "Error: Record not found." }, screen.Runtime.Messages);
+			StatusCodeCollection stored = new StatusCodeCollection();
+			stored.Load();
+			Assert.Equal("ACT", ((StatusCode)stored[0]).Code);
+			Assert.Equal(new[] { "ACT" }, ItemNames(5031));
 		}
 
 		[Fact]

@@ -202,6 +202,10 @@ namespace Welririx.CDR.BusinessLicense
 												oResult += oStatus.RollBackTransaction("UdpateStatus");
 											}
 										}
+										else
+										{
+											oStatus.RollBackTransaction("UdpateStatus");
+										}
 									}
 									else
 									{
@@ -304,8 +308,9 @@ namespace Welririx.CDR.BusinessLicense
 					grid.Refresh(true);
 				}
 			}
-			catch(Exception)
+			catch(Exception ex)
 			{
+				oResult = new Result(1, ResultSeverity.Error, "Exception deleting status code.", ex);
 			}
 			return oResult;
 		}
@@ -580,7 +585,7 @@ namespace Welririx.CDR.BusinessLicense
 				}
 				else
 				{
-					oResult = oStatus.AccessItem.RollBackTransaction("UpdateStatusAccess");
+					oStatus.AccessItem.RollBackTransaction("UpdateStatusAccess");
 				}
 			}
 			return oResult;
@@ -604,7 +609,7 @@ namespace Welririx.CDR.BusinessLicense
 				} 
 				else 
 				{
-					oResult = oStatus.AccessItem.RollBackTransaction("AddStatusAccess");
+					oStatus.AccessItem.RollBackTransaction("AddStatusAccess");
 				}
 			} 
 			else 
@@ -634,7 +639,7 @@ namespace Welririx.CDR.BusinessLicense
 					}
 					else
 					{
-						result = accessItem.RollBackTransaction("AddGroupItem");
+						accessItem.RollBackTransaction("AddGroupItem");
 					}
 				}
 			}
@@ -679,7 +684,7 @@ namespace Welririx.CDR.BusinessLicense
 				{
 					foreach(IAccessItem accessItem in itemCol)
 					{
-						if(accessItem.AccessName == oStatus.Code)
+						if(accessItem.SourceId == oStatus.AccessItem.AccessId)
 						{
 							bIsNew = false;
 							oItem = accessItem;
@@ -707,7 +712,7 @@ namespace Welririx.CDR.BusinessLicense
 								}
 								else
 								{
-									result = oItem.RollBackTransaction("UpdateGroupItem");
+									oItem.RollBackTransaction("UpdateGroupItem");
 								}
 							}
 						}
