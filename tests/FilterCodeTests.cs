@@ -333,6 +333,23 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		}
 
 		[Fact]
+		public void TheFilterCodePopupSavesCodesWithoutAnExpireDate()
+		{
+			Screen screen = new Screen(m_Manager);
+			screen.Runtime.Open(m_Popup, "InspectionResult");
+			screen.Runtime.AddRow("gFilterCodePopup", Screen.Cells("gcCode", "PASS", "gcDescription", "Passed", "gcEffectiveDate", "2020-01-01", "gcExpireDate", ""));
+			screen.Runtime.AddRow("gFilterCodePopup", Screen.Cells("gcCode", "FAIL", "gcDescription", "Failed", "gcEffectiveDate", "2020-01-01", "gcExpireDate", "2099-01-01"));
+			screen.Runtime.ChangeRow("gFilterCodePopup", "FAIL", Screen.Cells("gcExpireDate", ""));
+
+			Assert.Empty(screen.Runtime.Messages);
+			InspectionResultCollection stored = new InspectionResultCollection();
+			stored.Load();
+			Assert.Equal(2, stored.Count);
+			Assert.Equal(DateTime.MinValue, stored[0].ExpireDate);
+			Assert.Equal(DateTime.MinValue, stored[1].ExpireDate);
+		}
+
+		[Fact]
 		public void TheScreenCloses()
 		{
 			Screen screen = new Screen(m_Manager);

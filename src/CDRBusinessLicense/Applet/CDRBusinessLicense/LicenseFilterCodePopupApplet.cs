@@ -504,7 +504,10 @@ namespace Welririx.CDR.BusinessLicense
 
             DBOperativeCollection dcSearch = new DBOperativeCollection();
 
-            lrReturn = cCodes.Clear();
+            if (cCodes != null)
+            {
+                lrReturn = cCodes.Clear();
+            }
 
             if (lrReturn.IsSuccess && (cCodes != null) && (cFilters != null))
             {
@@ -912,8 +915,8 @@ namespace Welririx.CDR.BusinessLicense
                     {
                         oCode.Code = lsCode;
                         oCode.Description = lsDesc;
-                        oCode.EffectiveDate = DateTime.Parse(lsEffectiveDate);
-                        oCode.ExpireDate = DateTime.Parse(lsExpireDate);
+                        oCode.EffectiveDate = lsEffectiveDate.Trim() == "" ? DateTime.MinValue : DateTime.Parse(lsEffectiveDate);
+                        oCode.ExpireDate = lsExpireDate.Trim() == "" ? DateTime.MinValue : DateTime.Parse(lsExpireDate);
                     }
                 }
                 else if (oGridState.UpdatedRows.Count > 0)
@@ -929,8 +932,8 @@ namespace Welririx.CDR.BusinessLicense
 
                         oCode.Code = lsCode;
                         oCode.Description = lsDesc;
-                        oCode.EffectiveDate = DateTime.Parse(lsEffectiveDate);
-                        oCode.ExpireDate = DateTime.Parse(lsExpireDate);
+                        oCode.EffectiveDate = lsEffectiveDate.Trim() == "" ? DateTime.MinValue : DateTime.Parse(lsEffectiveDate);
+                        oCode.ExpireDate = lsExpireDate.Trim() == "" ? DateTime.MinValue : DateTime.Parse(lsExpireDate);
                     }
                     else
                     {
@@ -981,8 +984,8 @@ namespace Welririx.CDR.BusinessLicense
                     {
                         oCode.Code = lsCode;
                         oCode.Description = lsDesc;
-                        oCode.EffectiveDate = DateTime.Parse(lsEffectiveDate);
-                        oCode.ExpireDate = DateTime.Parse(lsExpireDate);
+                        oCode.EffectiveDate = lsEffectiveDate.Trim() == "" ? DateTime.MinValue : DateTime.Parse(lsEffectiveDate);
+                        oCode.ExpireDate = lsExpireDate.Trim() == "" ? DateTime.MinValue : DateTime.Parse(lsExpireDate);
                     }
                 }
                 else if (oGridState.UpdatedRows.Count > 0)
@@ -998,8 +1001,8 @@ namespace Welririx.CDR.BusinessLicense
 
                         oCode.Code = lsCode;
                         oCode.Description = lsDesc;
-                        oCode.EffectiveDate = DateTime.Parse(lsEffectiveDate);
-                        oCode.ExpireDate = DateTime.Parse(lsExpireDate);
+                        oCode.EffectiveDate = lsEffectiveDate.Trim() == "" ? DateTime.MinValue : DateTime.Parse(lsEffectiveDate);
+                        oCode.ExpireDate = lsExpireDate.Trim() == "" ? DateTime.MinValue : DateTime.Parse(lsExpireDate);
                     }
                     else
                     {
@@ -1050,8 +1053,8 @@ namespace Welririx.CDR.BusinessLicense
                     {
                         oCode.Code = lsCode;
                         oCode.Description = lsDesc;
-                        oCode.EffectiveDate = DateTime.Parse(lsEffectiveDate);
-                        oCode.ExpireDate = DateTime.Parse(lsExpireDate);
+                        oCode.EffectiveDate = lsEffectiveDate.Trim() == "" ? DateTime.MinValue : DateTime.Parse(lsEffectiveDate);
+                        oCode.ExpireDate = lsExpireDate.Trim() == "" ? DateTime.MinValue : DateTime.Parse(lsExpireDate);
                     }
                 }
                 else if (oGridState.UpdatedRows.Count > 0)
@@ -1067,8 +1070,8 @@ namespace Welririx.CDR.BusinessLicense
 
                         oCode.Code = lsCode;
                         oCode.Description = lsDesc;
-                        oCode.EffectiveDate = DateTime.Parse(lsEffectiveDate);
-                        oCode.ExpireDate = DateTime.Parse(lsExpireDate);
+                        oCode.EffectiveDate = lsEffectiveDate.Trim() == "" ? DateTime.MinValue : DateTime.Parse(lsEffectiveDate);
+                        oCode.ExpireDate = lsExpireDate.Trim() == "" ? DateTime.MinValue : DateTime.Parse(lsExpireDate);
                     }
                     else
                     {
