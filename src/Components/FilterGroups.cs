@@ -158,7 +158,8 @@ namespace Welririx.CDR.BusinessLicense
 
 		public override Result Add()
 		{
-			FindLinked();
+			if (!FindLinked())
+				return new Result(6010, ResultSeverity.Error, "Record not found.");
 			return base.Add();
 		}
 

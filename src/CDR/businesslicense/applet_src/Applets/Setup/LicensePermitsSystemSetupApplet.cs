@@ -81,7 +81,10 @@ namespace Welririx.CDR.BusinessLicense
                     CompList.Add(setup, m_TemplateSetup);
                 }
 
-                result = SetViewPage(PagePath + "/LicensePermitsSystemSetup.aspx");
+                if (result.IsSuccess)
+                {
+                    result = SetViewPage(PagePath + "/LicensePermitsSystemSetup.aspx");
+                }
             }
             catch(Exception e)
             {
