@@ -403,6 +403,20 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		}
 
 		[Fact]
+		public void TheCalculationPopupOpenedWithOrWithoutATitleListsTheFormulas()
+		{
+			Screen screen = new Screen("LicenseProcessManagerApplet");
+			screen.Runtime.Open("LicenseFeeSetupCalcIDPopupApplet", "Welririx.CDR.BusinessLicense.LicenseApplication", "CalcQuantity");
+			screen.Runtime.Run("CodeNewCalculation");
+			screen.Submit("ebHandlerName", "Per employee", "OnSave");
+			screen.Runtime.Close();
+			screen.Runtime.Open("LicenseFeeSetupCalcIDPopupApplet", "Welririx.CDR.BusinessLicense.LicenseApplication", "CalcQuantity", "Quantity formula");
+
+			Assert.Equal(new[] { "Per employee" }, Column(screen, "CalcGrid", "dispName"));
+			Assert.Empty(screen.Runtime.Messages);
+		}
+
+		[Fact]
 		public void TheMinimumBalanceIsADecimalOrAFormula()
 		{
 			Screen screen = WithBakery();

@@ -190,9 +190,9 @@ namespace Welririx.CDR.BusinessLicense
             string owner = (string)GetStateValue("owner");
             string evtName = (string)GetStateValue("event");
             int key = (int)GetStateValue("selIdent");
-            int nAddAccess = (int)GetStateValue("AddAccess");
-            int nUpdAccess = (int)GetStateValue("UpdAccess");
-            int nDelAccess = (int)GetStateValue("DelAccess");
+            int nAddAccess = Convert.ToInt32(GetStateValue("AddAccess"));
+            int nUpdAccess = Convert.ToInt32(GetStateValue("UpdAccess"));
+            int nDelAccess = Convert.ToInt32(GetStateValue("DelAccess"));
     		LicenseFeeSetupCalcIDPopup view = this.Page as LicenseFeeSetupCalcIDPopup;
 			DataTable dt = new DataTable();
 
