@@ -284,9 +284,10 @@ namespace Welririx.CDR.BusinessLicense
                         _eventHandler.RollBackTransaction();
                     }
                 }
-                catch
+                catch (Exception e)
                 {
                     _eventHandler.RollBackTransaction();
+                    res = new Result(30138, ResultSeverity.Error, "Exception deleting grid data", e);
                 }
             }
             return res;
