@@ -111,6 +111,10 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			AddFeeType(screen, "REGULAR_2@LICENSETYPE", "OnAddRegularFeeType", "3");
 			screen.Runtime.SetControl("ebFeeGroup", "");
 			screen.Runtime.Run("OnFeeGroupPopup");
+			screen.Runtime.Run("OnSelect");
+			Assert.Empty(screen.Runtime.Messages);
+			screen.Runtime.SetControl("ebFeeGroup", "");
+			screen.Runtime.Run("OnFeeGroupPopup");
 			Assert.Equal(new[] { "LIC", "INS" }, Column(screen, "gdSearch", "gcKey"));
 			screen.Runtime.SelectRows("gdSearch", "INS");
 			screen.Runtime.Run("OnSelect");

@@ -312,7 +312,7 @@ namespace Welririx.CDR.BusinessLicense
                 if (grdSC != null)
                 {
                     string sKey = "";
-                    sKey = grdSC.SelectedKey.ToString();
+                    sKey = grdSC.SelectedKey == null ? null : grdSC.SelectedKey.ToString();
                     if (sKey != null)
                     {
                         //Set the html feed group code textbox.
