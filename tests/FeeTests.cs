@@ -126,6 +126,21 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		}
 
 		[Fact]
+		public void AFeeTypeWithNoFeeGroupOrABlankGroupCodeIsSavedInNoGroup()
+		{
+			Screen screen = WithBakery();
+			screen.Tree(m_Fees, "Create Fee Group").Submit("ebFeeGroup", "LIC", "OnSaveFeeGroup");
+			FeeType fee = new FeeType();
+			fee.LicenseType.LicenseTypeKey = 2;
+			fee.FeeGroup = null;
+			Assert.True(fee.Add().IsSuccess);
+			fee.FeeGroup.Code = null;
+			Assert.True(fee.Update().IsSuccess);
+
+			Assert.Equal(0, Stored(fee.FeeTypeKey).FeeGroup.FeeGroupKey);
+		}
+
+		[Fact]
 		public void AFeeGroupCodeIsUniqueAndAGroupStaysWhileItHasFeeTypes()
 		{
 			Screen screen = WithBakery();

@@ -118,7 +118,7 @@ namespace Welririx.CDR.BusinessLicense
 		private void FindGroup()
 		{
 			FeeGroup group = new FeeGroup();
-			group.Code = FeeGroup.Code;
+			group.Code = FeeGroup == null ? "" : FeeGroup.Code;
 			FeeGroup = group.LoadByID().IsNoDataFound ? new FeeGroup() : group;
 		}
 	}
@@ -264,7 +264,7 @@ namespace Welririx.CDR.BusinessLicense
 		{
 			FeeGroup wanted = new FeeGroup();
 			wanted.Code = Code;
-			Result result = Code.Length == 0 ? Result.NoDataFound : wanted.Load();
+			Result result = string.IsNullOrEmpty(Code) ? Result.NoDataFound : wanted.Load();
 			if (result.IsSuccess && !result.IsNoDataFound)
 			{
 				FeeGroupKey = wanted.FeeGroupKey;
