@@ -807,7 +807,7 @@ namespace Welririx.CDR.BusinessLicense
 
 
                                 IAccessItem feesItem = (IAccessItem)NewComponent("Welririx.Core.AccessControl.AccessItem");
-                                if (feesItem != null)
+                                if (feesItem != null && tf > 0)
                                 {
                                     feesItem.AccessId = tf;
                                     feesItem.LoadByKey();

@@ -37,7 +37,10 @@ namespace Welririx.CDR.BusinessLicense
 		/// <summary>From the status-check setup: the flag asks for every fee type of the license type.</summary>
 		public Result InitView(IFeeType oFeeType, string sStatusCheck)
 		{
-			return InitView(oFeeType);
+			if (!bool.Parse(sStatusCheck))
+				return InitView(oFeeType);
+			SaveStateValue(m_LicenseTypeKey, oFeeType.LicenseType.LicenseTypeKey);
+			return base.InitView(true, true, PagePath + "/LicenseFeeDescPopup.ascx", new DBOperativeCollection());
 		}
 
 		protected override Result PerformSearch(DBOperativeCollection wheres, bool substitute)

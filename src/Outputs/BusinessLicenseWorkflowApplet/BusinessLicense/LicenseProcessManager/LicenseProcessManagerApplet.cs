@@ -51,8 +51,10 @@ namespace Welririx.CDR.BusinessLicense {
 
             ILicenseType oAppType = null;
             oAppType = (ILicenseType)CompList.GetByID(m_AppTypeCompId);
-            oAppType.Load();
-            args[1] = (int)oAppType.LicenseTypeKey; // Application Type Key
+            if (oAppType != null) {
+                oAppType.Load();
+                args[1] = (int)oAppType.LicenseTypeKey; // Application Type Key
+            }
 
 
             if (oAppType != null) {
@@ -73,8 +75,10 @@ namespace Welririx.CDR.BusinessLicense {
 
             ILicenseType oAppType = null;
             oAppType = (ILicenseType)CompList.GetByID(m_AppTypeCompId);
-            oAppType.Load();
-            args[1] = (int)oAppType.LicenseTypeKey; // Application Type Key
+            if (oAppType != null) {
+                oAppType.Load();
+                args[1] = (int)oAppType.LicenseTypeKey; // Application Type Key
+            }
 
             if (oAppType != null) {
                 VContext.Session[SessionPopupSource] = VContext.SourceID;
@@ -339,10 +343,10 @@ namespace Welririx.CDR.BusinessLicense {
 
             //Variables
             IFeeType oFeeType = (IFeeType)CompList.GetByID(m_FeeType);
-            oFeeType.Load();
 
             //Invoke the popup window
             if (oFeeType != null) {
+                oFeeType.Load();
                 rslt = CallChildApplet("Welririx.CDR.BusinessLicense.LicenseFeeDescPopupApplet",
                     new EventDelegate(ReturnInitialDepsoit),
                     new object[] { oFeeType });
