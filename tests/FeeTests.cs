@@ -111,6 +111,10 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			AddFeeType(screen, "REGULAR_2@LICENSETYPE", "OnAddRegularFeeType", "3");
 			screen.Runtime.SetControl("ebFeeGroup", "");
 			screen.Runtime.Run("OnFeeGroupPopup");
+			screen.Runtime.Run("OnSelect");
+			Assert.Empty(screen.Runtime.Messages);
+			screen.Runtime.SetControl("ebFeeGroup", "");
+			screen.Runtime.Run("OnFeeGroupPopup");
 			Assert.Equal(new[] { "LIC", "INS" }, Column(screen, "gdSearch", "gcKey"));
 			screen.Runtime.SelectRows("gdSearch", "INS");
 			screen.Runtime.Run("OnSelect");
@@ -119,6 +123,21 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Assert.Equal("LIC", Stored(2).FeeGroup.Code);
 			Assert.Equal("INS", Stored(3).FeeGroup.Code);
 			Assert.Equal(new[] { "LIC", "APP" }, Column(screen, "gridFeeTypes", "gcFeeCode"));
+		}
+
+		[Fact]
+		public void AFeeTypeWithNoFeeGroupOrABlankGroupCodeIsSavedInNoGroup()
+		{
+			Screen screen = WithBakery();
+			screen.Tree(m_Fees, "Create Fee Group").Submit("ebFeeGroup", "LIC", "OnSaveFeeGroup");
+			FeeType fee = new FeeType();
+			fee.LicenseType.LicenseTypeKey = 2;
+			fee.FeeGroup = null;
+			Assert.True(fee.Add().IsSuccess);
+			fee.FeeGroup.Code = null;
+			Assert.True(fee.Update().IsSuccess);
+
+			Assert.Equal(0, Stored(fee.FeeTypeKey).FeeGroup.FeeGroupKey);
 		}
 
 		[Fact]
@@ -400,6 +419,20 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Assert.Equal(25m, fee.Value);
 			Assert.Equal("Per employee", fee.QuantityFormula.HandlerDisplayName);
 			Assert.Equal("Has staff", fee.AddOnConditionFormula.HandlerDisplayName);
+		}
+
+		[Fact]
+		public void TheCalculationPopupOpenedWithOrWithoutATitleListsTheFormulas()
+		{
+			Screen screen = new Screen("LicenseProcessManagerApplet");
+			screen.Runtime.Open("LicenseFeeSetupCalcIDPopupApplet", "Welririx.CDR.BusinessLicense.LicenseApplication", "CalcQuantity");
+			screen.Runtime.Run("CodeNewCalculation");
+			screen.Submit("ebHandlerName", "Per employee", "OnSave");
+			screen.Runtime.Close();
+			screen.Runtime.Open("LicenseFeeSetupCalcIDPopupApplet", "Welririx.CDR.BusinessLicense.LicenseApplication", "CalcQuantity", "Quantity formula");
+
+			Assert.Equal(new[] { "Per employee" }, Column(screen, "CalcGrid", "dispName"));
+			Assert.Empty(screen.Runtime.Messages);
 		}
 
 		[Fact]
