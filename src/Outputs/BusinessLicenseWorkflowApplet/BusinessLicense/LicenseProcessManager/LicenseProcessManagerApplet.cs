@@ -51,13 +51,11 @@ namespace Welririx.CDR.BusinessLicense {
 
             ILicenseType oAppType = null;
             oAppType = (ILicenseType)CompList.GetByID(m_AppTypeCompId);
+
+
             if (oAppType != null) {
                 oAppType.Load();
                 args[1] = (int)oAppType.LicenseTypeKey; // Application Type Key
-            }
-
-
-            if (oAppType != null) {
                 VContext.Session[SessionPopupSource] = VContext.SourceID;
                 rslt = CallChildApplet(
                     "Welririx.CDR.BusinessLicense.LicenseInspectionTypePopupApplet",
@@ -75,12 +73,10 @@ namespace Welririx.CDR.BusinessLicense {
 
             ILicenseType oAppType = null;
             oAppType = (ILicenseType)CompList.GetByID(m_AppTypeCompId);
+
             if (oAppType != null) {
                 oAppType.Load();
                 args[1] = (int)oAppType.LicenseTypeKey; // Application Type Key
-            }
-
-            if (oAppType != null) {
                 VContext.Session[SessionPopupSource] = VContext.SourceID;
                 rslt = CallChildApplet(
                     "Welririx.CDR.BusinessLicense.LicenseReviewTypePopupApplet",
