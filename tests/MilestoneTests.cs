@@ -129,7 +129,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		}
 
 		[Fact]
-		public void AnEndorsementMilestoneBecomesItsEndorsementTypesInitialMilestone()
+		public void AnEndorsementMilestoneBecomesItsEndorsementTypesInitialMilestoneThenAlsoItsFinalOne()
 		{
 			Screen screen = WithBakery();
 			EndorsementType sign = Sign();
@@ -142,6 +142,15 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Assert.Equal(2, sign.InitialProcessState.ProcessStateKey);
 			foreach (EndorsementProcessState link in sign.ProcessStates)
 				Assert.Equal(2, link.ProcessState.ProcessStateKey);
+
+			screen.Tree("PS@2", "Open Milestone");
+			screen.Runtime.SetControl("cbCompletedEndorseProcessState", "true");
+			screen.Runtime.Run("OnCompleteEndorsementSelect");
+			screen.Runtime.Run("OnProcessStateSave");
+			Assert.Empty(screen.Runtime.Messages);
+			sign.LoadByKey();
+			Assert.Equal(2, sign.InitialProcessState.ProcessStateKey);
+			Assert.Equal(2, sign.FinalProcessState.ProcessStateKey);
 		}
 
 		[Fact]

@@ -123,8 +123,8 @@ namespace Welririx.CDR.BusinessLicense
                                             }
                                             if (endorseState == ENDORSE_STATES.IInitFalse_ICompFalse_CInitFalse_CCompTrue ||
                                                 endorseState == ENDORSE_STATES.IInitFalse_ICompFalse_CInitTrue_CCompTrue ||
-                                                endorseState == ENDORSE_STATES.IInitFalse_ICompTrue_CInitFalse_CCompTrue ||
-                                                endorseState == ENDORSE_STATES.IInitFalse_ICompTrue_CInitTrue_CCompTrue)
+                                                endorseState == ENDORSE_STATES.IInitTrue_ICompFalse_CInitFalse_CCompTrue ||
+                                                endorseState == ENDORSE_STATES.IInitTrue_ICompFalse_CInitTrue_CCompTrue)
                                             {
                                                 endorsementType.FinalProcessState = processState;
                                                 result += endorsementType.UpdateEndorsementType();
