@@ -288,6 +288,11 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Assert.Equal(new[] { "Bakery", "Cafe", "Deli" }, screen.Rows("gApplicationTypes").ConvertAll(delegate(Dictionary<string, string> row) { return row["gcType"]; }));
 			screen.Runtime.AddRow("gApplicationTypes", Screen.Cells("gcType", "Deli"));
 			Assert.Equal("Validation uccTypes:gApplicationTypes!gcType: Found existing License Type", screen.Runtime.Messages[3]);
+			// Deli's row is deleted in another window before this one changes it: the change is not saved, and says so.
+			Stored(5).Delete();
+			screen.Runtime.ChangeRow("gApplicationTypes", "5", Screen.Cells("gcInitial", "true"));
+			Assert.Equal("Error: Record not found.", screen.Runtime.Messages[screen.Runtime.Messages.Count - 1]);
+			Assert.Null(Stored(5));
 
 			screen.Runtime.DeleteRow("gApplicationTypes", "4");
 			Assert.Null(Stored(4));

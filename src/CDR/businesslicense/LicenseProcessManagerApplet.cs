@@ -311,7 +311,7 @@ namespace Welririx.CDR.BusinessLicense
                                                     }
                                                     else
                                                     {
-                                                        result = oApType.RollBackTransaction();
+                                                        oApType.RollBackTransaction();
                                                     }
                                                 }
                                             }
@@ -333,7 +333,7 @@ namespace Welririx.CDR.BusinessLicense
                                                     }
                                                     else
                                                     {
-                                                        result = oApType.RollBackTransaction();
+                                                        oApType.RollBackTransaction();
                                                     }
                                                 }
                                             }
@@ -511,7 +511,7 @@ namespace Welririx.CDR.BusinessLicense
                                 }
                                 else
                                 {
-                                    result = oProcessState.RollBackTransaction();
+                                    oProcessState.RollBackTransaction();
                                 }
                             }
                         }
