@@ -645,6 +645,7 @@ namespace Welririx.CDR.BusinessLicense
         public Result OnDeleteProcessState()
         {
             Result result = Result.Success;
+            ILicenseProcessState oProcessState = null;
 
             try
             {
@@ -655,7 +656,7 @@ namespace Welririx.CDR.BusinessLicense
                 }
                 string sActionId = state.ActionNodeId;
 
-                ILicenseProcessState oProcessState = (ILicenseProcessState) ServerApplication.NewComponent(ProcessStateMoniker, null, this.CurrentUser);
+                oProcessState = (ILicenseProcessState) ServerApplication.NewComponent(ProcessStateMoniker, null, this.CurrentUser);
                 if (oProcessState != null)
                 {
                     string[] strSplit = sActionId.Split(new char[] {'@'});
@@ -719,6 +720,10 @@ namespace Welririx.CDR.BusinessLicense
             }
             catch (Exception ex)
             {
+                if (oProcessState != null)
+                {
+                    oProcessState.RollBackTransaction();
+                }
                 if(ex is ResultException)
                 {
                     ResultException resultException = (ResultException) ex;
