@@ -257,11 +257,12 @@ namespace Welririx.CDR.BusinessLicense
 				{
 					foreach(object addedRow in gs.AddedRows)
 					{
-						GridState.GridRow row = (GridState.GridRow)addedRow; //not used
+						GridState.GridRow row = (GridState.GridRow)addedRow;
 						if(result.IsSuccess)
 						{
 							IEndorsementProcessState endorsement = (IEndorsementProcessState)Welririx.Core.ServerApplication.NewComponent("Welririx.CDR.BusinessLicense.EndorsementProcessState", null, CurrentUser);
-							endorsementType.EndorsementTypeKey = int.Parse(gs.AddedRows[0].Cells["gcEndorsementKey"].Value.ToString());
+							endorsementType = (IEndorsementType)NewComponent("Welririx.CDR.BusinessLicense.EndorsementType");
+							endorsementType.EndorsementTypeKey = int.Parse(row.Cells["gcEndorsementKey"].Value.ToString());
 							endorsementType.LoadByKey();
 
 							endorsement.EndorsementType = endorsementType;
