@@ -70,7 +70,7 @@ namespace Welririx.CDR.BusinessLicense
 				if (appType == null) 
 				{
 					appType = (ILicenseType)this.NewComponent(ApplicationTypeMoniker);
-					this.CompList.Add(m_AppTypeCompId, m_AppTypeCompId);
+					this.CompList.Add(appType, m_AppTypeCompId);
 				}
 
 				if (state.SelectedNodeIds[0].StartsWith("ECAT_")) 
@@ -109,7 +109,7 @@ namespace Welririx.CDR.BusinessLicense
 					IEndorsementType endorType = (IEndorsementType)this.CompList.GetByID(LicenseProcessManagerApplet.m_EndorTypeCompId);
 					if (endorType == null) 
 					{
-						endorType = (IEndorsementType)this.NewComponent("Welririx.CDR.BusinessLicense.IEndorsementType");
+						endorType = (IEndorsementType)this.NewComponent("Welririx.CDR.BusinessLicense.EndorsementType");
 					}
 					endorType.Clear();
 					endorType.AddOnProcessState.ProcessStateKey = processState;
@@ -187,7 +187,7 @@ namespace Welririx.CDR.BusinessLicense
 				if (appType == null) 
 				{
 					appType = (ILicenseType)this.NewComponent(ApplicationTypeMoniker);
-					this.CompList.Add(m_AppTypeCompId, m_AppTypeCompId);
+					this.CompList.Add(appType, m_AppTypeCompId);
 				}
 
 				if (state.SelectedNodeIds[0].StartsWith("ESI_")) 
