@@ -520,7 +520,7 @@ namespace Welririx.CDR.BusinessLicense
                     ILicenseProcessState oLicenseProcess =
                         (ILicenseProcessState)CompList.GetByID(m_LicenseProcessState);
 
-                    if (oLicenseProcess != null)
+                    if (oLicenseProcess != null && oApType != null)
                     {
                         oApType.LicenseTypeKey = oLicenseProcess.LicenseType.LicenseTypeKey;
                         parmList[1] = oApType.LicenseTypeKey;
@@ -600,7 +600,7 @@ namespace Welririx.CDR.BusinessLicense
                     ILicenseProcessState oLicenseProcess =
                         (ILicenseProcessState)CompList.GetByID(m_LicenseProcessState);
 
-                    if (oLicenseProcess != null)
+                    if (oLicenseProcess != null && oApType != null)
                     {
                         oApType.LicenseTypeKey = oLicenseProcess.LicenseType.LicenseTypeKey;
                         parmList[1] = oApType.LicenseTypeKey;
