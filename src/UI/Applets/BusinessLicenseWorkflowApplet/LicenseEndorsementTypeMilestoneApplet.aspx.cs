@@ -395,7 +395,7 @@ namespace Welririx.CDR.BusinessLicense
                                  iEndorsementType.AddOnConditionFormula.HandlerKey = iKey;
                          }
 
-                         if (sControlID != null)
+                         if (sControlID != "")
                              return SetControlValue(sControlID, gs.SelectedRows[0].Cells["dispName"].Value.ToString());
                      }
                  }

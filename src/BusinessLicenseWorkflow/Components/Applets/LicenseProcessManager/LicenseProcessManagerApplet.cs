@@ -217,7 +217,7 @@ namespace Welririx.CDR.BusinessLicense
                         }
                         else { processState.RollBackTransaction(); }
                     }
-                    catch (Exception e) { processState.RollBackTransaction(); base.OpenErrorBox(e); }
+                    catch (Exception e) { processState.RollBackTransaction(); result = new Result(30138, ResultSeverity.Severe, "Exception updating milestone", e); base.OpenErrorBox(e); }
                 }
                 SaveStateValue("CurrentPage", "LicenseProcessManagerTree.aspx");
             }
