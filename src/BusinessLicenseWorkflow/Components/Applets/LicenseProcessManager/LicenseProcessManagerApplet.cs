@@ -123,8 +123,8 @@ namespace Welririx.CDR.BusinessLicense
                                             }
                                             if (endorseState == ENDORSE_STATES.IInitFalse_ICompFalse_CInitFalse_CCompTrue ||
                                                 endorseState == ENDORSE_STATES.IInitFalse_ICompFalse_CInitTrue_CCompTrue ||
-                                                endorseState == ENDORSE_STATES.IInitFalse_ICompTrue_CInitFalse_CCompTrue ||
-                                                endorseState == ENDORSE_STATES.IInitFalse_ICompTrue_CInitTrue_CCompTrue)
+                                                endorseState == ENDORSE_STATES.IInitTrue_ICompFalse_CInitFalse_CCompTrue ||
+                                                endorseState == ENDORSE_STATES.IInitTrue_ICompFalse_CInitTrue_CCompTrue)
                                             {
                                                 endorsementType.FinalProcessState = processState;
                                                 result += endorsementType.UpdateEndorsementType();
@@ -217,7 +217,7 @@ namespace Welririx.CDR.BusinessLicense
                         }
                         else { processState.RollBackTransaction(); }
                     }
-                    catch (Exception e) { processState.RollBackTransaction(); base.OpenErrorBox(e); }
+                    catch (Exception e) { processState.RollBackTransaction(); result = new Result(30138, ResultSeverity.Severe, "Exception updating milestone", e); base.OpenErrorBox(e); }
                 }
                 SaveStateValue("CurrentPage", "LicenseProcessManagerTree.aspx");
             }
