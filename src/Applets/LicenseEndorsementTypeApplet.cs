@@ -816,7 +816,7 @@ namespace Welririx.CDR.BusinessLicense
                                                             foreach (IEndorsementProcessState lEndProcSt in lendProcessCollection)
                                                             {
                                                                 lEndProcSt.EndorsementType.EndorsementTypeKey = lEndorsementType.EndorsementTypeKey;
-                                                                lEndProcSt.AddEndorsementProcessState();
+                                                                lResult += lEndProcSt.AddEndorsementProcessState();
                                                             }
                                                         }
                                                     }
@@ -847,7 +847,7 @@ namespace Welririx.CDR.BusinessLicense
                                                     foreach (IEndorsementProcessState lEndProcSt in lendProcessCollection)
                                                     {
                                                         lEndProcSt.EndorsementType = lEndorsementType;
-                                                        lEndProcSt.UpdateEndorsementProcessState();
+                                                        lResult += lEndProcSt.AddEndorsementProcessState();
                                                     }
                                                 }
                                             }
