@@ -184,6 +184,25 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		}
 
 		[Fact]
+		public void AnEndorsementTypesPageLeftUnmadeInTheWizardCanBeMadeAfter()
+		{
+			Screen screen = WithBakery();
+			screen.Tree("ECAT_2@AT", "select");
+			screen.Runtime.Run("OnAddEndorsementType");
+			screen.Submit("EndorsementTypeEditBox", "SIGN", "OnSaveEndorsementType");
+			screen.Runtime.Run("OnEditEndorsementType", "2");
+			screen.Runtime.Run("OnPage");
+
+			screen.Submit("rbaLicenseDetail1", "1", "OnNext");
+			screen.Runtime.Run("OnCancel");
+			Assert.Empty(screen.Runtime.Messages);
+			screen.Submit("rbaLicenseDetail1", "1", "OnNext");
+			screen.Submit("ebPageName", "SignPage", "OnFinish");
+
+			Assert.Equal("Welririx.CDR.BusinessLicense.SignPage", screen.Control<EditBox>("DetailPageEditBox").Value);
+		}
+
+		[Fact]
 		public void AMilestonesDetailTypeIsAddedAtItsNodeOrPickedForTheLicenseType()
 		{
 			Screen screen = WithBakery("APPLIED", "ISSUED");

@@ -1126,7 +1126,7 @@ namespace Welririx.CDR.BusinessLicense
 						if (result == (int)DialogResult.Delete)
 						{
 							this.SaveStateValue("IsPageDeleted", true);
-							SaveStateValue(m_CLASSNAME, ((string)val[2]));
+							SaveStateValue(m_CLASSNAME, ((string)val[0]));
 						}
 						else
 						{

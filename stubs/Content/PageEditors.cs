@@ -30,6 +30,12 @@ namespace Welririx.Core.AgencyUtils
 				return SetValidationMessage(m_Name, "Name the page.");
 			return CloseModalView(m_Namespace, name);
 		}
+
+		/// <summary>Leaves the wizard: the opener gets a null page name, the wizard's answer when aborted.</summary>
+		public Result OnCancel()
+		{
+			return CloseModalView(new object[] { null });
+		}
 	}
 }
 

@@ -220,7 +220,7 @@ namespace Welririx.CDR.BusinessLicense
         {
             Result ret = Result.Success;
             object[] retVal = { "", 1 };
-            if (val.Length > 0 && val[0].ToString().Length > 0 && val[1].ToString().Length > 0)
+            if (val.Length > 0 && val[0] != null && val[0].ToString().Length > 0 && val[1].ToString().Length > 0)
             {
                 // Concat with the class term, back to full term
                 retVal[0] = val[0].ToString() + "." + val[1].ToString();
