@@ -184,6 +184,28 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		}
 
 		[Fact]
+		public void APageNamedWithoutANamespaceIsNotTakenFromAnotherType()
+		{
+			Screen screen = WithBakery();
+			screen.Tree("LICENSEDETAILS_2@LICENSETYPE", "select");
+			AddLicenseDetail(screen, "Ovens", "OvenPage");
+			screen.Runtime.AddRow("gridApplicationDetails", new Dictionary<string, string>());
+			screen.Runtime.SetControl("ebDescription", "Kitchen");
+			screen.Runtime.Run("OnPage");
+
+			foreach (string handler in new[] { "OnSelect", "OnGridSelect" })
+			{
+				screen.Submit("rbaLicenseDetail1", "3", "OnNext");
+				screen.Runtime.SelectRows("DetailTypeGrid", "2");
+				screen.Runtime.Run(handler);
+				Assert.Empty(screen.Runtime.Messages);
+			}
+
+			screen.Runtime.Close();
+			Assert.Equal("", screen.Control<EditBox>("ClassName").Value);
+		}
+
+		[Fact]
 		public void AnEndorsementTypesPageLeftUnmadeInTheWizardCanBeMadeAfter()
 		{
 			Screen screen = WithBakery();

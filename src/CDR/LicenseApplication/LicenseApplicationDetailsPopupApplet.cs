@@ -232,7 +232,7 @@ namespace Welririx.CDR.BusinessLicense
 			if(dtls.SelectedRows.Count > 0)
 			{
 				string className = dtls.SelectedRows[0].Cells["LicenseDetailType.ClassName"].Value.ToString();
-				if(className.Length > 0)
+				if(className.LastIndexOf(".") >= 0)
 				{
 					retVal[0] = className.Substring(0, className.LastIndexOf("."));
 					retVal[1] = className.Substring(className.LastIndexOf(".") + 1);
@@ -251,7 +251,7 @@ namespace Welririx.CDR.BusinessLicense
 			if(dtls.SelectedRows.Count > 0)
 			{
 				string className = dtls.SelectedRows[0].Cells["LicenseDetailType.ClassName"].Value.ToString();
-				if(className.Length > 0)
+				if(className.LastIndexOf(".") >= 0)
 				{
 					retVal[0] = className.Substring(0, className.LastIndexOf("."));
 					retVal[1] = className.Substring(className.LastIndexOf(".") + 1);

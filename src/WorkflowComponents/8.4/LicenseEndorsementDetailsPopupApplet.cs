@@ -131,11 +131,11 @@ namespace Welririx.CDR.BusinessLicense
             
             GridState gs = GetControlValue(EndorsementTypeGridID) as GridState;
 
-            if (gs.SelectedRows.Count > 0)
+            if (gs != null && gs.SelectedRows.Count > 0)
             {
                 string sPageName = gs.SelectedRows[0].Cells["EndorsementType.DetailPageName"].Value.ToString();
                 // Is The Page Name Set?
-                if (sPageName.Length > 0)
+                if (sPageName.LastIndexOf(".") >= 0)
                 {
                     retVal[0] = sPageName.Substring(0, sPageName.LastIndexOf("."));
                     retVal[1] = sPageName.Substring(sPageName.LastIndexOf(".") + 1);
