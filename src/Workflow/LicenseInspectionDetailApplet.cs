@@ -561,6 +561,8 @@ namespace Welririx.CDR.BusinessLicense
                                     else
                                         idt.RollBackTransaction();
                             }
+                            else
+                                idt.RollBackTransaction();
                         }
                         else
                         {

@@ -571,6 +571,10 @@ namespace Welririx.CDR.BusinessLicense
                                     pLicenseDetailType.RollBackTransaction();
                                 }
                             }
+                            else
+                            {
+                                pLicenseDetailType.RollBackTransaction();
+                            }
                         }
                         else /*Edit Existing Detail*/
                         {
