@@ -655,6 +655,7 @@ namespace Welririx.CDR.BusinessLicense
             }
             catch (Exception ex)
             {
+                rtn = new Result(30138, ResultSeverity.Error, "Exception creating the access group", ex);
                 OpenErrorBox(ex);
             }
             return rtn;

@@ -195,7 +195,7 @@ namespace Welririx.CDR.BusinessLicense
 						}
 						if (rtn.IsSuccess)
 						{
-							rdt.CommitTransaction();
+							rtn = rdt.CommitTransaction();
 							CloseModalView();
 						}
 						else
@@ -248,6 +248,7 @@ namespace Welririx.CDR.BusinessLicense
 			}
 			catch (Exception ex)
 			{
+				rtn = new Result(30138, ResultSeverity.Error, "Exception creating the access group", ex);
 				OpenErrorBox(ex);
 			}
 			return rtn;

@@ -69,9 +69,9 @@ namespace Welririx.CDR.BusinessLicense
 				result = base.OpenModalWindow(PagePath + "/LicenseDetail1.aspx", 320, 236, "License Details");
 	
 			}
-			catch(Exception)
+			catch(Exception e)
 			{
-
+				result = new Result(30138, ResultSeverity.Error, "Exception opening the details wizard", e);
 			}
 			return result;
 		}
