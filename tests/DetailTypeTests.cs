@@ -184,6 +184,47 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		}
 
 		[Fact]
+		public void APageNamedWithoutANamespaceIsNotTakenFromAnotherType()
+		{
+			Screen screen = WithBakery();
+			screen.Tree("LICENSEDETAILS_2@LICENSETYPE", "select");
+			AddLicenseDetail(screen, "Ovens", "OvenPage");
+			screen.Runtime.AddRow("gridApplicationDetails", new Dictionary<string, string>());
+			screen.Runtime.SetControl("ebDescription", "Kitchen");
+			screen.Runtime.Run("OnPage");
+
+			foreach (string handler in new[] { "OnSelect", "OnGridSelect" })
+			{
+				screen.Submit("rbaLicenseDetail1", "3", "OnNext");
+				screen.Runtime.SelectRows("DetailTypeGrid", "2");
+				screen.Runtime.Run(handler);
+				Assert.Empty(screen.Runtime.Messages);
+			}
+
+			screen.Runtime.Close();
+			Assert.Equal("", screen.Control<EditBox>("ClassName").Value);
+		}
+
+		[Fact]
+		public void AnEndorsementTypesPageLeftUnmadeInTheWizardCanBeMadeAfter()
+		{
+			Screen screen = WithBakery();
+			screen.Tree("ECAT_2@AT", "select");
+			screen.Runtime.Run("OnAddEndorsementType");
+			screen.Submit("EndorsementTypeEditBox", "SIGN", "OnSaveEndorsementType");
+			screen.Runtime.Run("OnEditEndorsementType", "2");
+			screen.Runtime.Run("OnPage");
+
+			screen.Submit("rbaLicenseDetail1", "1", "OnNext");
+			screen.Runtime.Run("OnCancel");
+			Assert.Empty(screen.Runtime.Messages);
+			screen.Submit("rbaLicenseDetail1", "1", "OnNext");
+			screen.Submit("ebPageName", "SignPage", "OnFinish");
+
+			Assert.Equal("Welririx.CDR.BusinessLicense.SignPage", screen.Control<EditBox>("DetailPageEditBox").Value);
+		}
+
+		[Fact]
 		public void AMilestonesDetailTypeIsAddedAtItsNodeOrPickedForTheLicenseType()
 		{
 			Screen screen = WithBakery("APPLIED", "ISSUED");

@@ -561,6 +561,8 @@ namespace Welririx.CDR.BusinessLicense
                                     else
                                         idt.RollBackTransaction();
                             }
+                            else
+                                idt.RollBackTransaction();
                         }
                         else
                         {
@@ -653,6 +655,7 @@ namespace Welririx.CDR.BusinessLicense
             }
             catch (Exception ex)
             {
+                rtn = new Result(30138, ResultSeverity.Error, "Exception creating the access group", ex);
                 OpenErrorBox(ex);
             }
             return rtn;
