@@ -503,6 +503,67 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Assert.Equal(permit.FeeTypeKey + " Paid", stored.FeeType.FeeTypeKey + " " + stored.FeeStatus);
 		}
 
+		/// <summary>"col=value col=value" as grid cells; an underscore in a value is a blank.</summary>
+		private static Dictionary<string, string> CellsOf(string pairs)
+		{
+			Dictionary<string, string> cells = new Dictionary<string, string>();
+			foreach (string pair in pairs.Split(' '))
+				cells[pair.Split('=')[0]] = pair.Split('=')[1].Replace('_', ' ');
+			return cells;
+		}
+
+		[Theory]
+		[InlineData("Endorsement", "gCheckTypeEndorsement", "ProcessStateEndorsementStatusCheck", "gcEndorsementType=SIGN gcEndorsementStatus=Valid", "gcEndorsementStatus=Expired")]
+		[InlineData("Inspection", "gCheckTypeInspection", "ProcessStateInspectionStatusCheck", "gcInspectionType=FIRE gcInspectionResult=PASS", "gcInspectionResult=FAIL")]
+		[InlineData("Review", "gCheckTypeReview", "ProcessStateReviewStatusCheck", "gcReviewType=PLANS gcReviewResult=OK", "gcReviewResult=REJECT")]
+		[InlineData("CaseInfo", "gOpenCheckTypeStatus", "ProcessStateCaseStatusCheck", "gcStatus=OPEN", "gcStatus=CLOSED")]
+		[InlineData("ConditionApproved", "gCheckTypeCond", "ProcessStateConditionStatusCheck", "gcConditionType=FENCE gcApproval=WAIVED", "gcApproval=APPROVED")]
+		[InlineData("Fee", "gCheckTypeFee", "ProcessStateFeeStatusCheck", "gcFeeCode=PF gcFeeType=Permit_fee gcFeeStatus=Paid", "gcFeeStatus=Paid")]
+		public void AChangedCheckRowThatIsNoLongerStoredShowsTheFailure(string checkType, string grid, string rowClass, string added, string changed)
+		{
+			Screen screen = StatusCheckOf(checkType);
+			Sign();
+			Fence();
+			InspectionType fire = new InspectionType();
+			fire.Code = "FIRE";
+			fire.LicenseType.LicenseTypeKey = 2;
+			fire.Add();
+			ReviewType plans = new ReviewType();
+			plans.Code = "PLANS";
+			plans.LicenseType.LicenseTypeKey = 2;
+			plans.Add();
+			foreach (string code in new[] { "PASS", "FAIL" })
+			{
+				InspectionResult result = new InspectionResult();
+				result.Code = code;
+				result.Add();
+			}
+			foreach (string code in new[] { "OK", "REJECT" })
+			{
+				ReviewResult result = new ReviewResult();
+				result.Code = code;
+				result.Add();
+			}
+			FeeType permit = new FeeType();
+			permit.LicenseType.LicenseTypeKey = 2;
+			permit.FeeLibraryType.CDRProductFamily = CDRProductFamily.CDRBusinessLicensing;
+			permit.FeeLibraryType.FeeCode = "PF";
+			permit.FeeLibraryType.FeeDescription = "Permit fee";
+			permit.FeeLibraryType.Add();
+			permit.Add();
+			screen.Runtime.AddRow(grid, CellsOf(added));
+			screen.Runtime.Run("OnProcessStateStatusCheckSave");
+			screen.Runtime.Run("OnLicenseStatusCheckChange", "2");
+			// Another user deletes the row meanwhile.
+			Welririx.Core.Business.IComponent row = (Welririx.Core.Business.IComponent)Welririx.Core.ServerApplication.NewComponent("Welririx.CDR.BusinessLicense." + rowClass, null, null);
+			row.PrimaryKey = 2;
+			Assert.True(row.Delete().IsSuccess);
+
+			screen.Runtime.ChangeRow(grid, "2", CellsOf(changed));
+
+			Assert.Equal(new[] { "Error: Record not found." }, screen.Runtime.Messages);
+		}
+
 		[Fact]
 		public void TheCheckTypePopupListsTheMilestonesTypesOfAKindByCodeOncePerCode()
 		{

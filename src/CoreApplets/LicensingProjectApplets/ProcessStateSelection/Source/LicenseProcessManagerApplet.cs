@@ -63,7 +63,7 @@ namespace Welririx.CDR.BusinessLicense
                             }
                             else
                             {
-                                rResult = stateEndorsement.RollBackTransaction();
+                                stateEndorsement.RollBackTransaction();
                             }
                         }
                     }
@@ -125,7 +125,7 @@ namespace Welririx.CDR.BusinessLicense
                             }
                             else
                             {
-                                rResult = inspection.RollBackTransaction();
+                                inspection.RollBackTransaction();
                             }
                         }
                     }
@@ -189,7 +189,7 @@ namespace Welririx.CDR.BusinessLicense
                             }
                             else 
                             {
-                                rResult = review.RollBackTransaction();
+                                review.RollBackTransaction();
                             }
                         }
                     }
@@ -322,7 +322,7 @@ namespace Welririx.CDR.BusinessLicense
                                                 }
                                                 else
                                                 {
-                                                    rResult = openCaseStatus.RollBackTransaction();
+                                                    openCaseStatus.RollBackTransaction();
                                                 }
                                             }
                                         }
@@ -347,7 +347,7 @@ namespace Welririx.CDR.BusinessLicense
                                                 }
                                                 else
                                                 {
-                                                    rResult = openCaseStatus.RollBackTransaction();
+                                                    openCaseStatus.RollBackTransaction();
                                                 }
                                             }
                                         }
@@ -493,7 +493,7 @@ namespace Welririx.CDR.BusinessLicense
                                                 }
                                                 else
                                                 {
-                                                    rResult = conditionStatusCheck.RollBackTransaction();
+                                                    conditionStatusCheck.RollBackTransaction();
                                                 }
                                             }
                                         }
@@ -518,7 +518,7 @@ namespace Welririx.CDR.BusinessLicense
                                                 }
                                                 else
                                                 {
-                                                    rResult = conditionStatusCheck.RollBackTransaction();
+                                                    conditionStatusCheck.RollBackTransaction();
                                                 }
                                             }
                                         }
@@ -667,7 +667,7 @@ namespace Welririx.CDR.BusinessLicense
                                                 }
                                                 else
                                                 {
-                                                    rResult = feeStatusCheck.RollBackTransaction();
+                                                    feeStatusCheck.RollBackTransaction();
                                                 }
                                             }
                                         }
@@ -692,7 +692,7 @@ namespace Welririx.CDR.BusinessLicense
                                                 }
                                                 else
                                                 {
-                                                    rResult = feeStatusCheck.RollBackTransaction();
+                                                    feeStatusCheck.RollBackTransaction();
                                                 }
                                             }
                                         }

@@ -84,7 +84,7 @@ namespace Welririx.CDR.BusinessLicense {
                           }
                         }
                         else {
-                          rRes = oEndCheck.RollBackTransaction();
+                          oEndCheck.RollBackTransaction();
                         }
                       }
                     }
@@ -129,7 +129,7 @@ namespace Welririx.CDR.BusinessLicense {
                           }
                         }
                         else {
-                          rRes = oEndCheck.RollBackTransaction();
+                          oEndCheck.RollBackTransaction();
                         }
                       }
                     }
@@ -229,7 +229,7 @@ namespace Welririx.CDR.BusinessLicense {
                             }
                           }
                           else {
-                            rRes = oInspCheck.RollBackTransaction();
+                            oInspCheck.RollBackTransaction();
                           }
                         }
                       }
@@ -246,7 +246,7 @@ namespace Welririx.CDR.BusinessLicense {
                             }
                           }
                           else {
-                            rRes = oInspCheck.RollBackTransaction();
+                            oInspCheck.RollBackTransaction();
                           }
                         }
                       }
@@ -339,7 +339,7 @@ namespace Welririx.CDR.BusinessLicense {
                           }
                         }
                         else {
-                          rRes = oRevCheck.RollBackTransaction();
+                          oRevCheck.RollBackTransaction();
                         }
                       }
                     }
@@ -356,7 +356,7 @@ namespace Welririx.CDR.BusinessLicense {
                           }
                         }
                         else {
-                          rRes = oRevCheck.RollBackTransaction();
+                          oRevCheck.RollBackTransaction();
                         }
                       }
                     }
