@@ -349,6 +349,33 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		}
 
 		[Fact]
+		public void ConditionCheckRowsAreDeletedOneByOneBeforeAndAfterTheStatusCheckIsSaved()
+		{
+			Screen screen = StatusCheckOf("ConditionUnapproved");
+			Fence();
+			foreach (string code in new[] { "FIRE", "SIGN" })
+			{
+				ConditionType type = new ConditionType();
+				type.Code = code;
+				type.LicenseType.LicenseTypeKey = 2;
+				type.Add();
+			}
+			screen.Runtime.AddRow("gCheckTypeCond", Screen.Cells("gcConditionType", "FENCE"));
+			screen.Runtime.AddRow("gCheckTypeCond", Screen.Cells("gcConditionType", "SIGN"));
+			screen.Runtime.DeleteRow("gCheckTypeCond", screen.Rows("gCheckTypeCond")[1]["gcKey"]);
+			Assert.Equal("FENCE", Assert.Single(screen.Rows("gCheckTypeCond"))["gcConditionType"]);
+			screen.Runtime.Run("OnProcessStateStatusCheckSave");
+			screen.Runtime.Run("OnLicenseStatusCheckChange", "2");
+
+			screen.Runtime.AddRow("gCheckTypeCond", Screen.Cells("gcConditionType", "FIRE"));
+			Assert.Equal("3 FIRE", screen.Rows("gCheckTypeCond")[1]["gcKey"] + " " + screen.Rows("gCheckTypeCond")[1]["gcConditionType"]);
+			screen.Runtime.DeleteRow("gCheckTypeCond", "3");
+
+			Assert.Empty(screen.Runtime.Messages);
+			Assert.Equal("FENCE", ((ProcessStateConditionStatusCheck)Assert.Single(StoredCheck(2).ProcessStateConditionStatusChecks)).ConditionType.Code);
+		}
+
+		[Fact]
 		public void ApprovedConditionCheckRowsNameAnApprovalCodeThePlatformHolds()
 		{
 			Screen screen = StatusCheckOf("ConditionApproved");

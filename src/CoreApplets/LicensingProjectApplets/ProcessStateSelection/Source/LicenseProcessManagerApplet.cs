@@ -461,6 +461,7 @@ namespace Welririx.CDR.BusinessLicense
                                     {
                                         if (bAdd)		/* Was a new available */
                                         {
+                                            conditionStatusCheck.ProcessStateConditionStatusCheckKey = NextProcessStateStatusCheckKey;
                                             rResult = stateStatusCheckCN.ProcessStateConditionStatusChecks.Add(conditionStatusCheck);
                                         }
 
@@ -485,7 +486,6 @@ namespace Welririx.CDR.BusinessLicense
 
                                                     if (rResult.IsSuccess)
                                                     {
-                                                        conditionStatusCheck.ProcessStateConditionStatusCheckKey = NextProcessStateStatusCheckKey;
                                                         rResult =  stateStatusCheckCN.ProcessStateConditionStatusChecks.Add(conditionStatusCheck);
                                                         grvState.AcceptEdits();
                                                         grvState.Refresh( true );
