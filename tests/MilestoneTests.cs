@@ -610,6 +610,9 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Runtime.Open("LicenseProcessManagerCheckTypePopupApplet", "F", "Condition", "Condition Types", "2");
 			Assert.Equal(new[] { "FENCE", "FIRE" }, new[] { screen.Rows("gAllCheckTypes")[0]["gcCode"], screen.Rows("gAllCheckTypes")[1]["gcCode"] });
 			Assert.Equal(2, screen.Rows("gAllCheckTypes").Count);
+			screen.Runtime.SetControl("ebCode", "ZZ");
+			screen.Runtime.Run("OnCheckTypeSearch");
+			Assert.Empty(screen.Rows("gAllCheckTypes"));
 			screen.Runtime.SetControl("ebCode", "FI");
 			screen.Runtime.Run("OnCheckTypeSearch");
 			Assert.Equal("FIRE", Assert.Single(screen.Rows("gAllCheckTypes"))["gcCode"]);

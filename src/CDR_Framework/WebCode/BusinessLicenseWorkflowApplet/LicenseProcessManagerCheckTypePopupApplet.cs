@@ -360,7 +360,7 @@ namespace Welririx.CDR.BusinessLicense
                 }
             }
 
-            if (result.IsSuccess && result != Result.NoDataFound)
+            if (result.IsSuccess)
             {
                 CmdModifyGrid ctGrid = new CmdModifyGrid("gAllCheckTypes");
 
