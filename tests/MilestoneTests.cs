@@ -494,12 +494,14 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Runtime.AddRow("gCheckTypeEndorsement", Screen.Cells("gcEndorsementStatus", "Valid"));
 			screen.Runtime.AddRow("gCheckTypeEndorsement", Screen.Cells("gcEndorsementType", "SIGN", "gcEndorsementStatus", "None"));
 			screen.Runtime.AddRow("gCheckTypeEndorsement", Screen.Cells("gcEndorsementType", "SIGN", "gcEndorsementStatus", "Valid"));
+			screen.Runtime.AddRow("gCheckTypeEndorsement", Screen.Cells("gcEndorsementType", "SIGN", "gcEndorsementStatus", "9"));
 			screen.Runtime.Run("OnProcessStateStatusCheckSave");
 
 			Assert.Equal(new[] { "Validation gCheckTypeEndorsement!gcEndorsementStatus: Endorsement status is required", "Error: Endorsement status is required",
-				"Validation uccCheckTypeGridSwap:gCheckTypeEndorsement!gcEndorsementType: Found existing Endorsement Type and Endorsement Result check" }, screen.Runtime.Messages);
+				"Validation uccCheckTypeGridSwap:gCheckTypeEndorsement!gcEndorsementType: Found existing Endorsement Type and Endorsement Result check",
+				"Validation uccCheckTypeGridSwap:gCheckTypeEndorsement!gcEndorsementStatus: Invalid value for Endorsement Status" }, screen.Runtime.Messages);
 			foreach (ProcessStateEndorsementStatusCheck row in StoredCheck(2).ProcessStateEndorsementStatusChecks)
-				Assert.Equal(sign.EndorsementTypeKey, row.EndorsementType.EndorsementTypeKey);
+				Assert.Equal(sign.EndorsementTypeKey + " Valid", row.EndorsementType.EndorsementTypeKey + " " + row.EndorsementStatus);
 		}
 
 		[Fact]

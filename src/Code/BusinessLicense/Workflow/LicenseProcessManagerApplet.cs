@@ -38,10 +38,10 @@ namespace Welririx.CDR.BusinessLicense
             }
             
             if (res.IsSuccess && !res.IsNoDataFound &&
-                oEnd.EndorsementType.Code != null && oEnd.EndorsementType.Code.Length > 0)
+                oEnd.EndorsementStatus != LicenseEndorsementStatus.BlankValue)
             {
                 // Check EndorsementStatus
-                res = oEnd.EndorsementType.CheckInDatabase();
+                res = Enum.IsDefined(typeof(LicenseEndorsementStatus), oEnd.EndorsementStatus) ? Result.Success : Result.NoDataFound;
                 if (res.HasFailed || res.IsNoDataFound)
                 {
                     string gridName = GetGridName("gCheckTypeEndorsement");
@@ -49,7 +49,7 @@ namespace Welririx.CDR.BusinessLicense
                     SetValidationMessage(col, "Invalid value for Endorsement Status");
                 }
             }
-            if (res.IsSuccess && !res.IsNoDataFound)
+            if (res.IsSuccess && !res.IsNoDataFound && oEnd.EndorsementType != null)
             {
                 // Check for duplicates
                 foreach (IProcessStateEndorsementStatusCheck endorsementStatus in obj.ProcessStateEndorsementStatusChecks)
