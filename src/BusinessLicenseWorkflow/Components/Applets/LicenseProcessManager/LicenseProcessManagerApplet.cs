@@ -306,7 +306,7 @@ namespace Welririx.CDR.BusinessLicense
                                 }
                                 else { deleteRecord.RollBackTransaction(); }
                             }
-                            catch (Exception exc) { deleteRecord.RollBackTransaction(); base.OpenErrorBox(exc); }
+                            catch (Exception exc) { deleteRecord.RollBackTransaction(); base.OpenErrorBox(exc); result = new Result(30138L, ResultSeverity.Error, "Exception deleting grid data", exc); }
                         }
                     }
                     else

@@ -718,7 +718,7 @@ namespace Welririx.CDR.BusinessLicense
                                 OnLicenseProcessStateRefreshGrid();
                             }
                             else
-                                res = caseStatusCheck.RollBackTransaction();
+                                caseStatusCheck.RollBackTransaction();
                         }
                     }
                 }
@@ -760,7 +760,7 @@ namespace Welririx.CDR.BusinessLicense
                                 OnLicenseProcessStateRefreshGrid();
                             }
                             else
-                                res = condStatusCheck.RollBackTransaction();
+                                condStatusCheck.RollBackTransaction();
                         }
                     }
                 }
@@ -802,7 +802,7 @@ namespace Welririx.CDR.BusinessLicense
                                 OnLicenseProcessStateRefreshGrid();
                             }
                             else
-                                res = feeStatusCheck.RollBackTransaction();
+                                feeStatusCheck.RollBackTransaction();
                         }
                     }
                 }
