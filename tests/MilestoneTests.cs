@@ -363,6 +363,33 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		}
 
 		[Fact]
+		public void ConditionCheckRowsAreDeletedOneByOneBeforeAndAfterTheStatusCheckIsSaved()
+		{
+			Screen screen = StatusCheckOf("ConditionUnapproved");
+			Fence();
+			foreach (string code in new[] { "FIRE", "SIGN" })
+			{
+				ConditionType type = new ConditionType();
+				type.Code = code;
+				type.LicenseType.LicenseTypeKey = 2;
+				type.Add();
+			}
+			screen.Runtime.AddRow("gCheckTypeCond", Screen.Cells("gcConditionType", "FENCE"));
+			screen.Runtime.AddRow("gCheckTypeCond", Screen.Cells("gcConditionType", "SIGN"));
+			screen.Runtime.DeleteRow("gCheckTypeCond", screen.Rows("gCheckTypeCond")[1]["gcKey"]);
+			Assert.Equal("FENCE", Assert.Single(screen.Rows("gCheckTypeCond"))["gcConditionType"]);
+			screen.Runtime.Run("OnProcessStateStatusCheckSave");
+			screen.Runtime.Run("OnLicenseStatusCheckChange", "2");
+
+			screen.Runtime.AddRow("gCheckTypeCond", Screen.Cells("gcConditionType", "FIRE"));
+			Assert.Equal("3 FIRE", screen.Rows("gCheckTypeCond")[1]["gcKey"] + " " + screen.Rows("gCheckTypeCond")[1]["gcConditionType"]);
+			screen.Runtime.DeleteRow("gCheckTypeCond", "3");
+
+			Assert.Empty(screen.Runtime.Messages);
+			Assert.Equal("FENCE", ((ProcessStateConditionStatusCheck)Assert.Single(StoredCheck(2).ProcessStateConditionStatusChecks)).ConditionType.Code);
+		}
+
+		[Fact]
 		public void ApprovedConditionCheckRowsNameAnApprovalCodeThePlatformHolds()
 		{
 			Screen screen = StatusCheckOf("ConditionApproved");
@@ -481,12 +508,14 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Runtime.AddRow("gCheckTypeEndorsement", Screen.Cells("gcEndorsementStatus", "Valid"));
 			screen.Runtime.AddRow("gCheckTypeEndorsement", Screen.Cells("gcEndorsementType", "SIGN", "gcEndorsementStatus", "None"));
 			screen.Runtime.AddRow("gCheckTypeEndorsement", Screen.Cells("gcEndorsementType", "SIGN", "gcEndorsementStatus", "Valid"));
+			screen.Runtime.AddRow("gCheckTypeEndorsement", Screen.Cells("gcEndorsementType", "SIGN", "gcEndorsementStatus", "9"));
 			screen.Runtime.Run("OnProcessStateStatusCheckSave");
 
 			Assert.Equal(new[] { "Validation gCheckTypeEndorsement!gcEndorsementStatus: Endorsement status is required", "Error: Endorsement status is required",
-				"Validation uccCheckTypeGridSwap:gCheckTypeEndorsement!gcEndorsementType: Found existing Endorsement Type and Endorsement Result check" }, screen.Runtime.Messages);
+				"Validation uccCheckTypeGridSwap:gCheckTypeEndorsement!gcEndorsementType: Found existing Endorsement Type and Endorsement Result check",
+				"Validation uccCheckTypeGridSwap:gCheckTypeEndorsement!gcEndorsementStatus: Invalid value for Endorsement Status" }, screen.Runtime.Messages);
 			foreach (ProcessStateEndorsementStatusCheck row in StoredCheck(2).ProcessStateEndorsementStatusChecks)
-				Assert.Equal(sign.EndorsementTypeKey, row.EndorsementType.EndorsementTypeKey);
+				Assert.Equal(sign.EndorsementTypeKey + " Valid", row.EndorsementType.EndorsementTypeKey + " " + row.EndorsementStatus);
 		}
 
 		[Fact]
@@ -517,6 +546,67 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Assert.Equal(permit.FeeTypeKey + " Paid", stored.FeeType.FeeTypeKey + " " + stored.FeeStatus);
 		}
 
+		/// <summary>"col=value col=value" as grid cells; an underscore in a value is a blank.</summary>
+		private static Dictionary<string, string> CellsOf(string pairs)
+		{
+			Dictionary<string, string> cells = new Dictionary<string, string>();
+			foreach (string pair in pairs.Split(' '))
+				cells[pair.Split('=')[0]] = pair.Split('=')[1].Replace('_', ' ');
+			return cells;
+		}
+
+		[Theory]
+		[InlineData("Endorsement", "gCheckTypeEndorsement", "ProcessStateEndorsementStatusCheck", "gcEndorsementType=SIGN gcEndorsementStatus=Valid", "gcEndorsementStatus=Expired")]
+		[InlineData("Inspection", "gCheckTypeInspection", "ProcessStateInspectionStatusCheck", "gcInspectionType=FIRE gcInspectionResult=PASS", "gcInspectionResult=FAIL")]
+		[InlineData("Review", "gCheckTypeReview", "ProcessStateReviewStatusCheck", "gcReviewType=PLANS gcReviewResult=OK", "gcReviewResult=REJECT")]
+		[InlineData("CaseInfo", "gOpenCheckTypeStatus", "ProcessStateCaseStatusCheck", "gcStatus=OPEN", "gcStatus=CLOSED")]
+		[InlineData("ConditionApproved", "gCheckTypeCond", "ProcessStateConditionStatusCheck", "gcConditionType=FENCE gcApproval=WAIVED", "gcApproval=APPROVED")]
+		[InlineData("Fee", "gCheckTypeFee", "ProcessStateFeeStatusCheck", "gcFeeCode=PF gcFeeType=Permit_fee gcFeeStatus=Paid", "gcFeeStatus=Paid")]
+		public void AChangedCheckRowThatIsNoLongerStoredShowsTheFailure(string checkType, string grid, string rowClass, string added, string changed)
+		{
+			Screen screen = StatusCheckOf(checkType);
+			Sign();
+			Fence();
+			InspectionType fire = new InspectionType();
+			fire.Code = "FIRE";
+			fire.LicenseType.LicenseTypeKey = 2;
+			fire.Add();
+			ReviewType plans = new ReviewType();
+			plans.Code = "PLANS";
+			plans.LicenseType.LicenseTypeKey = 2;
+			plans.Add();
+			foreach (string code in new[] { "PASS", "FAIL" })
+			{
+				InspectionResult result = new InspectionResult();
+				result.Code = code;
+				result.Add();
+			}
+			foreach (string code in new[] { "OK", "REJECT" })
+			{
+				ReviewResult result = new ReviewResult();
+				result.Code = code;
+				result.Add();
+			}
+			FeeType permit = new FeeType();
+			permit.LicenseType.LicenseTypeKey = 2;
+			permit.FeeLibraryType.CDRProductFamily = CDRProductFamily.CDRBusinessLicensing;
+			permit.FeeLibraryType.FeeCode = "PF";
+			permit.FeeLibraryType.FeeDescription = "Permit fee";
+			permit.FeeLibraryType.Add();
+			permit.Add();
+			screen.Runtime.AddRow(grid, CellsOf(added));
+			screen.Runtime.Run("OnProcessStateStatusCheckSave");
+			screen.Runtime.Run("OnLicenseStatusCheckChange", "2");
+			// Another user deletes the row meanwhile.
+			Welririx.Core.Business.IComponent row = (Welririx.Core.Business.IComponent)Welririx.Core.ServerApplication.NewComponent("Welririx.CDR.BusinessLicense." + rowClass, null, null);
+			row.PrimaryKey = 2;
+			Assert.True(row.Delete().IsSuccess);
+
+			screen.Runtime.ChangeRow(grid, "2", CellsOf(changed));
+
+			Assert.Equal(new[] { "Error: Record not found." }, screen.Runtime.Messages);
+		}
+
 		[Fact]
 		public void TheCheckTypePopupListsTheMilestonesTypesOfAKindByCodeOncePerCode()
 		{
@@ -536,6 +626,9 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Runtime.Open("LicenseProcessManagerCheckTypePopupApplet", "F", "Condition", "Condition Types", "2");
 			Assert.Equal(new[] { "FENCE", "FIRE" }, new[] { screen.Rows("gAllCheckTypes")[0]["gcCode"], screen.Rows("gAllCheckTypes")[1]["gcCode"] });
 			Assert.Equal(2, screen.Rows("gAllCheckTypes").Count);
+			screen.Runtime.SetControl("ebCode", "ZZ");
+			screen.Runtime.Run("OnCheckTypeSearch");
+			Assert.Empty(screen.Rows("gAllCheckTypes"));
 			screen.Runtime.SetControl("ebCode", "FI");
 			screen.Runtime.Run("OnCheckTypeSearch");
 			Assert.Equal("FIRE", Assert.Single(screen.Rows("gAllCheckTypes"))["gcCode"]);
