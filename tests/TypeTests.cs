@@ -379,6 +379,36 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		}
 
 		[Fact]
+		public void RowsEditedTogetherAreEachSavedWithTheirOwnCells()
+		{
+			Screen screen = WithBakery();
+			screen.Tree("PCAT_2@AT", "select");
+			screen.Runtime.AddRow("gridReviewTypes", Screen.Cells("gcType", "ROOF"));
+			screen.Runtime.AddRow("gridReviewTypes", Screen.Cells("gcType", "FIRE"));
+			screen.Runtime.AddRow("gridReviewTypes", Screen.Cells("gcType", "GAS"));
+			screen.Runtime.ChangeRows("gridReviewTypes", new[] { "3", "4" }, Screen.Cells("gcType", "ROOF"), Screen.Cells("gcDescription", "Gas lines"));
+			Assert.Equal(new[] { "Message: Review Type already exists" }, screen.Runtime.Messages);
+			Assert.Equal(new[] { "ROOF", "FIRE", "GAS" }, Column(screen, "gridReviewTypes", "gcType"));
+			Assert.Equal("Gas lines", Stored<ReviewType>(4).Description);
+
+			screen.Tree("ICAT_2@AT", "select");
+			screen.Runtime.AddRow("gridInspectionTypes", Screen.Cells("gcType", "FIRE"));
+			PickNewFormula(screen, "gridInspectionTypes!gcScheduleFormula", "OnScheduleConditionFormulaPopup", "Yearly");
+			screen.Runtime.AddRow("gridInspectionTypes", Screen.Cells("gcType", "GAS"));
+			screen.Runtime.ChangeRows("gridInspectionTypes", new[] { "2", "3" }, Screen.Cells("gcDescription", "Fire"), Screen.Cells("gcDescription", "Gas"));
+			Assert.Equal(new[] { "Fire", "Gas" }, Column(screen, "gridInspectionTypes", "gcDescription"));
+			Assert.Equal("Yearly", Stored<InspectionType>(3).ScheduleConditionFormula.HandlerDisplayName);
+
+			screen.Tree("CCAT_2@AT", "select");
+			screen.Runtime.AddRow("gridConditionTypes", Screen.Cells("gcType", "SIGN"));
+			PickNewFormula(screen, "gridConditionTypes!gcConditionFormula", "OnConditionFormulaRule", "Street front");
+			screen.Runtime.AddRow("gridConditionTypes", Screen.Cells("gcType", "NOISE"));
+			screen.Runtime.ChangeRows("gridConditionTypes", new[] { "2", "3" }, Screen.Cells("gcDescription", "Signage"), Screen.Cells("gcDescription", "Noise"));
+			Assert.Equal(new[] { "Signage", "Noise" }, Column(screen, "gridConditionTypes", "gcDescription"));
+			Assert.Equal("Street front", Stored<ConditionType>(3).AddOnConditionFormula.HandlerDisplayName);
+		}
+
+		[Fact]
 		public void ConditionTypesAreCreatedEditedAndDeletedUnlessInUse()
 		{
 			Screen screen = WithBakery();

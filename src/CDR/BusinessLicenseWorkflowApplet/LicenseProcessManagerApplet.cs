@@ -143,6 +143,16 @@ namespace Welririx.CDR.BusinessLicense
                                 if (oResult.IsSuccess)
                                 {
                                     editItem = true;
+                                    processFormulaClr = false;
+                                    maxInspFormulaClr = false;
+                                    schedFormulaClr = false;
+                                    maxInspFeeClr = false;
+                                    reInspFeeClr = false;
+                                    assignFormulaClr = false;
+                                    feeCodeF = "";
+                                    feeDescF = "";
+                                    feeCodeR = "";
+                                    feeDescR = "";
                                     int nInspTypeKey = int.Parse(row.Cells["gcKey"].Value.ToString());
                                     oInspTypeUpd.Code = row.Cells["gcType"].Value.ToString();
                                     oInspTypeUpd.Description = row.Cells["gcDescription"].Value.ToString();

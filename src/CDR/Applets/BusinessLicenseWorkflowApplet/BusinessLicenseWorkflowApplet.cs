@@ -324,6 +324,7 @@ namespace Welririx.CDR.BusinessLicense
                         {
                             bClearCondition = false;
                             bClearGroup = false;
+                            bCommit = true;
                             //If an error occurs in creating a insp, its not worth continuing. 
                             if (res.IsSuccess)
                             {

@@ -341,6 +341,7 @@ namespace Welririx.CDR.BusinessLicense
                         // Loop through all update rows
                         foreach (Welririx.UI.Web.Controls.GridState.GridRow updRow in grid.UpdatedRows)
                         {
+                            formulaRemoved = false;
                             if (result.IsSuccess)
                             {
                                 // Create new condition type
