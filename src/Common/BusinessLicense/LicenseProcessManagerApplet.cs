@@ -404,7 +404,7 @@ namespace Welririx.CDR.BusinessLicense
 						} else {
 							oInspectionCollection.AddOnProcessState = 1;
 						}
-						oAppType.LicenseTypeKey = oInspectionCollection.AddOnProcessState;
+						oAppType.LicenseTypeKey = oInspectionCollection.LicenseType;
 						oInspectionCollection.Load();
 
 						CmdSwapView oSwapView = null;
@@ -462,7 +462,7 @@ namespace Welririx.CDR.BusinessLicense
 							oReviewCollection.AddOnProcessState = 1;
 						}
 
-						oAppType.LicenseTypeKey = oReviewCollection.AddOnProcessState;
+						oAppType.LicenseTypeKey = oReviewCollection.LicenseType;
 						oReviewCollection.Load();
 
 						CmdSwapView oSwapView = null;
@@ -515,7 +515,7 @@ namespace Welririx.CDR.BusinessLicense
 						} else {
 							oConditionCollection.AddOnProcessState = 1;
 						}
-						oAppType.LicenseTypeKey = oConditionCollection.AddOnProcessState;
+						oAppType.LicenseTypeKey = oConditionCollection.LicenseType;
 						oConditionCollection.Load();
 
 						CmdSwapView oSwapView = null;
