@@ -491,7 +491,7 @@ namespace Welririx.CDR.BusinessLicense
                     {
                         int accessTypeId = (CurrentUser.GetAccessId("CDR/Business License/Application Types/" +
                                                               EndorsementType.LicenseType.LicenseType +
-                                                                "/EndorsementType/EndorsementType", ref resultCreateAccess));
+                                                                "/Endorsement/Endorsement", ref resultCreateAccess));
                         if (resultCreateAccess.IsSuccess && accessTypeId > 0)
                         {
                             IAccessItem accessItem = (IAccessItem)NewComponent("Welririx.Core.AccessControl.AccessItem");
@@ -582,8 +582,8 @@ namespace Welririx.CDR.BusinessLicense
                                                           OldEndorsementType.Code, ref resultAccessId);
                         nAccessGroupKey = CurrentUser.GetAccessId("CDR/Business License/Application Types/" +
                                                           objEndorsementType.LicenseType.LicenseType + "/Endorsement/" +
-                                                          OldEndorsementType.Code + "/" +
-                                                          OldEndorsementType.Code, ref resultAccessId);
+                                                          objEndorsementType.Code + "/" +
+                                                          objEndorsementType.Code, ref resultAccessId);
 
                         foreach (IEndorsementType item in OldEndorsementType.LicenseType.EndorsementTypes)
                         {
