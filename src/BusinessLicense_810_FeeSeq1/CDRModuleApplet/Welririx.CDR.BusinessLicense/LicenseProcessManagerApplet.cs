@@ -563,11 +563,10 @@ namespace Welririx.CDR.BusinessLicense
                             OpenMessageBox("Could not load InspectionTypeCodeViolationGroup component.");
                         }
                     }
-
-                }
-                else if (g.SelectedKey != null)
-                {
-                    return SetControlValue(sender, Converter.CastToString(g.SelectedKey));
+                    else if (g.SelectedKey != null)
+                    {
+                        return SetControlValue(sender, Converter.CastToString(g.SelectedKey));
+                    }
                 }
             }
 
@@ -631,7 +630,7 @@ namespace Welririx.CDR.BusinessLicense
                                     {
                                         OpenMessageBox("Unable to find Code Violation Group " + (string)selRow.Cells["gcCVGrp"].Value + ".");//TFS 12942
                                     }
-                                    else
+                                    else if (iResult.IsSuccess)
                                     {//set in the codeviolationgroup
                                         inspTypCVGrp.CodeViolationGroup.Code = (string)selRow.Cells["gcCVGrp"].Value;                                        
                                         

@@ -76,7 +76,7 @@ namespace Welririx.CDR.BusinessLicense
                                         {
                                             OpenMessageBox("Unable to find Code Violation Group " + (string)row.Cells["gcCVGrp"].Value + ".");
                                         }
-                                        else
+                                        else if (result.IsSuccess)
                                         {
                                             inspGrpRef.CodeViolationGroup.Code = (string)row.Cells["gcCVGrp"].Value;
                                             int duplication = doesInspLinkExist(inspGrpRef.InspectionType.InspectionTypeKey, inspGrpRef.CodeViolationGroup.Code);
@@ -102,7 +102,7 @@ namespace Welririx.CDR.BusinessLicense
                             }
                             else
                             {
-                                result = inspGrpRef.RollBackTransaction();
+                                inspGrpRef.RollBackTransaction();
                             }
 
                             iinspGrpColl.Clear();
@@ -206,10 +206,10 @@ namespace Welririx.CDR.BusinessLicense
                             OpenMessageBox("Could not load ReviewTypeCodeViolationGroup component.");
                         }
                     }
-                }
-                else if (grd.SelectedKey != null)
-                {
-                    return SetControlValue(source, Converter.CastToString(grd.SelectedKey));
+                    else if (grd.SelectedKey != null)
+                    {
+                        return SetControlValue(source, Converter.CastToString(grd.SelectedKey));
+                    }
                 }
             }
             return Result.Success;
@@ -271,7 +271,7 @@ namespace Welririx.CDR.BusinessLicense
                                     {
                                         OpenMessageBox("Unable to find Code Violation Group " + (string)row.Cells["gcCVGrp"].Value + ".");
                                     }
-                                    else
+                                    else if (result.IsSuccess)
                                     {
                                         revGrpRef.CodeViolationGroup.Code = (string)row.Cells["gcCVGrp"].Value;
 
@@ -290,7 +290,7 @@ namespace Welririx.CDR.BusinessLicense
                             }
                             if ((result.IsSuccess) && (result.IsNoDataFound == false))
                             {
-                                revGrpRef.CommitTransaction();
+                                result = revGrpRef.CommitTransaction();
                             }
                             else
                             {
@@ -390,7 +390,7 @@ namespace Welririx.CDR.BusinessLicense
                                         {
                                             OpenMessageBox("Unable to find Code Violation Group " + (string)row.Cells["gcCVGrp"].Value + ".");
                                         }
-                                        else
+                                        else if (result.IsSuccess)
                                         {
                                             revGrpRef.CodeViolationGroup.Code = (string)row.Cells["gcCVGrp"].Value;
 
@@ -418,7 +418,7 @@ namespace Welririx.CDR.BusinessLicense
                             }
                             else
                             {
-                                result = revGrpRef.RollBackTransaction();
+                                revGrpRef.RollBackTransaction();
                             }
 
                             iRevGrpColl.Clear();
