@@ -414,6 +414,7 @@ namespace Welririx.CDR.BusinessLicense
                     }
                     catch (Exception oException)
                     {
+                        oInspTypeUpd.RollBackTransaction("OnEditInspectionType");
                         OpenErrorBox(oException);
                     }
                 }
@@ -630,7 +631,7 @@ namespace Welririx.CDR.BusinessLicense
                                         IReviewTypeCollection oReviewTypeRL
                                             = (IReviewTypeCollection)CompList.GetByID(m_ReviewTypeCollCompId);
 
-                                        if (oReviewTypeRL != null)
+                                        if (oResult.IsSuccess && oReviewTypeRL != null)
                                         {
                                             this.IsClean = true;
                                             oResult = oReviewTypeRL.RemoveByKey(ReviewTypeKey);

@@ -118,27 +118,30 @@ namespace Welririx.CDR.BusinessLicense
                                         if (res.IsSuccess)
                                         {
                                             res = oreviewType.BeginTransaction("OnCreateReviewType");
-                                            res = oreviewType.Add();
                                             if (res.IsSuccess)
                                             {
-                                                res = res + CreateReviewTypeAccessGroup(ref oreviewType);
+                                                res = oreviewType.Add();
                                                 if (res.IsSuccess)
                                                 {
-                                                    res = oreviewType.CommitTransaction("OnCreateReviewType");
-                                                    if (res.IsSuccess)//commit
+                                                    res = res + CreateReviewTypeAccessGroup(ref oreviewType);
+                                                    if (res.IsSuccess)
                                                     {
-                                                        this.IsClean = true;
-                                                        oCol.Add(oreviewType);
+                                                        res = oreviewType.CommitTransaction("OnCreateReviewType");
+                                                        if (res.IsSuccess)//commit
+                                                        {
+                                                            this.IsClean = true;
+                                                            oCol.Add(oreviewType);
+                                                        }
+                                                    }
+                                                    else
+                                                    {
+                                                        oreviewType.RollBackTransaction("OnCreateReviewType");
                                                     }
                                                 }
                                                 else
                                                 {
                                                     oreviewType.RollBackTransaction("OnCreateReviewType");
                                                 }
-                                            }
-                                            else
-                                            {
-                                                oreviewType.RollBackTransaction("OnCreateReviewType");
                                             }
                                         }
                                     }
@@ -443,7 +446,7 @@ namespace Welririx.CDR.BusinessLicense
                                 }
                             }
                         }
-                        res = oCol.Load();//not our concern to know if it is success.
+                        oCol.Load();//not our concern to know if it is success.
                         gridState.Refresh(true);
                     }
                     catch (Exception ex)
