@@ -141,7 +141,7 @@ namespace Welririx.CDR.BusinessLicense
 							}
 						}
 					
-						ret = oConstraintCollection.Load();
+						oConstraintCollection.Load();
 
 						bool isEditable;
 						if (oConstraintComp.LicenseTypeKey.LicenseTypeKey > 1)

@@ -76,7 +76,7 @@ namespace Welririx.CDR.BusinessLicense
 				else 
 				{
 					result = AddActivitiesFeesNode(key, nodeID);
-					result = AddProcessStatesNode(key, nodeID);
+					result += AddProcessStatesNode(key, nodeID);
 				}
 
 				return result;

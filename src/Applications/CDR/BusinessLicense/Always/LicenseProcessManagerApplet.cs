@@ -202,7 +202,7 @@ namespace Welririx.CDR.BusinessLicense
 
                                         // Removed the condition type from the collectio in the CompList
                                         IConditionTypeCollection typesColl = (IConditionTypeCollection)CompList.GetByID(m_ConditionTypeCollCompId);
-                                        if (typesColl != null)
+                                        if (lresult.IsSuccess && typesColl != null)
                                         {
                                             this.IsClean = true;
                                             lresult = typesColl.RemoveByKey(conditionTypeKey);
@@ -450,7 +450,7 @@ namespace Welririx.CDR.BusinessLicense
                             }
                         }
                         // Refresh the list
-                        result = condTypColl.Load();
+                        condTypColl.Load();
                         grid.Refresh(true);
                     }
                     catch (Exception e)
@@ -683,7 +683,7 @@ namespace Welririx.CDR.BusinessLicense
                                         // Locate the Inspection Type collecitoon for License Types from CompList
                                         // and remove the selected type
                                         IInspectionTypeCollection typesColl = (IInspectionTypeCollection)CompList.GetByID(m_InspTypeCollCompId);
-                                        if (typesColl != null)
+                                        if (lresult.IsSuccess && typesColl != null)
                                         {
                                             this.IsClean = true;
                                             lresult = typesColl.RemoveByKey(inspectionTypeKey);
