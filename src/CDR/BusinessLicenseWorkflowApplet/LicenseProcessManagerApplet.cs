@@ -143,6 +143,16 @@ namespace Welririx.CDR.BusinessLicense
                                 if (oResult.IsSuccess)
                                 {
                                     editItem = true;
+                                    processFormulaClr = false;
+                                    maxInspFormulaClr = false;
+                                    schedFormulaClr = false;
+                                    maxInspFeeClr = false;
+                                    reInspFeeClr = false;
+                                    assignFormulaClr = false;
+                                    feeCodeF = "";
+                                    feeDescF = "";
+                                    feeCodeR = "";
+                                    feeDescR = "";
                                     int nInspTypeKey = int.Parse(row.Cells["gcKey"].Value.ToString());
                                     oInspTypeUpd.Code = row.Cells["gcType"].Value.ToString();
                                     oInspTypeUpd.Description = row.Cells["gcDescription"].Value.ToString();
@@ -404,6 +414,7 @@ namespace Welririx.CDR.BusinessLicense
                     }
                     catch (Exception oException)
                     {
+                        oInspTypeUpd.RollBackTransaction("OnEditInspectionType");
                         OpenErrorBox(oException);
                     }
                 }
@@ -620,7 +631,7 @@ namespace Welririx.CDR.BusinessLicense
                                         IReviewTypeCollection oReviewTypeRL
                                             = (IReviewTypeCollection)CompList.GetByID(m_ReviewTypeCollCompId);
 
-                                        if (oReviewTypeRL != null)
+                                        if (oResult.IsSuccess && oReviewTypeRL != null)
                                         {
                                             this.IsClean = true;
                                             oResult = oReviewTypeRL.RemoveByKey(ReviewTypeKey);

@@ -76,7 +76,7 @@ namespace Welririx.CDR.BusinessLicense
 				else 
 				{
 					result = AddActivitiesFeesNode(key, nodeID);
-					result = AddProcessStatesNode(key, nodeID);
+					result += AddProcessStatesNode(key, nodeID);
 				}
 
 				return result;
@@ -405,7 +405,7 @@ namespace Welririx.CDR.BusinessLicense
 						} else {
 							oInspectionCollection.AddOnProcessState = 1;
 						}
-						oAppType.LicenseTypeKey = oInspectionCollection.AddOnProcessState;
+						oAppType.LicenseTypeKey = oInspectionCollection.LicenseType;
 						oInspectionCollection.Load();
 
 						CmdSwapView oSwapView = null;
@@ -463,7 +463,7 @@ namespace Welririx.CDR.BusinessLicense
 							oReviewCollection.AddOnProcessState = 1;
 						}
 
-						oAppType.LicenseTypeKey = oReviewCollection.AddOnProcessState;
+						oAppType.LicenseTypeKey = oReviewCollection.LicenseType;
 						oReviewCollection.Load();
 
 						CmdSwapView oSwapView = null;
@@ -516,7 +516,7 @@ namespace Welririx.CDR.BusinessLicense
 						} else {
 							oConditionCollection.AddOnProcessState = 1;
 						}
-						oAppType.LicenseTypeKey = oConditionCollection.AddOnProcessState;
+						oAppType.LicenseTypeKey = oConditionCollection.LicenseType;
 						oConditionCollection.Load();
 
 						CmdSwapView oSwapView = null;
