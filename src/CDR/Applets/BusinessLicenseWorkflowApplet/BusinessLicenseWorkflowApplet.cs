@@ -121,27 +121,27 @@ namespace Welririx.CDR.BusinessLicense
                                             if (res.IsSuccess)
                                             {
                                                 res = oreviewType.Add();
+                                            }
+                                            if (res.IsSuccess)
+                                            {
+                                                res = res + CreateReviewTypeAccessGroup(ref oreviewType);
                                                 if (res.IsSuccess)
                                                 {
-                                                    res = res + CreateReviewTypeAccessGroup(ref oreviewType);
-                                                    if (res.IsSuccess)
+                                                    res = oreviewType.CommitTransaction("OnCreateReviewType");
+                                                    if (res.IsSuccess)//commit
                                                     {
-                                                        res = oreviewType.CommitTransaction("OnCreateReviewType");
-                                                        if (res.IsSuccess)//commit
-                                                        {
-                                                            this.IsClean = true;
-                                                            oCol.Add(oreviewType);
-                                                        }
-                                                    }
-                                                    else
-                                                    {
-                                                        oreviewType.RollBackTransaction("OnCreateReviewType");
+                                                        this.IsClean = true;
+                                                        oCol.Add(oreviewType);
                                                     }
                                                 }
                                                 else
                                                 {
                                                     oreviewType.RollBackTransaction("OnCreateReviewType");
                                                 }
+                                            }
+                                            else
+                                            {
+                                                oreviewType.RollBackTransaction("OnCreateReviewType");
                                             }
                                         }
                                     }
