@@ -114,6 +114,24 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			fence.Add();
 		}
 
+		/// <summary>Inspection type "FIRE" of Bakery.</summary>
+		private static void Fire()
+		{
+			InspectionType fire = new InspectionType();
+			fire.Code = "FIRE";
+			fire.LicenseType.LicenseTypeKey = 2;
+			fire.Add();
+		}
+
+		/// <summary>Review type "PLANS" of Bakery.</summary>
+		private static void Plans()
+		{
+			ReviewType plans = new ReviewType();
+			plans.Code = "PLANS";
+			plans.LicenseType.LicenseTypeKey = 2;
+			plans.Add();
+		}
+
 		/// <summary>Creates an endorsement milestone of an endorsement type, ticked as its initial milestone.</summary>
 		private static Screen CreateForEndorsement(Screen screen, string code, string endorsementType)
 		{
@@ -407,10 +425,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		public void InspectionCheckRowsArePickedFromTheirPopupAndCheckedForUnknownResultsAndRepeats()
 		{
 			Screen screen = StatusCheckOf("Inspection");
-			InspectionType fire = new InspectionType();
-			fire.Code = "FIRE";
-			fire.LicenseType.LicenseTypeKey = 2;
-			fire.Add();
+			Fire();
 			InspectionResult passed = new InspectionResult();
 			passed.Code = "PASS";
 			passed.Add();
@@ -468,10 +483,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		public void ReviewCheckRowsAreAddedChangedAndRefusedForUnknownResults()
 		{
 			Screen screen = StatusCheckOf("Review");
-			ReviewType plans = new ReviewType();
-			plans.Code = "PLANS";
-			plans.LicenseType.LicenseTypeKey = 2;
-			plans.Add();
+			Plans();
 			foreach (string code in new[] { "OK", "REJECT" })
 			{
 				ReviewResult result = new ReviewResult();
@@ -567,14 +579,8 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Screen screen = StatusCheckOf(checkType);
 			Sign();
 			Fence();
-			InspectionType fire = new InspectionType();
-			fire.Code = "FIRE";
-			fire.LicenseType.LicenseTypeKey = 2;
-			fire.Add();
-			ReviewType plans = new ReviewType();
-			plans.Code = "PLANS";
-			plans.LicenseType.LicenseTypeKey = 2;
-			plans.Add();
+			Fire();
+			Plans();
 			foreach (string code in new[] { "PASS", "FAIL" })
 			{
 				InspectionResult result = new InspectionResult();
