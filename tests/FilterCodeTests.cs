@@ -336,13 +336,13 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		public void TheFilterCodePopupSavesCodesWithoutAnExpireDate()
 		{
 			Screen screen = new Screen(m_Manager);
-			screen.Runtime.Open(m_Popup, "InspectionResult");
-			screen.Runtime.AddRow("gFilterCodePopup", Screen.Cells("gcCode", "PASS", "gcDescription", "Passed", "gcEffectiveDate", "2020-01-01", "gcExpireDate", ""));
-			screen.Runtime.AddRow("gFilterCodePopup", Screen.Cells("gcCode", "FAIL", "gcDescription", "Failed", "gcEffectiveDate", "2020-01-01", "gcExpireDate", "2099-01-01"));
-			screen.Runtime.ChangeRow("gFilterCodePopup", "FAIL", Screen.Cells("gcExpireDate", ""));
+			screen.Runtime.Open(m_Popup, "LicenseCategory");
+			screen.Runtime.AddRow("gFilterCodePopup", Screen.Cells("gcCode", "RET", "gcDescription", "Retail", "gcEffectiveDate", "2020-01-01", "gcExpireDate", ""));
+			screen.Runtime.AddRow("gFilterCodePopup", Screen.Cells("gcCode", "WHO", "gcDescription", "Wholesale", "gcEffectiveDate", "2020-01-01", "gcExpireDate", "2099-01-01"));
+			screen.Runtime.ChangeRow("gFilterCodePopup", "WHO", Screen.Cells("gcExpireDate", ""));
 
 			Assert.Empty(screen.Runtime.Messages);
-			InspectionResultCollection stored = new InspectionResultCollection();
+			LicenseCategoryCollection stored = new LicenseCategoryCollection();
 			stored.Load();
 			Assert.Equal(2, stored.Count);
 			Assert.Equal(DateTime.MinValue, stored[0].ExpireDate);
