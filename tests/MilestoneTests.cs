@@ -408,6 +408,16 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		}
 
 		[Fact]
+		public void OpenCaseCheckRowsAddedBeforeTheStatusCheckIsSavedAreDeletedOneByOne()
+		{
+			Screen screen = StatusCheckOf("CaseInfo");
+			screen.Runtime.AddRow("gOpenCheckTypeStatus", Screen.Cells("gcStatus", "OPEN"));
+			screen.Runtime.AddRow("gOpenCheckTypeStatus", Screen.Cells("gcStatus", "CLOSED"));
+			screen.Runtime.DeleteRow("gOpenCheckTypeStatus", screen.Rows("gOpenCheckTypeStatus")[1]["gcKey"]);
+			Assert.Equal("OPEN", Assert.Single(screen.Rows("gOpenCheckTypeStatus"))["gcStatus"]);
+		}
+
+		[Fact]
 		public void ApprovedConditionCheckRowsNameAnApprovalCodeThePlatformHolds()
 		{
 			Screen screen = StatusCheckOf("ConditionApproved");
@@ -574,7 +584,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		[InlineData("CaseInfo", "gOpenCheckTypeStatus", "ProcessStateCaseStatusCheck", "gcStatus=OPEN", "gcStatus=CLOSED")]
 		[InlineData("ConditionApproved", "gCheckTypeCond", "ProcessStateConditionStatusCheck", "gcConditionType=FENCE gcApproval=WAIVED", "gcApproval=APPROVED")]
 		[InlineData("Fee", "gCheckTypeFee", "ProcessStateFeeStatusCheck", "gcFeeCode=PF gcFeeType=Permit_fee gcFeeStatus=Paid", "gcFeeStatus=Paid")]
-		public void AChangedCheckRowThatIsNoLongerStoredShowsTheFailure(string checkType, string grid, string rowClass, string added, string changed)
+		public void AChangedOrDeletedCheckRowThatIsNoLongerStoredShowsTheFailure(string checkType, string grid, string rowClass, string added, string changed)
 		{
 			Screen screen = StatusCheckOf(checkType);
 			Sign();
@@ -609,8 +619,9 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Assert.True(row.Delete().IsSuccess);
 
 			screen.Runtime.ChangeRow(grid, "2", CellsOf(changed));
-
 			Assert.Equal(new[] { "Error: Record not found." }, screen.Runtime.Messages);
+			screen.Runtime.DeleteRow(grid, "2");
+			Assert.Equal(new[] { "Error: Record not found.", "Error: Record not found." }, screen.Runtime.Messages);
 		}
 
 		[Fact]

@@ -291,6 +291,7 @@ namespace Welririx.CDR.BusinessLicense
                                     {
                                         if (bAdd)		/* Was a new available */
                                         {
+                                            openCaseStatus.ProcessStateCaseStatusCheckKey = NextProcessStateStatusCheckKey;
                                             rResult = stateStatusCheckCN.ProcessStateCaseStatusChecks.Add(openCaseStatus);
                                         }
 
