@@ -196,7 +196,10 @@ namespace Welririx.CDR.BusinessLicense
 						if (rtn.IsSuccess)
 						{
 							rtn = rdt.CommitTransaction();
-							CloseModalView();
+							if (rtn.IsSuccess)
+							{
+								CloseModalView();
+							}
 						}
 						else
 						{
