@@ -113,6 +113,20 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		}
 
 		[Fact]
+		public void TheEndorsementTypePopupOfAMilestoneListsItsLicenseTypesEndorsementTypes()
+		{
+			Screen screen = WithBakery();
+			AddEndorsement(screen, "LIQ", "Liquor");
+			screen.Tree("IPS_2@PS", "Create a Milestone").Submit("ebProcessState", "APP", "OnProcessStateSave");
+			screen.Tree("IPS_2@PS", "Create a Milestone").Submit("ebProcessState", "ISS", "OnProcessStateSave");
+			screen.Tree("PS@3", "expand").Tree("PSI_2@PS3", "select").Tree("ESI_2@ES3", "select");
+
+			screen.Runtime.Run("LicenseEndorsmentTypePopup");
+			screen.Runtime.Run("OnSearch");
+			Assert.Equal(new[] { "Liquor" }, Column(screen, "gdSearch", "gcDescription"));
+		}
+
+		[Fact]
 		public void AnEndorsementTypeGetsItsMilestonesAndPicksItsMilestonesAndFormula()
 		{
 			Screen screen = WithBakery();
