@@ -683,8 +683,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Assert.Equal("SIGN", screen.Control<Welririx.UI.Web.Controls.DropDownBox>("ddbEndorsementType").Value);
 			Assert.Equal("SIGN", Assert.Single(screen.Rows("gridEndorsementProcessState"))["gcEndorsementType"]);
 
-			screen.Runtime.AddRow("gridEndorsementProcessState", Screen.Cells("gcEndorsementKey", "2"));
-			screen.Runtime.AddRow("gridEndorsementProcessState", Screen.Cells("gcEndorsementKey", "3"));
+			screen.Runtime.AddRows("gridEndorsementProcessState", Screen.Cells("gcEndorsementKey", "2"), Screen.Cells("gcEndorsementKey", "3"));
 			Assert.Equal(new[] { "Message: Endorsement type already exists for this milestone." }, screen.Runtime.Messages);
 			screen.Runtime.Messages.Clear();
 			screen.Runtime.Run("OnProcessStateSave");
