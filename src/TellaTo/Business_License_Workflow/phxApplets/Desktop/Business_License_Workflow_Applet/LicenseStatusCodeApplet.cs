@@ -236,6 +236,7 @@ namespace Welririx.CDR.BusinessLicense
 		protected override Result DeleteGridRows(GridState grid)
 		{
 			Result oResult = Result.Success;
+			IStatusCode oStatus = null;
 			try
 			{
 				IStatusCodeCollection oStatusCollection = (IStatusCodeCollection)base.CompList.GetByID(m_STATUSCODECOL);
@@ -244,7 +245,7 @@ namespace Welririx.CDR.BusinessLicense
 					string sKey = grid.DeletedKeys[0].ToString();
 					if(sKey.Length > 0)
 					{
-						IStatusCode oStatus = null;
+						oStatus = null;
 						foreach(IStatusCode oStat in oStatusCollection)
 						{
 							if(oStat.Code == grid.DeletedKeys[0].ToString())
@@ -310,6 +311,10 @@ namespace Welririx.CDR.BusinessLicense
 			}
 			catch(Exception ex)
 			{
+				if(oStatus != null)
+				{
+					oStatus.RollBackTransaction("DeleteStatus");
+				}
 				oResult = new Result(1, ResultSeverity.Error, "Exception deleting status code.", ex);
 			}
 			return oResult;
