@@ -158,7 +158,7 @@ namespace Welririx.CDR.BusinessLicense
 
                 if (conditionType != null && conditionList != null && psConditionStatusCheckList != null)
                 {
-                    ((IConditionTypeBase)conditionType).ConditionTypeKey = conditionTypeKey;
+                    conditionType.ConditionTypeKey = conditionTypeKey;
                     lresult = conditionType.LoadByKey();
 
                     if (lresult.IsSuccess && lresult != Result.NoDataFound)

@@ -234,7 +234,7 @@ namespace Welririx.CDR.BusinessLicense
                             "CDR/Business License/Application Types/" + ReviewType.LicenseType.LicenseType + 
                             "/Review/" + ReviewType.Code + "/" + ReviewType.Code, ref res2);
 
-                        foreach (IReviewType objReviewType in (IEnumerable)LastReviewType.LicenseType.ReviewTypes)
+                        foreach (IReviewType objReviewType in LastReviewType.LicenseType.ReviewTypes)
                         {
                             if (objReviewType.Code.CompareTo(LastReviewType.Code) == 0)
                             {
