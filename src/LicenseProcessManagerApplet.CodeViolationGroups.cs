@@ -31,7 +31,6 @@ namespace Welririx.CDR.BusinessLicense
             if ((inspGrpRef != null) && (iinspGrpColl != null) && (icvGrp != null))
             {
                 int appTypeKey = (int)GetStateValue("AppTypeKey");
-                int erTypeKey = inspGrpRef.InspectionType.InspectionTypeKey;
 
                 try
                 {
@@ -229,7 +228,6 @@ namespace Welririx.CDR.BusinessLicense
             if ((revGrpRef != null) && (iRevGrpColl != null) && (iCvGrp != null))
             {
                 int appTypeKey = (int)GetStateValue("AppTypeKey");
-                int erTypeKey = revGrpRef.ReviewType.ReviewTypeKey;
 
                 try
                 {
@@ -341,7 +339,6 @@ namespace Welririx.CDR.BusinessLicense
             if ((revGrpRef != null) && (iRevGrpColl != null) && (iCvGrp != null))
             {
                 int appTypeKey = (int)GetStateValue("AppTypeKey");
-                int erTypeKey = revGrpRef.ReviewType.ReviewTypeKey;
 
                 try
                 {

@@ -245,7 +245,6 @@ namespace Welririx.CDR.BusinessLicense
         public Result ConditionFormulaPopupClosed(params object[] val)
         {
             string controlClass = "";
-            IConditionTypeCollection condTypColl = (IConditionTypeCollection)CompList.GetByID("ConditionType");
 
             Result result = Result.Success;
 
@@ -726,7 +725,6 @@ namespace Welririx.CDR.BusinessLicense
         public Result InspectionConditionFormulaPopupClosed(params object[] val)
         {
             string controlClass = "";
-            IInspectionTypeCollection inspTcoll = (IInspectionTypeCollection)CompList.GetByID("InspectionType");
 
             Result result = Result.Success;
 
@@ -779,7 +777,6 @@ namespace Welririx.CDR.BusinessLicense
         public Result MaxInspectionConditionFormulaPopupClosed(params object[] val)
         {
             string controlClass = "";
-            IInspectionTypeCollection inspTcoll = (IInspectionTypeCollection)CompList.GetByID("InspectionType");
 
             Result result = Result.Success;
 

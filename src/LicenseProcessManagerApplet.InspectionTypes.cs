@@ -109,11 +109,9 @@ namespace Welririx.CDR.BusinessLicense
         public Result OnExpireDateFormulaPopup()
         {
             Result result = Result.Success;
-            string keyGrid = "";
-            keyGrid = "ExpirationDateFormula";
            VContext.Session[SessionPopupSource] = VContext.SourceID;
 
-            result = CallChildApplet("Welririx.CDR.BusinessLicense.LicenseFeeSetupCalcIDPopupApplet", new EventDelegate(OnExpireDateFormulaPopupClosed), "Welririx.CDR.BusinessLicense.LicenseApplication", keyGrid, "Formula Popup", 4895, 4897, 4896);
+            result = CallChildApplet("Welririx.CDR.BusinessLicense.LicenseFeeSetupCalcIDPopupApplet", new EventDelegate(OnExpireDateFormulaPopupClosed), "Welririx.CDR.BusinessLicense.LicenseApplication", "ExpirationDateFormula", "Formula Popup", 4895, 4897, 4896);
             return result;
         }
 
@@ -159,11 +157,9 @@ namespace Welririx.CDR.BusinessLicense
         public Result OnNextRenewalDateFormulaPopup()
         {
             Result result = Result.Success;
-            string keyGrid = "";
-            keyGrid = "NextRenewalDateFormula";
             VContext.Session[SessionPopupSource] = VContext.SourceID;
 
-            result = CallChildApplet("Welririx.CDR.BusinessLicense.LicenseFeeSetupCalcIDPopupApplet", new EventDelegate(OnNextRenewalDateFormulaPopupClosed), "Welririx.CDR.BusinessLicense.LicenseApplication", keyGrid, "Formula Popup", 8603, 8604, 8605);
+            result = CallChildApplet("Welririx.CDR.BusinessLicense.LicenseFeeSetupCalcIDPopupApplet", new EventDelegate(OnNextRenewalDateFormulaPopupClosed), "Welririx.CDR.BusinessLicense.LicenseApplication", "NextRenewalDateFormula", "Formula Popup", 8603, 8604, 8605);
             return result;
         }
 

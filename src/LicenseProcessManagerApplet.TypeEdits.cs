@@ -26,8 +26,6 @@ namespace Welririx.CDR.BusinessLicense
         {
             Result oResult = Result.Success;
             GridState grdMaxInspFee = FindGridState("gridInspectionTypes");
-            // Get selected inspection type info
-            IInspectionTypeCollection oInspTypeCA = (IInspectionTypeCollection)CompList.GetByID(m_InspTypeCollCompId);
 
             if (val != null && val.Length > 0 && val[0] is GridState)
             {
@@ -432,7 +430,6 @@ namespace Welririx.CDR.BusinessLicense
 
         public Result ReviewConditionFormulaPopupClosed(params object[] val)
         {
-            IReviewTypeCollection oReviewTypeRL = (IReviewTypeCollection)CompList.GetByID(m_ReviewTypeCollCompId);
             Result oResult = Result.Success;
             string sControlID = "";
             if (VContext.Session[SessionPopupSource] != null)
