@@ -31,18 +31,18 @@ namespace Welririx.CDR.BusinessLicense
                     int accessID;
                     int accessIDCheck;
                     int count = 0;
-                    IInspectionType modInspectionType = (IInspectionType)(NewComponent("Welririx.CDR.BusinessLicense.InspectionType"));
-                    if (modInspectionType != null)
+                    IInspectionType origInspectionType = (IInspectionType)(NewComponent("Welririx.CDR.BusinessLicense.InspectionType"));
+                    if (origInspectionType != null)
                     {
                         //Loading the component by key, as we need the property value of Original Code
-                        modInspectionType.InspectionTypeKey = InspectionType.InspectionTypeKey;
-                        modInspectionType.LoadByKey();
+                        origInspectionType.InspectionTypeKey = InspectionType.InspectionTypeKey;
+                        origInspectionType.LoadByKey();
 
                         //Checking whether our new or original inspection type Code exist in Access Item or not.
                         //If found then don't create new one.
                         accessID = CurrentUser.GetAccessId("CDR/Business License/Application Types/" +
-                        modInspectionType.LicenseType.LicenseType +
-                        "/Inspection/" + modInspectionType.Code + "/" + modInspectionType.Code,
+                        origInspectionType.LicenseType.LicenseType +
+                        "/Inspection/" + origInspectionType.Code + "/" + origInspectionType.Code,
                         ref lresult2);
                         accessIDCheck = CurrentUser.GetAccessId("CDR/Business License/Application Types/" +
                         InspectionType.LicenseType.LicenseType +
@@ -50,15 +50,15 @@ namespace Welririx.CDR.BusinessLicense
                         ref lresult2);
                         //Checking whether the newly changed type code is already exist in the LicenseType Inpection type Collection.
                         //If count is more than one on save, then throw error that type code exists
-                        foreach (IInspectionType inspectionType in modInspectionType.LicenseType.LicenseInspectionTypes)
+                        foreach (IInspectionType inspectionType in origInspectionType.LicenseType.LicenseInspectionTypes)
                         {
-                            if (inspectionType.Code.CompareTo(modInspectionType.Code) == 0)
+                            if (inspectionType.Code.CompareTo(origInspectionType.Code) == 0)
                             {
                                 count++;
                             }
                         }
 
-                        if (modInspectionType.Code.CompareTo(InspectionType.Code) != 0) //if inspection type code has been changed
+                        if (origInspectionType.Code.CompareTo(InspectionType.Code) != 0) //if inspection type code has been changed
                         {
                             if (accessIDCheck > 0)
                             {   //if access item exists for the newly changed code
@@ -78,15 +78,15 @@ namespace Welririx.CDR.BusinessLicense
                                 }
                                 else
                                 {   //if access item not found, creatting new one.
-                                    int i;
-                                    i = CurrentUser.GetAccessId("CDR/Business License/Application Types/" +
+                                    int sourceAccessId;
+                                    sourceAccessId = CurrentUser.GetAccessId("CDR/Business License/Application Types/" +
                                     InspectionType.LicenseType.LicenseType + "/Inspection/Inspection",
                                     ref lresult2);
 
                                     Core.AccessControl.IAccessItem accessItem = (Core.AccessControl.IAccessItem)(NewComponent("Welririx.Core.AccessControl.AccessItem"));
                                     if (accessItem != null)
                                     {
-                                        accessItem.AccessId = i;
+                                        accessItem.AccessId = sourceAccessId;
                                         accessItem.LoadByKey();
                                         accessItem.AccessGroup.LoadByKey();
                                         lresult += AddTypeAccessGroup(accessItem.AccessGroup.AccessGroupKey, m_InspTypeSourceAccessGroupKey, InspectionType.Code);
@@ -97,15 +97,15 @@ namespace Welririx.CDR.BusinessLicense
                         else if (lresult2.Code == 2934002 && accessID == 0)
                         {
                             //if inspection type is not found in access item, creatting new one.
-                            int i;
-                            i = CurrentUser.GetAccessId("CDR/Business License/Application Types/" +
+                            int sourceAccessId;
+                            sourceAccessId = CurrentUser.GetAccessId("CDR/Business License/Application Types/" +
                             InspectionType.LicenseType.LicenseType + "/Inspection/Inspection",
                             ref lresult2);
 
                             Core.AccessControl.IAccessItem accessItem = (Core.AccessControl.IAccessItem)(NewComponent("Welririx.Core.AccessControl.AccessItem"));
                             if (accessItem != null)
                             {
-                                accessItem.AccessId = i;
+                                accessItem.AccessId = sourceAccessId;
                                 accessItem.LoadByKey();
                                 accessItem.AccessGroup.LoadByKey();
                                 lresult += AddTypeAccessGroup(accessItem.AccessGroup.AccessGroupKey, m_InspTypeSourceAccessGroupKey, InspectionType.Code);

@@ -563,8 +563,8 @@ namespace Welririx.CDR.BusinessLicense
             {
                 if (objEndorsementType != null)
                 {
-                    int nOldAccessGroupKey = 0;
-                    int nAccessGroupKey = 0;
+                    int nOldAccessId = 0;
+                    int nAccessId = 0;
                     int nCount = 0;
 
                     IEndorsementType OldEndorsementType = (IEndorsementType)NewComponent("Welririx.CDR.BusinessLicense.EndorsementType");
@@ -572,11 +572,11 @@ namespace Welririx.CDR.BusinessLicense
                     {
                         OldEndorsementType.EndorsementTypeKey = objEndorsementType.EndorsementTypeKey;
                         OldEndorsementType.LoadByKey();
-                        nOldAccessGroupKey = CurrentUser.GetAccessId("CDR/Business License/Application Types/" +
+                        nOldAccessId = CurrentUser.GetAccessId("CDR/Business License/Application Types/" +
                                                           OldEndorsementType.LicenseType.LicenseType + "/Endorsement/" +
                                                           OldEndorsementType.Code + "/" +
                                                           OldEndorsementType.Code, ref resultAccessId);
-                        nAccessGroupKey = CurrentUser.GetAccessId("CDR/Business License/Application Types/" +
+                        nAccessId = CurrentUser.GetAccessId("CDR/Business License/Application Types/" +
                                                           objEndorsementType.LicenseType.LicenseType + "/Endorsement/" +
                                                           objEndorsementType.Code + "/" +
                                                           objEndorsementType.Code, ref resultAccessId);
@@ -591,17 +591,17 @@ namespace Welririx.CDR.BusinessLicense
 
                         if (OldEndorsementType.Code.CompareTo(objEndorsementType.Code) != 0)
                         {
-                            if (nAccessGroupKey > 0)
+                            if (nAccessId > 0)
                             {
                                 if (nCount == 1)   // check in ref endorsement type collection
                                 {
-                                    result = result + DeleteTypeAccessGroup(nOldAccessGroupKey);
+                                    result = result + DeleteTypeAccessGroup(nOldAccessId);
                                 }
 
                             }
-                            else if (nOldAccessGroupKey > 0 && nCount == 1)   // check in ref endorsement type collection
+                            else if (nOldAccessId > 0 && nCount == 1)   // check in ref endorsement type collection
                             {
-                                result = result + UpdateTypeAccessGroup(nOldAccessGroupKey, objEndorsementType.Code);
+                                result = result + UpdateTypeAccessGroup(nOldAccessId, objEndorsementType.Code);
                             }
                             else
                             {
@@ -620,7 +620,7 @@ namespace Welririx.CDR.BusinessLicense
                             }
 
                         }
-                        else if (resultAccessId.Code == 2934002 && nOldAccessGroupKey == 0)
+                        else if (resultAccessId.Code == 2934002 && nOldAccessId == 0)
                         {
                             int accessTypeId = (CurrentUser.GetAccessId("CDR/Business License/Application Types/" +
                                                                                   objEndorsementType.LicenseType.LicenseType +
