@@ -475,12 +475,12 @@ namespace Welririx.CDR.BusinessLicense
                     }
                     else
                     {
-                        string cDTailString = "PSI_" + dApTypeKey.ToString() + "@PS" + dProcStateKey.ToString();
+                        string strNodeKey = "PSI_" + dApTypeKey.ToString() + "@PS" + dProcStateKey.ToString();
 
-                        TreeNodeWeb node1 = new TreeNodeWeb(cDTailString, "Code Violation Groups");
+                        TreeNodeWeb node1 = new TreeNodeWeb(strNodeKey, "Code Violation Groups");
                         node1.IconUrl = "none";
                         base.Page.AddCommand(new CmdAddTreeNode(m_PROCESSMANAGER_TREE_ID, nodeID, node1, true));
-                        base.Page.AddCommand(new CmdNoMoreTreeNodes(m_PROCESSMANAGER_TREE_ID, cDTailString));
+                        base.Page.AddCommand(new CmdNoMoreTreeNodes(m_PROCESSMANAGER_TREE_ID, strNodeKey));
                     }
                 }
             }

@@ -536,23 +536,23 @@ namespace Welririx.CDR.BusinessLicense
             Result res = Result.Success;
             VContext.Session[SessionPopupSource] = VContext.SourceID; // try to store the "gridInspTypes" string in the session
             string CalcIdType = "";
-            int nTitleId = 0;
-            int nNameColId = 0;
-            int nKeyColId = 0;
+            int nAddAccessId = 0;
+            int nUpdAccessId = 0;
+            int nDelAccessId = 0;
 
             if (VContext.SourceID.IndexOf("gridInspectionTypes") > -1)
             {
                 CalcIdType = "InspectionAssignmentGroup";
-                nTitleId = 3199;
-                nNameColId = 3201;
-                nKeyColId = 3203;
+                nAddAccessId = 3199;
+                nUpdAccessId = 3201;
+                nDelAccessId = 3203;
             }
             else if (VContext.SourceID.IndexOf("gridReviewTypes") > -1)
             {
                 CalcIdType = "ReviewAssignmentGroup";
-                nTitleId = 5046;
-                nNameColId = 5048;
-                nKeyColId = 5047;
+                nAddAccessId = 5046;
+                nUpdAccessId = 5048;
+                nDelAccessId = 5047;
             }
 
             // call popup containing CalcID retrieval concept
@@ -562,7 +562,7 @@ namespace Welririx.CDR.BusinessLicense
             res = CallChildApplet("Welririx.CDR.BusinessLicense.LicenseFeeSetupCalcIDPopupApplet",
                                   new EventDelegate(AssignmentGroupFormulaPopupClosed),
                                   "Welririx.CDR.BusinessLicense.LicenseApplication", CalcIdType, "Formula Popup",
-                                  nTitleId, nNameColId, nKeyColId);
+                                  nAddAccessId, nUpdAccessId, nDelAccessId);
 
             return res;
         }

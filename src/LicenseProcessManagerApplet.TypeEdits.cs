@@ -95,15 +95,15 @@ namespace Welririx.CDR.BusinessLicense
             try
             {
                 // Get the inspection type collection.
-                IInspectionTypeCollection oInspTypeE = (IInspectionTypeCollection)CompList.GetByID(m_InspTypeCollCompId);
+                IInspectionTypeCollection oInspTypeColl = (IInspectionTypeCollection)CompList.GetByID(m_InspTypeCollCompId);
 
                 // Check for component load failure.
-                if (oInspTypeE == null)
+                if (oInspTypeColl == null)
                     return new Result(100, ResultSeverity.Severe,
                         "Could not load Inspection Type Collection from component list.");
 
                 // Save this for future use.
-                int nLicTypeKey = oInspTypeE.LicenseType;
+                int nLicTypeKey = oInspTypeColl.LicenseType;
 
                 // Get a new instance of the inspection type component.
                 IInspectionType oInspTypeUpd = (IInspectionType)ServerApplication.NewComponent(
@@ -405,7 +405,7 @@ namespace Welririx.CDR.BusinessLicense
                             }
                         }
                         // Reload the inspection type collection.
-                        oResult += oInspTypeE.Load();
+                        oResult += oInspTypeColl.Load();
 
                         // Refresh the control before returning.
                         grdInspTypes.Refresh(true);
