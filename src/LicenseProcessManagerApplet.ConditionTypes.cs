@@ -136,7 +136,7 @@ namespace Welririx.CDR.BusinessLicense
                 GridState grid = (GridState)GetControlValueContaining("gridConditionTypes");
                 if (grid == null || grid.DeletedKeys.Count == 0)
                 {
-                    return new Result(100,
+                    return new Result(ErrorCode.UnknownProblem,
                         ResultSeverity.Error,
                         "Could not find grid or grids deleted keys in control list");
                 }
@@ -310,7 +310,7 @@ namespace Welririx.CDR.BusinessLicense
                 IConditionTypeCollection condTypColl = (IConditionTypeCollection)CompList.GetByID(m_ConditionTypeCollCompId);
                 if (condTypColl == null)
                 {
-                    return new Result(100,
+                    return new Result(ErrorCode.UnknownProblem,
                         ResultSeverity.Error,
                         "Could not load Condition Type Collection from component list.");
                 }
@@ -327,7 +327,7 @@ namespace Welririx.CDR.BusinessLicense
                     GridState grid = (GridState)GetControlValueContaining("gridConditionTypes");
                     if (grid == null || grid.UpdatedRows.Count == 0)
                     {
-                        return new Result(100,
+                        return new Result(ErrorCode.UnknownProblem,
                             ResultSeverity.Error,
                             "Could not find grid or updated rows in control list");
                     }
@@ -480,7 +480,7 @@ namespace Welririx.CDR.BusinessLicense
                 IConditionTypeCollection condTypColl = (IConditionTypeCollection)CompList.GetByID(m_ConditionTypeCollCompId);
                 if (condTypColl == null)
                 {
-                    return new Result(100,
+                    return new Result(ErrorCode.UnknownProblem,
                         ResultSeverity.Error,
                         "Could not load Condition Type Collection from component list.");
                 }
@@ -497,7 +497,7 @@ namespace Welririx.CDR.BusinessLicense
                     GridState grid = (GridState)GetControlValueContaining("gridConditionTypes");
                     if (grid == null || grid.AddedRows.Count == 0)
                     {
-                        return new Result(100,
+                        return new Result(ErrorCode.UnknownProblem,
                             ResultSeverity.Error,
                             "Could not find grid or grids added rows in control list");
                     }
@@ -617,7 +617,7 @@ namespace Welririx.CDR.BusinessLicense
                 GridState grid = (GridState)GetControlValueContaining("gridInspectionTypes");
                 if (grid == null || grid.DeletedKeys.Count == 0)
                 {
-                    return new Result(100,
+                    return new Result(ErrorCode.UnknownProblem,
                         ResultSeverity.Error,
                         "Could not find grid or grids deleted keys in control list");
                 }

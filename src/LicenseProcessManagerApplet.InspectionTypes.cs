@@ -218,7 +218,7 @@ namespace Welririx.CDR.BusinessLicense
                 IInspectionTypeCollection inspTypeColl = (IInspectionTypeCollection)CompList.GetByID(m_InspTypeCollCompId);
                 if (inspTypeColl == null)
                 {
-                    return new Result(100, ResultSeverity.Error, "Could not load Inspection Type Collection from component list.");
+                    return new Result(ErrorCode.UnknownProblem, ResultSeverity.Error, "Could not load Inspection Type Collection from component list.");
                 }
                 int nLicTypeKey = inspTypeColl.LicenseType;
                 IInspectionType newInspType = (IInspectionType)ServerApplication.NewComponent("Welririx.CDR.BusinessLicense.InspectionType", null, CurrentUser);
@@ -228,7 +228,7 @@ namespace Welririx.CDR.BusinessLicense
                     GridState gState = (GridState)GetControlValueContaining("gridInspectionTypes");
                     if (gState == null || gState.AddedRows.Count == 0)
                     {
-                        return new Result(100, ResultSeverity.Error, "Could not find grid or grids added rows in control list");
+                        return new Result(ErrorCode.UnknownProblem, ResultSeverity.Error, "Could not find grid or grids added rows in control list");
                     }
 
                     try

@@ -31,7 +31,7 @@ namespace Welririx.CDR.BusinessLicense
             {
                 IReviewTypeCollection oCol = (IReviewTypeCollection)this.CompList.GetByID(m_ReviewTypeCollCompId);
                 if (oCol == null)
-                    return new Result(100, ResultSeverity.Error, "Could not load Review Type Collection from component list.");
+                    return new Result(ErrorCode.UnknownProblem, ResultSeverity.Error, "Could not load Review Type Collection from component list.");
 
                 int nLicenseTypeKey = oCol.LicenseType;
 
@@ -41,7 +41,7 @@ namespace Welririx.CDR.BusinessLicense
                     GridState gridState = (GridState)GetControlValueContaining("gridReviewTypes");
                     if (gridState == null || gridState.AddedRows.Count == 0)
                     {
-                        return new Result(100, ResultSeverity.Error, "Could not find grid or grids added rows in control list");
+                        return new Result(ErrorCode.UnknownProblem, ResultSeverity.Error, "Could not find grid or grids added rows in control list");
                     }
                     try
                     {
@@ -305,7 +305,7 @@ namespace Welririx.CDR.BusinessLicense
                 IReviewTypeCollection oCol = (IReviewTypeCollection)this.CompList.GetByID(m_ReviewTypeCollCompId);
                 
                 if (oCol == null)
-                    return new Result(100, ResultSeverity.Error, "Could not load Review Type Collection from component list.");
+                    return new Result(ErrorCode.UnknownProblem, ResultSeverity.Error, "Could not load Review Type Collection from component list.");
 
                 int nLicenseTypeKey = oCol.LicenseType;
 
@@ -315,7 +315,7 @@ namespace Welririx.CDR.BusinessLicense
                     GridState gridState = (GridState)GetControlValueContaining("gridReviewTypes");
                     if (gridState == null || gridState.UpdatedRows.Count == 0)
                     {
-                        return new Result(100, ResultSeverity.Error, "Could not find grid or updated rows in control list");
+                        return new Result(ErrorCode.UnknownProblem, ResultSeverity.Error, "Could not find grid or updated rows in control list");
                     }
                     try
                     {
@@ -679,7 +679,7 @@ namespace Welririx.CDR.BusinessLicense
                                 // get category of updated license 
                                 int nLicenseTypeCategoryKey = oLicense.LicenseTypeCategory.LicenseTypeCategoryKey;
 
-                                if (nLicenseTypeCategoryKey == 1 ||
+                                if (nLicenseTypeCategoryKey == m_RootKey ||
                                     bForceUpdatePage == true)
                                 {
                                     res = PopulateApplicationTypesChildNodes(m_APPLICATIONTYPES_ID);

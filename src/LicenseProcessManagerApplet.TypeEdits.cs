@@ -99,7 +99,7 @@ namespace Welririx.CDR.BusinessLicense
 
                 // Check for component load failure.
                 if (oInspTypeColl == null)
-                    return new Result(100, ResultSeverity.Severe,
+                    return new Result(ErrorCode.UnknownProblem, ResultSeverity.Severe,
                         "Could not load Inspection Type Collection from component list.");
 
                 // Save this for future use.
@@ -116,7 +116,7 @@ namespace Welririx.CDR.BusinessLicense
                     GridState grdInspTypes = (GridState)GetControlValueContaining("gridInspectionTypes");
 
                     if (grdInspTypes == null || grdInspTypes.UpdatedRows.Count == 0)
-                        return new Result(100, ResultSeverity.Severe,
+                        return new Result(ErrorCode.UnknownProblem, ResultSeverity.Severe,
                             "Could not find grid or updated rows in control list");
 
                     try
@@ -486,7 +486,7 @@ namespace Welririx.CDR.BusinessLicense
                     (GridState)GetControlValueContaining("gridEndorsementTypes");
 
                 if (grdEndorTypes == null || grdEndorTypes.DeletedKeys.Count == 0)
-                    return new Result(100, ResultSeverity.Severe,
+                    return new Result(ErrorCode.UnknownProblem, ResultSeverity.Severe,
                         BusinessLicenseErr.ERR_ITEM_NOT_FOUND_IN_LIST,
                         AppletConstants.strEndorTypeGrid);
 
@@ -557,7 +557,7 @@ namespace Welririx.CDR.BusinessLicense
                     (GridState)GetControlValueContaining("gridReviewTypes");
 
                 if (grdReviewTypes == null || grdReviewTypes.DeletedKeys.Count == 0)
-                    return new Result(100, ResultSeverity.Severe,
+                    return new Result(ErrorCode.UnknownProblem, ResultSeverity.Severe,
                         BusinessLicenseErr.ERR_ITEM_NOT_FOUND_IN_LIST,
                         AppletConstants.strReviewTypeGrid);
 
