@@ -240,7 +240,7 @@ namespace Welririx.CDR.BusinessLicense
             return lresult;
         }
 
-        #region add if needed
+        #region Condition formula popup
 
         public Result ConditionFormulaPopupClosed(params object[] val)
         {
