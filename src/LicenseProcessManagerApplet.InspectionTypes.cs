@@ -109,11 +109,9 @@ namespace Welririx.CDR.BusinessLicense
         public Result OnExpireDateFormulaPopup()
         {
             Result result = Result.Success;
-            string keyGrid = "";
-            keyGrid = "ExpirationDateFormula";
            VContext.Session[SessionPopupSource] = VContext.SourceID;
 
-            result = CallChildApplet("Welririx.CDR.BusinessLicense.LicenseFeeSetupCalcIDPopupApplet", new EventDelegate(OnExpireDateFormulaPopupClosed), "Welririx.CDR.BusinessLicense.LicenseApplication", keyGrid, "Formula Popup", 4895, 4897, 4896);
+            result = CallChildApplet("Welririx.CDR.BusinessLicense.LicenseFeeSetupCalcIDPopupApplet", new EventDelegate(OnExpireDateFormulaPopupClosed), "Welririx.CDR.BusinessLicense.LicenseApplication", "ExpirationDateFormula", "Formula Popup", 4895, 4897, 4896);
             return result;
         }
 
@@ -159,11 +157,9 @@ namespace Welririx.CDR.BusinessLicense
         public Result OnNextRenewalDateFormulaPopup()
         {
             Result result = Result.Success;
-            string keyGrid = "";
-            keyGrid = "NextRenewalDateFormula";
             VContext.Session[SessionPopupSource] = VContext.SourceID;
 
-            result = CallChildApplet("Welririx.CDR.BusinessLicense.LicenseFeeSetupCalcIDPopupApplet", new EventDelegate(OnNextRenewalDateFormulaPopupClosed), "Welririx.CDR.BusinessLicense.LicenseApplication", keyGrid, "Formula Popup", 8603, 8604, 8605);
+            result = CallChildApplet("Welririx.CDR.BusinessLicense.LicenseFeeSetupCalcIDPopupApplet", new EventDelegate(OnNextRenewalDateFormulaPopupClosed), "Welririx.CDR.BusinessLicense.LicenseApplication", "NextRenewalDateFormula", "Formula Popup", 8603, 8604, 8605);
             return result;
         }
 
@@ -222,7 +218,7 @@ namespace Welririx.CDR.BusinessLicense
                 IInspectionTypeCollection inspTypeColl = (IInspectionTypeCollection)CompList.GetByID(m_InspTypeCollCompId);
                 if (inspTypeColl == null)
                 {
-                    return new Result(100, ResultSeverity.Error, "Could not load Inspection Type Collection from component list.");
+                    return new Result(ErrorCode.UnknownProblem, ResultSeverity.Error, "Could not load Inspection Type Collection from component list.");
                 }
                 int nLicTypeKey = inspTypeColl.LicenseType;
                 IInspectionType newInspType = (IInspectionType)ServerApplication.NewComponent("Welririx.CDR.BusinessLicense.InspectionType", null, CurrentUser);
@@ -232,7 +228,7 @@ namespace Welririx.CDR.BusinessLicense
                     GridState gState = (GridState)GetControlValueContaining("gridInspectionTypes");
                     if (gState == null || gState.AddedRows.Count == 0)
                     {
-                        return new Result(100, ResultSeverity.Error, "Could not find grid or grids added rows in control list");
+                        return new Result(ErrorCode.UnknownProblem, ResultSeverity.Error, "Could not find grid or grids added rows in control list");
                     }
 
                     try
@@ -567,8 +563,8 @@ namespace Welririx.CDR.BusinessLicense
             {
                 if (objEndorsementType != null)
                 {
-                    int nOldAccessGroupKey = 0;
-                    int nAccessGroupKey = 0;
+                    int nOldAccessId = 0;
+                    int nAccessId = 0;
                     int nCount = 0;
 
                     IEndorsementType OldEndorsementType = (IEndorsementType)NewComponent("Welririx.CDR.BusinessLicense.EndorsementType");
@@ -576,11 +572,11 @@ namespace Welririx.CDR.BusinessLicense
                     {
                         OldEndorsementType.EndorsementTypeKey = objEndorsementType.EndorsementTypeKey;
                         OldEndorsementType.LoadByKey();
-                        nOldAccessGroupKey = CurrentUser.GetAccessId("CDR/Business License/Application Types/" +
+                        nOldAccessId = CurrentUser.GetAccessId("CDR/Business License/Application Types/" +
                                                           OldEndorsementType.LicenseType.LicenseType + "/Endorsement/" +
                                                           OldEndorsementType.Code + "/" +
                                                           OldEndorsementType.Code, ref resultAccessId);
-                        nAccessGroupKey = CurrentUser.GetAccessId("CDR/Business License/Application Types/" +
+                        nAccessId = CurrentUser.GetAccessId("CDR/Business License/Application Types/" +
                                                           objEndorsementType.LicenseType.LicenseType + "/Endorsement/" +
                                                           objEndorsementType.Code + "/" +
                                                           objEndorsementType.Code, ref resultAccessId);
@@ -595,17 +591,17 @@ namespace Welririx.CDR.BusinessLicense
 
                         if (OldEndorsementType.Code.CompareTo(objEndorsementType.Code) != 0)
                         {
-                            if (nAccessGroupKey > 0)
+                            if (nAccessId > 0)
                             {
                                 if (nCount == 1)   // check in ref endorsement type collection
                                 {
-                                    result = result + DeleteTypeAccessGroup(nOldAccessGroupKey);
+                                    result = result + DeleteTypeAccessGroup(nOldAccessId);
                                 }
 
                             }
-                            else if (nOldAccessGroupKey > 0 && nCount == 1)   // check in ref endorsement type collection
+                            else if (nOldAccessId > 0 && nCount == 1)   // check in ref endorsement type collection
                             {
-                                result = result + UpdateTypeAccessGroup(nOldAccessGroupKey, objEndorsementType.Code);
+                                result = result + UpdateTypeAccessGroup(nOldAccessId, objEndorsementType.Code);
                             }
                             else
                             {
@@ -624,7 +620,7 @@ namespace Welririx.CDR.BusinessLicense
                             }
 
                         }
-                        else if (resultAccessId.Code == 2934002 && nOldAccessGroupKey == 0)
+                        else if (resultAccessId.Code == 2934002 && nOldAccessId == 0)
                         {
                             int accessTypeId = (CurrentUser.GetAccessId("CDR/Business License/Application Types/" +
                                                                                   objEndorsementType.LicenseType.LicenseType +

@@ -26,8 +26,6 @@ namespace Welririx.CDR.BusinessLicense
         {
             Result oResult = Result.Success;
             GridState grdMaxInspFee = FindGridState("gridInspectionTypes");
-            // Get selected inspection type info
-            IInspectionTypeCollection oInspTypeCA = (IInspectionTypeCollection)CompList.GetByID(m_InspTypeCollCompId);
 
             if (val != null && val.Length > 0 && val[0] is GridState)
             {
@@ -97,15 +95,15 @@ namespace Welririx.CDR.BusinessLicense
             try
             {
                 // Get the inspection type collection.
-                IInspectionTypeCollection oInspTypeE = (IInspectionTypeCollection)CompList.GetByID(m_InspTypeCollCompId);
+                IInspectionTypeCollection oInspTypeColl = (IInspectionTypeCollection)CompList.GetByID(m_InspTypeCollCompId);
 
                 // Check for component load failure.
-                if (oInspTypeE == null)
-                    return new Result(100, ResultSeverity.Severe,
+                if (oInspTypeColl == null)
+                    return new Result(ErrorCode.UnknownProblem, ResultSeverity.Severe,
                         "Could not load Inspection Type Collection from component list.");
 
                 // Save this for future use.
-                int nLicTypeKey = oInspTypeE.LicenseType;
+                int nLicTypeKey = oInspTypeColl.LicenseType;
 
                 // Get a new instance of the inspection type component.
                 IInspectionType oInspTypeUpd = (IInspectionType)ServerApplication.NewComponent(
@@ -118,7 +116,7 @@ namespace Welririx.CDR.BusinessLicense
                     GridState grdInspTypes = (GridState)GetControlValueContaining("gridInspectionTypes");
 
                     if (grdInspTypes == null || grdInspTypes.UpdatedRows.Count == 0)
-                        return new Result(100, ResultSeverity.Severe,
+                        return new Result(ErrorCode.UnknownProblem, ResultSeverity.Severe,
                             "Could not find grid or updated rows in control list");
 
                     try
@@ -407,7 +405,7 @@ namespace Welririx.CDR.BusinessLicense
                             }
                         }
                         // Reload the inspection type collection.
-                        oResult += oInspTypeE.Load();
+                        oResult += oInspTypeColl.Load();
 
                         // Refresh the control before returning.
                         grdInspTypes.Refresh(true);
@@ -432,7 +430,6 @@ namespace Welririx.CDR.BusinessLicense
 
         public Result ReviewConditionFormulaPopupClosed(params object[] val)
         {
-            IReviewTypeCollection oReviewTypeRL = (IReviewTypeCollection)CompList.GetByID(m_ReviewTypeCollCompId);
             Result oResult = Result.Success;
             string sControlID = "";
             if (VContext.Session[SessionPopupSource] != null)
@@ -489,7 +486,7 @@ namespace Welririx.CDR.BusinessLicense
                     (GridState)GetControlValueContaining("gridEndorsementTypes");
 
                 if (grdEndorTypes == null || grdEndorTypes.DeletedKeys.Count == 0)
-                    return new Result(100, ResultSeverity.Severe,
+                    return new Result(ErrorCode.UnknownProblem, ResultSeverity.Severe,
                         BusinessLicenseErr.ERR_ITEM_NOT_FOUND_IN_LIST,
                         AppletConstants.strEndorTypeGrid);
 
@@ -560,7 +557,7 @@ namespace Welririx.CDR.BusinessLicense
                     (GridState)GetControlValueContaining("gridReviewTypes");
 
                 if (grdReviewTypes == null || grdReviewTypes.DeletedKeys.Count == 0)
-                    return new Result(100, ResultSeverity.Severe,
+                    return new Result(ErrorCode.UnknownProblem, ResultSeverity.Severe,
                         BusinessLicenseErr.ERR_ITEM_NOT_FOUND_IN_LIST,
                         AppletConstants.strReviewTypeGrid);
 

@@ -31,7 +31,6 @@ namespace Welririx.CDR.BusinessLicense
             if ((inspGrpRef != null) && (iinspGrpColl != null) && (icvGrp != null))
             {
                 int appTypeKey = (int)GetStateValue("AppTypeKey");
-                int erTypeKey = inspGrpRef.InspectionType.InspectionTypeKey;
 
                 try
                 {
@@ -229,7 +228,6 @@ namespace Welririx.CDR.BusinessLicense
             if ((revGrpRef != null) && (iRevGrpColl != null) && (iCvGrp != null))
             {
                 int appTypeKey = (int)GetStateValue("AppTypeKey");
-                int erTypeKey = revGrpRef.ReviewType.ReviewTypeKey;
 
                 try
                 {
@@ -341,7 +339,6 @@ namespace Welririx.CDR.BusinessLicense
             if ((revGrpRef != null) && (iRevGrpColl != null) && (iCvGrp != null))
             {
                 int appTypeKey = (int)GetStateValue("AppTypeKey");
-                int erTypeKey = revGrpRef.ReviewType.ReviewTypeKey;
 
                 try
                 {
@@ -478,12 +475,12 @@ namespace Welririx.CDR.BusinessLicense
                     }
                     else
                     {
-                        string cDTailString = "PSI_" + dApTypeKey.ToString() + "@PS" + dProcStateKey.ToString();
+                        string strNodeKey = "PSI_" + dApTypeKey.ToString() + "@PS" + dProcStateKey.ToString();
 
-                        TreeNodeWeb node1 = new TreeNodeWeb(cDTailString, "Code Violation Groups");
+                        TreeNodeWeb node1 = new TreeNodeWeb(strNodeKey, "Code Violation Groups");
                         node1.IconUrl = "none";
                         base.Page.AddCommand(new CmdAddTreeNode(m_PROCESSMANAGER_TREE_ID, nodeID, node1, true));
-                        base.Page.AddCommand(new CmdNoMoreTreeNodes(m_PROCESSMANAGER_TREE_ID, cDTailString));
+                        base.Page.AddCommand(new CmdNoMoreTreeNodes(m_PROCESSMANAGER_TREE_ID, strNodeKey));
                     }
                 }
             }

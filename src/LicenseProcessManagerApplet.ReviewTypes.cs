@@ -31,7 +31,7 @@ namespace Welririx.CDR.BusinessLicense
             {
                 IReviewTypeCollection oCol = (IReviewTypeCollection)this.CompList.GetByID(m_ReviewTypeCollCompId);
                 if (oCol == null)
-                    return new Result(100, ResultSeverity.Error, "Could not load Review Type Collection from component list.");
+                    return new Result(ErrorCode.UnknownProblem, ResultSeverity.Error, "Could not load Review Type Collection from component list.");
 
                 int nLicenseTypeKey = oCol.LicenseType;
 
@@ -41,7 +41,7 @@ namespace Welririx.CDR.BusinessLicense
                     GridState gridState = (GridState)GetControlValueContaining("gridReviewTypes");
                     if (gridState == null || gridState.AddedRows.Count == 0)
                     {
-                        return new Result(100, ResultSeverity.Error, "Could not find grid or grids added rows in control list");
+                        return new Result(ErrorCode.UnknownProblem, ResultSeverity.Error, "Could not find grid or grids added rows in control list");
                     }
                     try
                     {
@@ -234,7 +234,7 @@ namespace Welririx.CDR.BusinessLicense
                             "CDR/Business License/Application Types/" + ReviewType.LicenseType.LicenseType + 
                             "/Review/" + ReviewType.Code + "/" + ReviewType.Code, ref res2);
 
-                        foreach (IReviewType objReviewType in (IEnumerable)LastReviewType.LicenseType.ReviewTypes)
+                        foreach (IReviewType objReviewType in LastReviewType.LicenseType.ReviewTypes)
                         {
                             if (objReviewType.Code.CompareTo(LastReviewType.Code) == 0)
                             {
@@ -305,7 +305,7 @@ namespace Welririx.CDR.BusinessLicense
                 IReviewTypeCollection oCol = (IReviewTypeCollection)this.CompList.GetByID(m_ReviewTypeCollCompId);
                 
                 if (oCol == null)
-                    return new Result(100, ResultSeverity.Error, "Could not load Review Type Collection from component list.");
+                    return new Result(ErrorCode.UnknownProblem, ResultSeverity.Error, "Could not load Review Type Collection from component list.");
 
                 int nLicenseTypeKey = oCol.LicenseType;
 
@@ -315,7 +315,7 @@ namespace Welririx.CDR.BusinessLicense
                     GridState gridState = (GridState)GetControlValueContaining("gridReviewTypes");
                     if (gridState == null || gridState.UpdatedRows.Count == 0)
                     {
-                        return new Result(100, ResultSeverity.Error, "Could not find grid or updated rows in control list");
+                        return new Result(ErrorCode.UnknownProblem, ResultSeverity.Error, "Could not find grid or updated rows in control list");
                     }
                     try
                     {
@@ -536,23 +536,23 @@ namespace Welririx.CDR.BusinessLicense
             Result res = Result.Success;
             VContext.Session[SessionPopupSource] = VContext.SourceID; // try to store the "gridInspTypes" string in the session
             string CalcIdType = "";
-            int nTitleId = 0;
-            int nNameColId = 0;
-            int nKeyColId = 0;
+            int nAddAccessId = 0;
+            int nUpdAccessId = 0;
+            int nDelAccessId = 0;
 
             if (VContext.SourceID.IndexOf("gridInspectionTypes") > -1)
             {
                 CalcIdType = "InspectionAssignmentGroup";
-                nTitleId = 3199;
-                nNameColId = 3201;
-                nKeyColId = 3203;
+                nAddAccessId = 3199;
+                nUpdAccessId = 3201;
+                nDelAccessId = 3203;
             }
             else if (VContext.SourceID.IndexOf("gridReviewTypes") > -1)
             {
                 CalcIdType = "ReviewAssignmentGroup";
-                nTitleId = 5046;
-                nNameColId = 5048;
-                nKeyColId = 5047;
+                nAddAccessId = 5046;
+                nUpdAccessId = 5048;
+                nDelAccessId = 5047;
             }
 
             // call popup containing CalcID retrieval concept
@@ -562,7 +562,7 @@ namespace Welririx.CDR.BusinessLicense
             res = CallChildApplet("Welririx.CDR.BusinessLicense.LicenseFeeSetupCalcIDPopupApplet",
                                   new EventDelegate(AssignmentGroupFormulaPopupClosed),
                                   "Welririx.CDR.BusinessLicense.LicenseApplication", CalcIdType, "Formula Popup",
-                                  nTitleId, nNameColId, nKeyColId);
+                                  nAddAccessId, nUpdAccessId, nDelAccessId);
 
             return res;
         }
@@ -679,7 +679,7 @@ namespace Welririx.CDR.BusinessLicense
                                 // get category of updated license 
                                 int nLicenseTypeCategoryKey = oLicense.LicenseTypeCategory.LicenseTypeCategoryKey;
 
-                                if (nLicenseTypeCategoryKey == 1 ||
+                                if (nLicenseTypeCategoryKey == m_RootKey ||
                                     bForceUpdatePage == true)
                                 {
                                     res = PopulateApplicationTypesChildNodes(m_APPLICATIONTYPES_ID);
