@@ -374,7 +374,7 @@ namespace Welririx.CDR.BusinessLicense
             {
                 GridState gridState = (GridState)GetControlValueContaining("gApplicationTypes");
                 if (gridState == null || gridState.DeletedKeys.Count == 0)
-                    return new Result(100, ResultSeverity.Warning, "Could not find grid deleted keys in control list");
+                    return new Result(ErrorCode.UnknownProblem, ResultSeverity.Warning, "Could not find grid deleted keys in control list");
 
                 int iDelKey = (int)gridState.DeletedKeys[0];
                 ILicenseProcessState oTypeProcessState = (ILicenseProcessState)NewComponent(LicenseProcessManagerApplet.ProcessStateMoniker, CurrentUser);

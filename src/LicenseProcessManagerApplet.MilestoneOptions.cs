@@ -606,7 +606,7 @@ namespace Welririx.CDR.BusinessLicense
                     GridState gridCond = (GridState)this.GetControlValueContaining("gCheckTypeCond"); 
                     if (gridCond == null || gridCond.DeletedKeys.Count == 0)
                     {
-                        return new Result(100, ResultSeverity.Error, "Could not find grid deleted keys in control list");
+                        return new Result(ErrorCode.UnknownProblem, ResultSeverity.Error, "Could not find grid deleted keys in control list");
                     }
                     
                     int nDeletedKey = (int)gridCond.DeletedKeys[0];
@@ -620,7 +620,7 @@ namespace Welririx.CDR.BusinessLicense
                     GridState gridEndorsement = (GridState)this.GetControlValueContaining("gCheckTypeEndorsement"); 
                     if (gridEndorsement == null || gridEndorsement.DeletedKeys.Count == 0)
                     {
-                        return new Result(100, ResultSeverity.Error, "Could not find grid deleted keys in control list");
+                        return new Result(ErrorCode.UnknownProblem, ResultSeverity.Error, "Could not find grid deleted keys in control list");
                     }
                     
                     int nDeletedKey = (int)gridEndorsement.DeletedKeys[0];
@@ -634,7 +634,7 @@ namespace Welririx.CDR.BusinessLicense
                     GridState gridFee = (GridState)this.GetControlValueContaining("gCheckTypeFee"); 
                     if (gridFee == null || gridFee.DeletedKeys.Count == 0)
                     {
-                        return new Result(100, ResultSeverity.Error, "Could not find grid deleted keys in control list");
+                        return new Result(ErrorCode.UnknownProblem, ResultSeverity.Error, "Could not find grid deleted keys in control list");
                     }
                     
                     int nDeletedKey = (int)gridFee.DeletedKeys[0];
@@ -648,7 +648,7 @@ namespace Welririx.CDR.BusinessLicense
                     GridState gridInspection = (GridState)this.GetControlValueContaining("gCheckTypeInspection"); 
                     if (gridInspection == null || gridInspection.DeletedKeys.Count == 0)
                     {
-                        return new Result(100, ResultSeverity.Error, "Could not find grid deleted keys in control list");
+                        return new Result(ErrorCode.UnknownProblem, ResultSeverity.Error, "Could not find grid deleted keys in control list");
                     }
                     
                     int nDeletedKey = (int)gridInspection.DeletedKeys[0];
@@ -662,7 +662,7 @@ namespace Welririx.CDR.BusinessLicense
                     GridState gridReview= (GridState)this.GetControlValueContaining("gCheckTypeReview"); 
                     if (gridReview == null || gridReview.DeletedKeys.Count == 0)
                     {
-                        return new Result(100, ResultSeverity.Error, "Could not find grid deleted keys in control list");
+                        return new Result(ErrorCode.UnknownProblem, ResultSeverity.Error, "Could not find grid deleted keys in control list");
                     }
                     
                     int nDeletedKey = (int)gridReview.DeletedKeys[0];
@@ -676,7 +676,7 @@ namespace Welririx.CDR.BusinessLicense
                     GridState gridCase = (GridState)this.GetControlValueContaining("gOpenCheckTypeStatus"); 
                     if (gridCase == null || gridCase.DeletedKeys.Count == 0)
                     {
-                        return new Result(100, ResultSeverity.Error, "Could not find grid deleted keys in control list");
+                        return new Result(ErrorCode.UnknownProblem, ResultSeverity.Error, "Could not find grid deleted keys in control list");
                     }
                     
                     int nDeletedKey = (int)gridCase.DeletedKeys[0];

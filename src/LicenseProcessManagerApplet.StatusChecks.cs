@@ -282,7 +282,7 @@ namespace Welririx.CDR.BusinessLicense
             try
             {
                 GridState gState = (GridState)GetControlValueContaining("gLicenseStatusChecks");
-                if (gState == null || gState.DeletedKeys.Count == 0) { return new Result(100L, ResultSeverity.Error, "Could not find grid deleted keys in control list"); }
+                if (gState == null || gState.DeletedKeys.Count == 0) { return new Result(ErrorCode.UnknownProblem, ResultSeverity.Error, "Could not find grid deleted keys in control list"); }
                 int deletedKey = (int)gState.DeletedKeys[0];
                 IProcessStateStatusCheck deleteRecord = (IProcessStateStatusCheck)ServerApplication.NewComponent("Welririx.CDR.BusinessLicense.ProcessStateStatusCheck", null, CurrentUser);
                 if (deleteRecord != null)

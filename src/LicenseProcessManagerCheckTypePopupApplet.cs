@@ -379,15 +379,15 @@ namespace Welririx.CDR.BusinessLicense
                     string Code = "";
                     string Desc = "";
                     int Key = 0;
-                    System.DateTime EffDate = new System.DateTime(1, 1, 1);
-                    System.DateTime ExpDate = new System.DateTime(1, 1, 1);
+                    System.DateTime EffDate = System.DateTime.MinValue;
+                    System.DateTime ExpDate = System.DateTime.MinValue;
                     foreach (System.Data.DataRow row in CheckTypedt.Rows)
                     {
                         Code = "";
                         Desc = "";
                         Key = 0;
-                        EffDate = new System.DateTime(1, 1, 1);
-                        ExpDate = new System.DateTime(1, 1, 1);
+                        EffDate = System.DateTime.MinValue;
+                        ExpDate = System.DateTime.MinValue;
 
                         if (row[0] != System.DBNull.Value)
                             Code = (string)row[0];
