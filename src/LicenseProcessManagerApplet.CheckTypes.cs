@@ -31,7 +31,7 @@ namespace Welririx.CDR.BusinessLicense {
               if (!bAdd) //Load existing check
               {
                 int lRuleKey = 0;
-                GridState.GridCell hiddenCell = (GridState.GridCell)gridRow.Cells["gcKey"];
+                GridState.GridCell hiddenCell = gridRow.Cells["gcKey"];
                 lRuleKey = int.Parse(hiddenCell.Value.ToString());
                 if (lRuleKey >= 1) {
                   if (oState.IsLoaded) {
@@ -171,7 +171,7 @@ namespace Welririx.CDR.BusinessLicense {
               if (!bAdd) //Load existing check
               {
                 int lRuleKey = 0;
-                GridState.GridCell hiddenCell = (GridState.GridCell)gridRow.Cells["gcKey"];
+                GridState.GridCell hiddenCell = gridRow.Cells["gcKey"];
                 lRuleKey = int.Parse(hiddenCell.Value.ToString());
                 if (lRuleKey >= 1) {
                   if (oState.IsLoaded) {
@@ -283,7 +283,7 @@ namespace Welririx.CDR.BusinessLicense {
               if (!bAdd) //Load existing check
               {
                 int lRuleKey = 0;
-                GridState.GridCell hiddenCell = (GridState.GridCell)gridRow.Cells["gcKey"];
+                GridState.GridCell hiddenCell = gridRow.Cells["gcKey"];
                 lRuleKey = int.Parse(hiddenCell.Value.ToString());
                 if (lRuleKey >= 1) {
                   if (oState.IsLoaded) {

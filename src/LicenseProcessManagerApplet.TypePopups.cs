@@ -368,7 +368,7 @@ namespace Welririx.CDR.BusinessLicense
 
                     if (assd.LicenseTypeKey > 1 && oApProcessState.IsInitialProcessState == true)
                     {
-                        res = ((Welririx.Core.Business.IComponent)assd).LoadByKey();
+                        res = assd.LoadByKey();
 
                         if (res.IsSuccess == true)
                         {
