@@ -116,7 +116,6 @@ namespace Welririx.CDR.BusinessLicense
         {
             string sString = "";
             string sControlKey = null;
-            string sVal = null;
             IDictionaryEnumerator oTest = VContext.ControlValues.GetEnumerator();
             if (oTest != null)
             {
@@ -125,8 +124,7 @@ namespace Welririx.CDR.BusinessLicense
                     sControlKey = oTest.Key.ToString();
                     if (sControlKey.EndsWith(sID))
                     {
-                        sVal = oTest.Value.ToString();	// Get the value from the hash
-                        sString = sVal;
+                        sString = oTest.Value.ToString();	// Get the value from the hash
                         break;
                     }
                 }
@@ -265,8 +263,6 @@ namespace Welririx.CDR.BusinessLicense
                         }
                     }
 
-                    string sMode = (string)GetStateValue("CurrentMode");
-
                     if (ProcStateKey > 1)
                         result = UpdateProcessState();
                     else
@@ -302,9 +298,7 @@ namespace Welririx.CDR.BusinessLicense
 
         private bool CheckProcessStateFlags()
         {
-            bool result = true;
-     
-            return result;
+            return true;
         }
         #region public Result OnApTypePopup()
 

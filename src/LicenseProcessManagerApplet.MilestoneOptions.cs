@@ -198,8 +198,7 @@ namespace Welririx.CDR.BusinessLicense
                 if (res.IsSuccess)
                 {
                    chEvent.AssociatedEvents.Load();
-                   IEventHandlerCollection eventHandlers =  chEvent.AssociatedEvents;
-                   foreach(IEventHandler eventHandler in eventHandlers)
+                   foreach(IEventHandler eventHandler in chEvent.AssociatedEvents)
                    { 
                        if(eventHandler.HandlerDisplayName.Equals(szText, StringComparison.InvariantCultureIgnoreCase))
                        {
@@ -271,7 +270,6 @@ namespace Welririx.CDR.BusinessLicense
         {
             string szResult = "";
         	string szKey = null;
-            string szVal = null;
   
             IDictionaryEnumerator ide = this.VContext.ControlValues.GetEnumerator();
             if(ide != null)
@@ -281,8 +279,7 @@ namespace Welririx.CDR.BusinessLicense
                     szKey = ide.Key.ToString();
                     if(szKey.EndsWith(sID))
                     {
-                        szVal = ide.Value.ToString();
-                        szResult = szVal;
+                        szResult = ide.Value.ToString();
                         break;
                     }
                 }
@@ -419,8 +416,7 @@ namespace Welririx.CDR.BusinessLicense
         {
             Result res = Result.Success;
 
-            LicenseProcessStateCheckType nType = nCheckType;
-            switch (nType)
+            switch (nCheckType)
             {
                 case LicenseProcessStateCheckType.Endorsement:
                 {

@@ -346,8 +346,7 @@ namespace Welririx.CDR.BusinessLicense
                                                     break;
                                             }
 
-                                            var res = endorType.UpdateEndorsementType();
-                                            result = result + res;
+                                            result = result + endorType.UpdateEndorsementType();
                                         }
                                     }
                                 }

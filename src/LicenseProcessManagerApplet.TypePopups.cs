@@ -311,8 +311,7 @@ namespace Welririx.CDR.BusinessLicense
                 GridState grdSC = val[0] as GridState;
                 if (grdSC != null)
                 {
-                    string sKey = "";
-                    sKey = grdSC.SelectedKey == null ? null : grdSC.SelectedKey.ToString();
+                    string sKey = grdSC.SelectedKey == null ? null : grdSC.SelectedKey.ToString();
                     if (sKey != null)
                     {
                         //Set the html feed group code textbox.
