@@ -116,15 +116,15 @@ namespace Welririx.CDR.BusinessLicense
         {
             string sString = "";
             string sControlKey = null;
-            IDictionaryEnumerator oTest = VContext.ControlValues.GetEnumerator();
-            if (oTest != null)
+            IDictionaryEnumerator oEnum = VContext.ControlValues.GetEnumerator();
+            if (oEnum != null)
             {
-                while (oTest.MoveNext())
+                while (oEnum.MoveNext())
                 {
-                    sControlKey = oTest.Key.ToString();
+                    sControlKey = oEnum.Key.ToString();
                     if (sControlKey.EndsWith(sID))
                     {
-                        sString = oTest.Value.ToString();	// Get the value from the hash
+                        sString = oEnum.Value.ToString();	// Get the value from the hash
                         break;
                     }
                 }
@@ -326,7 +326,7 @@ namespace Welririx.CDR.BusinessLicense
 
         public Result EndorsementAddOnPopupClosed(params object[] info)
         {
-            string sControlID = "";
+            string sProcessStateCode = "";
             
             if ((info != null) && (info.Length > 0) && (info[0] is GridState) && (VContext.Session[SessionPopupSource] != null))
             {
@@ -343,7 +343,7 @@ namespace Welririx.CDR.BusinessLicense
                             {
                                 if (oCell.Column.Bind.CompareTo("LicenseProcessState.Code") == 0)
                                 {
-                                    sControlID = oCell.Value.ToString();
+                                    sProcessStateCode = oCell.Value.ToString();
                                     break;
                                 }
                             }   
@@ -351,8 +351,8 @@ namespace Welririx.CDR.BusinessLicense
                     }
                 }
 
-                if (sControlID != "")
-                    return SetControlValue(sReturnControlID, sControlID);
+                if (sProcessStateCode != "")
+                    return SetControlValue(sReturnControlID, sProcessStateCode);
                   
             }
 

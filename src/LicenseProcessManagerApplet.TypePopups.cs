@@ -360,19 +360,19 @@ namespace Welririx.CDR.BusinessLicense
 
             if (oApTypeLicenseProcess != null && oApTypeLicenseProcess.Code.Length > 0 && oApTypeLicenseProcess.Code.CompareTo(" ") != 0 && oApProcessState != null)
             {
-                ILicenseType assd = (ILicenseType)NewComponent(ApplicationTypeMoniker, CurrentUser);
-                if (assd != null)
+                ILicenseType oLicenseType = (ILicenseType)NewComponent(ApplicationTypeMoniker, CurrentUser);
+                if (oLicenseType != null)
                 {
-                    assd.LicenseTypeKey = oApProcessState.LicenseType.LicenseTypeKey;
+                    oLicenseType.LicenseTypeKey = oApProcessState.LicenseType.LicenseTypeKey;
 
-                    if (assd.LicenseTypeKey > 1 && oApProcessState.IsInitialProcessState == true)
+                    if (oLicenseType.LicenseTypeKey > 1 && oApProcessState.IsInitialProcessState == true)
                     {
-                        res = assd.LoadByKey();
+                        res = oLicenseType.LoadByKey();
 
                         if (res.IsSuccess == true)
                         {
                             string szNewCode = "";
-                            if (assd.CheckInitialState(ref szNewCode))
+                            if (oLicenseType.CheckInitialState(ref szNewCode))
                             {
                                 if (szNewCode.CompareTo(oApProcessState.Code) != 0)
                                 {

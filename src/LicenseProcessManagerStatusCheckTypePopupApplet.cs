@@ -125,9 +125,9 @@ namespace Welririx.CDR.BusinessLicense
 
             string sFamilyName = Moniker.GetFamilyName(owner);
 
-            string currDir = ServerApplication.Path + "/" + sFamilyName + ".statuschecks";
+            string sFilePath = ServerApplication.Path + "/" + sFamilyName + ".statuschecks";
 
-            try { doc.Load(currDir); }
+            try { doc.Load(sFilePath); }
             catch (Exception e)
             { result = new Result(21, ResultSeverity.Error, e.Message); }
 
