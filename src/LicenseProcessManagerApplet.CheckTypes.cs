@@ -30,17 +30,17 @@ namespace Welririx.CDR.BusinessLicense {
             if (rRes.IsSuccess && oEndCheck != null) {
               if (!bAdd) //Load existing check
               {
-                int lRuleKey = 0;
+                int nGridKey = 0;
                 GridState.GridCell hiddenCell = gridRow.Cells["gcKey"];
-                lRuleKey = int.Parse(hiddenCell.Value.ToString());
-                if (lRuleKey >= 1) {
+                nGridKey = int.Parse(hiddenCell.Value.ToString());
+                if (nGridKey >= 1) {
                   if (oState.IsLoaded) {
-                    oEndCheck.ProcessStateEndorsementStatusCheckKey = lRuleKey;
+                    oEndCheck.ProcessStateEndorsementStatusCheckKey = nGridKey;
                     rRes = oEndCheck.LoadByKey();
                   }
                   else {
                     IComponent oComp = null;
-                    rRes = gridState.FindSelectedComponent(lRuleKey, oState.ProcessStateEndorsementStatusChecks, out oComp);
+                    rRes = gridState.FindSelectedComponent(nGridKey, oState.ProcessStateEndorsementStatusChecks, out oComp);
                     if (oComp != null) //check found
                     {
                       oEndCheck = (IProcessStateEndorsementStatusCheck)oComp;
@@ -48,9 +48,9 @@ namespace Welririx.CDR.BusinessLicense {
                   }
                 }
               }
-              IEnumerator records = gridRow.Cells.GetEnumerator();
-              while (rRes.IsSuccess && records.MoveNext()) {
-                rRes = oEndCheck.SetProperty(((GridState.GridCell)records.Current).Column.Bind, ((GridState.GridCell)records.Current).Value);
+              IEnumerator cells = gridRow.Cells.GetEnumerator();
+              while (rRes.IsSuccess && cells.MoveNext()) {
+                rRes = oEndCheck.SetProperty(((GridState.GridCell)cells.Current).Column.Bind, ((GridState.GridCell)cells.Current).Value);
               }
 
               if (rRes.IsSuccess && oEndCheck.EndorsementStatus == LicenseEndorsementStatus.None) {
@@ -170,17 +170,17 @@ namespace Welririx.CDR.BusinessLicense {
             if (rRes.IsSuccess && oInspCheck != null) {
               if (!bAdd) //Load existing check
               {
-                int lRuleKey = 0;
+                int nGridKey = 0;
                 GridState.GridCell hiddenCell = gridRow.Cells["gcKey"];
-                lRuleKey = int.Parse(hiddenCell.Value.ToString());
-                if (lRuleKey >= 1) {
+                nGridKey = int.Parse(hiddenCell.Value.ToString());
+                if (nGridKey >= 1) {
                   if (oState.IsLoaded) {
-                    oInspCheck.ProcessStateInspectionStatusCheckKey = lRuleKey;
+                    oInspCheck.ProcessStateInspectionStatusCheckKey = nGridKey;
                     rRes = oInspCheck.LoadByKey();
                   }
                   else {
                     IComponent oComp = null;
-                    rRes = gridState.FindSelectedComponent(lRuleKey, oState.ProcessStateInspectionStatusChecks, out oComp);
+                    rRes = gridState.FindSelectedComponent(nGridKey, oState.ProcessStateInspectionStatusChecks, out oComp);
                     if (oComp != null) //check found
                     {
                       oInspCheck = (IProcessStateInspectionStatusCheck)oComp;
@@ -188,9 +188,9 @@ namespace Welririx.CDR.BusinessLicense {
                   }
                 }
               }
-              IEnumerator records = gridRow.Cells.GetEnumerator();
-              while (rRes.IsSuccess && records.MoveNext()) {
-                rRes = oInspCheck.SetProperty(((GridState.GridCell)records.Current).Column.Bind, ((GridState.GridCell)records.Current).Value);
+              IEnumerator cells = gridRow.Cells.GetEnumerator();
+              while (rRes.IsSuccess && cells.MoveNext()) {
+                rRes = oInspCheck.SetProperty(((GridState.GridCell)cells.Current).Column.Bind, ((GridState.GridCell)cells.Current).Value);
               }
               if (rRes.IsSuccess) {
                 if (oInspCheck.InspectionType.Code.Length > 0 && oInspCheck.InspectionType.Code.CompareTo(" ") != 0) {
@@ -282,17 +282,17 @@ namespace Welririx.CDR.BusinessLicense {
             if (rRes.IsSuccess && oRevCheck != null) {
               if (!bAdd) //Load existing check
               {
-                int lRuleKey = 0;
+                int nGridKey = 0;
                 GridState.GridCell hiddenCell = gridRow.Cells["gcKey"];
-                lRuleKey = int.Parse(hiddenCell.Value.ToString());
-                if (lRuleKey >= 1) {
+                nGridKey = int.Parse(hiddenCell.Value.ToString());
+                if (nGridKey >= 1) {
                   if (oState.IsLoaded) {
-                    oRevCheck.ProcessStateReviewStatusCheckKey = lRuleKey;
+                    oRevCheck.ProcessStateReviewStatusCheckKey = nGridKey;
                     rRes = oRevCheck.LoadByKey();
                   }
                   else {
                     IComponent oComp = null;
-                    rRes = gridState.FindSelectedComponent(lRuleKey, oState.ProcessStateReviewStatusChecks, out oComp);
+                    rRes = gridState.FindSelectedComponent(nGridKey, oState.ProcessStateReviewStatusChecks, out oComp);
                     if (oComp != null) //check found
                     {
                       oRevCheck = (IProcessStateReviewStatusCheck)oComp;
@@ -300,9 +300,9 @@ namespace Welririx.CDR.BusinessLicense {
                   }
                 }
               }
-              IEnumerator records = gridRow.Cells.GetEnumerator();
-              while (rRes.IsSuccess && records.MoveNext()) {
-                rRes = oRevCheck.SetProperty(((GridState.GridCell)records.Current).Column.Bind, ((GridState.GridCell)records.Current).Value);
+              IEnumerator cells = gridRow.Cells.GetEnumerator();
+              while (rRes.IsSuccess && cells.MoveNext()) {
+                rRes = oRevCheck.SetProperty(((GridState.GridCell)cells.Current).Column.Bind, ((GridState.GridCell)cells.Current).Value);
               }
               if (rRes.IsSuccess) {
                 if (oRevCheck.ReviewType.Code.Length > 0 && oRevCheck.ReviewType.Code.CompareTo(" ") != 0) {
