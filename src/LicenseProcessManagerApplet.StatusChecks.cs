@@ -52,30 +52,30 @@ namespace Welririx.CDR.BusinessLicense
                                     }
                                     else if (strInitialEndorsementType != endorsementType.Code)
                                     {
-                                        IEndorsementType rendorType = (IEndorsementType)ServerApplication.NewComponent("Welririx.CDR.BusinessLicense.EndorsementType", null, CurrentUser);
-                                        if (rendorType != null)
+                                        IEndorsementType previousEndorType = (IEndorsementType)ServerApplication.NewComponent("Welririx.CDR.BusinessLicense.EndorsementType", null, CurrentUser);
+                                        if (previousEndorType != null)
                                         {
-                                            rendorType.Code = strInitialEndorsementType;
-                                            rendorType.LicenseType = processState.LicenseType;
-                                            result = rendorType.LoadByID();
+                                            previousEndorType.Code = strInitialEndorsementType;
+                                            previousEndorType.LicenseType = processState.LicenseType;
+                                            result = previousEndorType.LoadByID();
                                             if (result.IsSuccess && !result.IsNoDataFound)
                                             {
-                                                if (rendorType.InitialProcessState.ProcessStateKey == processState.ProcessStateKey)
+                                                if (previousEndorType.InitialProcessState.ProcessStateKey == processState.ProcessStateKey)
                                                 {
-                                                    rendorType.InitialProcessState.ProcessStateKey = 1;
-                                                    rendorType.InitialProcessState.LoadByKey();
-                                                    result += rendorType.UpdateEndorsementType();
+                                                    previousEndorType.InitialProcessState.ProcessStateKey = 1;
+                                                    previousEndorType.InitialProcessState.LoadByKey();
+                                                    result += previousEndorType.UpdateEndorsementType();
                                                 }
-                                                else if (rendorType.FinalProcessState.ProcessStateKey == processState.ProcessStateKey)
+                                                else if (previousEndorType.FinalProcessState.ProcessStateKey == processState.ProcessStateKey)
                                                 {
-                                                    rendorType.FinalProcessState.ProcessStateKey = 1;
-                                                    rendorType.FinalProcessState.LoadByKey();
-                                                    result += rendorType.UpdateEndorsementType();
+                                                    previousEndorType.FinalProcessState.ProcessStateKey = 1;
+                                                    previousEndorType.FinalProcessState.LoadByKey();
+                                                    result += previousEndorType.UpdateEndorsementType();
                                                 }
                                                 if (result.IsSuccess)
                                                 {
-                                                    foreach (IEndorsementProcessState rendorProcState in rendorType.ProcessStates)
-                                                    { if (rendorProcState.ProcessState.ProcessStateKey == processState.ProcessStateKey) { rendorProcState.EndorsementType = endorsementType; result += rendorProcState.UpdateEndorsementProcessState(); break; } }
+                                                    foreach (IEndorsementProcessState previousEndorProcState in previousEndorType.ProcessStates)
+                                                    { if (previousEndorProcState.ProcessState.ProcessStateKey == processState.ProcessStateKey) { previousEndorProcState.EndorsementType = endorsementType; result += previousEndorProcState.UpdateEndorsementProcessState(); break; } }
                                                 }
                                                 if (endorseState == ENDORSE_STATES.IInitFalse_ICompFalse_CInitTrue_CCompFalse ||
                                                     endorseState == ENDORSE_STATES.IInitFalse_ICompFalse_CInitTrue_CCompTrue ||
@@ -103,8 +103,8 @@ namespace Welririx.CDR.BusinessLicense
                                     }
                                     else
                                     {
-                                        IEndorsementType rendorType = (IEndorsementType)ServerApplication.NewComponent("Welririx.CDR.BusinessLicense.EndorsementType", null, CurrentUser);
-                                        if (rendorType != null)
+                                        IEndorsementType previousEndorType = (IEndorsementType)ServerApplication.NewComponent("Welririx.CDR.BusinessLicense.EndorsementType", null, CurrentUser);
+                                        if (previousEndorType != null)
                                         {
                                             if (endorseState == ENDORSE_STATES.IInitFalse_ICompFalse_CInitTrue_CCompFalse ||
                                                 endorseState == ENDORSE_STATES.IInitFalse_ICompFalse_CInitTrue_CCompTrue ||
@@ -144,28 +144,28 @@ namespace Welririx.CDR.BusinessLicense
                                 {
                                     if (strInitialEndorsementType != "None" && strInitialEndorsementType.Length > 0)
                                     {
-                                        IEndorsementType rendorType = (IEndorsementType)ServerApplication.NewComponent("Welririx.CDR.BusinessLicense.EndorsementType", null, CurrentUser);
-                                        if (rendorType != null)
+                                        IEndorsementType previousEndorType = (IEndorsementType)ServerApplication.NewComponent("Welririx.CDR.BusinessLicense.EndorsementType", null, CurrentUser);
+                                        if (previousEndorType != null)
                                         {
-                                            rendorType.Code = strInitialEndorsementType;
-                                            result = rendorType.LoadByID();
+                                            previousEndorType.Code = strInitialEndorsementType;
+                                            result = previousEndorType.LoadByID();
                                             if (result.IsSuccess && !result.IsNoDataFound)
                                             {
-                                                foreach (IEndorsementProcessState rendorProcState in rendorType.ProcessStates)
-                                                { if (rendorProcState.ProcessState.ProcessStateKey == processState.ProcessStateKey) { result += rendorProcState.DeleteEndorsementProcessState(); break; } }
+                                                foreach (IEndorsementProcessState previousEndorProcState in previousEndorType.ProcessStates)
+                                                { if (previousEndorProcState.ProcessState.ProcessStateKey == processState.ProcessStateKey) { result += previousEndorProcState.DeleteEndorsementProcessState(); break; } }
                                                 if (result.IsSuccess)
                                                 {
-                                                    if (rendorType.InitialProcessState.ProcessStateKey == processState.ProcessStateKey)
+                                                    if (previousEndorType.InitialProcessState.ProcessStateKey == processState.ProcessStateKey)
                                                     {
-                                                        rendorType.InitialProcessState.ProcessStateKey = 1;
-                                                        rendorType.InitialProcessState.LoadByKey();
-                                                        result += rendorType.UpdateEndorsementType();
+                                                        previousEndorType.InitialProcessState.ProcessStateKey = 1;
+                                                        previousEndorType.InitialProcessState.LoadByKey();
+                                                        result += previousEndorType.UpdateEndorsementType();
                                                     }
-                                                    else if (rendorType.FinalProcessState.ProcessStateKey == processState.ProcessStateKey)
+                                                    else if (previousEndorType.FinalProcessState.ProcessStateKey == processState.ProcessStateKey)
                                                     {
-                                                        rendorType.FinalProcessState.ProcessStateKey = 1;
-                                                        rendorType.FinalProcessState.LoadByKey();
-                                                        result += rendorType.UpdateEndorsementType();
+                                                        previousEndorType.FinalProcessState.ProcessStateKey = 1;
+                                                        previousEndorType.FinalProcessState.LoadByKey();
+                                                        result += previousEndorType.UpdateEndorsementType();
                                                     }
                                                 }
                                             }
@@ -181,27 +181,27 @@ namespace Welririx.CDR.BusinessLicense
                             {
                                 if (strInitialEndorsementType.Length > 0 && strInitialEndorsementType != " " && strInitialEndorsementType != "None")
                                 {
-                                    IEndorsementType rendorType = (IEndorsementType)ServerApplication.NewComponent("Welririx.CDR.BusinessLicense.EndorsementType", null, CurrentUser);
-                                    if (rendorType != null)
+                                    IEndorsementType previousEndorType = (IEndorsementType)ServerApplication.NewComponent("Welririx.CDR.BusinessLicense.EndorsementType", null, CurrentUser);
+                                    if (previousEndorType != null)
                                     {
-                                        rendorType.Code = strInitialEndorsementType;
-                                        result = rendorType.LoadByID();
+                                        previousEndorType.Code = strInitialEndorsementType;
+                                        result = previousEndorType.LoadByID();
                                         if (result.IsSuccess && !result.IsNoDataFound)
                                         {
-                                            foreach (IEndorsementProcessState rendorProcState in rendorType.ProcessStates)
-                                            { if (rendorProcState.ProcessState.ProcessStateKey == processState.ProcessStateKey) { result += rendorProcState.DeleteEndorsementProcessState(); break; } }
+                                            foreach (IEndorsementProcessState previousEndorProcState in previousEndorType.ProcessStates)
+                                            { if (previousEndorProcState.ProcessState.ProcessStateKey == processState.ProcessStateKey) { result += previousEndorProcState.DeleteEndorsementProcessState(); break; } }
                                             {
-                                                if (rendorType.InitialProcessState.ProcessStateKey == processState.ProcessStateKey)
+                                                if (previousEndorType.InitialProcessState.ProcessStateKey == processState.ProcessStateKey)
                                                 {
-                                                    rendorType.InitialProcessState.ProcessStateKey = 1;
-                                                    rendorType.InitialProcessState.LoadByKey();
-                                                    result += rendorType.UpdateEndorsementType();
+                                                    previousEndorType.InitialProcessState.ProcessStateKey = 1;
+                                                    previousEndorType.InitialProcessState.LoadByKey();
+                                                    result += previousEndorType.UpdateEndorsementType();
                                                 }
-                                                else if (rendorType.FinalProcessState.ProcessStateKey == processState.ProcessStateKey)
+                                                else if (previousEndorType.FinalProcessState.ProcessStateKey == processState.ProcessStateKey)
                                                 {
-                                                    rendorType.FinalProcessState.ProcessStateKey = 1;
-                                                    rendorType.FinalProcessState.LoadByKey();
-                                                    result += rendorType.UpdateEndorsementType();
+                                                    previousEndorType.FinalProcessState.ProcessStateKey = 1;
+                                                    previousEndorType.FinalProcessState.LoadByKey();
+                                                    result += previousEndorType.UpdateEndorsementType();
                                                 }
                                             }
                                         }
