@@ -198,8 +198,7 @@ namespace Welririx.CDR.BusinessLicense
                 if (res.IsSuccess)
                 {
                    chEvent.AssociatedEvents.Load();
-                   IEventHandlerCollection eventHandlers =  chEvent.AssociatedEvents;
-                   foreach(IEventHandler eventHandler in eventHandlers)
+                   foreach(IEventHandler eventHandler in chEvent.AssociatedEvents)
                    { 
                        if(eventHandler.HandlerDisplayName.Equals(szText, StringComparison.InvariantCultureIgnoreCase))
                        {
@@ -271,7 +270,6 @@ namespace Welririx.CDR.BusinessLicense
         {
             string szResult = "";
         	string szKey = null;
-            string szVal = null;
   
             IDictionaryEnumerator ide = this.VContext.ControlValues.GetEnumerator();
             if(ide != null)
@@ -281,8 +279,7 @@ namespace Welririx.CDR.BusinessLicense
                     szKey = ide.Key.ToString();
                     if(szKey.EndsWith(sID))
                     {
-                        szVal = ide.Value.ToString();
-                        szResult = szVal;
+                        szResult = ide.Value.ToString();
                         break;
                     }
                 }
@@ -419,8 +416,7 @@ namespace Welririx.CDR.BusinessLicense
         {
             Result res = Result.Success;
 
-            LicenseProcessStateCheckType nType = nCheckType;
-            switch (nType)
+            switch (nCheckType)
             {
                 case LicenseProcessStateCheckType.Endorsement:
                 {
@@ -606,7 +602,7 @@ namespace Welririx.CDR.BusinessLicense
                     GridState gridCond = (GridState)this.GetControlValueContaining("gCheckTypeCond"); 
                     if (gridCond == null || gridCond.DeletedKeys.Count == 0)
                     {
-                        return new Result(100, ResultSeverity.Error, "Could not find grid deleted keys in control list");
+                        return new Result(ErrorCode.UnknownProblem, ResultSeverity.Error, "Could not find grid deleted keys in control list");
                     }
                     
                     int nDeletedKey = (int)gridCond.DeletedKeys[0];
@@ -620,7 +616,7 @@ namespace Welririx.CDR.BusinessLicense
                     GridState gridEndorsement = (GridState)this.GetControlValueContaining("gCheckTypeEndorsement"); 
                     if (gridEndorsement == null || gridEndorsement.DeletedKeys.Count == 0)
                     {
-                        return new Result(100, ResultSeverity.Error, "Could not find grid deleted keys in control list");
+                        return new Result(ErrorCode.UnknownProblem, ResultSeverity.Error, "Could not find grid deleted keys in control list");
                     }
                     
                     int nDeletedKey = (int)gridEndorsement.DeletedKeys[0];
@@ -634,7 +630,7 @@ namespace Welririx.CDR.BusinessLicense
                     GridState gridFee = (GridState)this.GetControlValueContaining("gCheckTypeFee"); 
                     if (gridFee == null || gridFee.DeletedKeys.Count == 0)
                     {
-                        return new Result(100, ResultSeverity.Error, "Could not find grid deleted keys in control list");
+                        return new Result(ErrorCode.UnknownProblem, ResultSeverity.Error, "Could not find grid deleted keys in control list");
                     }
                     
                     int nDeletedKey = (int)gridFee.DeletedKeys[0];
@@ -648,7 +644,7 @@ namespace Welririx.CDR.BusinessLicense
                     GridState gridInspection = (GridState)this.GetControlValueContaining("gCheckTypeInspection"); 
                     if (gridInspection == null || gridInspection.DeletedKeys.Count == 0)
                     {
-                        return new Result(100, ResultSeverity.Error, "Could not find grid deleted keys in control list");
+                        return new Result(ErrorCode.UnknownProblem, ResultSeverity.Error, "Could not find grid deleted keys in control list");
                     }
                     
                     int nDeletedKey = (int)gridInspection.DeletedKeys[0];
@@ -662,7 +658,7 @@ namespace Welririx.CDR.BusinessLicense
                     GridState gridReview= (GridState)this.GetControlValueContaining("gCheckTypeReview"); 
                     if (gridReview == null || gridReview.DeletedKeys.Count == 0)
                     {
-                        return new Result(100, ResultSeverity.Error, "Could not find grid deleted keys in control list");
+                        return new Result(ErrorCode.UnknownProblem, ResultSeverity.Error, "Could not find grid deleted keys in control list");
                     }
                     
                     int nDeletedKey = (int)gridReview.DeletedKeys[0];
@@ -676,7 +672,7 @@ namespace Welririx.CDR.BusinessLicense
                     GridState gridCase = (GridState)this.GetControlValueContaining("gOpenCheckTypeStatus"); 
                     if (gridCase == null || gridCase.DeletedKeys.Count == 0)
                     {
-                        return new Result(100, ResultSeverity.Error, "Could not find grid deleted keys in control list");
+                        return new Result(ErrorCode.UnknownProblem, ResultSeverity.Error, "Could not find grid deleted keys in control list");
                     }
                     
                     int nDeletedKey = (int)gridCase.DeletedKeys[0];

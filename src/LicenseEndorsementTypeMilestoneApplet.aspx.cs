@@ -116,17 +116,15 @@ namespace Welririx.CDR.BusinessLicense
         {
             string sString = "";
             string sControlKey = null;
-            string sVal = null;
-            IDictionaryEnumerator oTest = VContext.ControlValues.GetEnumerator();
-            if (oTest != null)
+            IDictionaryEnumerator oEnum = VContext.ControlValues.GetEnumerator();
+            if (oEnum != null)
             {
-                while (oTest.MoveNext())
+                while (oEnum.MoveNext())
                 {
-                    sControlKey = oTest.Key.ToString();
+                    sControlKey = oEnum.Key.ToString();
                     if (sControlKey.EndsWith(sID))
                     {
-                        sVal = oTest.Value.ToString();	// Get the value from the hash
-                        sString = sVal;
+                        sString = oEnum.Value.ToString();	// Get the value from the hash
                         break;
                     }
                 }
@@ -265,8 +263,6 @@ namespace Welririx.CDR.BusinessLicense
                         }
                     }
 
-                    string sMode = (string)GetStateValue("CurrentMode");
-
                     if (ProcStateKey > 1)
                         result = UpdateProcessState();
                     else
@@ -302,9 +298,7 @@ namespace Welririx.CDR.BusinessLicense
 
         private bool CheckProcessStateFlags()
         {
-            bool result = true;
-     
-            return result;
+            return true;
         }
         #region public Result OnApTypePopup()
 
@@ -332,7 +326,7 @@ namespace Welririx.CDR.BusinessLicense
 
         public Result EndorsementAddOnPopupClosed(params object[] info)
         {
-            string sControlID = "";
+            string sProcessStateCode = "";
             
             if ((info != null) && (info.Length > 0) && (info[0] is GridState) && (VContext.Session[SessionPopupSource] != null))
             {
@@ -349,7 +343,7 @@ namespace Welririx.CDR.BusinessLicense
                             {
                                 if (oCell.Column.Bind.CompareTo("LicenseProcessState.Code") == 0)
                                 {
-                                    sControlID = oCell.Value.ToString();
+                                    sProcessStateCode = oCell.Value.ToString();
                                     break;
                                 }
                             }   
@@ -357,8 +351,8 @@ namespace Welririx.CDR.BusinessLicense
                     }
                 }
 
-                if (sControlID != "")
-                    return SetControlValue(sReturnControlID, sControlID);
+                if (sProcessStateCode != "")
+                    return SetControlValue(sReturnControlID, sProcessStateCode);
                   
             }
 
