@@ -1057,7 +1057,7 @@ namespace Welririx.CDR.BusinessLicense
 
             // Save the number of the source the popup was called from.
             VContext.Session[SessionPopupSource] = VContext.SourceID;
-            status = CallChildApplet(FeeCalcPopupAppletMoniker, new EventDelegate(ConditionFormulaPopupClosed), new object[8] { true, LicenseApplicationMoniker, "AddOnCondition", -1 , FeeCalcPopupTitle, 3653, 3654, 3655 });
+            status = CallChildApplet(FeeCalcPopupAppletMoniker, new EventDelegate(ConditionFormulaPopupClosed), new object[8] { true, LicenseApplicationMoniker, "AddOnCondition", -1 , FeeCalcPopupTitle, WebStringKeys.AccessInquiry, WebStringKeys.AccessExplore, WebStringKeys.AccessCancel });
      
             return status;
         }

@@ -431,7 +431,7 @@ namespace Welririx.CDR.BusinessLicense
             Result rtn = Result.Success;
             VContext.Session[this.SessionPopupSource] = VContext.SourceID;
 
-            rtn = CallChildApplet(FeeCalcPopupAppletMoniker, new EventDelegate(DetailConditionFormulaPopupClosed), new object[] { true, LicenseApplicationMoniker, "AddOnCondition", -1, FeeCalcPopupTitle, 3653, 3654, 3655 });
+            rtn = CallChildApplet(FeeCalcPopupAppletMoniker, new EventDelegate(DetailConditionFormulaPopupClosed), new object[] { true, LicenseApplicationMoniker, "AddOnCondition", -1, FeeCalcPopupTitle, WebStringKeys.AccessInquiry, WebStringKeys.AccessExplore, WebStringKeys.AccessCancel });
             return rtn;
         }
 
