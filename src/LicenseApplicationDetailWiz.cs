@@ -173,7 +173,7 @@ namespace Welririx.CDR.BusinessLicense
 						object[] retVal = new object[3]{"",1,""};
 						if (!IsPageInUse(className)) //CSR 87253
 						{
-							retVal[1] = 4;
+							retVal[1] = (int)DialogResult.Delete;
 							retVal[2] = className;
 						}
 						else 

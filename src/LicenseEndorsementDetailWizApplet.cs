@@ -156,7 +156,7 @@ namespace Welririx.CDR.BusinessLicense
                         object[] retVal = { "", 1, "" };
                         if (!IsPageInUse(className))
                         {
-                            retVal[1] = 4;
+                            retVal[1] = (int)DialogResult.Delete;
                             retVal[2] = className;
                         }
                         else

@@ -252,7 +252,7 @@ namespace Welririx.CDR.BusinessLicense
                 IInspectionDetailType idt = (IInspectionDetailType)CompList.GetByID(m_INSPECTIONDETAILTYPE_ID);
                 if ((idt != null) && (val.Length == 2))
                 {                    
-                    if ((int)val[1] == 4)
+                    if ((int)val[1] == (int)DialogResult.Delete)
                     {
                         SaveStateValue("IsPageDeleted", true);
                         SaveStateValue(m_CLASSNAME, (string)val[0]);
