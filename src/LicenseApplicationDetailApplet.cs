@@ -112,7 +112,7 @@ namespace Welririx.CDR.BusinessLicense
             return rslt;
         }
 
-         private void DisableSaveButton(bool Enable)
+         private void DisableSaveButton(bool disable)
         {
             System.Web.UI.Page loPage  = (System.Web.UI.Page)GetStateValue("LicenseApplicationDetailsPage");
             if (loPage != null && loPage.Controls.Count > 0)
@@ -138,7 +138,7 @@ namespace Welririx.CDR.BusinessLicense
                             }
                         }
 
-                        Page.AddCommand(new CmdSetInternalButtonDisabled("nbDetail", savedBtn.ID, Enable));
+                        Page.AddCommand(new CmdSetInternalButtonDisabled("nbDetail", savedBtn.ID, disable));
                     }
                 }
             }

@@ -326,7 +326,7 @@ namespace Welririx.CDR.BusinessLicense
 				IList<string> menuPath = null;
 				Result r;
 				
-				int lastDash; //CSR 87237
+				int lastIndex; //CSR 87237
 				bool hasAccess;
 
 				for (int i = 0; i < pager.Rows.Count; i++)
@@ -341,8 +341,8 @@ namespace Welririx.CDR.BusinessLicense
 						{
 							//we have to remove the last element from the path since it will always be edit
 							//replace it with add
-							lastDash = menuPath.Count - 1; //CSR 87237
-							menuPath.RemoveAt(lastDash); //CSR 87237
+							lastIndex = menuPath.Count - 1; //CSR 87237
+							menuPath.RemoveAt(lastIndex); //CSR 87237
 							menuPath.Add("Add");
 
 							hasAccess = true;

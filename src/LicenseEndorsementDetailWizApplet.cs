@@ -90,7 +90,7 @@ namespace Welririx.CDR.BusinessLicense
             string appList = "";
             try
             {
-                int includeTypeKey = (int)GetStateValue("LicenseTypeKey");
+                int currentTypeKey = (int)GetStateValue("LicenseTypeKey");
 
                 IEndorsementTypeCollection oTypes = (IEndorsementTypeCollection)NewComponent("Welririx.CDR.BusinessLicense.EndorsementTypeCollection");
                 ret = oTypes.Load();
@@ -99,7 +99,7 @@ namespace Welririx.CDR.BusinessLicense
                     appList = m_APPLICATIONTYPEFOUND;
                     foreach (IEndorsementType oType in oTypes)
                     {
-                        if (oType.DetailPageName == page && oType.EndorsementTypeKey != includeTypeKey)
+                        if (oType.DetailPageName == page && oType.EndorsementTypeKey != currentTypeKey)
                         {
                             appList += m_APPLICATIONTYPE + ":\t" + oType.LicenseType.LicenseType + "\r\n";
                             appList += m_DETAILTYPE + ":\t" + oType.Description + "\r\n";

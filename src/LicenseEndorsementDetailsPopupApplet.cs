@@ -156,15 +156,15 @@ namespace Welririx.CDR.BusinessLicense
         {
             Result oResult = Result.Success;
 
-            bool enableSelect = false;
+            bool disableSelect = false;
 
             GridState gs = (GridState)GetControlValueContaining(EndorsementTypeGridID);
             if (gs != null)
             {
-                enableSelect = gs.SelectedRows.Count > 0 ? false : true;               
+                disableSelect = gs.SelectedRows.Count > 0 ? false : true;               
             }
-            SelectBtnDisabled = enableSelect;
-            oResult += this.Page.AddCommand(new CmdSetInternalButtonDisabled(NavigationBarSelectButtonID, enableSelect));
+            SelectBtnDisabled = disableSelect;
+            oResult += this.Page.AddCommand(new CmdSetInternalButtonDisabled(NavigationBarSelectButtonID, disableSelect));
 
             return oResult;
         }
