@@ -252,7 +252,7 @@ namespace Welririx.CDR.BusinessLicense
                 IInspectionDetailType idt = (IInspectionDetailType)CompList.GetByID(m_INSPECTIONDETAILTYPE_ID);
                 if ((idt != null) && (val.Length == 2))
                 {                    
-                    if ((int)val[1] == 4)
+                    if ((int)val[1] == (int)DialogResult.Delete)
                     {
                         SaveStateValue("IsPageDeleted", true);
                         SaveStateValue(m_CLASSNAME, (string)val[0]);
@@ -431,7 +431,7 @@ namespace Welririx.CDR.BusinessLicense
             Result rtn = Result.Success;
             VContext.Session[this.SessionPopupSource] = VContext.SourceID;
 
-            rtn = CallChildApplet(FeeCalcPopupAppletMoniker, new EventDelegate(DetailConditionFormulaPopupClosed), new object[] { true, LicenseApplicationMoniker, "AddOnCondition", -1, FeeCalcPopupTitle, 3653, 3654, 3655 });
+            rtn = CallChildApplet(FeeCalcPopupAppletMoniker, new EventDelegate(DetailConditionFormulaPopupClosed), new object[] { true, LicenseApplicationMoniker, "AddOnCondition", -1, FeeCalcPopupTitle, WebStringKeys.AccessInquiry, WebStringKeys.AccessExplore, WebStringKeys.AccessCancel });
             return rtn;
         }
 
