@@ -278,7 +278,7 @@ namespace Welririx.CDR.BusinessLicense
                 ILicenseDetailType pLicenseDetailType = (ILicenseDetailType)CompList.GetByID(m_DETAILTYPE_ID);
                 if (pLicenseDetailType != null)
                 {
-                    if ((int)val[1] == (int)DialogResult.Delete)
+                    if ((int)val[1] == (int)WizardButton.Finish)
                     {
                         SaveStateValue("IsPageDeleted", true);
                         SaveStateValue(m_CLASSNAME, (string)val[2]);
