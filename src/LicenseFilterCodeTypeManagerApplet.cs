@@ -1562,15 +1562,15 @@ namespace Welririx.CDR.BusinessLicense
 									string bindname = cell.Column.Bind;
 									if (bindname.EndsWith ("Result.Code"))
 									{
-										IInspectionResult result1 = (IInspectionResult) NewComponent("Welririx.CDR.BusinessLicense.InspectionResult", CurrentUser);;
-										result1.Code = (string) cell.Value;
-										result = result1.LoadByKey();
+										IInspectionResult inspectionResult = (IInspectionResult) NewComponent("Welririx.CDR.BusinessLicense.InspectionResult", CurrentUser);;
+										inspectionResult.Code = (string) cell.Value;
+										result = inspectionResult.LoadByKey();
 										if (result.IsSuccess && !result.IsNoDataFound)
 										{
 											bool duplicate = false;
-											foreach (IInspectionResultGroupLink inspectionResultGroupLink1 in inspectionResultGroupLinkCollection)
+											foreach (IInspectionResultGroupLink existingLink in inspectionResultGroupLinkCollection)
 											{
-												if (inspectionResultGroupLink1.InspectionResult.Code.ToUpper().Trim() == ((string) cell.Value).ToUpper().Trim())
+												if (existingLink.InspectionResult.Code.ToUpper().Trim() == ((string) cell.Value).ToUpper().Trim())
 												{
 													duplicate = true;
 												}
@@ -1740,7 +1740,7 @@ namespace Welririx.CDR.BusinessLicense
 				//bindingname
 				//////////
 				string gridName = GetGridName ("grReviewTypeGroupLink");
-				string sLicenseType = gridName + "!" + "gcReviewType";
+				string sReviewType = gridName + "!" + "gcReviewType";
 
 				IReviewTypeGroupLinkCollection reviewTypeGroupLinkCollection = (IReviewTypeGroupLinkCollection) CompList.GetByID (m_ReviewTypeGroupLinkColl);
 				if (reviewTypeGroupLinkCollection == null)
@@ -1936,15 +1936,15 @@ namespace Welririx.CDR.BusinessLicense
 									string bindname = cell.Column.Bind;
 									if (bindname.EndsWith ("Result.Code"))
 									{
-										IReviewResult result1 = (IReviewResult) NewComponent("Welririx.CDR.BusinessLicense.ReviewResult", CurrentUser);;
-										result1.Code = (string) cell.Value;
-										result = result1.LoadByKey();
+										IReviewResult reviewResult = (IReviewResult) NewComponent("Welririx.CDR.BusinessLicense.ReviewResult", CurrentUser);;
+										reviewResult.Code = (string) cell.Value;
+										result = reviewResult.LoadByKey();
 										if (result.IsSuccess && !result.IsNoDataFound)
 										{
 											bool duplicate = false;
-											foreach (IReviewResultGroupLink reviewResultGroupLink1 in reviewResultGroupLinkCollection)
+											foreach (IReviewResultGroupLink existingLink in reviewResultGroupLinkCollection)
 											{
-												if (reviewResultGroupLink1.ReviewResult.Code.ToUpper().Trim() == ((string) cell.Value).ToUpper().Trim())
+												if (existingLink.ReviewResult.Code.ToUpper().Trim() == ((string) cell.Value).ToUpper().Trim())
 												{
 													duplicate = true;
 												}
