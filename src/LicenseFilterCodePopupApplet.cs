@@ -566,9 +566,9 @@ namespace Welririx.CDR.BusinessLicense
                                                                                     ComparisonOperator.Like,
                                                                                     sDesc));
                         }
-                        string loTempOperative = this.GetDecoratedName("cbEffectiveOnly");
-                        if (loTempOperative == null ||
-                            ((bool)this.GetControlValue(loTempOperative)))   // if only show effective filter codes
+                        string sEffectiveOnlyId = this.GetDecoratedName("cbEffectiveOnly");
+                        if (sEffectiveOnlyId == null ||
+                            ((bool)this.GetControlValue(sEffectiveOnlyId)))   // if only show effective filter codes
                         {
                             DBOperativeCollection dcIsEffectiveDate = new DBOperativeCollection();
                             dcIsEffectiveDate.Add(new Welririx.Core.Data.IDOperativeByCommonID("CDR.BusinessLicense",
@@ -678,9 +678,9 @@ namespace Welririx.CDR.BusinessLicense
                                                                                     ComparisonOperator.Like,
                                                                                     sDesc));
                         }
-                        string loTempOperative = this.GetDecoratedName("cbEffectiveOnly");
-                        if (loTempOperative == null ||
-                            ((bool)this.GetControlValue(loTempOperative)))   // if only show effective filter codes
+                        string sEffectiveOnlyId = this.GetDecoratedName("cbEffectiveOnly");
+                        if (sEffectiveOnlyId == null ||
+                            ((bool)this.GetControlValue(sEffectiveOnlyId)))   // if only show effective filter codes
                         {
                             DBOperativeCollection dcIsEffectiveDate = new DBOperativeCollection();
                             dcIsEffectiveDate.Add(new Welririx.Core.Data.IDOperativeByCommonID("CDR.BusinessLicense",
