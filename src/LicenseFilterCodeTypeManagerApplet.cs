@@ -2010,7 +2010,7 @@ namespace Welririx.CDR.BusinessLicense
 				this.ClearStateValue(m_CurrentGroupKey);
 
 				// Clear the View
-				SwapView("uccFilterCodeType", (string)null);
+				SwapView("uccFilterCodeType", null);
 			}
 
 			catch (ResultException)
