@@ -916,7 +916,7 @@ namespace Welririx.CDR.BusinessLicense
 				ILicTypeGroupLinkCollection licTypeGroupLinkCollection = (ILicTypeGroupLinkCollection) CompList.GetByID (m_LicTypeGroupLinkColl);
 				if (licTypeGroupLinkCollection == null)
 				{
-					return new Result (100, ResultSeverity.Critical, "Could not load Condition Type Collection from component list.");
+					return new Result (ErrorCode.UnknownProblem, ResultSeverity.Critical, "Could not load Condition Type Collection from component list.");
 				}
 
 				if (GetStateValue(m_CurrentGroupKey) != null)
@@ -928,7 +928,7 @@ namespace Welririx.CDR.BusinessLicense
 						GridState licTypeGroupLinkCollectionGS = (GridState)GetControlValueContaining ("grLicTypeGroupLink");
 						if (licTypeGroupLinkCollectionGS == null || licTypeGroupLinkCollectionGS.DeletedKeys.Count == 0)
 						{
-							return new Result (100, ResultSeverity.Critical, "Could not find grid or grids deleted keys in control list");	
+							return new Result (ErrorCode.UnknownProblem, ResultSeverity.Critical, "Could not find grid or grids deleted keys in control list");	
 						}					
 				
 						foreach (object obj in licTypeGroupLinkCollectionGS.DeletedKeys)
@@ -992,7 +992,7 @@ namespace Welririx.CDR.BusinessLicense
 				ILicTypeGroupLinkCollection licTypeGroupLinkCollection = (ILicTypeGroupLinkCollection) CompList.GetByID (m_LicTypeGroupLinkColl);
 				if (licTypeGroupLinkCollection == null)
 				{
-					return new Result (100, ResultSeverity.Critical, "Could not load Condition Type Collection from component list.");
+					return new Result (ErrorCode.UnknownProblem, ResultSeverity.Critical, "Could not load Condition Type Collection from component list.");
 				}
 
 				if (GetStateValue(m_CurrentGroupKey) != null)
@@ -1004,7 +1004,7 @@ namespace Welririx.CDR.BusinessLicense
 						GridState licTypeGroupLinkGS = (GridState)GetControlValueContaining ("grLicTypeGroupLink");
 						if (licTypeGroupLinkGS == null || licTypeGroupLinkGS.AddedRows.Count == 0)
 						{
-							return new Result (100, ResultSeverity.Critical, "Could not find grid or grids added rows in control list");
+							return new Result (ErrorCode.UnknownProblem, ResultSeverity.Critical, "Could not find grid or grids added rows in control list");
 						}					
 				
 						foreach (GridState.GridRow row in licTypeGroupLinkGS.AddedRows)
@@ -1086,7 +1086,7 @@ namespace Welririx.CDR.BusinessLicense
 				ILicenseCategoryGroupLinkCollection licenseCategoryGroupLinkCollection = (ILicenseCategoryGroupLinkCollection) CompList.GetByID (m_LicenseCategoryGroupLinkColl);
 				if (licenseCategoryGroupLinkCollection == null)
 				{
-					return new Result (100, ResultSeverity.Critical, "Could not load Condition Type Collection from component list.");
+					return new Result (ErrorCode.UnknownProblem, ResultSeverity.Critical, "Could not load Condition Type Collection from component list.");
 				}
 
 				if (GetStateValue(m_CurrentGroupKey) != null)
@@ -1098,7 +1098,7 @@ namespace Welririx.CDR.BusinessLicense
 						GridState licenseCategoryGroupLinkCollectionGS = (GridState)GetControlValueContaining ("grLicenseCategoryGroupLink");
 						if (licenseCategoryGroupLinkCollectionGS == null || licenseCategoryGroupLinkCollectionGS.DeletedKeys.Count == 0)
 						{
-							return new Result (100, ResultSeverity.Critical, "Could not find grid or grids deleted keys in control list");	
+							return new Result (ErrorCode.UnknownProblem, ResultSeverity.Critical, "Could not find grid or grids deleted keys in control list");	
 						}					
 				
 						foreach (object obj in licenseCategoryGroupLinkCollectionGS.DeletedKeys)
@@ -1163,7 +1163,7 @@ namespace Welririx.CDR.BusinessLicense
 				ILicenseCategoryGroupLinkCollection licenseCategoryGroupLinkCollection = (ILicenseCategoryGroupLinkCollection) CompList.GetByID (m_LicenseCategoryGroupLinkColl);
 				if (licenseCategoryGroupLinkCollection == null)
 				{
-					return new Result (100, ResultSeverity.Critical, "Could not load Condition Type Collection from component list.");
+					return new Result (ErrorCode.UnknownProblem, ResultSeverity.Critical, "Could not load Condition Type Collection from component list.");
 				}
 
 				if (GetStateValue(m_CurrentGroupKey) != null)
@@ -1175,7 +1175,7 @@ namespace Welririx.CDR.BusinessLicense
 						GridState licenseCategoryGroupLinkGS = (GridState)GetControlValueContaining ("grLicenseCategoryGroupLink");
 						if (licenseCategoryGroupLinkGS == null || licenseCategoryGroupLinkGS.AddedRows.Count == 0)
 						{
-							return new Result (100, ResultSeverity.Critical, "Could not find grid or grids added rows in control list");
+							return new Result (ErrorCode.UnknownProblem, ResultSeverity.Critical, "Could not find grid or grids added rows in control list");
 						}					
 				
 						foreach (GridState.GridRow row in licenseCategoryGroupLinkGS.AddedRows)
@@ -1296,7 +1296,7 @@ namespace Welririx.CDR.BusinessLicense
 				IInspectionTypeGroupLinkCollection inspectionTypeGroupLinkCollection = (IInspectionTypeGroupLinkCollection) CompList.GetByID (m_InspectionTypeGroupLinkColl);
 				if (inspectionTypeGroupLinkCollection == null)
 				{
-					return new Result (100, ResultSeverity.Critical, "Could not load Condition Type Collection from component list.");
+					return new Result (ErrorCode.UnknownProblem, ResultSeverity.Critical, "Could not load Condition Type Collection from component list.");
 				}
 
 				if (GetStateValue(m_CurrentGroupKey) != null)
@@ -1308,7 +1308,7 @@ namespace Welririx.CDR.BusinessLicense
 						GridState inspectionTypeGroupLinkCollectionGS = (GridState)GetControlValueContaining ("grInspectionTypeGroupLink");
 						if (inspectionTypeGroupLinkCollectionGS == null || inspectionTypeGroupLinkCollectionGS.DeletedKeys.Count == 0)
 						{
-							return new Result (100, ResultSeverity.Critical, "Could not find grid or grids deleted keys in control list");	
+							return new Result (ErrorCode.UnknownProblem, ResultSeverity.Critical, "Could not find grid or grids deleted keys in control list");	
 						}					
 				
 						foreach (object obj in inspectionTypeGroupLinkCollectionGS.DeletedKeys)
@@ -1371,7 +1371,7 @@ namespace Welririx.CDR.BusinessLicense
 				IInspectionTypeGroupLinkCollection inspectionTypeGroupLinkCollection = (IInspectionTypeGroupLinkCollection) CompList.GetByID (m_InspectionTypeGroupLinkColl);
 				if (inspectionTypeGroupLinkCollection == null)
 				{
-					return new Result (100, ResultSeverity.Critical, "Could not load Condition Type Collection from component list.");
+					return new Result (ErrorCode.UnknownProblem, ResultSeverity.Critical, "Could not load Condition Type Collection from component list.");
 				}
 
 				if (GetStateValue(m_CurrentGroupKey) != null)
@@ -1383,7 +1383,7 @@ namespace Welririx.CDR.BusinessLicense
 						GridState inspectionTypeGroupLinkGS = (GridState)GetControlValueContaining ("grInspectionTypeGroupLink");
 						if (inspectionTypeGroupLinkGS == null)
 						{
-							return new Result (100, ResultSeverity.Critical, "Could not find grid");
+							return new Result (ErrorCode.UnknownProblem, ResultSeverity.Critical, "Could not find grid");
 						}					
 				
 						foreach (GridState.GridRow row in grid.SelectedRows)
@@ -1461,7 +1461,7 @@ namespace Welririx.CDR.BusinessLicense
 				IInspectionResultGroupLinkCollection inspectionResultGroupLinkCollection = (IInspectionResultGroupLinkCollection) CompList.GetByID (m_InspectionResultGroupLinkColl);
 				if (inspectionResultGroupLinkCollection == null)
 				{
-					return new Result (100, ResultSeverity.Critical, "Could not load Condition Type Collection from component list.");
+					return new Result (ErrorCode.UnknownProblem, ResultSeverity.Critical, "Could not load Condition Type Collection from component list.");
 				}
 
 				if (GetStateValue(m_CurrentGroupKey) != null)
@@ -1473,7 +1473,7 @@ namespace Welririx.CDR.BusinessLicense
 						GridState inspectionResultGroupLinkCollectionGS = (GridState)GetControlValueContaining ("grInspectionResultGroupLink");
 						if (inspectionResultGroupLinkCollectionGS == null || inspectionResultGroupLinkCollectionGS.DeletedKeys.Count == 0)
 						{
-							return new Result (100, ResultSeverity.Critical, "Could not find grid or grids deleted keys in control list");	
+							return new Result (ErrorCode.UnknownProblem, ResultSeverity.Critical, "Could not find grid or grids deleted keys in control list");	
 						}					
 				
 						foreach (object obj in inspectionResultGroupLinkCollectionGS.DeletedKeys)
@@ -1537,7 +1537,7 @@ namespace Welririx.CDR.BusinessLicense
 				IInspectionResultGroupLinkCollection inspectionResultGroupLinkCollection = (IInspectionResultGroupLinkCollection) CompList.GetByID (m_InspectionResultGroupLinkColl);
 				if (inspectionResultGroupLinkCollection == null)
 				{
-					return new Result (100, ResultSeverity.Critical, "Could not load Condition Type Collection from component list.");
+					return new Result (ErrorCode.UnknownProblem, ResultSeverity.Critical, "Could not load Condition Type Collection from component list.");
 				}
 
 				if (GetStateValue(m_CurrentGroupKey) != null)
@@ -1549,7 +1549,7 @@ namespace Welririx.CDR.BusinessLicense
 						GridState inspectionResultGroupLinkGS = (GridState)GetControlValueContaining ("grInspectionResultGroupLink");
 						if (inspectionResultGroupLinkGS == null || inspectionResultGroupLinkGS.AddedRows.Count == 0)
 						{
-							return new Result (100, ResultSeverity.Critical, "Could not find grid or grids added rows in control list");
+							return new Result (ErrorCode.UnknownProblem, ResultSeverity.Critical, "Could not find grid or grids added rows in control list");
 						}					
 				
 						foreach (GridState.GridRow row in inspectionResultGroupLinkGS.AddedRows)
@@ -1670,7 +1670,7 @@ namespace Welririx.CDR.BusinessLicense
 				IReviewTypeGroupLinkCollection reviewTypeGroupLinkCollection = (IReviewTypeGroupLinkCollection) CompList.GetByID (m_ReviewTypeGroupLinkColl);
 				if (reviewTypeGroupLinkCollection == null)
 				{
-					return new Result (100, ResultSeverity.Critical, "Could not load Condition Type Collection from component list.");
+					return new Result (ErrorCode.UnknownProblem, ResultSeverity.Critical, "Could not load Condition Type Collection from component list.");
 				}
 
 				if (GetStateValue(m_CurrentGroupKey) != null)
@@ -1682,7 +1682,7 @@ namespace Welririx.CDR.BusinessLicense
 						GridState reviewTypeGroupLinkCollectionGS = (GridState)GetControlValueContaining ("grReviewTypeGroupLink");
 						if (reviewTypeGroupLinkCollectionGS == null || reviewTypeGroupLinkCollectionGS.DeletedKeys.Count == 0)
 						{
-							return new Result (100, ResultSeverity.Critical, "Could not find grid or grids deleted keys in control list");	
+							return new Result (ErrorCode.UnknownProblem, ResultSeverity.Critical, "Could not find grid or grids deleted keys in control list");	
 						}					
 				
 						foreach (object obj in reviewTypeGroupLinkCollectionGS.DeletedKeys)
@@ -1745,7 +1745,7 @@ namespace Welririx.CDR.BusinessLicense
 				IReviewTypeGroupLinkCollection reviewTypeGroupLinkCollection = (IReviewTypeGroupLinkCollection) CompList.GetByID (m_ReviewTypeGroupLinkColl);
 				if (reviewTypeGroupLinkCollection == null)
 				{
-					return new Result (100, ResultSeverity.Critical, "Could not load Condition Type Collection from component list.");
+					return new Result (ErrorCode.UnknownProblem, ResultSeverity.Critical, "Could not load Condition Type Collection from component list.");
 				}
 
 				if (GetStateValue(m_CurrentGroupKey) != null)
@@ -1757,7 +1757,7 @@ namespace Welririx.CDR.BusinessLicense
 						GridState reviewTypeGroupLinkGS = (GridState)GetControlValueContaining ("grReviewTypeGroupLink");
 						if (reviewTypeGroupLinkGS == null)
 						{
-							return new Result (100, ResultSeverity.Critical, "Could not find grid");
+							return new Result (ErrorCode.UnknownProblem, ResultSeverity.Critical, "Could not find grid");
 						}					
 				
 						foreach (GridState.GridRow row in grid.SelectedRows)
@@ -1835,7 +1835,7 @@ namespace Welririx.CDR.BusinessLicense
 				IReviewResultGroupLinkCollection reviewResultGroupLinkCollection = (IReviewResultGroupLinkCollection) CompList.GetByID (m_ReviewResultGroupLinkColl);
 				if (reviewResultGroupLinkCollection == null)
 				{
-					return new Result (100, ResultSeverity.Critical, "Could not load Condition Type Collection from component list.");
+					return new Result (ErrorCode.UnknownProblem, ResultSeverity.Critical, "Could not load Condition Type Collection from component list.");
 				}
 
 				if (GetStateValue(m_CurrentGroupKey) != null)
@@ -1847,7 +1847,7 @@ namespace Welririx.CDR.BusinessLicense
 						GridState reviewResultGroupLinkCollectionGS = (GridState)GetControlValueContaining ("grReviewResultGroupLink");
 						if (reviewResultGroupLinkCollectionGS == null || reviewResultGroupLinkCollectionGS.DeletedKeys.Count == 0)
 						{
-							return new Result (100, ResultSeverity.Critical, "Could not find grid or grids deleted keys in control list");	
+							return new Result (ErrorCode.UnknownProblem, ResultSeverity.Critical, "Could not find grid or grids deleted keys in control list");	
 						}					
 				
 						foreach (object obj in reviewResultGroupLinkCollectionGS.DeletedKeys)
@@ -1911,7 +1911,7 @@ namespace Welririx.CDR.BusinessLicense
 				IReviewResultGroupLinkCollection reviewResultGroupLinkCollection = (IReviewResultGroupLinkCollection) CompList.GetByID (m_ReviewResultGroupLinkColl);
 				if (reviewResultGroupLinkCollection == null)
 				{
-					return new Result (100, ResultSeverity.Critical, "Could not load Condition Type Collection from component list.");
+					return new Result (ErrorCode.UnknownProblem, ResultSeverity.Critical, "Could not load Condition Type Collection from component list.");
 				}
 
 				if (GetStateValue(m_CurrentGroupKey) != null)
@@ -1923,7 +1923,7 @@ namespace Welririx.CDR.BusinessLicense
 						GridState reviewResultGroupLinkGS = (GridState)GetControlValueContaining ("grReviewResultGroupLink");
 						if (reviewResultGroupLinkGS == null || reviewResultGroupLinkGS.AddedRows.Count == 0)
 						{
-							return new Result (100, ResultSeverity.Critical, "Could not find grid or grids added rows in control list");
+							return new Result (ErrorCode.UnknownProblem, ResultSeverity.Critical, "Could not find grid or grids added rows in control list");
 						}					
 				
 						foreach (GridState.GridRow row in reviewResultGroupLinkGS.AddedRows)
