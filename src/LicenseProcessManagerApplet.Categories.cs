@@ -31,17 +31,17 @@ namespace Welririx.CDR.BusinessLicense
                     ILicenseType licenseType = (ILicenseType)CompList.GetByID(m_AppTypeCompId);
                     if (licenseType != null)
                     {
-                        result += ((IReadOnlyComponent)licenseType).Clear();
+                        result += licenseType.Clear();
                         if (result.IsSuccess)
                         {
-                            ((ILicenseTypeBase)licenseType).LicenseTypeKey = key;
-                            result += ((IComponent)licenseType).LoadByKey();
+                            licenseType.LicenseTypeKey = key;
+                            result += licenseType.LoadByKey();
                             if (result.IsSuccess && result != Result.NoDataFound)
                             {
-                                ((ILicenseTypeBase)licenseType).LicenseType = NullDefault.StringDefault;
-                                ((ILicenseTypeBase)licenseType).Description = NullDefault.StringDefault;
-                                ((ILicenseTypeBase)licenseType).LicenseTypeKey = key; // Make sure key is filled
-                                SaveStateValue("CategoryKey", ((ILicenseTypeCategoryBase)((ILicenseTypeBase)licenseType).LicenseTypeCategory).LicenseTypeCategoryKey);
+                                licenseType.LicenseType = NullDefault.StringDefault;
+                                licenseType.Description = NullDefault.StringDefault;
+                                licenseType.LicenseTypeKey = key; // Make sure key is filled
+                                SaveStateValue("CategoryKey", licenseType.LicenseTypeCategory.LicenseTypeCategoryKey);
                                 SaveStateValue("CurrentPage", @"LicenseTypeData.aspx");
                                 SaveStateValue("CurrentMode", LicensePageMode.Update);
                                 SaveStateValue("Action", "Clone");
@@ -87,8 +87,8 @@ namespace Welririx.CDR.BusinessLicense
                     ILicenseType licenseType = (ILicenseType)CompList.GetByID(m_AppTypeCompId);
                     if (licenseType != null)
                     {
-                        ((ILicenseTypeBase)licenseType).LicenseTypeKey = key;
-                        result += ((IComponent)licenseType).LoadByKey();
+                        licenseType.LicenseTypeKey = key;
+                        result += licenseType.LoadByKey();
                         if (result.IsSuccess && result != Result.NoDataFound)
                         {
                             SaveStateValue("CurrentPage", @"LicenseChangeLicenseTypeCategory.aspx");
@@ -141,8 +141,8 @@ namespace Welririx.CDR.BusinessLicense
             {
                 throw new Exception("Failed to create BusinessLicense License collection component for validation.");
             }
-            ((ILicenseApplicationCollectionBase)licCollection).LicenseType = appKey;
-            Result result = ((IReadOnlyComponent)licCollection).Load();
+            licCollection.LicenseType = appKey;
+            Result result = licCollection.Load();
             if (result.IsSuccess && result != Result.NoDataFound)
             {
                 return true;
@@ -165,8 +165,8 @@ namespace Welririx.CDR.BusinessLicense
             {
                 throw new Exception("Failed to create InspectionTypeCollection component.");
             }
-            ((IInspectionTypeCollectionBase)inspectionCollection).LicenseType = nodeKey;
-            Result result = ((IReadOnlyComponent)inspectionCollection).Load();
+            inspectionCollection.LicenseType = nodeKey;
+            Result result = inspectionCollection.Load();
             if (result.IsSuccess && result != Result.NoDataFound)
             {
                 hasChildNodes = true;
@@ -179,8 +179,8 @@ namespace Welririx.CDR.BusinessLicense
                 {
                     throw new Exception("Failed to create ReviewTypeCollection component.");
                 }
-                ((IReviewTypeCollectionBase)reviewCollection).LicenseType = nodeKey;
-                result = ((IReadOnlyComponent)reviewCollection).Load();
+                reviewCollection.LicenseType = nodeKey;
+                result = reviewCollection.Load();
                 if (result.IsSuccess && result != Result.NoDataFound)
                 {
                     hasChildNodes = true;
@@ -193,8 +193,8 @@ namespace Welririx.CDR.BusinessLicense
                     {
                         throw new Exception("Failed to create ConditionTypeCollection component.");
                     }
-                    ((IConditionTypeCollectionBase)conditionCollection).LicenseType = nodeKey;
-                    result = ((IReadOnlyComponent)conditionCollection).Load();
+                    conditionCollection.LicenseType = nodeKey;
+                    result = conditionCollection.Load();
                     if (result.IsSuccess && result != Result.NoDataFound)
                     {
                         hasChildNodes = true;
@@ -250,22 +250,22 @@ namespace Welririx.CDR.BusinessLicense
                 ILicenseType licenseType = (ILicenseType)CompList.GetByID(m_AppTypeCompId);
                 if (licenseType != null)
                 {
-                    ((IReadOnlyComponent)licenseType).Clear();
+                    licenseType.Clear();
                     if (GetStateValue("Key").Equals(null))
                     {                        
                         return result;
                     }
-                    ((ILicenseTypeBase)licenseType).LicenseTypeKey = Converter.CastToInt(GetStateValue("Key"));
-                    result = ((IComponent)licenseType).LoadByKey();
+                    licenseType.LicenseTypeKey = Converter.CastToInt(GetStateValue("Key"));
+                    result = licenseType.LoadByKey();
                     if (result.IsSuccess && result != Result.NoDataFound)
                     {
-                        int key = ((ILicenseTypeCategoryBase)((ILicenseTypeBase)licenseType).LicenseTypeCategory).LicenseTypeCategoryKey;
+                        int key = licenseType.LicenseTypeCategory.LicenseTypeCategoryKey;
                         if (result.IsSuccess)
                         {
-                            string licenseTypeName = ((ILicenseTypeBase)licenseType).LicenseType;
+                            string licenseTypeName = licenseType.LicenseType;
 
-                            ((IComponent)licenseType).BeginTransaction(DeleteApplicationTypeHandler);
-                            result = ((IComponent)licenseType).Delete();
+                            licenseType.BeginTransaction(DeleteApplicationTypeHandler);
+                            result = licenseType.Delete();
                             if (result.IsSuccess)
                             {
                                 string accessGroup = "CDR/Business License/Application Types/" + licenseTypeName;
@@ -276,8 +276,8 @@ namespace Welririx.CDR.BusinessLicense
                                 }
                                 if (result.IsSuccess)
                                 {
-                                  ((IComponent)licenseType).CommitTransaction(DeleteApplicationTypeHandler);
-                                  ((IReadOnlyComponent)licenseType).Clear();
+                                  licenseType.CommitTransaction(DeleteApplicationTypeHandler);
+                                  licenseType.Clear();
                                   if (key == 1)
                                   {
                                       result = PopulateApplicationTypesChildNodes(m_APPLICATIONTYPES_ID);
@@ -289,13 +289,13 @@ namespace Welririx.CDR.BusinessLicense
                                 }
                                 else
                                 {
-                                    ((IComponent)licenseType).RollBackTransaction(DeleteApplicationTypeHandler);
+                                    licenseType.RollBackTransaction(DeleteApplicationTypeHandler);
                                     OpenMessageBox("Failed to delete the selected application type.");
                                 }
                             }
                             else
                             {
-                                ((IComponent)licenseType).RollBackTransaction(DeleteApplicationTypeHandler);
+                                licenseType.RollBackTransaction(DeleteApplicationTypeHandler);
                                 OpenMessageBox("Failed to delete the selected license type.");
                             }
                         }
@@ -364,18 +364,18 @@ namespace Welririx.CDR.BusinessLicense
                 ILicenseTypeCategory objAppTypeCategory = (ILicenseTypeCategory)CompList.GetByID(m_CatTypeCompId);
                 if (objAppTypeCategory != null && !GetStateValue("Key").Equals(null))
                 {
-                    (objAppTypeCategory).LicenseTypeCategoryKey = Converter.CastToInt(GetStateValue("Key"));
+                    objAppTypeCategory.LicenseTypeCategoryKey = Converter.CastToInt(GetStateValue("Key"));
 
-                    result = ((IReadOnlyComponent)objAppTypeCategory).Load();
+                    result = objAppTypeCategory.Load();
                     if (result.IsSuccess && result != Result.NoDataFound)
                     {
-                        int key = ((ILicenseTypeCategoryBase)(objAppTypeCategory).ParentCategory).LicenseTypeCategoryKey;
-                        ((IComponent)objAppTypeCategory).BeginTransaction();
-                        result = ((IComponent)objAppTypeCategory).Delete();
+                        int key = objAppTypeCategory.ParentCategory.LicenseTypeCategoryKey;
+                        objAppTypeCategory.BeginTransaction();
+                        result = objAppTypeCategory.Delete();
                         if (result.IsSuccess)
                         {
-                            ((IComponent)objAppTypeCategory).CommitTransaction();
-                            ((IReadOnlyComponent)objAppTypeCategory).Clear();
+                            objAppTypeCategory.CommitTransaction();
+                            objAppTypeCategory.Clear();
                             if (key == 1)
                             {
                                 result = PopulateApplicationTypesChildNodes(m_APPLICATIONTYPES_ID);
@@ -387,7 +387,7 @@ namespace Welririx.CDR.BusinessLicense
                         }
                         else
                         {
-                            ((IComponent)objAppTypeCategory).RollBackTransaction();
+                            objAppTypeCategory.RollBackTransaction();
                             OpenMessageBox("Failed to delete the selected license type.");
                         }
                     }
@@ -474,7 +474,7 @@ namespace Welririx.CDR.BusinessLicense
                 ILicenseTypeCategory objAppTypeCategory =(ILicenseTypeCategory)CompList.GetByID(m_CatTypeCompId);
                 if (objAppTypeCategory != null)
                 {
-                    ((IReadOnlyComponent)objAppTypeCategory).Clear();
+                    objAppTypeCategory.Clear();
                 }
                 else
                 {
@@ -531,18 +531,18 @@ namespace Welririx.CDR.BusinessLicense
                 ILicenseTypeCategory objAppTypeCategory = (ILicenseTypeCategory)CompList.GetByID(m_CatTypeCompId);
                 if (objAppTypeCategory != null)
                 {
-                    ((ILicenseTypeCategoryBase)((ILicenseTypeCategoryBase)objAppTypeCategory).ParentCategory).LicenseTypeCategoryKey = parentKey;
+                    objAppTypeCategory.ParentCategory.LicenseTypeCategoryKey = parentKey;
                     
-                    ((IComponent)objAppTypeCategory).BeginTransaction();
-                    result = ((IComponent)objAppTypeCategory).Add();
+                    objAppTypeCategory.BeginTransaction();
+                    result = objAppTypeCategory.Add();
                     if (result.IsSuccess)
                     {
-                        ((IComponent)objAppTypeCategory).CommitTransaction();
+                        objAppTypeCategory.CommitTransaction();
                         result = PopulateChildNodes(actionNode);
                     }
                     else
                     {
-                        ((IComponent)objAppTypeCategory).RollBackTransaction();
+                        objAppTypeCategory.RollBackTransaction();
                         OpenMessageBox("Failed to add a new license type category.");
                     }
                 }
@@ -570,8 +570,8 @@ namespace Welririx.CDR.BusinessLicense
                 catName = catName.Trim();
                 if (objLicenseCategory != null)
                 {
-                    ((ILicenseTypeCategoryBase)objLicenseCategory).CategoryName = catName;
-                    result = ((IReadOnlyComponent)objLicenseCategory).Load();
+                    objLicenseCategory.CategoryName = catName;
+                    result = objLicenseCategory.Load();
                     if (result.IsSuccess && result != Result.NoDataFound)
                     {
                         OpenMessageBox("Category " + catName + " already exists.");
@@ -601,7 +601,7 @@ namespace Welririx.CDR.BusinessLicense
                 ILicenseTypeCategory objAppTypeCategory = (ILicenseTypeCategory)CompList.GetByID(m_CatTypeCompId);
                 if (objAppTypeCategory != null)
                 {
-                    ((IReadOnlyComponent)objAppTypeCategory).Clear();
+                    objAppTypeCategory.Clear();
                 }
                 else
                 {
@@ -644,20 +644,20 @@ namespace Welririx.CDR.BusinessLicense
                 ILicenseType objAppType = (ILicenseType)CompList.GetByID(m_AppTypeCompId);
                 if (objAppType != null)
                 {
-                    ((ILicenseTypeCategoryBase)((ILicenseTypeBase)objAppType).LicenseTypeCategory).LicenseTypeCategoryKey = parentKey;
+                    objAppType.LicenseTypeCategory.LicenseTypeCategoryKey = parentKey;
 
                     DateTime testDateTime = new DateTime(1, 1, 1);
-                    if (((ILicenseTypeBase)objAppType).EffectiveDate.CompareTo(testDateTime) == 0)
+                    if (objAppType.EffectiveDate.CompareTo(testDateTime) == 0)
                     {
-                        ((ILicenseTypeBase)objAppType).EffectiveDate = DateTime.Today;
+                        objAppType.EffectiveDate = DateTime.Today;
                     }
 
-                    ((IComponent)objAppType).BeginTransaction("SaveApplicationType");
-                    ((IComponent)objAppType).ProcessCollectionsRecursively = true;
+                    objAppType.BeginTransaction("SaveApplicationType");
+                    objAppType.ProcessCollectionsRecursively = true;
 
-                    if (((ILicenseTypeBase)objAppType).FeeTypes.Count > 0)
+                    if (objAppType.FeeTypes.Count > 0)
                     {
-                        ((IReadOnlyComponent)((ILicenseTypeBase)objAppType).FeeTypes).Clear();
+                        objAppType.FeeTypes.Clear();
                     }
 
                     result = objAppType.AddStatusCodes();
@@ -668,25 +668,25 @@ namespace Welririx.CDR.BusinessLicense
 
                     if (result.IsSuccess)
                     {
-                        result = ((IComponent)objAppType).Add();
+                        result = objAppType.Add();
                     }
                     if (result.IsSuccess)
                     {
-                        result += AddTypeAccessGroup(m_ApplTypeParentAccessGroupKey, m_ApplTypeSourceAccessGroupKey, ((ILicenseTypeBase)objAppType).LicenseType);
+                        result += AddTypeAccessGroup(m_ApplTypeParentAccessGroupKey, m_ApplTypeSourceAccessGroupKey, objAppType.LicenseType);
                         if (result.IsSuccess)
                         {
-                            ((IComponent)objAppType).CommitTransaction("SaveApplicationType");
+                            objAppType.CommitTransaction("SaveApplicationType");
                             result = PopulateChildNodes(actionNode);
                         }
                         else
                         {
-                            ((IComponent)objAppType).RollBackTransaction("SaveApplicationType");
+                            objAppType.RollBackTransaction("SaveApplicationType");
                             OpenMessageBox("Failed to create the specified application type.");
                         }
                     }
                     else
                     {
-                        ((IComponent)objAppType).RollBackTransaction("SaveApplicationType");
+                        objAppType.RollBackTransaction("SaveApplicationType");
                         OpenMessageBox("Failed to create the specified application type.");
                     }
                 }
@@ -717,7 +717,7 @@ namespace Welririx.CDR.BusinessLicense
                     Result tmpRes = Result.Success;
                     int uiTypeAccess = 0;
 
-                    ((IComponent)FeeType.LicenseType).LoadByKey();
+                    FeeType.LicenseType.LoadByKey();
 
                     string feeSub = String.Format("{0} - {1}", FeeType.FeeLibraryType.FeeCode, FeeType.FeeLibraryType.FeeDescription);
                     uiTypeAccess = CurrentUser.GetAccessId(@"CDR/Business License/Application Types/"
@@ -733,8 +733,8 @@ namespace Welririx.CDR.BusinessLicense
                             if (aci != null)
                             {
                                 aci.AccessId = feeAccessId;
-                                ((IComponent)aci).LoadByKey();
-                                ((IComponent)aci.AccessGroup).LoadByKey();
+                                aci.LoadByKey();
+                                aci.AccessGroup.LoadByKey();
                                 result = AddTypeAccessGroup(aci.AccessGroup.AccessGroupKey, m_FeeTypeSourceAccessGroupKey, feeSub);
                             }
                         }

@@ -54,7 +54,7 @@ namespace Welririx.CDR.BusinessLicense
 
                     if (lps != null)
                     {
-                        bInitialLoadEndorsement = ((ILicenseProcessStateBase)lps).IsUsedForEndorsement;
+                        bInitialLoadEndorsement = lps.IsUsedForEndorsement;
                     }
                 }
 
@@ -73,16 +73,16 @@ namespace Welririx.CDR.BusinessLicense
                     {
                         endorseType.Clear();
                         endorsementTypeProcColl.Clear();
-                        endorsementTypeProcColl.ProcessState = ((ILicenseProcessStateBase)lps).ProcessStateKey;
+                        endorsementTypeProcColl.ProcessState = lps.ProcessStateKey;
                         res += endorsementTypeProcColl.Load();
 
                         if (res.IsSuccess && !res.IsNoDataFound)
                         {
-                            foreach (IEndorsementProcessState endorPro in (IEnumerable)endorsementTypeProcColl)
+                            foreach (IEndorsementProcessState endorPro in endorsementTypeProcColl)
                             {
-                                ((IEndorsementTypeBase)endorseType).EndorsementTypeKey = ((IEndorsementTypeBase)((IEndorsementProcessStateBase)endorPro).EndorsementType).EndorsementTypeKey;
-                                res += ((IComponent)endorseType).LoadByKey();
-                                endorsementType = ((IEndorsementTypeBase)endorseType).Code;
+                                endorseType.EndorsementTypeKey = endorPro.EndorsementType.EndorsementTypeKey;
+                                res += endorseType.LoadByKey();
+                                endorsementType = endorseType.Code;
                                 break;
                             }
                         }
@@ -94,11 +94,11 @@ namespace Welririx.CDR.BusinessLicense
                     if (endorseType != null)
                     {
                         endorseType.Clear();
-                        ((IEndorsementTypeBase)endorseType).LicenseType = ((ILicenseProcessStateBase)lps).LicenseType;
+                        endorseType.LicenseType = lps.LicenseType;
                     }
 
-                    SaveStateValue("InitialLicenseMilestone", ((ILicenseProcessStateBase)lps).IsInitialProcessState);
-                    SaveStateValue("FinalLicenseMilestone", ((ILicenseProcessStateBase)lps).IsCompletedProcessState);
+                    SaveStateValue("InitialLicenseMilestone", lps.IsInitialProcessState);
+                    SaveStateValue("FinalLicenseMilestone", lps.IsCompletedProcessState);
 
                     res += Rule_swapMilestoneLicense();
                 }
@@ -217,30 +217,30 @@ namespace Welririx.CDR.BusinessLicense
                             if (res.IsSuccess && (endorPS != null) && (endorsementTypeProcessColl != null))
                             {
                                 int dbIndex = 1;
-                                endorsementColl.LicenseType = ((ILicenseTypeBase)appTypeComp).LicenseTypeKey;
+                                endorsementColl.LicenseType = appTypeComp.LicenseTypeKey;
                                 endorsementColl.Load();
                                 foreach (IEndorsementType endorsementType in endorsementColl)
                                 {
                                     endorsementTypeProcessColl.Clear();
-                                    endorsementTypeProcessColl.EndorsementType = ((IEndorsementTypeBase)endorsementType).EndorsementTypeKey;
+                                    endorsementTypeProcessColl.EndorsementType = endorsementType.EndorsementTypeKey;
                                     res = endorsementTypeProcessColl.Load();
                                     foreach (IEndorsementProcessState endorsementTProcessState in endorsementTypeProcessColl)
                                     {
-                                        if (((ILicenseProcessStateBase)((IEndorsementProcessStateBase)endorsementTProcessState).ProcessState).ProcessStateKey == ((ILicenseProcessStateBase)lps).ProcessStateKey)
+                                        if (endorsementTProcessState.ProcessState.ProcessStateKey == lps.ProcessStateKey)
                                         {
-                                            if (((ILicenseProcessStateBase)((IEndorsementTypeBase)endorsementType).InitialProcessState).ProcessStateKey == ((ILicenseProcessStateBase)lps).ProcessStateKey)
+                                            if (endorsementType.InitialProcessState.ProcessStateKey == lps.ProcessStateKey)
                                             {
                                                 status = ENDORSE_STATES.IInitTrue_ICompFalse_CInitTrue_CCompFalse;
                                                 bInitStateWasSelected = true;
                                             }
 
-                                            if (((ILicenseProcessStateBase)((IEndorsementTypeBase)endorsementType).FinalProcessState).ProcessStateKey == ((ILicenseProcessStateBase)lps).ProcessStateKey)
+                                            if (endorsementType.FinalProcessState.ProcessStateKey == lps.ProcessStateKey)
                                             {
                                                 status = ENDORSE_STATES.IInitFalse_ICompTrue_CInitFalse_CCompTrue;
                                                 bCompStateWasSelected = true;
                                             }
-                                            endorsementProcessStateKey = ((IEndorsementProcessStateBase)endorsementTProcessState).EndorsementProcessStateKey;
-                                            defaultSelectedText = ((IEndorsementTypeBase)endorsementType).Code;
+                                            endorsementProcessStateKey = endorsementTProcessState.EndorsementProcessStateKey;
+                                            defaultSelectedText = endorsementType.Code;
                                             break;
                                         }
                                     }
@@ -250,11 +250,11 @@ namespace Welririx.CDR.BusinessLicense
                                     if (dI != null)
                                     {
                                         dI.ID = "dbi" + dbIndex;
-                                        dI.Text = ((IEndorsementTypeBase)endorsementType).Code;
-                                        dI.Value = ((IEndorsementTypeBase)endorsementType).Code;
+                                        dI.Text = endorsementType.Code;
+                                        dI.Value = endorsementType.Code;
                                         endorseControl.AddItem(dI);
                                         dbIndex++;
-                                        alEndorsementTypes.Add(((IEndorsementTypeBase)endorsementType).Code);
+                                        alEndorsementTypes.Add(endorsementType.Code);
                                     }
                                 }
                             }
@@ -318,9 +318,9 @@ namespace Welririx.CDR.BusinessLicense
                             if ((endorsementType != null) && (lps != null))
                             {
                                 if ((endorsementType.Code.Length > 0) && (endorsementType.Code != " ") &&
-                                    (endorsementType.Code != "None") && ((IEndorsementTypeBase)endorsementType).EndorsementTypeKey <= 1)
+                                    (endorsementType.Code != "None") && endorsementType.EndorsementTypeKey <= 1)
                                 {
-                                    ((IEndorsementTypeBase)endorsementType).LicenseType = ((ILicenseProcessStateBase)lps).LicenseType;
+                                    endorsementType.LicenseType = lps.LicenseType;
                                     endorsementType.LoadByID();
                                 }
                                 endorseControl.SelectedText = endorsementType.Code;

@@ -68,7 +68,7 @@ namespace Welririx.CDR.BusinessLicense
 				}
 
 				oAppType.LicenseTypeKey = key;
-				result = ((IReadOnlyComponent) oAppType).Load();
+				result = oAppType.Load();
 				if (!result.IsSuccess || result == Result.NoDataFound)
 				{
 					throw new ResultException("Unable to load license type for node", result);
