@@ -278,7 +278,7 @@ namespace Welririx.CDR.BusinessLicense
                                 {
                                   licenseType.CommitTransaction(DeleteApplicationTypeHandler);
                                   licenseType.Clear();
-                                  if (key == 1)
+                                  if (key == m_RootKey)
                                   {
                                       result = PopulateApplicationTypesChildNodes(m_APPLICATIONTYPES_ID);
                                   }
@@ -376,7 +376,7 @@ namespace Welririx.CDR.BusinessLicense
                         {
                             objAppTypeCategory.CommitTransaction();
                             objAppTypeCategory.Clear();
-                            if (key == 1)
+                            if (key == m_RootKey)
                             {
                                 result = PopulateApplicationTypesChildNodes(m_APPLICATIONTYPES_ID);
                             }
@@ -431,7 +431,7 @@ namespace Welririx.CDR.BusinessLicense
                             objAppTypeCategory.CommitTransaction();
                             int key = objAppTypeCategory.ParentCategory.LicenseTypeCategoryKey;
                             string actionNodeId = key.ToString() + "@AT";
-                            if (key == 1)
+                            if (key == m_RootKey)
                             {
                                 result = PopulateApplicationTypesChildNodes(m_APPLICATIONTYPES_ID);
                             }
@@ -521,7 +521,7 @@ namespace Welririx.CDR.BusinessLicense
                 int parentKey;
                 if (actionNode == m_APPLICATIONTYPES_ID)
                 {
-                    parentKey = 1;
+                    parentKey = m_RootKey;
                 }
                 else
                 {
@@ -634,7 +634,7 @@ namespace Welririx.CDR.BusinessLicense
                 int parentKey;
                 if (actionNode == m_APPLICATIONTYPES_ID)
                 {
-                    parentKey = 1;
+                    parentKey = m_RootKey;
                 }
                 else
                 {

@@ -102,7 +102,7 @@ namespace Welririx.CDR.BusinessLicense
 					int nLicTypeVersion;
 					if (nodeID == m_APPLICATIONTYPES_ID)
 					{
-						nLicTypeVersion = 1;
+						nLicTypeVersion = m_RootKey;
 					}
 					else
 					{

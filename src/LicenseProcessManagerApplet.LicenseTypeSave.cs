@@ -513,7 +513,7 @@ namespace Welririx.CDR.BusinessLicense
                                             if (GetStateValue("CategoryKey") != null)
                                             {
                                                 int categoryId = (int)GetStateValue("CategoryKey");
-                                                if (parentAppTypeCatId == 1 ||
+                                                if (parentAppTypeCatId == m_RootKey ||
                                                     parentAppTypeCatId != categoryId)
                                                 {
                                                     //Refresh all nodes if cloned type is selected in the other tree category

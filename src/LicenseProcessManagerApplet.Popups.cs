@@ -590,7 +590,7 @@ namespace Welririx.CDR.BusinessLicense
                         if (oComp != null)
                         {
                             oComp.LicenseTypeCategory.CategoryName = NullDefault.StringDefault;
-                            oComp.LicenseTypeCategory.LicenseTypeCategoryKey = 1;
+                            oComp.LicenseTypeCategory.LicenseTypeCategoryKey = m_RootKey;
                         }
                         else
                         {
