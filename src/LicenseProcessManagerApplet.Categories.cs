@@ -803,13 +803,13 @@ namespace Welririx.CDR.BusinessLicense
                         {
                             if (uiTypeAccess == 0)
                             {
-                                int tf = CurrentUser.GetAccessId(@"CDR/Business License/Application Types/" + FeeType.LicenseType.LicenseType + "/Fee/Fee", ref tmpRes);
+                                int feeAccessId = CurrentUser.GetAccessId(@"CDR/Business License/Application Types/" + FeeType.LicenseType.LicenseType + "/Fee/Fee", ref tmpRes);
 
 
                                 IAccessItem feesItem = (IAccessItem)NewComponent("Welririx.Core.AccessControl.AccessItem");
-                                if (feesItem != null && tf > 0)
+                                if (feesItem != null && feeAccessId > 0)
                                 {
-                                    feesItem.AccessId = tf;
+                                    feesItem.AccessId = feeAccessId;
                                     feesItem.LoadByKey();
                                     feesItem.AccessGroup.LoadByKey();
                                     result += AddTypeAccessGroup(feesItem.AccessGroup.AccessGroupKey, m_FeeTypeSourceAccessGroupKey, newFeeSub);

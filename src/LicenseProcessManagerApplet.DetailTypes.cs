@@ -127,12 +127,12 @@ namespace Welririx.CDR.BusinessLicense {
         }
 
         private Welririx.Core.Result PopulateCodeViolationGroup(String nodeID) {
-            Welririx.Core.Result dummyResult = Welririx.Core.Result.Success;
-            dummyResult = AddInspCodeViolationCategoryNode(nodeID);
-            if (dummyResult.IsSuccess) {
-                dummyResult = AddReviewCodeViolationCategoryNode(nodeID);
+            Welririx.Core.Result result = Welririx.Core.Result.Success;
+            result = AddInspCodeViolationCategoryNode(nodeID);
+            if (result.IsSuccess) {
+                result = AddReviewCodeViolationCategoryNode(nodeID);
             }
-            return dummyResult;
+            return result;
         }
         #endregion
 

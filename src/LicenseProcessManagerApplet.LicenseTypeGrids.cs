@@ -99,16 +99,16 @@ namespace Welririx.CDR.BusinessLicense
 				}
 				else
 				{
-					int nLicTypeVersion;
+					int nCategoryKey;
 					if (nodeID == m_APPLICATIONTYPES_ID)
 					{
-						nLicTypeVersion = m_RootKey;
+						nCategoryKey = m_RootKey;
 					}
 					else
 					{
-						nLicTypeVersion = int.Parse(nodeID.Substring(0, nodeID.LastIndexOf("@AT")));
+						nCategoryKey = int.Parse(nodeID.Substring(0, nodeID.LastIndexOf("@AT")));
 					}
-					return PopulateApplicationCategory(nLicTypeVersion, nodeID);
+					return PopulateApplicationCategory(nCategoryKey, nodeID);
 				}
 			}
 			catch(Exception ex) 

@@ -225,10 +225,10 @@ namespace Welririx.CDR.BusinessLicense
             {
                 if (this.GetFormulaString("ebExpireDateFormula") == "")
                 {
-                    ILicenseType light = (ILicenseType)CompList.GetByID(m_AppTypeCompId);
-                    if (light != null)
+                    ILicenseType licenseType = (ILicenseType)CompList.GetByID(m_AppTypeCompId);
+                    if (licenseType != null)
                     {
-                        light.ExpirationDateFormula.Clear();
+                        licenseType.ExpirationDateFormula.Clear();
                     }
                 }
 
