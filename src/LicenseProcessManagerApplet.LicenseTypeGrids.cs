@@ -306,15 +306,13 @@ namespace Welririx.CDR.BusinessLicense
 				string idToReturnTo = (string)VContext.Session[SessionPopupSource];
 				VContext.Session.Remove(SessionPopupSource);
 
-				GridState gs = selectionResult as GridState;
-
 				GridState endorsements = (GridState)GetControlValueContaining("gridEndorsementProcessState");
 
 				IEndorsementType endorsementType = (IEndorsementType) NewComponent("Welririx.CDR.BusinessLicense.EndorsementType");
 				
-				if(gs.SelectedKey != null && endorsements != null)
+				if(selectionResult.SelectedKey != null && endorsements != null)
 				{
-					int endorsementTypeKey = Converter.CastToInt(gs.SelectedKey);
+					int endorsementTypeKey = Converter.CastToInt(selectionResult.SelectedKey);
 					endorsementType.EndorsementTypeKey = endorsementTypeKey;
 					endorsementType.LoadByKey();
 
