@@ -92,9 +92,9 @@ namespace Welririx.CDR.BusinessLicense
             }
             else if (wheres.Count > 0)
             {
-                string applType = (string)wheres[0].Value;
+                string statusCode = (string)wheres[0].Value;
                 wheres.RemoveAt(0);
-                wheres.Add(new IDOperativeByCommonID("CDR.BusinessLicense", "StatusCodeLink.StatusCode.Code", ComparisonOperator.Like, applType));
+                wheres.Add(new IDOperativeByCommonID("CDR.BusinessLicense", "StatusCodeLink.StatusCode.Code", ComparisonOperator.Like, statusCode));
             }
 
             if (wheres != null)
