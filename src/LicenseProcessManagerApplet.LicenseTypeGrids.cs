@@ -68,7 +68,7 @@ namespace Welririx.CDR.BusinessLicense
 				}
 
 				oAppType.LicenseTypeKey = key;
-				result = ((IReadOnlyComponent) oAppType).Load();
+				result = oAppType.Load();
 				if (!result.IsSuccess || result == Result.NoDataFound)
 				{
 					throw new ResultException("Unable to load license type for node", result);
@@ -99,16 +99,16 @@ namespace Welririx.CDR.BusinessLicense
 				}
 				else
 				{
-					int nLicTypeVersion;
+					int nCategoryKey;
 					if (nodeID == m_APPLICATIONTYPES_ID)
 					{
-						nLicTypeVersion = 1;
+						nCategoryKey = m_RootKey;
 					}
 					else
 					{
-						nLicTypeVersion = int.Parse(nodeID.Substring(0, nodeID.LastIndexOf("@AT")));
+						nCategoryKey = int.Parse(nodeID.Substring(0, nodeID.LastIndexOf("@AT")));
 					}
-					return PopulateApplicationCategory(nLicTypeVersion, nodeID);
+					return PopulateApplicationCategory(nCategoryKey, nodeID);
 				}
 			}
 			catch(Exception ex) 
@@ -306,15 +306,13 @@ namespace Welririx.CDR.BusinessLicense
 				string idToReturnTo = (string)VContext.Session[SessionPopupSource];
 				VContext.Session.Remove(SessionPopupSource);
 
-				GridState gs = selectionResult as GridState;
-
 				GridState endorsements = (GridState)GetControlValueContaining("gridEndorsementProcessState");
 
 				IEndorsementType endorsementType = (IEndorsementType) NewComponent("Welririx.CDR.BusinessLicense.EndorsementType");
 				
-				if(gs.SelectedKey != null && endorsements != null)
+				if(selectionResult.SelectedKey != null && endorsements != null)
 				{
-					int endorsementTypeKey = Converter.CastToInt(gs.SelectedKey);
+					int endorsementTypeKey = Converter.CastToInt(selectionResult.SelectedKey);
 					endorsementType.EndorsementTypeKey = endorsementTypeKey;
 					endorsementType.LoadByKey();
 
