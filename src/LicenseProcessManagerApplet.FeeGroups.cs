@@ -468,7 +468,7 @@ namespace Welririx.CDR.BusinessLicense
             IFeeType feeType = (IFeeType)CompList.GetByID(m_FeeType);
             if (VContext.Session[SessionPopupSource] != null)
             {
-                string styleKey = (string)VContext.Session[SessionPopupSource];
+                string sourceId = (string)VContext.Session[SessionPopupSource];
                 VContext.Session.Remove(SessionPopupSource);
             }
 

@@ -44,10 +44,10 @@ namespace Welririx.CDR.BusinessLicense
 		{
 			Result rResult = Result.Success;
 
-			bool blIsarchived = CheckFeeNodes(sNodeId);
+			bool bHasFeeTypes = CheckFeeNodes(sNodeId);
 
-			string s3 = sNodeId +"@FS";
-			TreeNodeWeb twNodeProcess = new TreeNodeWeb(s3, strGroup);
+			string strGroupNodeId = sNodeId +"@FS";
+			TreeNodeWeb twNodeProcess = new TreeNodeWeb(strGroupNodeId, strGroup);
 			MenuCommand mcProcess = null;
 
 			mcProcess = new MenuCommand(CreateFeeGroupDisplayText, CreateFeeGroupHandler);
@@ -62,7 +62,7 @@ namespace Welririx.CDR.BusinessLicense
 			mcProcess.ViewAccessId = DeleteFeeGroupAccessID;
 			twNodeProcess.ContextMenu.Add(mcProcess);
 
-			if (!blIsarchived)
+			if (!bHasFeeTypes)
 			{
 				mcProcess = new MenuCommand(RenameFeeGroupDisplayText, "OnUpdateFeeGroup");
 				mcProcess.ViewAccessId = RenameFeeGroupAccessID;
@@ -84,15 +84,15 @@ namespace Welririx.CDR.BusinessLicense
 
 			rResult += Page.AddCommand(new CmdAddTreeNode(m_PROCESSMANAGER_TREE_ID, m_FEESCHEDULES_ID, twNodeProcess));
 
-			if (!blIsarchived)
+			if (!bHasFeeTypes)
 			{
-				Page.AddCommand(new CmdNoMoreTreeNodes(m_PROCESSMANAGER_TREE_ID, s3));
+				Page.AddCommand(new CmdNoMoreTreeNodes(m_PROCESSMANAGER_TREE_ID, strGroupNodeId));
 			}
 		}
 		private void AddFeeTypeTreeCommands(string strGroup, string strFeeTypeDesc, int nFeeTypeKey )
 		{
-			string s = nFeeTypeKey.ToString();
-			TreeNodeWeb twNodeProcess = new TreeNodeWeb(s, strFeeTypeDesc);
+			string strNodeId = nFeeTypeKey.ToString();
+			TreeNodeWeb twNodeProcess = new TreeNodeWeb(strNodeId, strFeeTypeDesc);
 			MenuCommand mcProcess = null;
 
 			mcProcess = new MenuCommand(EditFeeTypeDisplayText, EditFeeTypeHandler);
@@ -105,7 +105,7 @@ namespace Welririx.CDR.BusinessLicense
 
 			twNodeProcess.IconUrl = "none";
 			Page.AddCommand(new CmdAddTreeNode(m_PROCESSMANAGER_TREE_ID, strGroup, twNodeProcess));
-			Page.AddCommand(new CmdNoMoreTreeNodes(m_PROCESSMANAGER_TREE_ID, s));
+			Page.AddCommand(new CmdNoMoreTreeNodes(m_PROCESSMANAGER_TREE_ID, strNodeId));
 
 		}
 		private Result GetFeeScheduleChildNodes(string strNodeId)
@@ -327,7 +327,7 @@ namespace Welririx.CDR.BusinessLicense
 		public Result OnUpdateFeeType(int FeeTypeKey)
 		{
 			Result result = Result.Success;
-			int appId = 0;
+			int appTypeIdx = 0;
 			this.SaveStateValue(m_FeeTypeKey, FeeTypeKey);
 			Welririx.UI.Web.Controls.TreeSelectionState tssProcessTree = GetControlValue(m_PROCESSMANAGER_TREE_ID) as Welririx.UI.Web.Controls.TreeSelectionState;
 			
@@ -336,19 +336,19 @@ namespace Welririx.CDR.BusinessLicense
 			{
 				string strNodeId = "";
 
-				Welririx.UI.Web.Controls.GridState gsWorkflows = (Welririx.UI.Web.Controls.GridState)GetControlValueContaining("gridFeeTypes");
-				if (gsWorkflows != null)
+				Welririx.UI.Web.Controls.GridState gsFeeTypes = (Welririx.UI.Web.Controls.GridState)GetControlValueContaining("gridFeeTypes");
+				if (gsFeeTypes != null)
 				{				
                     string sPrefix = ""; 
-                    if (gsWorkflows.Bind.IndexOf("DepositFee") > 0)
+                    if (gsFeeTypes.Bind.IndexOf("DepositFee") > 0)
 				    {
 					    sPrefix = m_INITIALDEPOSITPREFIX;
 				    }
-                    else if (gsWorkflows.Bind.IndexOf("AtCost") > 0)
+                    else if (gsFeeTypes.Bind.IndexOf("AtCost") > 0)
 					{
 						sPrefix = m_ATCOSTPREFIX;
 					}
-                    else if (gsWorkflows.Bind.IndexOf("AdditionalDeposit") > 0)
+                    else if (gsFeeTypes.Bind.IndexOf("AdditionalDeposit") > 0)
                     {
                         sPrefix = m_ADDITIONALDEPOSITPREFIX;
                     }
@@ -399,14 +399,14 @@ namespace Welririx.CDR.BusinessLicense
 
 	                                if (strNodeId.EndsWith("PROCESSSTATE"))
 	                                {
-	                                    appId = strNodeId.IndexOf("*") + 1;
+	                                    appTypeIdx = strNodeId.IndexOf("*") + 1;
 	                                }
 	                                else
 	                                {
-	                                    appId = strNodeId.IndexOf("_") + 1;
+	                                    appTypeIdx = strNodeId.IndexOf("_") + 1;
 	                                }
 
-	                                ltLicenseType.LicenseTypeKey = Int32.Parse(strNodeId.Substring(appId, strNodeId.IndexOf("@") - appId));
+	                                ltLicenseType.LicenseTypeKey = Int32.Parse(strNodeId.Substring(appTypeIdx, strNodeId.IndexOf("@") - appTypeIdx));
 									
 									if (result.IsSuccess && result != Result.NoDataFound)
 									{
@@ -554,8 +554,8 @@ namespace Welririx.CDR.BusinessLicense
 					}
 					else
 					{
-						string feeType = (string)GetControlValue("ebFeeDescription");
-						feeType = feeType.Trim();
+						string feeDescription = (string)GetControlValue("ebFeeDescription");
+						feeDescription = feeDescription.Trim();
 
 						string strProcessState = (string)GetControlValue("ebProcessState");
 						strProcessState = strProcessState.Trim();
@@ -570,7 +570,7 @@ namespace Welririx.CDR.BusinessLicense
                                 result = FeeTypeExist.LoadByID();
                                 if (result.IsSuccess && (result != Result.NoDataFound))
                                 {
-                                    OpenMessageBox("Fee Type " + feeType + " already exists.");
+                                    OpenMessageBox("Fee Type " + feeDescription + " already exists.");
                                     return result;
                                 }
 
@@ -689,11 +689,11 @@ namespace Welririx.CDR.BusinessLicense
 								}
 								result += ltLicenseType.FeeTypes.Load();
 
-								Welririx.UI.Web.Controls.GridState gsDefaultActivies = (Welririx.UI.Web.Controls.GridState)GetControlValueContaining("gridFeeTypes");
+								Welririx.UI.Web.Controls.GridState gsFeeTypes = (Welririx.UI.Web.Controls.GridState)GetControlValueContaining("gridFeeTypes");
 
-								if (gsDefaultActivies != null)
+								if (gsFeeTypes != null)
 								{
-									gsDefaultActivies.Refresh(true);
+									gsFeeTypes.Refresh(true);
 								}
 							}
 						}
@@ -724,7 +724,7 @@ namespace Welririx.CDR.BusinessLicense
         private void ReplaceNodeFeeTypeTreeCommands(string sNodeId, string strGroup, string strFeeTypeDesc, int nFeeTypeKey)
         {
 
-            string s = nFeeTypeKey.ToString();
+            string strFeeTypeNodeId = nFeeTypeKey.ToString();
             TreeNodeWeb twNodeProcess = new TreeNodeWeb(sNodeId, strFeeTypeDesc);
             twNodeProcess.IconUrl = "none";
             MenuCommand mcProcess = null;
@@ -738,7 +738,7 @@ namespace Welririx.CDR.BusinessLicense
             twNodeProcess.ContextMenu.Add(mcProcess);
 
             Page.AddCommand(new CmdTreeReplaceNode(m_PROCESSMANAGER_TREE_ID, sNodeId, twNodeProcess));
-            Page.AddCommand(new CmdNoMoreTreeNodes(m_PROCESSMANAGER_TREE_ID, s));
+            Page.AddCommand(new CmdNoMoreTreeNodes(m_PROCESSMANAGER_TREE_ID, strFeeTypeNodeId));
 
         }
 
