@@ -92,12 +92,12 @@ namespace Welririx.CDR.BusinessLicense {
             bool keySelected = false;
 
             if (val != null && val.Length > 0 && val[0] is GridState) {
-                GridState gid = val[0] as GridState;
+                GridState gsSelection = val[0] as GridState;
 
-                if (gid != null && gid.SelectedRows.Count > 0) {
+                if (gsSelection != null && gsSelection.SelectedRows.Count > 0) {
                     string sSource = (string)VContext.Session[SessionPopupSource];
 
-                    if (int.Parse(gid.SelectedKey.ToString()) > 1) {
+                    if (int.Parse(gsSelection.SelectedKey.ToString()) > 1) {
                         
                         //Assisgn a new Inspecion Type
                         if (sSource.EndsWith("gridFeeTypeInspection")) {
@@ -105,7 +105,7 @@ namespace Welririx.CDR.BusinessLicense {
                             oFeeType = (IFeeType)CompList.GetByID(m_FeeType);
 
                             if (oFeeType != null) {
-                                int inspectionTypeKey = (int)gid.SelectedKey;
+                                int inspectionTypeKey = (int)gsSelection.SelectedKey;
 
                                 foreach (IFeeInspectionTypeLink item in oFeeType.InspectionTypes) {
                                     if (item.InspectionType.InspectionTypeKey == inspectionTypeKey) {
@@ -115,12 +115,12 @@ namespace Welririx.CDR.BusinessLicense {
                                 }
 
                                 if (!keySelected) {
-                                    IFeeInspectionTypeLink oInspTypes;
-                                    oInspTypes = (IFeeInspectionTypeLink)NewComponent("Welririx.CDR.BusinessLicense.FeeInspectionTypeLink");
+                                    IFeeInspectionTypeLink oInspTypeLink;
+                                    oInspTypeLink = (IFeeInspectionTypeLink)NewComponent("Welririx.CDR.BusinessLicense.FeeInspectionTypeLink");
 
-                                    if (oInspTypes != null) {
-                                        oFeeType.InspectionTypes.Add(oInspTypes);
-                                        oInspTypes.InspectionType.InspectionTypeKey = (int)gid.SelectedKey;
+                                    if (oInspTypeLink != null) {
+                                        oFeeType.InspectionTypes.Add(oInspTypeLink);
+                                        oInspTypeLink.InspectionType.InspectionTypeKey = (int)gsSelection.SelectedKey;
 
                                         GridState gstateInspTypes = (GridState)GetControlValueContaining("gridFeeTypeInspection");
                                         if (gstateInspTypes != null) {
@@ -138,7 +138,7 @@ namespace Welririx.CDR.BusinessLicense {
                             oFeeType = (IFeeType)CompList.GetByID(m_FeeType);
 
                             if (oFeeType != null) {
-                                int reviewTypeKey = (int)gid.SelectedKey;
+                                int reviewTypeKey = (int)gsSelection.SelectedKey;
 
                                 foreach (IFeeReviewTypeLink item in oFeeType.ReviewTypes) {
                                     if (item.ReviewType.ReviewTypeKey == reviewTypeKey) {
@@ -148,12 +148,12 @@ namespace Welririx.CDR.BusinessLicense {
                                 }
 
                                 if (!keySelected) {
-                                    IFeeReviewTypeLink oReviewTypes;
-                                    oReviewTypes = (IFeeReviewTypeLink)NewComponent("Welririx.CDR.BusinessLicense.FeeReviewTypeLink");
+                                    IFeeReviewTypeLink oReviewTypeLink;
+                                    oReviewTypeLink = (IFeeReviewTypeLink)NewComponent("Welririx.CDR.BusinessLicense.FeeReviewTypeLink");
 
-                                    if (oReviewTypes != null) {
-                                        oFeeType.ReviewTypes.Add(oReviewTypes);
-                                        oReviewTypes.ReviewType.ReviewTypeKey = (int)gid.SelectedKey;
+                                    if (oReviewTypeLink != null) {
+                                        oFeeType.ReviewTypes.Add(oReviewTypeLink);
+                                        oReviewTypeLink.ReviewType.ReviewTypeKey = (int)gsSelection.SelectedKey;
 
                                         GridState gstateReviewTypes = (GridState)GetControlValueContaining("gridFeeTypeReview");
                                         if (gstateReviewTypes != null) {
@@ -354,11 +354,11 @@ namespace Welririx.CDR.BusinessLicense {
         public Result ReturnInitialDepsoit(params object[] info) {
             if (info != null && info.Length > 0) {
                 if (info[0] is GridState && VContext.Session[SessionPopupSource] != null) {
-                    GridState NodeState = info[0] as GridState;
+                    GridState gsSelection = info[0] as GridState;
 
                     string sSource = (string)VContext.Session[SessionPopupSource];
-                    if (NodeState.SelectedKey != null) {
-                        return SetControlValue(sSource, NodeState.SelectedRows[0].Cells[2].Value.ToString());
+                    if (gsSelection.SelectedKey != null) {
+                        return SetControlValue(sSource, gsSelection.SelectedRows[0].Cells[2].Value.ToString());
                     }
                 }
             }
@@ -374,10 +374,10 @@ namespace Welririx.CDR.BusinessLicense {
                 TreeSelectionState tsState = GetControlValue(m_PROCESSMANAGER_TREE_ID) as TreeSelectionState;
                 if (null != tsState) {
                     string strNodeId = "";
-                    bool SelectedDocumentNodeSelected = false;
-                    rslt = NodeTypeMatch(tsState, "gridFeeTypes", "gcProcess1", m_ATCOSTPREFIX, out SelectedDocumentNodeSelected);
+                    bool bFeeNodeSelected = false;
+                    rslt = NodeTypeMatch(tsState, "gridFeeTypes", "gcProcess1", m_ATCOSTPREFIX, out bFeeNodeSelected);
                     if (rslt.IsSuccess) {
-                        if (SelectedDocumentNodeSelected)
+                        if (bFeeNodeSelected)
                             strNodeId = tsState.ActionNodeId;
                         else if (null != GetStateValue("FeeTypeNode"))
                             strNodeId = GetStateValue("FeeTypeNode").ToString();
@@ -459,10 +459,10 @@ namespace Welririx.CDR.BusinessLicense {
                 TreeSelectionState tsState = GetControlValue(m_PROCESSMANAGER_TREE_ID) as TreeSelectionState;
                 if (null != tsState) {
                     string strNodeId = "";
-                    bool SelectedDocumentNodeSelected = false;
-                    rslt = NodeTypeMatch(tsState, "gridFeeTypes", "gcProcess1", m_REGULARPREFIX, out SelectedDocumentNodeSelected);
+                    bool bFeeNodeSelected = false;
+                    rslt = NodeTypeMatch(tsState, "gridFeeTypes", "gcProcess1", m_REGULARPREFIX, out bFeeNodeSelected);
                     if (rslt.IsSuccess) {
-                        if (SelectedDocumentNodeSelected)
+                        if (bFeeNodeSelected)
                             strNodeId = tsState.ActionNodeId;
                         else if (null != GetStateValue("FeeTypeNode"))
                             strNodeId = GetStateValue("FeeTypeNode").ToString();
@@ -550,10 +550,10 @@ namespace Welririx.CDR.BusinessLicense {
                 TreeSelectionState tsState = GetControlValue(m_PROCESSMANAGER_TREE_ID) as TreeSelectionState;
                 if (null != tsState) {
                     string strNodeId = "";
-                    bool SelectedDocumentNodeSelected = false;
-                    rslt = NodeTypeMatch(tsState, "gridFeeTypes", "gcProcess1", m_ADDITIONALDEPOSITPREFIX, out SelectedDocumentNodeSelected);
+                    bool bFeeNodeSelected = false;
+                    rslt = NodeTypeMatch(tsState, "gridFeeTypes", "gcProcess1", m_ADDITIONALDEPOSITPREFIX, out bFeeNodeSelected);
                     if (rslt.IsSuccess) {
-                        if (SelectedDocumentNodeSelected)
+                        if (bFeeNodeSelected)
                             strNodeId = tsState.ActionNodeId;
                         else if (null != GetStateValue("FeeTypeNode"))
                             strNodeId = GetStateValue("FeeTypeNode").ToString();

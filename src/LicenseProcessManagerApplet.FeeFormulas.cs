@@ -391,15 +391,15 @@ namespace Welririx.CDR.BusinessLicense
 					else if(actionNode.StartsWith("VCAT_"))
 					{
 						IInspectionTypeCodeViolationGroupCollection oTypeCollection = (IInspectionTypeCodeViolationGroupCollection) this.CompList.GetByID(m_InspTypeCVGroupCollId);
-						IInspectionTypeCodeViolationGroup oGroupCompId = (IInspectionTypeCodeViolationGroup) this.CompList.GetByID(m_InspTypeCVGroupId);
-						if (oGroupCompId != null)
+						IInspectionTypeCodeViolationGroup oGroup = (IInspectionTypeCodeViolationGroup) this.CompList.GetByID(m_InspTypeCVGroupId);
+						if (oGroup != null)
 						{
-							oGroupCompId.Clear();	
+							oGroup.Clear();	
 						}
 						else
 						{	
-							oGroupCompId = (IInspectionTypeCodeViolationGroup) ServerApplication.NewComponent("Welririx.CDR.BusinessLicense.InspectionTypeCodeViolationGroup", null , CurrentUser);
-							base.CompList.Add(oGroupCompId, m_InspTypeCVGroupId);
+							oGroup = (IInspectionTypeCodeViolationGroup) ServerApplication.NewComponent("Welririx.CDR.BusinessLicense.InspectionTypeCodeViolationGroup", null , CurrentUser);
+							base.CompList.Add(oGroup, m_InspTypeCVGroupId);
 						}
 
 						if(oTypeCollection != null)
@@ -433,15 +433,15 @@ namespace Welririx.CDR.BusinessLicense
 					else if(actionNode.StartsWith("RCAT_"))
 					{
 						IReviewTypeCodeViolationGroupCollection oTypeCollection = (IReviewTypeCodeViolationGroupCollection) this.CompList.GetByID(m_ReviewTypeCVGroupCollId);
-						IReviewTypeCodeViolationGroup oGroupCompId = (IReviewTypeCodeViolationGroup) this.CompList.GetByID(m_ReviewTypeCVGroupId);
-						if (oGroupCompId != null)
+						IReviewTypeCodeViolationGroup oGroup = (IReviewTypeCodeViolationGroup) this.CompList.GetByID(m_ReviewTypeCVGroupId);
+						if (oGroup != null)
 						{
-							oGroupCompId.Clear();	
+							oGroup.Clear();	
 						}
 						else
 						{	
-							oGroupCompId = (IReviewTypeCodeViolationGroup) ServerApplication.NewComponent("Welririx.CDR.BusinessLicense.ReviewTypeCodeViolationGroup", null , CurrentUser);
-							base.CompList.Add(oGroupCompId, m_ReviewTypeCVGroupId);
+							oGroup = (IReviewTypeCodeViolationGroup) ServerApplication.NewComponent("Welririx.CDR.BusinessLicense.ReviewTypeCodeViolationGroup", null , CurrentUser);
+							base.CompList.Add(oGroup, m_ReviewTypeCVGroupId);
 						}
 
 						if(oTypeCollection != null)

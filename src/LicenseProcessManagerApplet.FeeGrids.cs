@@ -489,17 +489,17 @@ namespace Welririx.CDR.BusinessLicense
         {
             try
             {
-                ILicenseType fees = null;
-                fees = (ILicenseType)CompList.GetByID(m_AppTypeCompId);
-                if (fees != null)
+                ILicenseType oLicenseType = null;
+                oLicenseType = (ILicenseType)CompList.GetByID(m_AppTypeCompId);
+                if (oLicenseType != null)
                 {
-                    fees.Clear();
+                    oLicenseType.Clear();
                     if (nodeID.EndsWith(m_ApplicationTypeNodeSuffix))
                     {
                         int treeTypeKey = int.Parse(nodeID.Substring(m_INITIALDEPOSITPREFIX.Length, nodeID.Length - m_INITIALDEPOSITPREFIX.Length - m_ApplicationTypeNodeSuffix.Length));
-                        fees.LicenseTypeKey = treeTypeKey;
-                        fees.LoadByKey();
-                        fees.FeeTypes.Load();
+                        oLicenseType.LicenseTypeKey = treeTypeKey;
+                        oLicenseType.LoadByKey();
+                        oLicenseType.FeeTypes.Load();
                         CmdSwapView cmdView;
                         SwapView("uccTypes", this.PagePath + "/" + "LicenseInitialDepositTypesGrid.ascx", out cmdView);
                         bHandled = true;
@@ -510,10 +510,10 @@ namespace Welririx.CDR.BusinessLicense
                         int pos = nodeID.IndexOf("*");
                         pos++;
                         int licensetype = int.Parse(nodeID.Substring(pos, nodeID.IndexOf("@") - pos));
-                        fees.LicenseTypeKey = licensetype;
-                        fees.Load();
-                        fees.FeeTypes.AddOnProcessState = processstate;
-                        fees.FeeTypes.Load();
+                        oLicenseType.LicenseTypeKey = licensetype;
+                        oLicenseType.Load();
+                        oLicenseType.FeeTypes.AddOnProcessState = processstate;
+                        oLicenseType.FeeTypes.Load();
                         CmdSwapView cmdView;
                         SwapView("uccTypes", this.PagePath + "/" + "LicenseInitialDepositTypesGridMileStone.ascx", out cmdView);
                         bHandled = true;
@@ -532,17 +532,17 @@ namespace Welririx.CDR.BusinessLicense
         {
             try
             {
-                ILicenseType fees = null;
-                fees = (ILicenseType)CompList.GetByID(m_AppTypeCompId);
-                if (fees != null)
+                ILicenseType oLicenseType = null;
+                oLicenseType = (ILicenseType)CompList.GetByID(m_AppTypeCompId);
+                if (oLicenseType != null)
                 {
-                    fees.Clear();
+                    oLicenseType.Clear();
                     if (nodeID.EndsWith(m_ApplicationTypeNodeSuffix))
                     {
                         int treeTypeKey = int.Parse(nodeID.Substring(m_ADDITIONALDEPOSITPREFIX.Length, nodeID.Length - m_ADDITIONALDEPOSITPREFIX.Length - m_ApplicationTypeNodeSuffix.Length));
-                        fees.LicenseTypeKey = treeTypeKey;
-                        fees.LoadByKey();
-                        fees.FeeTypes.Load();
+                        oLicenseType.LicenseTypeKey = treeTypeKey;
+                        oLicenseType.LoadByKey();
+                        oLicenseType.FeeTypes.Load();
                         CmdSwapView cmdView;
                         SwapView("uccTypes", this.PagePath + "/" + "LicenseAdditionalDepositFeeTypeGrid.ascx", out cmdView);
                         bHandled = true;
@@ -553,10 +553,10 @@ namespace Welririx.CDR.BusinessLicense
                         int pos = nodeID.IndexOf("*");
                         pos++;
                         int licensetype = int.Parse(nodeID.Substring(pos, nodeID.IndexOf("@") - pos));
-                        fees.LicenseTypeKey = licensetype;
-                        fees.Load();
-                        fees.FeeTypes.AddOnProcessState = processstate;
-                        fees.FeeTypes.Load();
+                        oLicenseType.LicenseTypeKey = licensetype;
+                        oLicenseType.Load();
+                        oLicenseType.FeeTypes.AddOnProcessState = processstate;
+                        oLicenseType.FeeTypes.Load();
                         CmdSwapView cmdView;
                         SwapView("uccTypes", this.PagePath + "/" + "LicenseAdditionalDepositFeeTypeGridMileStone.ascx", out cmdView);
                         bHandled = true;
@@ -575,17 +575,17 @@ namespace Welririx.CDR.BusinessLicense
         {
             try
             {
-                ILicenseType fees = null;
-                fees = (ILicenseType)CompList.GetByID(m_AppTypeCompId);
-                if (fees != null)
+                ILicenseType oLicenseType = null;
+                oLicenseType = (ILicenseType)CompList.GetByID(m_AppTypeCompId);
+                if (oLicenseType != null)
                 {
-                    fees.Clear();
+                    oLicenseType.Clear();
                     if (nodeID.EndsWith(m_ApplicationTypeNodeSuffix))
                     {
                         int treeTypeKey = int.Parse(nodeID.Substring(m_ATCOSTPREFIX.Length, nodeID.Length - m_ATCOSTPREFIX.Length - m_ApplicationTypeNodeSuffix.Length));
-                        fees.LicenseTypeKey = treeTypeKey;
-                        fees.LoadByKey();
-                        fees.FeeTypes.Load();
+                        oLicenseType.LicenseTypeKey = treeTypeKey;
+                        oLicenseType.LoadByKey();
+                        oLicenseType.FeeTypes.Load();
                         CmdSwapView cmdView;
                         SwapView("uccTypes", this.PagePath + "/" + "LicenseAtCostFeeTypeGrid.ascx", out cmdView);
                         bHandled = true;
@@ -596,10 +596,10 @@ namespace Welririx.CDR.BusinessLicense
                         int pos = nodeID.IndexOf("*");
                         pos++;
                         int licensetype = int.Parse(nodeID.Substring(pos, nodeID.IndexOf("@") - pos));
-                        fees.LicenseTypeKey = licensetype;
-                        fees.Load();
-                        fees.FeeTypes.AddOnProcessState = processstate;
-                        fees.FeeTypes.Load();
+                        oLicenseType.LicenseTypeKey = licensetype;
+                        oLicenseType.Load();
+                        oLicenseType.FeeTypes.AddOnProcessState = processstate;
+                        oLicenseType.FeeTypes.Load();
                         CmdSwapView cmdView;
                         SwapView("uccTypes", this.PagePath + "/" + "LicenseAtCostFeeTypeGridMileStone.ascx", out cmdView);
                         bHandled = true;
@@ -618,17 +618,17 @@ namespace Welririx.CDR.BusinessLicense
         {
             try
             {
-                ILicenseType fees = null;
-                fees = (ILicenseType)CompList.GetByID(m_AppTypeCompId);
-                if (fees != null)
+                ILicenseType oLicenseType = null;
+                oLicenseType = (ILicenseType)CompList.GetByID(m_AppTypeCompId);
+                if (oLicenseType != null)
                 {
-                    fees.Clear();
+                    oLicenseType.Clear();
                     if (nodeID.EndsWith(m_ApplicationTypeNodeSuffix))
                     {
                         int treeTypeKey = int.Parse(nodeID.Substring(m_REGULARPREFIX.Length, nodeID.Length - m_REGULARPREFIX.Length - m_ApplicationTypeNodeSuffix.Length));
-                        fees.LicenseTypeKey = treeTypeKey;
-                        fees.LoadByKey();
-                        fees.FeeTypes.Load();
+                        oLicenseType.LicenseTypeKey = treeTypeKey;
+                        oLicenseType.LoadByKey();
+                        oLicenseType.FeeTypes.Load();
                         CmdSwapView cmdView;
                         SwapView("uccTypes", this.PagePath + "/" + "LicenseRegularFeeTypeGrid.ascx", out cmdView);
                         bHandled = true;
@@ -639,10 +639,10 @@ namespace Welririx.CDR.BusinessLicense
                         int pos = nodeID.IndexOf("*");
                         pos++;
                         int licensetype = int.Parse(nodeID.Substring(pos, nodeID.IndexOf("@") - pos));
-                        fees.LicenseTypeKey = licensetype;
-                        fees.Load();
-                        fees.FeeTypes.AddOnProcessState = processstate;
-                        fees.FeeTypes.Load();
+                        oLicenseType.LicenseTypeKey = licensetype;
+                        oLicenseType.Load();
+                        oLicenseType.FeeTypes.AddOnProcessState = processstate;
+                        oLicenseType.FeeTypes.Load();
                         CmdSwapView cmdView;
                         SwapView("uccTypes", this.PagePath + "/" + "LicenseRegularFeeTypeGridMileStone.ascx", out cmdView);
                         bHandled = true;
