@@ -55,7 +55,7 @@ namespace Welririx.CDR.BusinessLicense {
 
             if (oAppType != null) {
                 oAppType.Load();
-                args[1] = (int)oAppType.LicenseTypeKey; // Application Type Key
+                args[1] = oAppType.LicenseTypeKey; // Application Type Key
                 VContext.Session[SessionPopupSource] = VContext.SourceID;
                 rslt = CallChildApplet(
                     "Welririx.CDR.BusinessLicense.LicenseInspectionTypePopupApplet",
@@ -76,7 +76,7 @@ namespace Welririx.CDR.BusinessLicense {
 
             if (oAppType != null) {
                 oAppType.Load();
-                args[1] = (int)oAppType.LicenseTypeKey; // Application Type Key
+                args[1] = oAppType.LicenseTypeKey; // Application Type Key
                 VContext.Session[SessionPopupSource] = VContext.SourceID;
                 rslt = CallChildApplet(
                     "Welririx.CDR.BusinessLicense.LicenseReviewTypePopupApplet",
