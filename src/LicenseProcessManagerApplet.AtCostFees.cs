@@ -402,7 +402,7 @@ namespace Welririx.CDR.BusinessLicense {
                                 CompList.RemoveByID(m_FeeType);
                                 CompList.Add(oFeeType, m_FeeType);
 
-                                oFeeType.LicenseType.LicenseTypeKey = int.Parse(strNodeId.Substring(7, strNodeId.IndexOf("@") - 7));
+                                oFeeType.LicenseType.LicenseTypeKey = int.Parse(strNodeId.Substring(m_ATCOSTPREFIX.Length, strNodeId.IndexOf("@") - m_ATCOSTPREFIX.Length));
 
                                 SaveStateValue("PROCESSSTATE", "Fees");
                                 IsMileStone = false;
@@ -411,7 +411,7 @@ namespace Welririx.CDR.BusinessLicense {
                                 rslt = OpenModalWindow(PagePath + "/LicenseFeeAtCost.aspx", 560, 496, "At Cost Fee Type");
                             }
                             else if (strNodeId.EndsWith(m_ProcessStateNodeSuffix)) {
-                                int AddOnProcessStateKey = int.Parse(strNodeId.Substring(7, strNodeId.IndexOf("*") - 7));
+                                int AddOnProcessStateKey = int.Parse(strNodeId.Substring(m_ATCOSTPREFIX.Length, strNodeId.IndexOf("*") - m_ATCOSTPREFIX.Length));
                                 int startPos = strNodeId.IndexOf("*") + 1;
                                 int ApplicationTypeKey = int.Parse(strNodeId.Substring(startPos, strNodeId.IndexOf("@") - startPos));
 
@@ -493,7 +493,7 @@ namespace Welririx.CDR.BusinessLicense {
 
                                 oFeeType.FeeLibraryType = oFeeTypeLib;
 
-                                oFeeType.LicenseType.LicenseTypeKey = int.Parse(strNodeId.Substring(8, strNodeId.IndexOf("@") - 8));
+                                oFeeType.LicenseType.LicenseTypeKey = int.Parse(strNodeId.Substring(m_REGULARPREFIX.Length, strNodeId.IndexOf("@") - m_REGULARPREFIX.Length));
 
                                 SaveStateValue("PROCESSSTATE", "Fees");
                                 IsMileStone = false;
@@ -502,7 +502,7 @@ namespace Welririx.CDR.BusinessLicense {
                                 rslt = OpenModalWindow(PagePath + "/LicenseFeeStandard.aspx", 590, 386, "Standard Fee Type");
                             }
                             else if (strNodeId.EndsWith(m_ProcessStateNodeSuffix)) {
-                                int AddOnProcessStateKey = int.Parse(strNodeId.Substring(8, strNodeId.IndexOf("*") - 8));
+                                int AddOnProcessStateKey = int.Parse(strNodeId.Substring(m_REGULARPREFIX.Length, strNodeId.IndexOf("*") - m_REGULARPREFIX.Length));
                                 int startPos = strNodeId.IndexOf("*") + 1;
                                 int ApplicationTypeKey = int.Parse(strNodeId.Substring(startPos, strNodeId.IndexOf("@") - startPos));
 
@@ -578,7 +578,7 @@ namespace Welririx.CDR.BusinessLicense {
                                 CompList.RemoveByID(m_FeeType);
                                 CompList.Add(oFeeType, m_FeeType);
 
-                                oFeeType.LicenseType.LicenseTypeKey = int.Parse(strNodeId.Substring(18, strNodeId.IndexOf("@") - 18));
+                                oFeeType.LicenseType.LicenseTypeKey = int.Parse(strNodeId.Substring(m_ADDITIONALDEPOSITPREFIX.Length, strNodeId.IndexOf("@") - m_ADDITIONALDEPOSITPREFIX.Length));
 
                                 SaveStateValue("PROCESSSTATE", "Fees"); 
                                 IsMileStone = false;
@@ -587,7 +587,7 @@ namespace Welririx.CDR.BusinessLicense {
                                 rslt = OpenModalWindow(PagePath + "/LicenseFeeAdditionalDeposit.aspx", 590, 406, "Additional Deposit Fee Type");
                             }
                             else if (strNodeId.EndsWith(m_ProcessStateNodeSuffix)) {
-                                int AddOnProcessStateKey = int.Parse(strNodeId.Substring(18, strNodeId.IndexOf("*") - 18));
+                                int AddOnProcessStateKey = int.Parse(strNodeId.Substring(m_ADDITIONALDEPOSITPREFIX.Length, strNodeId.IndexOf("*") - m_ADDITIONALDEPOSITPREFIX.Length));
                                 int startPos = strNodeId.IndexOf("*") + 1;
                                 int ApplicationTypeKey = int.Parse(strNodeId.Substring(startPos, strNodeId.IndexOf("@") - startPos));
 

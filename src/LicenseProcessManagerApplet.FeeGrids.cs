@@ -506,7 +506,7 @@ namespace Welririx.CDR.BusinessLicense
                     }
                     else if (nodeID.EndsWith(m_ProcessStateNodeSuffix))
                     {
-                        int processstate = int.Parse(nodeID.Substring(15, nodeID.IndexOf("*") - 15));
+                        int processstate = int.Parse(nodeID.Substring(m_INITIALDEPOSITPREFIX.Length, nodeID.IndexOf("*") - m_INITIALDEPOSITPREFIX.Length));
                         int pos = nodeID.IndexOf("*");
                         pos++;
                         int licensetype = int.Parse(nodeID.Substring(pos, nodeID.IndexOf("@") - pos));
@@ -549,7 +549,7 @@ namespace Welririx.CDR.BusinessLicense
                     }
                     else if (nodeID.EndsWith(m_ProcessStateNodeSuffix))
                     {
-                        int processstate = int.Parse(nodeID.Substring(18, nodeID.IndexOf("*") - 18));
+                        int processstate = int.Parse(nodeID.Substring(m_ADDITIONALDEPOSITPREFIX.Length, nodeID.IndexOf("*") - m_ADDITIONALDEPOSITPREFIX.Length));
                         int pos = nodeID.IndexOf("*");
                         pos++;
                         int licensetype = int.Parse(nodeID.Substring(pos, nodeID.IndexOf("@") - pos));
@@ -592,7 +592,7 @@ namespace Welririx.CDR.BusinessLicense
                     }
                     else if (nodeID.EndsWith(m_ProcessStateNodeSuffix))
                     {
-                        int processstate = int.Parse(nodeID.Substring(7, nodeID.IndexOf("*") - 7));
+                        int processstate = int.Parse(nodeID.Substring(m_ATCOSTPREFIX.Length, nodeID.IndexOf("*") - m_ATCOSTPREFIX.Length));
                         int pos = nodeID.IndexOf("*");
                         pos++;
                         int licensetype = int.Parse(nodeID.Substring(pos, nodeID.IndexOf("@") - pos));
@@ -635,7 +635,7 @@ namespace Welririx.CDR.BusinessLicense
                     }
                     else if (nodeID.EndsWith(m_ProcessStateNodeSuffix))
                     {
-                        int processstate = int.Parse(nodeID.Substring(8, nodeID.IndexOf("*") - 8));
+                        int processstate = int.Parse(nodeID.Substring(m_REGULARPREFIX.Length, nodeID.IndexOf("*") - m_REGULARPREFIX.Length));
                         int pos = nodeID.IndexOf("*");
                         pos++;
                         int licensetype = int.Parse(nodeID.Substring(pos, nodeID.IndexOf("@") - pos));
