@@ -54,7 +54,7 @@ namespace Welririx.CDR.BusinessLicense
 			mcProcess.ViewAccessId = CreateFeeGroupAccessID;
 			twNodeProcess.ContextMenu.Add(mcProcess);
 
-			mcProcess = new MenuCommand(OpenFeeGroupDisplayText, "OnUpdateFeeGroup");
+			mcProcess = new MenuCommand(OpenFeeGroupDisplayText, OpenFeeGroupHandler);
 			mcProcess.ViewAccessId = OpenFeeGroupAccessID;
 			twNodeProcess.ContextMenu.Add(mcProcess);
 
@@ -64,7 +64,7 @@ namespace Welririx.CDR.BusinessLicense
 
 			if (!bHasFeeTypes)
 			{
-				mcProcess = new MenuCommand(RenameFeeGroupDisplayText, "OnUpdateFeeGroup");
+				mcProcess = new MenuCommand(RenameFeeGroupDisplayText, RenameFeeGroupHandler);
 				mcProcess.ViewAccessId = RenameFeeGroupAccessID;
 				twNodeProcess.ContextMenu.Add(mcProcess);
 
