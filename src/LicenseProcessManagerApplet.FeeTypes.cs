@@ -357,13 +357,13 @@ namespace Welririx.CDR.BusinessLicense
 					    sPrefix = m_REGULARPREFIX;
 				    }
 
-					bool flag = false;
+					bool bFeeNodeSelected = false;
 					
-                    result = NodeTypeMatch(tssProcessTree, "gridFeeTypes", "gcProcess1", sPrefix, out flag);
+                    result = NodeTypeMatch(tssProcessTree, "gridFeeTypes", "gcProcess1", sPrefix, out bFeeNodeSelected);
 				
                     if (result.IsSuccess)
 					{
-						if (flag)
+						if (bFeeNodeSelected)
 						{
 							strNodeId = tssProcessTree.ActionNodeId;
 						}
