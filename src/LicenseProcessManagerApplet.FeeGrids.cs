@@ -489,31 +489,31 @@ namespace Welririx.CDR.BusinessLicense
         {
             try
             {
-                ILicenseType fees = null;
-                fees = (ILicenseType)CompList.GetByID(m_AppTypeCompId);
-                if (fees != null)
+                ILicenseType oLicenseType = null;
+                oLicenseType = (ILicenseType)CompList.GetByID(m_AppTypeCompId);
+                if (oLicenseType != null)
                 {
-                    fees.Clear();
+                    oLicenseType.Clear();
                     if (nodeID.EndsWith(m_ApplicationTypeNodeSuffix))
                     {
                         int treeTypeKey = int.Parse(nodeID.Substring(m_INITIALDEPOSITPREFIX.Length, nodeID.Length - m_INITIALDEPOSITPREFIX.Length - m_ApplicationTypeNodeSuffix.Length));
-                        fees.LicenseTypeKey = treeTypeKey;
-                        fees.LoadByKey();
-                        fees.FeeTypes.Load();
+                        oLicenseType.LicenseTypeKey = treeTypeKey;
+                        oLicenseType.LoadByKey();
+                        oLicenseType.FeeTypes.Load();
                         CmdSwapView cmdView;
                         SwapView("uccTypes", this.PagePath + "/" + "LicenseInitialDepositTypesGrid.ascx", out cmdView);
                         bHandled = true;
                     }
                     else if (nodeID.EndsWith(m_ProcessStateNodeSuffix))
                     {
-                        int processstate = int.Parse(nodeID.Substring(15, nodeID.IndexOf("*") - 15));
+                        int processstate = int.Parse(nodeID.Substring(m_INITIALDEPOSITPREFIX.Length, nodeID.IndexOf("*") - m_INITIALDEPOSITPREFIX.Length));
                         int pos = nodeID.IndexOf("*");
                         pos++;
                         int licensetype = int.Parse(nodeID.Substring(pos, nodeID.IndexOf("@") - pos));
-                        fees.LicenseTypeKey = licensetype;
-                        fees.Load();
-                        fees.FeeTypes.AddOnProcessState = processstate;
-                        fees.FeeTypes.Load();
+                        oLicenseType.LicenseTypeKey = licensetype;
+                        oLicenseType.Load();
+                        oLicenseType.FeeTypes.AddOnProcessState = processstate;
+                        oLicenseType.FeeTypes.Load();
                         CmdSwapView cmdView;
                         SwapView("uccTypes", this.PagePath + "/" + "LicenseInitialDepositTypesGridMileStone.ascx", out cmdView);
                         bHandled = true;
@@ -532,31 +532,31 @@ namespace Welririx.CDR.BusinessLicense
         {
             try
             {
-                ILicenseType fees = null;
-                fees = (ILicenseType)CompList.GetByID(m_AppTypeCompId);
-                if (fees != null)
+                ILicenseType oLicenseType = null;
+                oLicenseType = (ILicenseType)CompList.GetByID(m_AppTypeCompId);
+                if (oLicenseType != null)
                 {
-                    fees.Clear();
+                    oLicenseType.Clear();
                     if (nodeID.EndsWith(m_ApplicationTypeNodeSuffix))
                     {
                         int treeTypeKey = int.Parse(nodeID.Substring(m_ADDITIONALDEPOSITPREFIX.Length, nodeID.Length - m_ADDITIONALDEPOSITPREFIX.Length - m_ApplicationTypeNodeSuffix.Length));
-                        fees.LicenseTypeKey = treeTypeKey;
-                        fees.LoadByKey();
-                        fees.FeeTypes.Load();
+                        oLicenseType.LicenseTypeKey = treeTypeKey;
+                        oLicenseType.LoadByKey();
+                        oLicenseType.FeeTypes.Load();
                         CmdSwapView cmdView;
                         SwapView("uccTypes", this.PagePath + "/" + "LicenseAdditionalDepositFeeTypeGrid.ascx", out cmdView);
                         bHandled = true;
                     }
                     else if (nodeID.EndsWith(m_ProcessStateNodeSuffix))
                     {
-                        int processstate = int.Parse(nodeID.Substring(18, nodeID.IndexOf("*") - 18));
+                        int processstate = int.Parse(nodeID.Substring(m_ADDITIONALDEPOSITPREFIX.Length, nodeID.IndexOf("*") - m_ADDITIONALDEPOSITPREFIX.Length));
                         int pos = nodeID.IndexOf("*");
                         pos++;
                         int licensetype = int.Parse(nodeID.Substring(pos, nodeID.IndexOf("@") - pos));
-                        fees.LicenseTypeKey = licensetype;
-                        fees.Load();
-                        fees.FeeTypes.AddOnProcessState = processstate;
-                        fees.FeeTypes.Load();
+                        oLicenseType.LicenseTypeKey = licensetype;
+                        oLicenseType.Load();
+                        oLicenseType.FeeTypes.AddOnProcessState = processstate;
+                        oLicenseType.FeeTypes.Load();
                         CmdSwapView cmdView;
                         SwapView("uccTypes", this.PagePath + "/" + "LicenseAdditionalDepositFeeTypeGridMileStone.ascx", out cmdView);
                         bHandled = true;
@@ -575,31 +575,31 @@ namespace Welririx.CDR.BusinessLicense
         {
             try
             {
-                ILicenseType fees = null;
-                fees = (ILicenseType)CompList.GetByID(m_AppTypeCompId);
-                if (fees != null)
+                ILicenseType oLicenseType = null;
+                oLicenseType = (ILicenseType)CompList.GetByID(m_AppTypeCompId);
+                if (oLicenseType != null)
                 {
-                    fees.Clear();
+                    oLicenseType.Clear();
                     if (nodeID.EndsWith(m_ApplicationTypeNodeSuffix))
                     {
                         int treeTypeKey = int.Parse(nodeID.Substring(m_ATCOSTPREFIX.Length, nodeID.Length - m_ATCOSTPREFIX.Length - m_ApplicationTypeNodeSuffix.Length));
-                        fees.LicenseTypeKey = treeTypeKey;
-                        fees.LoadByKey();
-                        fees.FeeTypes.Load();
+                        oLicenseType.LicenseTypeKey = treeTypeKey;
+                        oLicenseType.LoadByKey();
+                        oLicenseType.FeeTypes.Load();
                         CmdSwapView cmdView;
                         SwapView("uccTypes", this.PagePath + "/" + "LicenseAtCostFeeTypeGrid.ascx", out cmdView);
                         bHandled = true;
                     }
                     else if (nodeID.EndsWith(m_ProcessStateNodeSuffix))
                     {
-                        int processstate = int.Parse(nodeID.Substring(7, nodeID.IndexOf("*") - 7));
+                        int processstate = int.Parse(nodeID.Substring(m_ATCOSTPREFIX.Length, nodeID.IndexOf("*") - m_ATCOSTPREFIX.Length));
                         int pos = nodeID.IndexOf("*");
                         pos++;
                         int licensetype = int.Parse(nodeID.Substring(pos, nodeID.IndexOf("@") - pos));
-                        fees.LicenseTypeKey = licensetype;
-                        fees.Load();
-                        fees.FeeTypes.AddOnProcessState = processstate;
-                        fees.FeeTypes.Load();
+                        oLicenseType.LicenseTypeKey = licensetype;
+                        oLicenseType.Load();
+                        oLicenseType.FeeTypes.AddOnProcessState = processstate;
+                        oLicenseType.FeeTypes.Load();
                         CmdSwapView cmdView;
                         SwapView("uccTypes", this.PagePath + "/" + "LicenseAtCostFeeTypeGridMileStone.ascx", out cmdView);
                         bHandled = true;
@@ -618,31 +618,31 @@ namespace Welririx.CDR.BusinessLicense
         {
             try
             {
-                ILicenseType fees = null;
-                fees = (ILicenseType)CompList.GetByID(m_AppTypeCompId);
-                if (fees != null)
+                ILicenseType oLicenseType = null;
+                oLicenseType = (ILicenseType)CompList.GetByID(m_AppTypeCompId);
+                if (oLicenseType != null)
                 {
-                    fees.Clear();
+                    oLicenseType.Clear();
                     if (nodeID.EndsWith(m_ApplicationTypeNodeSuffix))
                     {
                         int treeTypeKey = int.Parse(nodeID.Substring(m_REGULARPREFIX.Length, nodeID.Length - m_REGULARPREFIX.Length - m_ApplicationTypeNodeSuffix.Length));
-                        fees.LicenseTypeKey = treeTypeKey;
-                        fees.LoadByKey();
-                        fees.FeeTypes.Load();
+                        oLicenseType.LicenseTypeKey = treeTypeKey;
+                        oLicenseType.LoadByKey();
+                        oLicenseType.FeeTypes.Load();
                         CmdSwapView cmdView;
                         SwapView("uccTypes", this.PagePath + "/" + "LicenseRegularFeeTypeGrid.ascx", out cmdView);
                         bHandled = true;
                     }
                     else if (nodeID.EndsWith(m_ProcessStateNodeSuffix))
                     {
-                        int processstate = int.Parse(nodeID.Substring(8, nodeID.IndexOf("*") - 8));
+                        int processstate = int.Parse(nodeID.Substring(m_REGULARPREFIX.Length, nodeID.IndexOf("*") - m_REGULARPREFIX.Length));
                         int pos = nodeID.IndexOf("*");
                         pos++;
                         int licensetype = int.Parse(nodeID.Substring(pos, nodeID.IndexOf("@") - pos));
-                        fees.LicenseTypeKey = licensetype;
-                        fees.Load();
-                        fees.FeeTypes.AddOnProcessState = processstate;
-                        fees.FeeTypes.Load();
+                        oLicenseType.LicenseTypeKey = licensetype;
+                        oLicenseType.Load();
+                        oLicenseType.FeeTypes.AddOnProcessState = processstate;
+                        oLicenseType.FeeTypes.Load();
                         CmdSwapView cmdView;
                         SwapView("uccTypes", this.PagePath + "/" + "LicenseRegularFeeTypeGridMileStone.ascx", out cmdView);
                         bHandled = true;
