@@ -159,7 +159,7 @@ namespace Welririx.CDR.BusinessLicense
 		public override Result Add()
 		{
 			if (!FindLinked())
-				return new Result(6010, ResultSeverity.Error, "Record not found.");
+				return new Result((long)AppErrorCodes.NotFound, ResultSeverity.Error, "Record not found.");
 			return base.Add();
 		}
 

@@ -144,7 +144,7 @@ namespace Welririx.CDR.BusinessLicense
 				if (link.StatusCode.Code == status.Code)
 					return Result.Success;
 			}
-			return new Result(100, ResultSeverity.Error, "Status Code " + status.Code + " is not a status code of License Type " + Name + ".");
+			return new Result(ErrorCode.UnknownProblem, ResultSeverity.Error, "Status Code " + status.Code + " is not a status code of License Type " + Name + ".");
 		}
 
 		/// <summary>

@@ -441,7 +441,7 @@ namespace Welririx.Core.Business
 			}
 			PropertyInfo property = owner == null ? null : Reflect.Property(owner.GetType(), names[names.Length - 1]);
 			if (property == null || !property.CanWrite)
-				return new Result(100, ResultSeverity.Error, "No field " + path);
+				return new Result(ErrorCode.UnknownProblem, ResultSeverity.Error, "No field " + path);
 			property.SetValue(owner, ConvertValue(value, property.PropertyType), null);
 			return Result.Success;
 		}
@@ -474,7 +474,7 @@ namespace Welririx.Core.Business
 		public virtual Result Update()
 		{
 			if (!ComponentStore.Table(GetType()).ContainsKey(KeyValue))
-				return new Result(6010, ResultSeverity.Error, "Record not found.");
+				return new Result((long)AppErrorCodes.NotFound, ResultSeverity.Error, "Record not found.");
 			ComponentStore.Table(GetType())[KeyValue] = ToRow();
 			return SaveChildren();
 		}
@@ -493,7 +493,7 @@ namespace Welririx.Core.Business
 				}
 			}
 			if (!ComponentStore.Table(GetType()).Remove(KeyValue))
-				return new Result(6010, ResultSeverity.Error, "Record not found.");
+				return new Result((long)AppErrorCodes.NotFound, ResultSeverity.Error, "Record not found.");
 			m_IsLoaded = false;
 			return Result.Success;
 		}
@@ -1108,7 +1108,7 @@ namespace Welririx.Core.Business
 
 		public Result SetProperty(string path, object value)
 		{
-			return new Result(100, ResultSeverity.Error, "A collection has no field " + path);
+			return new Result(ErrorCode.UnknownProblem, ResultSeverity.Error, "A collection has no field " + path);
 		}
 
 		/// <summary>Adds every item that is not stored yet.</summary>

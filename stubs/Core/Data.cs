@@ -358,7 +358,7 @@ namespace Welririx.Core.Data
 				table.Columns.Add(column, typeof(object));
 			results.Tables.Add(table);
 			if (m_Table == null)
-				return new Result(100, ResultSeverity.Error, "No table in the query.");
+				return new Result(ErrorCode.UnknownProblem, ResultSeverity.Error, "No table in the query.");
 			foreach (Component component in ComponentStore.All(m_Table))
 			{
 				if (!m_Where.Matches(component))

@@ -375,7 +375,7 @@ namespace Welririx.UI.Web
 			command = new CmdSwapView(containerId, url);
 			Window window = m_Runtime.WindowOf(this);
 			if (window == null || !(window.View is Welririx.UI.Web.Controls.Page))
-				return new Result(100, ResultSeverity.Error, "No view to swap " + url + " into.");
+				return new Result(ErrorCode.UnknownProblem, ResultSeverity.Error, "No view to swap " + url + " into.");
 			return ((Welririx.UI.Web.Controls.Page)window.View).AddCommand(command);
 		}
 		#endregion
@@ -466,7 +466,7 @@ namespace Welririx.UI.Web
 					return Result.Success;
 				}
 			}
-			return new Result(100, ResultSeverity.Error, "Control " + part + " not found.");
+			return new Result(ErrorCode.UnknownProblem, ResultSeverity.Error, "Control " + part + " not found.");
 		}
 
 		protected T FindControl<T>(string id) where T : Control
@@ -491,7 +491,7 @@ namespace Welririx.UI.Web
 			}
 			BaseControl control = FindControl(id) as BaseControl;
 			if (control == null)
-				return new Result(100, ResultSeverity.Error, "Control " + id + " not found.");
+				return new Result(ErrorCode.UnknownProblem, ResultSeverity.Error, "Control " + id + " not found.");
 			control.Value = value;
 			// The browser posts the value back: a bound control writes its field.
 			if (!string.IsNullOrEmpty(control.Bind) && !(this is Welririx.Search.SearchApplet))
@@ -503,7 +503,7 @@ namespace Welririx.UI.Web
 		{
 			System.Web.UI.WebControls.WebControl control = FindControl(id) as System.Web.UI.WebControls.WebControl;
 			if (control == null)
-				return new Result(100, ResultSeverity.Error, "Control " + id + " not found.");
+				return new Result(ErrorCode.UnknownProblem, ResultSeverity.Error, "Control " + id + " not found.");
 			control.Enabled = enable;
 			return Result.Success;
 		}

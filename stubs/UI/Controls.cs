@@ -701,7 +701,7 @@ namespace Welririx.UI.Web.Controls
 		{
 			Grid grid = ControlTree.Find(page, m_GridId) as Grid;
 			if (grid == null)
-				return new Result(100, ResultSeverity.Error, "Control " + m_GridId + " not found.");
+				return new Result(ErrorCode.UnknownProblem, ResultSeverity.Error, "Control " + m_GridId + " not found.");
 			if (ClearFirst)
 				grid.ClearData();
 			if (m_Rows != null)
@@ -725,7 +725,7 @@ namespace Welririx.UI.Web.Controls
 		{
 			DropDownBox box = ControlTree.Find(page, m_ControlId) as DropDownBox;
 			if (box == null)
-				return new Result(100, ResultSeverity.Error, "Control " + m_ControlId + " not found.");
+				return new Result(ErrorCode.UnknownProblem, ResultSeverity.Error, "Control " + m_ControlId + " not found.");
 			box.Items.RemoveAll(delegate(DropDownItem item) { return item.Text == m_Selection; });
 			return Result.Success;
 		}
@@ -747,7 +747,7 @@ namespace Welririx.UI.Web.Controls
 		{
 			UserControlContainer container = ControlTree.Find(page, ContainerId) as UserControlContainer;
 			if (container == null)
-				return new Result(100, ResultSeverity.Error, "Container " + ContainerId + " not found.");
+				return new Result(ErrorCode.UnknownProblem, ResultSeverity.Error, "Container " + ContainerId + " not found.");
 			container.Controls.Clear();
 			container.Url = Url;
 			// No view: the container is left empty.
@@ -798,7 +798,7 @@ namespace Welririx.UI.Web.Controls
 		{
 			Button button = ControlTree.Find(page, m_ButtonId) as Button;
 			if (button == null)
-				return new Result(100, ResultSeverity.Error, "Button " + m_ButtonId + " not found.");
+				return new Result(ErrorCode.UnknownProblem, ResultSeverity.Error, "Button " + m_ButtonId + " not found.");
 			button.Disabled = m_Disabled;
 			return Result.Success;
 		}
@@ -821,7 +821,7 @@ namespace Welririx.UI.Web.Controls
 		{
 			System.Web.UI.Control control = ControlTree.Find(page, m_ControlId);
 			if (control == null)
-				return new Result(100, ResultSeverity.Error, "Control " + m_ControlId + " not found.");
+				return new Result(ErrorCode.UnknownProblem, ResultSeverity.Error, "Control " + m_ControlId + " not found.");
 			if (m_Attribute == "enabled" && control is System.Web.UI.WebControls.WebControl)
 				((System.Web.UI.WebControls.WebControl)control).Enabled = Convert.ToBoolean(m_Value);
 			else if (m_Attribute == "visible")

@@ -18,7 +18,7 @@ namespace Welririx.UI.Web
 		{
 			Type type = ServerApplication.FindType(moniker);
 			if (type == null)
-				return new Result(100, ResultSeverity.Error, "No component " + moniker);
+				return new Result(ErrorCode.UnknownProblem, ResultSeverity.Error, "No component " + moniker);
 			Welririx.UI.Web.Controls.Page page = new Welririx.UI.Web.Controls.Page();
 			Grid grid = new Grid();
 			grid.ID = m_Grid;

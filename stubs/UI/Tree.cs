@@ -119,10 +119,10 @@ namespace Welririx.UI.Web.Controls
 		{
 			Tree tree = ControlTree.Find(page, TreeId) as Tree;
 			if (tree == null)
-				return new Result(100, ResultSeverity.Error, "Tree " + TreeId + " not found.");
+				return new Result(ErrorCode.UnknownProblem, ResultSeverity.Error, "Tree " + TreeId + " not found.");
 			TreeNodeWeb node = tree.FindNode(NodeId);
 			if (node == null)
-				return new Result(100, ResultSeverity.Error, "Node " + NodeId + " not found.");
+				return new Result(ErrorCode.UnknownProblem, ResultSeverity.Error, "Node " + NodeId + " not found.");
 			Execute(tree, node);
 			return Result.Success;
 		}
@@ -171,7 +171,7 @@ namespace Welririx.UI.Web.Controls
 		{
 			Tree tree = ControlTree.Find(page, m_TreeId) as Tree;
 			if (tree == null)
-				return new Result(100, ResultSeverity.Error, "Tree " + m_TreeId + " not found.");
+				return new Result(ErrorCode.UnknownProblem, ResultSeverity.Error, "Tree " + m_TreeId + " not found.");
 			TreeNodeWeb existing = tree.FindNode(m_Node.ID);
 			if (existing != null)
 				existing.Parent.Controls.Remove(existing);
