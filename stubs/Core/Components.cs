@@ -315,8 +315,6 @@ namespace Welririx.Core.Business
 						if (type != null)
 							property.SetValue(this, Activator.CreateInstance(type), null);
 					}
-					else if (property.PropertyType == typeof(string) && property.GetValue(this, null) == null)
-						property.SetValue(this, "", null);
 				}
 				foreach (PropertyInfo property in Children())
 				{
@@ -612,7 +610,7 @@ namespace Welririx.Core.Business
 			Result result = Result.Success;
 			foreach (KeyValuePair<Component, Component> pair in copies)
 				pair.Value.RepairReferences(copies);
-			copy.AddTree(rule, copies, ref result);
+			copy.AddTree(rule, ref result);
 			clone = copy;
 			return result;
 		}
@@ -659,7 +657,7 @@ namespace Welririx.Core.Business
 			}
 		}
 
-		private void AddTree(CloningRule rule, Dictionary<Component, Component> copies, ref Result result)
+		private void AddTree(CloningRule rule, ref Result result)
 		{
 			result += Add();
 			foreach (CloningRule childRule in rule.ChildRules)
@@ -669,7 +667,7 @@ namespace Welririx.Core.Business
 				if (children == null)
 					continue;
 				foreach (Component child in children)
-					child.AddTree(childRule, copies, ref result);
+					child.AddTree(childRule, ref result);
 			}
 			result += Update();
 		}

@@ -137,7 +137,6 @@ namespace Welririx.UI.Web
 		private readonly Hashtable m_State = new Hashtable();
 		private readonly ComponentList m_CompList = new ComponentList();
 		private AppletRuntime m_Runtime;
-		private Window m_Opener;
 		private EventDelegate m_Callback;
 		#endregion
 
@@ -196,10 +195,9 @@ namespace Welririx.UI.Web
 			return DeleteGridRows(grid, comp);
 		}
 
-		/// <summary>The window this child applet was called from, and the callback that gets its result.</summary>
-		internal void CalledFrom(Window opener, EventDelegate callback)
+		/// <summary>The callback that gets the result of this child applet.</summary>
+		internal void CalledFrom(EventDelegate callback)
 		{
-			m_Opener = opener;
 			m_Callback = callback;
 		}
 
@@ -316,7 +314,7 @@ namespace Welririx.UI.Web
 		/// <summary>Opens a view of this applet as a modal window over the current one.</summary>
 		protected Result OpenModalWindow(string url, int width, int height, string title)
 		{
-			return m_Runtime.OpenWindow(this, url, title);
+			return m_Runtime.OpenWindow(this, url);
 		}
 
 		/// <summary>

@@ -754,7 +754,6 @@ namespace Welririx.UI.Web.Controls
 			if (Url == null)
 				return Result.Success;
 			System.Web.UI.Control view = ViewLoader.Load(Url);
-			container.Url = Url;
 			container.Controls.Add(view);
 			return Result.Success;
 		}
