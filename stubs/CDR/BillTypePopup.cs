@@ -17,8 +17,8 @@ namespace Welririx.CDR
 			Grid grid = new Grid();
 			grid.ID = m_Grid;
 			grid.KeyColumn = "gcKey";
-			grid.Columns.Add(NewColumn("gcKey", "BillType.BillTypeKey"));
-			grid.Columns.Add(NewColumn("gcName", "BillType.Name"));
+			grid.Columns.Add(new GridColumn("gcKey", null, "BillType.BillTypeKey"));
+			grid.Columns.Add(new GridColumn("gcName", null, "BillType.Name"));
 			page.Controls.Add(grid);
 			DataTable rows = new DataTable();
 			rows.Columns.Add("gcKey");
@@ -33,14 +33,6 @@ namespace Welririx.CDR
 		public Result OnSelect()
 		{
 			return CloseModalView(GetControlValue(m_Grid));
-		}
-
-		private static GridColumn NewColumn(string id, string bind)
-		{
-			GridColumn column = new GridColumn();
-			column.ID = id;
-			column.Bind = bind;
-			return column;
 		}
 	}
 }

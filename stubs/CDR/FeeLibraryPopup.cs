@@ -17,9 +17,9 @@ namespace Welririx.CDR
 			Grid grid = new Grid();
 			grid.ID = m_Grid;
 			grid.KeyColumn = "gcFeeTypeKey";
-			AddColumn(grid, "gcFeeTypeKey", "FeeTypeKey");
-			AddColumn(grid, "gcFeeCode", "FeeCode");
-			AddColumn(grid, "gcFeeDescription", "FeeDescription");
+			grid.Columns.Add(new GridColumn("gcFeeTypeKey", null, "FeeTypeKey"));
+			grid.Columns.Add(new GridColumn("gcFeeCode", null, "FeeCode"));
+			grid.Columns.Add(new GridColumn("gcFeeDescription", null, "FeeDescription"));
 			List<FeeType> entries = new List<FeeType>();
 			ComponentCollection<FeeType> library = new ComponentCollection<FeeType>();
 			library.Load();
@@ -44,14 +44,6 @@ namespace Welririx.CDR
 		public Result OnCancel()
 		{
 			return CloseModalView();
-		}
-
-		private static void AddColumn(Grid grid, string id, string bind)
-		{
-			GridColumn column = new GridColumn();
-			column.ID = id;
-			column.Bind = bind;
-			grid.Columns.Add(column);
 		}
 	}
 }

@@ -25,9 +25,9 @@ namespace Welririx.Billing
 			Grid grid = new Grid();
 			grid.ID = m_Grid;
 			grid.KeyColumn = "PenaltyCode.PenaltyCodeKey";
-			AddColumn(grid, "PenaltyCode.PenaltyCodeKey", "PenaltyCodeKey");
-			AddColumn(grid, "PenaltyCode.Code", "Code");
-			AddColumn(grid, "PenaltyCode.Description", "Description");
+			grid.Columns.Add(new GridColumn("PenaltyCode.PenaltyCodeKey", null, "PenaltyCodeKey"));
+			grid.Columns.Add(new GridColumn("PenaltyCode.Code", null, "Code"));
+			grid.Columns.Add(new GridColumn("PenaltyCode.Description", null, "Description"));
 			List<PenaltyCode> found = new List<PenaltyCode>();
 			ComponentCollection<PenaltyCode> codes = new ComponentCollection<PenaltyCode>();
 			codes.Load();
@@ -46,14 +46,6 @@ namespace Welririx.Billing
 		public Result OnSelect()
 		{
 			return CloseModalView(true, GetControlValue(m_Grid));
-		}
-
-		private static void AddColumn(Grid grid, string id, string bind)
-		{
-			GridColumn column = new GridColumn();
-			column.ID = id;
-			column.Bind = bind;
-			grid.Columns.Add(column);
 		}
 	}
 }

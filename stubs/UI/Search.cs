@@ -23,10 +23,7 @@ namespace Welririx.UI.Web
 			Grid grid = new Grid();
 			grid.ID = m_Grid;
 			grid.KeyColumn = "gcKey";
-			GridColumn column = new GridColumn();
-			column.ID = "gcKey";
-			column.Bind = field;
-			grid.Columns.Add(column);
+			grid.Columns.Add(new GridColumn("gcKey", null, field));
 			page.Controls.Add(grid);
 			List<Component> found = ComponentStore.All(type);
 			DataTable rows = new DataTable();
