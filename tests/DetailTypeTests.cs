@@ -1,8 +1,6 @@
 using System.Collections.Generic;
-using Welririx.Core;
 using Welririx.Core.AccessControl;
 using Welririx.Core.Business;
-using Welririx.Core.Security;
 using Welririx.UI.Web.Controls;
 using Xunit;
 
@@ -78,20 +76,6 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			return type;
 		}
 
-		private static int AccessId(string path)
-		{
-			Result result = Result.Success;
-			return new WelririxUser().GetAccessId(path, ref result);
-		}
-
-		private static List<string> Column(Screen screen, string grid, string column)
-		{
-			List<string> values = new List<string>();
-			foreach (Dictionary<string, string> row in screen.Rows(grid))
-				values.Add(row[column]);
-			return values;
-		}
-
 		/// <summary>Codes a new handler in the open calculation popup and selects it.</summary>
 		private static void PickNewFormula(Screen screen, string name, string key)
 		{
@@ -109,10 +93,10 @@ namespace Welririx.CDR.BusinessLicense.Tests
 
 			AddLicenseDetail(screen, "Ovens", "");
 			AddLicenseDetail(screen, "Kitchen", "");
-			Assert.Equal(new[] { "Ovens", "Kitchen" }, Column(screen, "gridApplicationDetails", "gridColumn2"));
+			Assert.Equal(new[] { "Ovens", "Kitchen" }, screen.Column("gridApplicationDetails", "gridColumn2"));
 			Assert.Equal(2, StoredDetail(3).LicenseType.LicenseTypeKey);
-			Assert.True(AccessId(m_BakeryGroup + "License Detail/Ovens/Ovens") > 0);
-			Assert.True(AccessId(m_BakeryGroup + "License Detail/Ovens/Edit/Edit") > 0);
+			Assert.True(Screen.AccessId(m_BakeryGroup + "License Detail/Ovens/Ovens") > 0);
+			Assert.True(Screen.AccessId(m_BakeryGroup + "License Detail/Ovens/Edit/Edit") > 0);
 
 			screen.Runtime.Run("OnEditApplicationDetailType", "3");
 			screen.Submit("ebDescription", "Big Kitchen", "OnSaveDetailType");
@@ -124,9 +108,9 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Runtime.Run("OnRecordResultCancel");
 			Assert.Null(StoredDetail(4));
 			screen.Runtime.DeleteRow("gridApplicationDetails", "2");
-			Assert.Equal(new[] { "Big Kitchen" }, Column(screen, "gridApplicationDetails", "gridColumn2"));
+			Assert.Equal(new[] { "Big Kitchen" }, screen.Column("gridApplicationDetails", "gridColumn2"));
 			Assert.Null(StoredDetail(2));
-			Assert.Equal(0, AccessId(m_BakeryGroup + "License Detail/Ovens/Ovens"));
+			Assert.Equal(0, Screen.AccessId(m_BakeryGroup + "License Detail/Ovens/Ovens"));
 			Assert.Empty(screen.Runtime.Messages);
 		}
 
@@ -141,8 +125,8 @@ namespace Welririx.CDR.BusinessLicense.Tests
 
 			Assert.Equal(new[] { "Validation ebAccessGroupName: The access group name already exists for another license detail type for this application type." }, screen.Runtime.Messages);
 			screen.Submit("ebAccessGroupName", "Ovens 2", "OnSaveDetailAccessGroup");
-			Assert.Equal(new[] { "Ovens", "Ovens" }, Column(screen, "gridApplicationDetails", "gridColumn2"));
-			Assert.True(AccessId(m_BakeryGroup + "License Detail/Ovens 2/Ovens 2") > 0);
+			Assert.Equal(new[] { "Ovens", "Ovens" }, screen.Column("gridApplicationDetails", "gridColumn2"));
+			Assert.True(Screen.AccessId(m_BakeryGroup + "License Detail/Ovens 2/Ovens 2") > 0);
 		}
 
 		[Fact]
@@ -159,7 +143,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			PickNewFormula(screen, "HasKitchen", "2");
 			screen.Runtime.Run("OnPage");
 			screen.Submit("rbaLicenseDetail1", "3", "OnNext");
-			Assert.Equal(new[] { "Ovens" }, Column(screen, "DetailTypeGrid", "LicenseDetailType.Description"));
+			Assert.Equal(new[] { "Ovens" }, screen.Column("DetailTypeGrid", "LicenseDetailType.Description"));
 			screen.Runtime.SelectRows("DetailTypeGrid", "2");
 			screen.Runtime.Run("OnSelect");
 			Assert.Equal("HasKitchen", screen.Control<EditBox>("ebConditionFormula").Value);
@@ -236,7 +220,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Assert.False(screen.Control<EditBox>("ebProcessState").Enabled);
 			screen.Submit("ebDescription", "Ovens", "OnSaveDetailType");
 			screen.Runtime.Run("OnSaveDetailAccessGroup");
-			Assert.Equal(new[] { "Ovens" }, Column(screen, "gridApplicationDetails", "gridColumn2"));
+			Assert.Equal(new[] { "Ovens" }, screen.Column("gridApplicationDetails", "gridColumn2"));
 
 			screen.Tree("LICENSEDETAILS_2@LICENSETYPE", "select");
 			screen.Runtime.AddRow("gridApplicationDetails", new Dictionary<string, string>());
@@ -250,7 +234,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Runtime.Run("OnSaveDetailAccessGroup");
 
 			screen.Tree("LICENSEDETAILS_2@LICENSETYPE", "select");
-			Assert.Equal(new[] { "APPLIED", "ISSUED" }, Column(screen, "gridApplicationDetails", "gridColumn5"));
+			Assert.Equal(new[] { "APPLIED", "ISSUED" }, screen.Column("gridApplicationDetails", "gridColumn5"));
 			Assert.Equal(applied, StoredDetail(2).AddOnProcessState.ProcessStateKey);
 			Assert.Equal(issued, StoredDetail(3).AddOnProcessState.ProcessStateKey);
 			screen.Runtime.Run("OnEditApplicationDetailType", "3");
@@ -270,8 +254,8 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			AddTypeDetail(screen, "Inspection", "Smoke", "2");
 			AddTypeDetail(screen, "Inspection", "Kitchen", "3");
 			Assert.Equal(new[] { "Smoke FIRE", "Kitchen HEALTH" }, screen.Rows("gridInspectionDetails").ConvertAll(delegate(Dictionary<string, string> row) { return row["gridColumn2"] + " " + row["gridColumn3"]; }));
-			Assert.True(AccessId(m_BakeryGroup + "Inspection/FIRE/Inspection Detail/Smoke/Smoke") > 0);
-			Assert.True(AccessId(m_BakeryGroup + "Inspection/HEALTH/Inspection Detail/Kitchen/View/View") > 0);
+			Assert.True(Screen.AccessId(m_BakeryGroup + "Inspection/FIRE/Inspection Detail/Smoke/Smoke") > 0);
+			Assert.True(Screen.AccessId(m_BakeryGroup + "Inspection/HEALTH/Inspection Detail/Kitchen/View/View") > 0);
 
 			screen.Runtime.Run("OnEditInspectionDetailType", "3");
 			screen.Submit("ebDescription", "Clean Kitchen", "OnSaveDetailType");
@@ -281,8 +265,8 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Assert.Equal("Clean Kitchen", kitchen.Description);
 
 			screen.Runtime.DeleteRow("gridInspectionDetails", "2");
-			Assert.Equal(new[] { "Clean Kitchen" }, Column(screen, "gridInspectionDetails", "gridColumn2"));
-			Assert.Equal(0, AccessId(m_BakeryGroup + "Inspection/FIRE/Inspection Detail/Smoke/Smoke"));
+			Assert.Equal(new[] { "Clean Kitchen" }, screen.Column("gridInspectionDetails", "gridColumn2"));
+			Assert.Equal(0, Screen.AccessId(m_BakeryGroup + "Inspection/FIRE/Inspection Detail/Smoke/Smoke"));
 			Assert.Empty(screen.Runtime.Messages);
 		}
 
@@ -335,12 +319,12 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Submit("ebAccessGroupName", "Site Plan", "OnSaveDetailAccessGroup");
 
 			screen.Tree("REVIEWDETAILS_2@PROCESSSTATE", "select");
-			Assert.Equal(new[] { "PLANS", "PLANS" }, Column(screen, "gridReviewDetails", "gridColumn3"));
-			Assert.True(AccessId(m_BakeryGroup + "Review/PLANS/Review Detail/Site Plan/Site Plan") > 0);
+			Assert.Equal(new[] { "PLANS", "PLANS" }, screen.Column("gridReviewDetails", "gridColumn3"));
+			Assert.True(Screen.AccessId(m_BakeryGroup + "Review/PLANS/Review Detail/Site Plan/Site Plan") > 0);
 
 			screen.Runtime.DeleteRow("gridReviewDetails", "2");
 			Assert.Single(screen.Rows("gridReviewDetails"));
-			Assert.Equal(0, AccessId(m_BakeryGroup + "Review/PLANS/Review Detail/Floor Plan/Floor Plan"));
+			Assert.Equal(0, Screen.AccessId(m_BakeryGroup + "Review/PLANS/Review Detail/Floor Plan/Floor Plan"));
 			ReviewDetailTypeCollection stored = new ReviewDetailTypeCollection();
 			stored.Load();
 			Assert.Single(stored);
@@ -358,7 +342,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Assert.Empty(screen.Runtime.Messages);
 			LicenseDetailType copy = StoredDetail(3);
 			Assert.Equal(3, copy.LicenseType.LicenseTypeKey);
-			Assert.Equal(AccessId("CDR/Business License/Application Types/Cakes/License Detail/Ovens/Ovens"), copy.AccessItem.AccessId);
+			Assert.Equal(Screen.AccessId("CDR/Business License/Application Types/Cakes/License Detail/Ovens/Ovens"), copy.AccessItem.AccessId);
 			Assert.NotEqual(StoredDetail(2).AccessItem.AccessId, copy.AccessItem.AccessId);
 		}
 
@@ -379,13 +363,13 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		{
 			Screen screen = WithBakery("APPLIED", "ISSUED", "EXPIRED");
 			screen.Tree("CSCAT_2@AT", "select");
-			Assert.Equal(new[] { "Expiration Date", "Fees", "Inspections" }, Column(screen, "gConstraintsGrid", "gcConstraint"));
+			Assert.Equal(new[] { "Expiration Date", "Fees", "Inspections" }, screen.Column("gConstraintsGrid", "gcConstraint"));
 
 			screen.Runtime.ChangeRow("gConstraintsGrid", "5", Screen.Cells("gcSetting", "Required"));
-			Assert.Equal(new[] { "REQUIRED", "AVAILABLE", "AVAILABLE" }, Column(screen, "gConstraintsGrid", "gcSetting"));
+			Assert.Equal(new[] { "REQUIRED", "AVAILABLE", "AVAILABLE" }, screen.Column("gConstraintsGrid", "gcSetting"));
 
 			screen.Tree("PSCS_2@3", "select");
-			Assert.Equal(new[] { "AVAILABLE", "AVAILABLE", "AVAILABLE" }, Column(screen, "gConstraintsGrid", "gcSetting"));
+			Assert.Equal(new[] { "AVAILABLE", "AVAILABLE", "AVAILABLE" }, screen.Column("gConstraintsGrid", "gcSetting"));
 			string fees = screen.Rows("gConstraintsGrid")[1]["gcConstraintKey"];
 			screen.Runtime.ChangeRow("gConstraintsGrid", fees, Screen.Cells("gcSetting", "NotPresent"));
 
@@ -415,16 +399,16 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Tree(m_Types, "Create Category").Submit("ebCatName", "Retail", "OnSaveCategory");
 			screen.Tree("2@AT", "Create License Type").Submit("ebApplicationType", "Bakery", "OnSaveApplicationType");
 			screen.Tree("TYPE_2@AT", "expand").Tree("CSAT_2@AT", "select");
-			Assert.Equal(new[] { "ACT", "SUS" }, Column(screen, "gStatusCodes", "gcCode"));
+			Assert.Equal(new[] { "ACT", "SUS" }, screen.Column("gStatusCodes", "gcCode"));
 
 			screen.Runtime.DeleteRow("gStatusCodes", "SUS");
-			Assert.Equal(new[] { "ACT" }, Column(screen, "gStatusCodes", "gcCode"));
+			Assert.Equal(new[] { "ACT" }, screen.Column("gStatusCodes", "gcCode"));
 			Assert.Single(StoredType(2).StatusCodes);
 
 			screen.Runtime.AddRow("gStatusCodes", Screen.Cells("gcCode", "SUS"));
 			screen.Runtime.AddRow("gStatusCodes", Screen.Cells("gcCode", "SUS"));
 			screen.Runtime.AddRow("gStatusCodes", Screen.Cells("gcCode", "XYZ"));
-			Assert.Equal(new[] { "ACT", "SUS" }, Column(screen, "gStatusCodes", "gcCode"));
+			Assert.Equal(new[] { "ACT", "SUS" }, screen.Column("gStatusCodes", "gcCode"));
 			Assert.Equal(2, StoredType(2).StatusCodes.Count);
 			Assert.Equal(new[]
 			{

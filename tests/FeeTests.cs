@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Welririx.Core;
-using Welririx.Core.Security;
 using Welririx.UI.Web.Controls;
 using Xunit;
 
@@ -58,20 +56,6 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			return fee.LoadByKey().IsNoDataFound ? null : fee;
 		}
 
-		private static int AccessId(string path)
-		{
-			Result result = Result.Success;
-			return new WelririxUser().GetAccessId(path, ref result);
-		}
-
-		private static List<string> Column(Screen screen, string grid, string column)
-		{
-			List<string> values = new List<string>();
-			foreach (Dictionary<string, string> row in screen.Rows(grid))
-				values.Add(row[column]);
-			return values;
-		}
-
 		private static int Count(Welririx.Core.Business.IComponentCollection collection)
 		{
 			collection.Load();
@@ -115,14 +99,14 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Assert.Empty(screen.Runtime.Messages);
 			screen.Runtime.SetControl("ebFeeGroup", "");
 			screen.Runtime.Run("OnFeeGroupPopup");
-			Assert.Equal(new[] { "LIC", "INS" }, Column(screen, "gdSearch", "gcKey"));
+			Assert.Equal(new[] { "LIC", "INS" }, screen.Column("gdSearch", "gcKey"));
 			screen.Runtime.SelectRows("gdSearch", "INS");
 			screen.Runtime.Run("OnSelect");
 			screen.Runtime.Run("OnSaveFeeType");
 
 			Assert.Equal("LIC", Stored(2).FeeGroup.Code);
 			Assert.Equal("INS", Stored(3).FeeGroup.Code);
-			Assert.Equal(new[] { "LIC", "APP" }, Column(screen, "gridFeeTypes", "gcFeeCode"));
+			Assert.Equal(new[] { "LIC", "APP" }, screen.Column("gridFeeTypes", "gcFeeCode"));
 		}
 
 		[Fact]
@@ -179,10 +163,10 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Assert.Equal("License Fee", screen.Control<EditBox>("ebFeeDescription").Value);
 			screen.Runtime.Run("OnSaveFeeType");
 
-			Assert.Equal(new[] { "LIC" }, Column(screen, "gridFeeTypes", "gcFeeCode"));
+			Assert.Equal(new[] { "LIC" }, screen.Column("gridFeeTypes", "gcFeeCode"));
 			Assert.Equal("LIC", Stored(2).FeeLibraryType.FeeCode);
 			Assert.Equal(2, Stored(2).LicenseType.LicenseTypeKey);
-			Assert.True(AccessId("CDR/Business License/Application Types/Bakery/Fee/LIC - License Fee/LIC - License Fee") > 0);
+			Assert.True(Screen.AccessId("CDR/Business License/Application Types/Bakery/Fee/LIC - License Fee/LIC - License Fee") > 0);
 			screen.Tree("ATCOST_2@LICENSETYPE", "select");
 			Assert.Empty(screen.Rows("gridFeeTypes"));
 		}
@@ -198,11 +182,11 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Assert.Equal("PAY", screen.Control<EditBox>("ebProcessState").Value);
 			screen.Runtime.Run("OnSaveFeeType");
 
-			Assert.Equal(new[] { "APP" }, Column(screen, "gridFeeTypes", "gcFeeCode"));
+			Assert.Equal(new[] { "APP" }, screen.Column("gridFeeTypes", "gcFeeCode"));
 			Assert.Equal(0, Stored(2).AddOnProcessState.ProcessStateKey);
 			Assert.Equal(2, Stored(3).AddOnProcessState.ProcessStateKey);
 			screen.Tree("REGULAR_2@LICENSETYPE", "select");
-			Assert.Equal(new[] { "LIC", "APP" }, Column(screen, "gridFeeTypes", "gcFeeCode"));
+			Assert.Equal(new[] { "LIC", "APP" }, screen.Column("gridFeeTypes", "gcFeeCode"));
 		}
 
 		[Fact]
@@ -235,11 +219,11 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Runtime.SetControl("ebExpireDate", "2027-12-31");
 			screen.Submit("ebFeeCode", "APP", "OnSaveFeeType");
 
-			Assert.Equal(new[] { "APP" }, Column(screen, "gridFeeTypes", "gcFeeCode"));
+			Assert.Equal(new[] { "APP" }, screen.Column("gridFeeTypes", "gcFeeCode"));
 			Assert.Equal(new System.DateTime(2027, 12, 31), Stored(2).ExpireDate);
 			Assert.Equal("Application Fee", Stored(2).FeeLibraryType.FeeDescription);
-			Assert.True(AccessId("CDR/Business License/Application Types/Bakery/Fee/APP - Application Fee/APP - Application Fee") > 0);
-			Assert.Equal(0, AccessId("CDR/Business License/Application Types/Bakery/Fee/LIC - License Fee/LIC - License Fee"));
+			Assert.True(Screen.AccessId("CDR/Business License/Application Types/Bakery/Fee/APP - Application Fee/APP - Application Fee") > 0);
+			Assert.Equal(0, Screen.AccessId("CDR/Business License/Application Types/Bakery/Fee/LIC - License Fee/LIC - License Fee"));
 		}
 
 		[Fact]
@@ -260,7 +244,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 
 			Assert.Null(Stored(2));
 			Assert.Empty(screen.Rows("gridFeeTypes"));
-			Assert.Equal(0, AccessId("CDR/Business License/Application Types/Bakery/Fee/LIC - License Fee/LIC - License Fee"));
+			Assert.Equal(0, Screen.AccessId("CDR/Business License/Application Types/Bakery/Fee/LIC - License Fee/LIC - License Fee"));
 		}
 
 		[Fact]
@@ -292,11 +276,11 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Assert.Equal("PAY", screen.Control<EditBox>("ebPayFeeMilestone").Value);
 			screen.Runtime.Run("OnSaveFeeType");
 
-			Assert.Equal(new[] { "DEP" }, Column(screen, "gridFeeTypes", "gcFeeCode"));
+			Assert.Equal(new[] { "DEP" }, screen.Column("gridFeeTypes", "gcFeeCode"));
 			Assert.Equal(2, Stored(2).AddOnProcessState.ProcessStateKey);
 			Assert.Equal(2, Stored(2).PayFeeMilestone.ProcessStateKey);
 			screen.Tree("INITIALDEPOSIT_2@LICENSETYPE", "select");
-			Assert.Equal(new[] { "PAY" }, Column(screen, "gridFeeTypes", "gcProcess1"));
+			Assert.Equal(new[] { "PAY" }, screen.Column("gridFeeTypes", "gcProcess1"));
 		}
 
 		[Fact]
@@ -318,13 +302,13 @@ namespace Welririx.CDR.BusinessLicense.Tests
 				screen.Runtime.AddRow("gridFeeTypeInspection", new Dictionary<string, string>());
 				SearchAndPick(screen);
 			}
-			Assert.Equal(new[] { fire.InspectionTypeKey.ToString() }, Column(screen, "gridFeeTypeInspection", "gcInspectionTypeKey"));
+			Assert.Equal(new[] { fire.InspectionTypeKey.ToString() }, screen.Column("gridFeeTypeInspection", "gcInspectionTypeKey"));
 			screen.Runtime.Run("OnSaveFeeType");
 
 			Assert.Equal(new[] { "Message: Inspection Type already exists within this Fee Type." }, screen.Runtime.Messages);
 			Assert.Equal(FeeTypeUsedFor.Inspection, Stored(2).UsedFor);
 			Assert.Equal("FIRE", ((FeeInspectionTypeLink)((FeeInspectionTypeLinkCollection)Stored(2).InspectionTypes)[0]).InspectionType.Code);
-			Assert.Equal(new[] { "INSP" }, Column(screen, "gridFeeTypes", "gcFeeCode"));
+			Assert.Equal(new[] { "INSP" }, screen.Column("gridFeeTypes", "gcFeeCode"));
 		}
 
 		[Fact]
@@ -353,7 +337,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			PickFirst(screen, "CalcGrid", "OnNavSelect");
 			screen.Runtime.SetControl("ebInitialDepositFee", "");
 			screen.Runtime.Run("OnAtCostFeeTypePopup");
-			Assert.Equal(new[] { "DEP" }, Column(screen, "gdSearch", "gcFeeCode"));
+			Assert.Equal(new[] { "DEP" }, screen.Column("gdSearch", "gcFeeCode"));
 			PickFirst(screen, "gdSearch", "OnSelect");
 			screen.Runtime.Run("OnSaveFeeType");
 
@@ -389,7 +373,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Assert.Equal(4, Stored(3).InitialDepositFeeLibraryType.FeeTypeKey);
 			Assert.Equal(2m, Stored(3).Quantity);
 			Assert.Equal("Top up", Stored(3).ValueFormula.HandlerDisplayName);
-			Assert.Equal(new[] { "ADEP" }, Column(screen, "gridFeeTypes", "gcFeeCode"));
+			Assert.Equal(new[] { "ADEP" }, screen.Column("gridFeeTypes", "gcFeeCode"));
 		}
 
 		[Fact]
@@ -431,7 +415,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Runtime.Close();
 			screen.Runtime.Open("LicenseFeeSetupCalcIDPopupApplet", "Welririx.CDR.BusinessLicense.LicenseApplication", "CalcQuantity", "Quantity formula");
 
-			Assert.Equal(new[] { "Per employee" }, Column(screen, "CalcGrid", "dispName"));
+			Assert.Equal(new[] { "Per employee" }, screen.Column("CalcGrid", "dispName"));
 			Assert.Empty(screen.Runtime.Messages);
 		}
 

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using Welririx.UI.Web.Controls;
 using Xunit;
 
@@ -29,14 +28,6 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		{
 			UserControlContainer container = screen.Control<UserControlContainer>("uccFilterCodeType");
 			return container.Url == null ? null : System.IO.Path.GetFileName(container.Url);
-		}
-
-		private static List<string> Column(Screen screen, string grid, string column)
-		{
-			List<string> values = new List<string>();
-			foreach (Dictionary<string, string> row in screen.Rows(grid))
-				values.Add(row[column]);
-			return values;
 		}
 
 		private static void Add(Screen screen, string grid, string column, string value)
@@ -143,7 +134,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Add(screen, "grLicTypeGroupLink", "gcLicType", "Bakery");
 			Add(screen, "grLicTypeGroupLink", "gcLicType", "bakery");
 			Add(screen, "grLicTypeGroupLink", "gcLicType", "Florist");
-			Assert.Equal(new[] { "Bakery" }, Column(screen, "grLicTypeGroupLink", "gcLicType"));
+			Assert.Equal(new[] { "Bakery" }, screen.Column("grLicTypeGroupLink", "gcLicType"));
 			Assert.Equal(new[] { "Validation uccFilterCodeType:grLicTypeGroupLink!gcLicType: Duplicate found.", "Validation uccFilterCodeType:grLicTypeGroupLink!gcLicType: Invalid application type." },
 				screen.Runtime.Messages);
 			screen.Runtime.DeleteRow("grLicTypeGroupLink", bakery.LicenseTypeKey.ToString());
@@ -152,7 +143,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Tree("CODE_Retail¯LicenseCategoryLL", "select");
 			Add(screen, "grLicenseCategoryGroupLink", "gcLicenseCategory", "RET");
 			Add(screen, "grLicenseCategoryGroupLink", "gcLicenseCategory", "XYZ");
-			Assert.Equal(new[] { "RET" }, Column(screen, "grLicenseCategoryGroupLink", "gcLicenseCategory"));
+			Assert.Equal(new[] { "RET" }, screen.Column("grLicenseCategoryGroupLink", "gcLicenseCategory"));
 			Assert.Contains("Validation uccFilterCodeType:grLicenseCategoryGroupLink!gcLicenseCategory: Invalid work type.", screen.Runtime.Messages);
 			screen.Runtime.DeleteRow("grLicenseCategoryGroupLink", "RET");
 			Assert.Empty(screen.Rows("grLicenseCategoryGroupLink"));
@@ -169,7 +160,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 
 			screen.Runtime.SetControl("ebInspectionResult", "FA");
 			screen.Runtime.Run("OnInspectionResPopup");
-			Assert.Equal(new[] { "FAIL" }, Column(screen, "gdSearch", "gcCode"));
+			Assert.Equal(new[] { "FAIL" }, screen.Column("gdSearch", "gcCode"));
 			screen.Runtime.SelectRows("gdSearch", "FAIL");
 			screen.Runtime.Run("OnSelect");
 			Assert.Equal("FAIL", screen.Control<EditBox>("ebInspectionResult").Value);
@@ -177,7 +168,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Add(screen, "grInspectionResultGroupLink", "gcInspectionResult", "FAIL");
 			Add(screen, "grInspectionResultGroupLink", "gcInspectionResult", "FAIL");
 			Add(screen, "grInspectionResultGroupLink", "gcInspectionResult", "NOPE");
-			Assert.Equal(new[] { "FAIL" }, Column(screen, "grInspectionResultGroupLink", "gcInspectionResult"));
+			Assert.Equal(new[] { "FAIL" }, screen.Column("grInspectionResultGroupLink", "gcInspectionResult"));
 			Assert.Equal(new[] { "Validation uccFilterCodeType:grInspectionResultGroupLink!gcInspectionResult: Duplicate found.", "Validation uccFilterCodeType:grInspectionResultGroupLink!gcInspectionResult: Invalid inspection result." },
 				screen.Runtime.Messages);
 			screen.Runtime.DeleteRow("grInspectionResultGroupLink", "FAIL");
@@ -191,7 +182,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Runtime.SelectRows("gdSearch", "OK");
 			screen.Runtime.Run("OnSelect");
 			Add(screen, "grReviewResultGroupLink", "gcReviewResult", screen.Control<EditBox>("ebReviewResult").Value.ToString());
-			Assert.Equal(new[] { "OK" }, Column(screen, "grReviewResultGroupLink", "gcReviewResult"));
+			Assert.Equal(new[] { "OK" }, screen.Column("grReviewResultGroupLink", "gcReviewResult"));
 			screen.Runtime.DeleteRow("grReviewResultGroupLink", "OK");
 			Assert.Empty(screen.Rows("grReviewResultGroupLink"));
 		}
@@ -212,7 +203,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Runtime.Run("OnSearch");
 			screen.Runtime.SelectRows("gdSearch", fire.InspectionTypeKey.ToString(), gas.InspectionTypeKey.ToString());
 			screen.Runtime.Run("OnSelect");
-			Assert.Equal(new[] { "FIRE", "GAS" }, Column(screen, "grInspectionTypeGroupLink", "gcInspectionType"));
+			Assert.Equal(new[] { "FIRE", "GAS" }, screen.Column("grInspectionTypeGroupLink", "gcInspectionType"));
 
 			screen.Runtime.Run("OnInspectionTypePopup");
 			screen.Runtime.Run("OnSearch");
@@ -232,7 +223,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Runtime.Run("OnSearch");
 			screen.Runtime.SelectRows("gdSearch", zoning.ReviewTypeKey.ToString());
 			screen.Runtime.Run("OnSelect");
-			Assert.Equal(new[] { "ZONE" }, Column(screen, "grReviewTypeGroupLink", "gcReviewType"));
+			Assert.Equal(new[] { "ZONE" }, screen.Column("grReviewTypeGroupLink", "gcReviewType"));
 			screen.Runtime.DeleteRow("grReviewTypeGroupLink", zoning.ReviewTypeKey.ToString());
 			Assert.Empty(screen.Rows("grReviewTypeGroupLink"));
 		}
@@ -261,20 +252,20 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Add(screen, "grLicenseCategoryGroupLink", "gcLicenseCategory", "OLD");
 
 			screen.Runtime.Open(m_Popup, "LicenseCategory", "Bakery");
-			Assert.Equal(new[] { "RET" }, Column(screen, "gFilterCodePopup", "gcCode"));
+			Assert.Equal(new[] { "RET" }, screen.Column("gFilterCodePopup", "gcCode"));
 			screen.Runtime.SetControl("cbEffectiveOnly", "false");
 			screen.Runtime.Run("OnSearch");
-			Assert.Equal(new[] { "RET", "OLD" }, Column(screen, "gFilterCodePopup", "gcCode"));
+			Assert.Equal(new[] { "RET", "OLD" }, screen.Column("gFilterCodePopup", "gcCode"));
 			screen.Runtime.SelectRows("gFilterCodePopup", "OLD");
 			screen.Runtime.Run("OnSelect");
 			Assert.Equal("LicenseFilterCodeTypeManagerTree.aspx", System.IO.Path.GetFileName(screen.Runtime.Top.Url));
 
 			screen.Runtime.Open(m_Popup, "LicenseCategory", "Florist", "W");
-			Assert.Equal(new[] { "WHO" }, Column(screen, "gFilterCodePopup", "gcCode"));
+			Assert.Equal(new[] { "WHO" }, screen.Column("gFilterCodePopup", "gcCode"));
 			screen.Runtime.SetControl("ebCode", "");
 			screen.Runtime.SetControl("ebDesc", "RET");
 			screen.Runtime.Run("OnSearch");
-			Assert.Equal(new[] { "RET" }, Column(screen, "gFilterCodePopup", "gcCode"));
+			Assert.Equal(new[] { "RET" }, screen.Column("gFilterCodePopup", "gcCode"));
 			screen.Runtime.Close();
 
 			CreateGroup(screen, "CAT_LLRoot", "Markets");
@@ -283,7 +274,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Tree("CODE_Markets¯LicenseCategoryLL", "select");
 			Add(screen, "grLicenseCategoryGroupLink", "gcLicenseCategory", "WHO");
 			screen.Runtime.Open(m_Popup, "LicenseCategory", "Bakery");
-			Assert.Equal(new[] { "RET", "WHO" }, Column(screen, "gFilterCodePopup", "gcCode"));
+			Assert.Equal(new[] { "RET", "WHO" }, screen.Column("gFilterCodePopup", "gcCode"));
 		}
 
 		[Fact]
@@ -303,14 +294,14 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Add(screen, "grInspectionResultGroupLink", "gcInspectionResult", "PASS");
 
 			screen.Runtime.Open(m_Popup, "InspectionResult", fire.InspectionTypeKey.ToString());
-			Assert.Equal(new[] { "PASS" }, Column(screen, "gFilterCodePopup", "gcCode"));
+			Assert.Equal(new[] { "PASS" }, screen.Column("gFilterCodePopup", "gcCode"));
 			screen.Runtime.Close();
 
 			FilterGroup group = StoredGroup("Fire");
 			group.ShowAllCode = true;
 			group.Update();
 			screen.Runtime.Open(m_Popup, "InspectionResult", fire.InspectionTypeKey.ToString());
-			Assert.Equal(new[] { "PASS", "FAIL" }, Column(screen, "gFilterCodePopup", "gcCode"));
+			Assert.Equal(new[] { "PASS", "FAIL" }, screen.Column("gFilterCodePopup", "gcCode"));
 		}
 
 		[Fact]
@@ -319,14 +310,14 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Screen screen = new Screen(m_Manager);
 			screen.Runtime.Open(m_Popup, "ReviewResult");
 			screen.Runtime.AddRow("gFilterCodePopup", Screen.Cells("gcCode", "OK", "gcDescription", "Approved", "gcEffectiveDate", "2020-01-01", "gcExpireDate", "2099-01-01"));
-			Assert.Equal(new[] { "OK" }, Column(screen, "gFilterCodePopup", "gcCode"));
+			Assert.Equal(new[] { "OK" }, screen.Column("gFilterCodePopup", "gcCode"));
 			screen.Runtime.AddRow("gFilterCodePopup", Screen.Cells("gcCode", " ", "gcDescription", "None", "gcEffectiveDate", "2020-01-01", "gcExpireDate", "2099-01-01"));
 			Assert.Equal(new[] { "Validation grid!gcCode: Enter a code." }, screen.Runtime.Messages);
 			screen.Runtime.Run("OnSearch");
-			Assert.Equal(new[] { "OK" }, Column(screen, "gFilterCodePopup", "gcCode"));
+			Assert.Equal(new[] { "OK" }, screen.Column("gFilterCodePopup", "gcCode"));
 
 			screen.Runtime.ChangeRow("gFilterCodePopup", "OK", Screen.Cells("gcDescription", "Accepted"));
-			Assert.Equal(new[] { "Accepted" }, Column(screen, "gFilterCodePopup", "gcDescription"));
+			Assert.Equal(new[] { "Accepted" }, screen.Column("gFilterCodePopup", "gcDescription"));
 			screen.Runtime.DeleteRow("gFilterCodePopup", "OK");
 			Assert.Empty(screen.Rows("gFilterCodePopup"));
 			Assert.True(new ReviewResultCollection().Load().IsNoDataFound);

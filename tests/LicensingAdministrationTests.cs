@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using Welririx.Core;
 using Welririx.Core.AccessControl;
-using Welririx.Core.Security;
 using Welririx.UI.Web.Controls;
 using Xunit;
 
@@ -25,12 +23,6 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			LicenseType type = new LicenseType();
 			type.LicenseTypeKey = key;
 			return type.LoadByKey().IsNoDataFound ? null : type;
-		}
-
-		private static int AccessId(string path)
-		{
-			Result result = Result.Success;
-			return new WelririxUser().GetAccessId(path, ref result);
 		}
 
 		[Fact]
@@ -114,8 +106,8 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			LicenseType bakery = Stored(2);
 			Assert.Equal(2, bakery.LicenseTypeCategory.LicenseTypeCategoryKey);
 			Assert.Equal("ACT", ((StatusCodeLink)((StatusCodeLinkCollection)bakery.StatusCodes)[0]).StatusCode.Code);
-			Assert.True(AccessId("CDR/Business License/Application Types/Bakery/Bakery") > 0);
-			Assert.True(AccessId("CDR/Business License/Application Types/Bakery/Review/Review") > 0);
+			Assert.True(Screen.AccessId("CDR/Business License/Application Types/Bakery/Bakery") > 0);
+			Assert.True(Screen.AccessId("CDR/Business License/Application Types/Bakery/Review/Review") > 0);
 
 			screen.Tree("2@AT", "Create License Type").Submit("ebApplicationType", "Bakery", "OnSaveApplicationType");
 			Assert.Equal(new[] { "Message: License type Bakery already exists." }, screen.Runtime.Messages);
@@ -130,8 +122,8 @@ namespace Welririx.CDR.BusinessLicense.Tests
 
 			Assert.Equal("Pastry", ((ILicenseType)Stored(2)).LicenseType);
 			Assert.Equal(new[] { "TYPE_2@AT Pastry - " }, screen.Children("2@AT"));
-			Assert.True(AccessId("CDR/Business License/Application Types/Pastry/Pastry") > 0);
-			Assert.Equal(0, AccessId("CDR/Business License/Application Types/Bakery/Bakery"));
+			Assert.True(Screen.AccessId("CDR/Business License/Application Types/Pastry/Pastry") > 0);
+			Assert.Equal(0, Screen.AccessId("CDR/Business License/Application Types/Bakery/Bakery"));
 		}
 
 		[Fact]
@@ -194,7 +186,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 
 			Assert.Null(Stored(2));
 			Assert.Empty(screen.Children("2@AT"));
-			Assert.Equal(0, AccessId("CDR/Business License/Application Types/Bakery/Bakery"));
+			Assert.Equal(0, Screen.AccessId("CDR/Business License/Application Types/Bakery/Bakery"));
 		}
 
 		[Fact]

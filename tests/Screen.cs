@@ -71,6 +71,22 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			return rows;
 		}
 
+		/// <summary>The values of one column of the grid's rows.</summary>
+		public List<string> Column(string grid, string column)
+		{
+			List<string> values = new List<string>();
+			foreach (Dictionary<string, string> row in Rows(grid))
+				values.Add(row[column]);
+			return values;
+		}
+
+		/// <summary>The id of the access item at the path "Group/.../Item" (0 when there is none).</summary>
+		public static int AccessId(string path)
+		{
+			Result result = Result.Success;
+			return new WelririxUser().GetAccessId(path, ref result);
+		}
+
 		public static Dictionary<string, string> Cells(params string[] pairs)
 		{
 			Dictionary<string, string> cells = new Dictionary<string, string>();

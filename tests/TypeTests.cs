@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using Welririx.Core;
 using Welririx.Core.Business;
-using Welririx.Core.Security;
 using Welririx.UI.Web.Controls;
 using Xunit;
 
@@ -32,21 +30,6 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Submit("EndorsementTypeEditBox", code, "OnSaveEndorsementType");
 		}
 
-		/// <summary>The values of one column of a grid, row by row.</summary>
-		private static List<string> Column(Screen screen, string grid, string column)
-		{
-			List<string> values = new List<string>();
-			foreach (Dictionary<string, string> row in screen.Rows(grid))
-				values.Add(row[column]);
-			return values;
-		}
-
-		private static int AccessId(string path)
-		{
-			Result result = Result.Success;
-			return new WelririxUser().GetAccessId(path, ref result);
-		}
-
 		private static EndorsementType StoredEndorsement(int key)
 		{
 			EndorsementType type = new EndorsementType();
@@ -64,10 +47,10 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			AddEndorsement(screen, "MUS", "Live music");
 			AddEndorsement(screen, "LIQ", "Liquor again");
 
-			Assert.Equal(new[] { "LIQ", "MUS" }, Column(screen, m_Endorsements, "gcCode"));
+			Assert.Equal(new[] { "LIQ", "MUS" }, screen.Column(m_Endorsements, "gcCode"));
 			Assert.Equal(new[] { "Message: Endorsement type LIQ with License type Bakery already exists." }, screen.Runtime.Messages);
-			Assert.True(AccessId(m_AccessRoot + "Endorsement/LIQ/LIQ") > 0);
-			Assert.True(AccessId(m_AccessRoot + "Endorsement/MUS/Create Endorsement/Create Endorsement") > 0);
+			Assert.True(Screen.AccessId(m_AccessRoot + "Endorsement/LIQ/LIQ") > 0);
+			Assert.True(Screen.AccessId(m_AccessRoot + "Endorsement/MUS/Create Endorsement/Create Endorsement") > 0);
 		}
 
 		[Fact]
@@ -79,9 +62,9 @@ namespace Welririx.CDR.BusinessLicense.Tests
 
 			screen.Runtime.Run("OnEditEndorsementType", "2");
 			screen.Submit("EndorsementTypeEditBox", "WINE", "OnSaveEndorsementType");
-			Assert.Equal(new[] { "WINE", "MUS" }, Column(screen, m_Endorsements, "gcCode"));
-			Assert.True(AccessId(m_AccessRoot + "Endorsement/WINE/WINE") > 0);
-			Assert.Equal(0, AccessId(m_AccessRoot + "Endorsement/LIQ/LIQ"));
+			Assert.Equal(new[] { "WINE", "MUS" }, screen.Column(m_Endorsements, "gcCode"));
+			Assert.True(Screen.AccessId(m_AccessRoot + "Endorsement/WINE/WINE") > 0);
+			Assert.Equal(0, Screen.AccessId(m_AccessRoot + "Endorsement/LIQ/LIQ"));
 
 			screen.Runtime.Run("OnEditEndorsementType", "3");
 			screen.Submit("EndorsementTypeEditBox", "WINE", "OnSaveEndorsementType");
@@ -89,9 +72,9 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Assert.Equal("MUS", StoredEndorsement(3).Code);
 
 			screen.Runtime.DeleteRow(m_Endorsements, "2");
-			Assert.Equal(new[] { "MUS" }, Column(screen, m_Endorsements, "gcCode"));
+			Assert.Equal(new[] { "MUS" }, screen.Column(m_Endorsements, "gcCode"));
 			Assert.Null(StoredEndorsement(2));
-			Assert.Equal(0, AccessId(m_AccessRoot + "Endorsement/WINE/WINE"));
+			Assert.Equal(0, Screen.AccessId(m_AccessRoot + "Endorsement/WINE/WINE"));
 		}
 
 		[Fact]
@@ -104,11 +87,11 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Runtime.Run("OnAddEndorsementTypeAddOn");
 			Assert.False(screen.Control<EditBox>("ebAddOnMilestone").Enabled);
 			screen.Submit("EndorsementTypeEditBox", "LIQ", "OnSaveEndorsementType");
-			Assert.Equal(new[] { "APP" }, Column(screen, m_Endorsements, "gcAddOnMilestone"));
+			Assert.Equal(new[] { "APP" }, screen.Column(m_Endorsements, "gcAddOnMilestone"));
 
 			screen.Runtime.Run("OnEditEndorsementTypeAddOn", "2");
 			screen.Submit("ebDescription", "Liquor", "OnSaveEndorsementType");
-			Assert.Equal(new[] { "Liquor" }, Column(screen, m_Endorsements, "gcDescription"));
+			Assert.Equal(new[] { "Liquor" }, screen.Column(m_Endorsements, "gcDescription"));
 			Assert.Equal(2, StoredEndorsement(2).AddOnProcessState.ProcessStateKey);
 		}
 
@@ -123,7 +106,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 
 			screen.Runtime.Run("LicenseEndorsmentTypePopup");
 			screen.Runtime.Run("OnSearch");
-			Assert.Equal(new[] { "Liquor" }, Column(screen, "gdSearch", "gcDescription"));
+			Assert.Equal(new[] { "Liquor" }, screen.Column("gdSearch", "gcDescription"));
 		}
 
 		[Fact]
@@ -297,24 +280,24 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Runtime.AddRow("gridReviewTypes", Screen.Cells("gcType", "ROOF"));
 			Assert.Equal(new[] { "Message: Review type ROOF with License type Bakery already exists." }, screen.Runtime.Messages);
 			screen.Runtime.Messages.Clear();
-			Assert.Equal(new[] { "ROOF", "FIRE" }, Column(screen, "gridReviewTypes", "gcType"));
+			Assert.Equal(new[] { "ROOF", "FIRE" }, screen.Column("gridReviewTypes", "gcType"));
 			ReviewType fire = Stored<ReviewType>(3);
 			Assert.Equal("Big roofs", fire.AddOnConditionFormula.HandlerDisplayName);
 			Assert.Equal("Roof team", fire.AssignmentGroupFormula.HandlerDisplayName);
-			Assert.True(AccessId(m_AccessRoot + "Review/FIRE/FIRE") > 0);
+			Assert.True(Screen.AccessId(m_AccessRoot + "Review/FIRE/FIRE") > 0);
 
 			screen.Runtime.ChangeRow("gridReviewTypes", "3", Screen.Cells("gcType", "ROOF"));
 			Assert.Equal(new[] { "Message: Review Type already exists" }, screen.Runtime.Messages);
 			screen.Runtime.ChangeRow("gridReviewTypes", "3", Screen.Cells("gcType", "FLUE", "gcConditionFormula", ""));
-			Assert.Equal(new[] { "ROOF", "FLUE" }, Column(screen, "gridReviewTypes", "gcType"));
+			Assert.Equal(new[] { "ROOF", "FLUE" }, screen.Column("gridReviewTypes", "gcType"));
 			Assert.True(Stored<ReviewType>(3).AddOnConditionFormula.HandlerKey <= 1);
-			Assert.True(AccessId(m_AccessRoot + "Review/FLUE/FLUE") > 0);
-			Assert.Equal(0, AccessId(m_AccessRoot + "Review/FIRE/FIRE"));
+			Assert.True(Screen.AccessId(m_AccessRoot + "Review/FLUE/FLUE") > 0);
+			Assert.Equal(0, Screen.AccessId(m_AccessRoot + "Review/FIRE/FIRE"));
 
 			screen.Runtime.DeleteRow("gridReviewTypes", "2");
-			Assert.Equal(new[] { "FLUE" }, Column(screen, "gridReviewTypes", "gcType"));
+			Assert.Equal(new[] { "FLUE" }, screen.Column("gridReviewTypes", "gcType"));
 			Assert.Null(Stored<ReviewType>(2));
-			Assert.Equal(0, AccessId(m_AccessRoot + "Review/ROOF/ROOF"));
+			Assert.Equal(0, Screen.AccessId(m_AccessRoot + "Review/ROOF/ROOF"));
 		}
 
 		[Fact]
@@ -356,20 +339,20 @@ namespace Welririx.CDR.BusinessLicense.Tests
 				gas.AddOnConditionFormula.HandlerDisplayName, gas.AssignmentGroupFormula.HandlerDisplayName, gas.ScheduleConditionFormula.HandlerDisplayName,
 				gas.MaximumInspectionFormula.HandlerDisplayName, gas.ReInspectionFeeFormula.HandlerDisplayName
 			});
-			Assert.True(AccessId(m_AccessRoot + "Inspection/GAS/GAS") > 0);
+			Assert.True(Screen.AccessId(m_AccessRoot + "Inspection/GAS/GAS") > 0);
 
 			screen.Runtime.ChangeRow("gridInspectionTypes", "3", Screen.Cells("gcType", "FIRE"));
 			Assert.Equal(new[] { "Message: Inspection Type already exists" }, screen.Runtime.Messages);
 			screen.Runtime.ChangeRow("gridInspectionTypes", "3", Screen.Cells("gcType", "FLUE", "gcScheduleFormula", ""));
-			Assert.Equal(new[] { "FIRE", "FLUE" }, Column(screen, "gridInspectionTypes", "gcType"));
+			Assert.Equal(new[] { "FIRE", "FLUE" }, screen.Column("gridInspectionTypes", "gcType"));
 			InspectionType flue = Stored<InspectionType>(3);
 			Assert.True(flue.ScheduleConditionFormula.HandlerKey <= 1);
-			Assert.True(AccessId(m_AccessRoot + "Inspection/FLUE/FLUE") > 0);
+			Assert.True(Screen.AccessId(m_AccessRoot + "Inspection/FLUE/FLUE") > 0);
 
 			screen.Runtime.DeleteRow("gridInspectionTypes", "2");
-			Assert.Equal(new[] { "FLUE" }, Column(screen, "gridInspectionTypes", "gcType"));
+			Assert.Equal(new[] { "FLUE" }, screen.Column("gridInspectionTypes", "gcType"));
 			Assert.Null(Stored<InspectionType>(2));
-			Assert.Equal(0, AccessId(m_AccessRoot + "Inspection/FIRE/FIRE"));
+			Assert.Equal(0, Screen.AccessId(m_AccessRoot + "Inspection/FIRE/FIRE"));
 		}
 
 		[Fact]
@@ -386,7 +369,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Tree("PSC_2@PS2", "select");
 			screen.Runtime.AddRow("gridConditionTypes", Screen.Cells("gcType", "SIGN"));
 
-			Assert.Equal(new[] { "APP" }, Column(screen, "gridConditionTypes", "gcProcessState"));
+			Assert.Equal(new[] { "APP" }, screen.Column("gridConditionTypes", "gcProcessState"));
 			Assert.Equal(2, Stored<InspectionType>(2).AddOnProcessState.ProcessStateKey);
 			Assert.Equal(2, Stored<ReviewType>(2).AddOnProcessState.ProcessStateKey);
 			Assert.Equal(2, Stored<ConditionType>(2).AddOnProcessState.ProcessStateKey);
@@ -402,7 +385,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Runtime.AddRow("gridReviewTypes", Screen.Cells("gcType", "GAS"));
 			screen.Runtime.ChangeRows("gridReviewTypes", new[] { "3", "4" }, Screen.Cells("gcType", "ROOF"), Screen.Cells("gcDescription", "Gas lines"));
 			Assert.Equal(new[] { "Message: Review Type already exists" }, screen.Runtime.Messages);
-			Assert.Equal(new[] { "ROOF", "FIRE", "GAS" }, Column(screen, "gridReviewTypes", "gcType"));
+			Assert.Equal(new[] { "ROOF", "FIRE", "GAS" }, screen.Column("gridReviewTypes", "gcType"));
 			Assert.Equal("Gas lines", Stored<ReviewType>(4).Description);
 
 			screen.Tree("ICAT_2@AT", "select");
@@ -410,7 +393,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			PickNewFormula(screen, "gridInspectionTypes!gcScheduleFormula", "OnScheduleConditionFormulaPopup", "Yearly");
 			screen.Runtime.AddRow("gridInspectionTypes", Screen.Cells("gcType", "GAS"));
 			screen.Runtime.ChangeRows("gridInspectionTypes", new[] { "2", "3" }, Screen.Cells("gcDescription", "Fire"), Screen.Cells("gcDescription", "Gas"));
-			Assert.Equal(new[] { "Fire", "Gas" }, Column(screen, "gridInspectionTypes", "gcDescription"));
+			Assert.Equal(new[] { "Fire", "Gas" }, screen.Column("gridInspectionTypes", "gcDescription"));
 			Assert.Equal("Yearly", Stored<InspectionType>(3).ScheduleConditionFormula.HandlerDisplayName);
 
 			screen.Tree("CCAT_2@AT", "select");
@@ -418,7 +401,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			PickNewFormula(screen, "gridConditionTypes!gcConditionFormula", "OnConditionFormulaRule", "Street front");
 			screen.Runtime.AddRow("gridConditionTypes", Screen.Cells("gcType", "NOISE"));
 			screen.Runtime.ChangeRows("gridConditionTypes", new[] { "2", "3" }, Screen.Cells("gcDescription", "Signage"), Screen.Cells("gcDescription", "Noise"));
-			Assert.Equal(new[] { "Signage", "Noise" }, Column(screen, "gridConditionTypes", "gcDescription"));
+			Assert.Equal(new[] { "Signage", "Noise" }, screen.Column("gridConditionTypes", "gcDescription"));
 			Assert.Equal("Street front", Stored<ConditionType>(3).AddOnConditionFormula.HandlerDisplayName);
 		}
 
@@ -434,7 +417,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Assert.Equal("Street front", Stored<ConditionType>(3).AddOnConditionFormula.HandlerDisplayName);
 
 			screen.Runtime.ChangeRow("gridConditionTypes", "3", Screen.Cells("gcDescription", "Noise limits", "gcConditionFormula", ""));
-			Assert.Equal(new[] { "Signage", "Noise limits" }, Column(screen, "gridConditionTypes", "gcDescription"));
+			Assert.Equal(new[] { "Signage", "Noise limits" }, screen.Column("gridConditionTypes", "gcDescription"));
 			Assert.True(Stored<ConditionType>(3).AddOnConditionFormula.HandlerKey <= 1);
 
 			Condition condition = new Condition();
@@ -443,7 +426,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			screen.Runtime.DeleteRow("gridConditionTypes", "2");
 			Assert.Equal(new[] { "Message: SIGN is In Use." }, screen.Runtime.Messages);
 			screen.Runtime.DeleteRow("gridConditionTypes", "3");
-			Assert.Equal(new[] { "SIGN" }, Column(screen, "gridConditionTypes", "gcType"));
+			Assert.Equal(new[] { "SIGN" }, screen.Column("gridConditionTypes", "gcType"));
 			Assert.Null(Stored<ConditionType>(3));
 		}
 		#endregion
@@ -590,7 +573,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			InspectionType fire = Stored<InspectionType>(2);
 			Assert.Equal(2, fire.MaximumInspectionFee.FeeTypeKey);
 			Assert.Equal(2, fire.ReInspectionFee.FeeTypeKey);
-			Assert.Equal(new[] { "Re-inspection" }, Column(screen, "gridInspectionTypes", "gcReInspectionFee"));
+			Assert.Equal(new[] { "Re-inspection" }, screen.Column("gridInspectionTypes", "gcReInspectionFee"));
 		}
 		#endregion
 	}
