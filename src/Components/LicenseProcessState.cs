@@ -124,7 +124,7 @@ namespace Welririx.CDR.BusinessLicense
 			Result result = Result.Success;
 			ConstraintCollection typeConstraints = new ConstraintCollection();
 			typeConstraints.LicenseTypeKey = LicenseType.LicenseTypeKey;
-			typeConstraints.Milestone = 1;
+			typeConstraints.Milestone = (int)ProcessState.Unknown;
 			typeConstraints.Load();
 			foreach (Constraint constraint in typeConstraints)
 			{
@@ -133,7 +133,7 @@ namespace Welririx.CDR.BusinessLicense
 				own.ConstraintControlType = constraint.ConstraintControlType;
 				own.Setting = constraint.Setting;
 				// A milestone's constraints are kept under license type 1; their milestone names the license type.
-				own.LicenseTypeKey.LicenseTypeKey = 1;
+				own.LicenseTypeKey.LicenseTypeKey = BusinessLicense.LicenseType.Unknown;
 				result += Constraints.Add(own);
 			}
 			return result;

@@ -111,8 +111,8 @@ namespace Welririx.CDR.BusinessLicense
 		{
 			Result result = Result.Success;
 			ConstraintCollection defaults = new ConstraintCollection();
-			defaults.LicenseTypeKey = 1;
-			defaults.Milestone = 1;
+			defaults.LicenseTypeKey = Unknown;
+			defaults.Milestone = (int)ProcessState.Unknown;
 			defaults.Load();
 			foreach (Constraint constraint in defaults)
 			{
@@ -120,7 +120,7 @@ namespace Welririx.CDR.BusinessLicense
 				own.ConstraintName = constraint.ConstraintName;
 				own.ConstraintControlType = constraint.ConstraintControlType;
 				own.Setting = constraint.Setting;
-				own.Milestone.ProcessStateKey = 1;
+				own.Milestone.ProcessStateKey = (int)ProcessState.Unknown;
 				result += Constraints.Add(own);
 			}
 			return result;
