@@ -49,9 +49,9 @@ namespace Welririx.Example
 				switch (verb)
 				{
 					case "open": runtime.Open(words[0], words.GetRange(1, words.Count - 1).ToArray()); break;
-					case "expand": runtime.TreeAction(Tree(runtime), words[0], "expand"); break;
-					case "select": runtime.TreeAction(Tree(runtime), words[0], "select"); break;
-					case "menu": runtime.TreeAction(Tree(runtime), words[0], Rest(words, 1)); break;
+					case "expand": runtime.TreeAction(runtime.TreeId(), words[0], "expand"); break;
+					case "select": runtime.TreeAction(runtime.TreeId(), words[0], "select"); break;
+					case "menu": runtime.TreeAction(runtime.TreeId(), words[0], Rest(words, 1)); break;
 					case "pick": runtime.SelectRows(words[0], words.GetRange(1, words.Count - 1).ToArray()); break;
 					case "answer": runtime.Answer(words[0]); break;
 					case "close": runtime.Close(); break;
@@ -69,12 +69,6 @@ namespace Welririx.Example
 				Console.WriteLine("? " + exception.Message);
 			}
 			Console.Write(runtime.Show());
-		}
-
-		/// <summary>The tree of the top window.</summary>
-		private static string Tree(AppletRuntime runtime)
-		{
-			return runtime.TreeId();
 		}
 
 		/// <summary>Words split on blanks; "double quotes" keep blanks in one word.</summary>

@@ -1,6 +1,5 @@
 // Stand-in for the Welririx platform: the generic search popup over the components of a class.
 using System;
-using System.Collections.Generic;
 using System.Data;
 using Welririx.Core;
 using Welririx.Core.Data;
@@ -25,10 +24,9 @@ namespace Welririx.UI.Web
 			grid.KeyColumn = "gcKey";
 			grid.Columns.Add(new GridColumn("gcKey", null, field));
 			page.Controls.Add(grid);
-			List<Component> found = ComponentStore.All(type);
 			DataTable rows = new DataTable();
 			rows.Columns.Add("gcKey");
-			foreach (Component component in found)
+			foreach (Component component in ComponentStore.All(type))
 				rows.Rows.Add(Binding.Format(IDOperativeByCommonID.Read(component, field)));
 			grid.AddData(rows);
 			return Runtime.OpenWindow(this, "Search " + moniker, page);
