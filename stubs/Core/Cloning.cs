@@ -1,12 +1,11 @@
 // Stand-in for the Welririx platform: rules for cloning a component with its child collections.
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using Welririx.Core.Business;
 
 namespace Welririx.Core
 {
-	public delegate bool CloningFilter(IComponent component);
-
 	public class CloningRule
 	{
 		public CloningRule(string propertyName)
@@ -17,7 +16,7 @@ namespace Welririx.Core
 		}
 
 		public string PropertyName { get; private set; }
-		public CloningFilter Filter { get; set; }
+		public Predicate<IComponent> Filter { get; set; }
 		public ArrayList m_oReferenceRepairItems;
 		public List<CloningRule> ChildRules { get; private set; }
 
