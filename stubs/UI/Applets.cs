@@ -168,13 +168,13 @@ namespace Welririx.UI.Web
 			return SetDefaultValues();
 		}
 
-		internal Result GridAdd(GridState grid, string comp)
+		internal Result GridAdd(GridState grid)
 		{
 			bool bContinue;
 			return BindAddedGridRows(grid, out bContinue);
 		}
 
-		internal Result GridUpdate(GridState grid, string comp)
+		internal Result GridUpdate(GridState grid)
 		{
 			bool bContinue;
 			return BindUpdatedGridRows(grid, out bContinue);
