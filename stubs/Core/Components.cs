@@ -109,7 +109,7 @@ namespace Welririx.Core
 		}
 
 		/// <summary>Loads the assemblies that lie beside the platform, as the host loads its plug-ins.</summary>
-		private static void LoadAssemblies()
+		internal static void LoadAssemblies()
 		{
 			if (m_AssembliesLoaded)
 				return;
