@@ -343,7 +343,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 
 			FeeType fee = Stored(3);
 			Assert.Equal(FeeTypeUsedFor.Review, fee.UsedFor);
-			Assert.Equal("PLANS", ((FeeReviewTypeLink)((FeeReviewTypeLinkCollection)fee.ReviewTypes)[0]).ReviewType.Code);
+			Assert.Equal("PLANS", ((FeeReviewTypeLinkCollection)fee.ReviewTypes)[0].ReviewType.Code);
 			Assert.Equal("Hours spent", fee.ValueFormula.HandlerDisplayName);
 			Assert.Equal(4, fee.InitialDepositFeeLibraryType.FeeTypeKey);
 		}

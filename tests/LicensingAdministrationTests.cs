@@ -105,7 +105,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Assert.Equal(new[] { "TYPE_2@AT Bakery - Bakeries" }, screen.Children("2@AT"));
 			LicenseType bakery = Stored(2);
 			Assert.Equal(2, bakery.LicenseTypeCategory.LicenseTypeCategoryKey);
-			Assert.Equal("ACT", ((StatusCodeLink)((StatusCodeLinkCollection)bakery.StatusCodes)[0]).StatusCode.Code);
+			Assert.Equal("ACT", ((StatusCodeLinkCollection)bakery.StatusCodes)[0].StatusCode.Code);
 			Assert.True(Screen.AccessId("CDR/Business License/Application Types/Bakery/Bakery") > 0);
 			Assert.True(Screen.AccessId("CDR/Business License/Application Types/Bakery/Review/Review") > 0);
 

@@ -54,7 +54,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Assert.Equal(new[] { "ACT" }, ItemNames(5030));
 			StatusCodeCollection stored = new StatusCodeCollection();
 			stored.Load();
-			Assert.Equal("Active license", ((StatusCode)stored[0]).Description);
+			Assert.Equal("Active license", stored[0].Description);
 		}
 
 		[Fact]
@@ -86,7 +86,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 			Assert.Equal(new[] { "Error: Record not found." }, screen.Runtime.Messages);
 			StatusCodeCollection stored = new StatusCodeCollection();
 			stored.Load();
-			Assert.Equal("ACT", ((StatusCode)stored[0]).Code);
+			Assert.Equal("ACT", stored[0].Code);
 			Assert.Equal(new[] { "ACT" }, ItemNames(5031));
 		}
 
