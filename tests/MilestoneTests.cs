@@ -96,7 +96,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		}
 
 		/// <summary>Endorsement type "SIGN" of Bakery, as its own screen stores it.</summary>
-		private static EndorsementType Sign()
+		private static EndorsementType AddSignEndorsementType()
 		{
 			EndorsementType sign = new EndorsementType();
 			sign.Code = "SIGN";
@@ -106,7 +106,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		}
 
 		/// <summary>Condition type "FENCE" of Bakery.</summary>
-		private static void Fence()
+		private static void AddFenceConditionType()
 		{
 			ConditionType fence = new ConditionType();
 			fence.Code = "FENCE";
@@ -115,7 +115,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		}
 
 		/// <summary>Inspection type "FIRE" of Bakery.</summary>
-		private static void Fire()
+		private static void AddFireInspectionType()
 		{
 			InspectionType fire = new InspectionType();
 			fire.Code = "FIRE";
@@ -124,7 +124,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		}
 
 		/// <summary>Review type "PLANS" of Bakery.</summary>
-		private static void Plans()
+		private static void AddPlansReviewType()
 		{
 			ReviewType plans = new ReviewType();
 			plans.Code = "PLANS";
@@ -150,7 +150,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		public void AnEndorsementMilestoneBecomesItsEndorsementTypesInitialMilestoneThenAlsoItsFinalOne()
 		{
 			Screen screen = WithBakery();
-			EndorsementType sign = Sign();
+			EndorsementType sign = AddSignEndorsementType();
 
 			CreateForEndorsement(screen, "SIGNAPPL", "SIGN");
 
@@ -175,7 +175,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		public void AnInitialEndorsementMilestoneNeedsAnEndorsementTypeWithoutOne()
 		{
 			Screen screen = WithBakery();
-			Sign();
+			AddSignEndorsementType();
 			CreateForEndorsement(screen, "SIGNAPPL", "SIGN");
 
 			CreateForEndorsement(screen, "SIGNAGAIN", "SIGN");
@@ -363,7 +363,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		public void ConditionCheckRowsArePickedFromTheConditionTypePopupAndCheckedForUnknownAndRepeatedTypes()
 		{
 			Screen screen = StatusCheckOf("ConditionUnapproved");
-			Fence();
+			AddFenceConditionType();
 
 			screen.Runtime.SetControl("gCheckTypeCond!gcConditionType", "");
 			screen.Runtime.Run("OnBuildingProcessStateCheckTypesPopup");
@@ -384,7 +384,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		public void ConditionCheckRowsAreDeletedOneByOneBeforeAndAfterTheStatusCheckIsSaved()
 		{
 			Screen screen = StatusCheckOf("ConditionUnapproved");
-			Fence();
+			AddFenceConditionType();
 			foreach (string code in new[] { "FIRE", "SIGN" })
 			{
 				ConditionType type = new ConditionType();
@@ -421,7 +421,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		public void ApprovedConditionCheckRowsNameAnApprovalCodeThePlatformHolds()
 		{
 			Screen screen = StatusCheckOf("ConditionApproved");
-			Fence();
+			AddFenceConditionType();
 
 			screen.Runtime.AddRow("gCheckTypeCond", Screen.Cells("gcConditionType", "FENCE", "gcApproval", "WAIVED"));
 			screen.Runtime.AddRow("gCheckTypeCond", Screen.Cells("gcConditionType", "FENCE", "gcApproval", "NOPE"));
@@ -435,7 +435,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		public void InspectionCheckRowsArePickedFromTheirPopupAndCheckedForUnknownResultsAndRepeats()
 		{
 			Screen screen = StatusCheckOf("Inspection");
-			Fire();
+			AddFireInspectionType();
 			InspectionResult passed = new InspectionResult();
 			passed.Code = "PASS";
 			passed.Add();
@@ -493,7 +493,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		public void ReviewCheckRowsAreAddedChangedAndRefusedForUnknownResults()
 		{
 			Screen screen = StatusCheckOf("Review");
-			Plans();
+			AddPlansReviewType();
 			foreach (string code in new[] { "OK", "REJECT" })
 			{
 				ReviewResult result = new ReviewResult();
@@ -520,7 +520,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		public void EndorsementCheckRowsArePickedFromTheEndorsementTypePopupAndNeedAStatus()
 		{
 			Screen screen = StatusCheckOf("Endorsement");
-			EndorsementType sign = Sign();
+			EndorsementType sign = AddSignEndorsementType();
 
 			screen.Runtime.SetControl("gCheckTypeEndorsement!gcEndorsementType", "");
 			screen.Runtime.Run("OnBuildingProcessStateCheckTypesPopup");
@@ -587,10 +587,10 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		public void AChangedOrDeletedCheckRowThatIsNoLongerStoredShowsTheFailure(string checkType, string grid, string rowClass, string added, string changed)
 		{
 			Screen screen = StatusCheckOf(checkType);
-			Sign();
-			Fence();
-			Fire();
-			Plans();
+			AddSignEndorsementType();
+			AddFenceConditionType();
+			AddFireInspectionType();
+			AddPlansReviewType();
 			foreach (string code in new[] { "PASS", "FAIL" })
 			{
 				InspectionResult result = new InspectionResult();
@@ -673,7 +673,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 		public void EndorsementTypesAreLinkedToAnEndorsementMilestoneOnceEachApartFromItsOwnType()
 		{
 			Screen screen = WithBakery();
-			Sign();
+			AddSignEndorsementType();
 			EndorsementType banner = new EndorsementType();
 			banner.Code = "BANNER";
 			banner.LicenseType.LicenseTypeKey = 2;
