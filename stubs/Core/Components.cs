@@ -17,9 +17,9 @@ namespace Welririx.Core
 			PropertyInfo property = type.GetProperty(name);
 			if (property != null)
 				return property;
-			foreach (Type face in type.GetInterfaces())
+			foreach (Type implemented in type.GetInterfaces())
 			{
-				property = face.GetProperty(name);
+				property = implemented.GetProperty(name);
 				if (property != null)
 					return property;
 			}
