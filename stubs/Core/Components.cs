@@ -17,9 +17,9 @@ namespace Welririx.Core
 			PropertyInfo property = type.GetProperty(name);
 			if (property != null)
 				return property;
-			foreach (Type face in type.GetInterfaces())
+			foreach (Type implemented in type.GetInterfaces())
 			{
-				property = face.GetProperty(name);
+				property = implemented.GetProperty(name);
 				if (property != null)
 					return property;
 			}
@@ -109,7 +109,7 @@ namespace Welririx.Core
 		}
 
 		/// <summary>Loads the assemblies that lie beside the platform, as the host loads its plug-ins.</summary>
-		private static void LoadAssemblies()
+		internal static void LoadAssemblies()
 		{
 			if (m_AssembliesLoaded)
 				return;
@@ -315,8 +315,6 @@ namespace Welririx.Core.Business
 						if (type != null)
 							property.SetValue(this, Activator.CreateInstance(type), null);
 					}
-					else if (property.PropertyType == typeof(string) && property.GetValue(this, null) == null)
-						property.SetValue(this, "", null);
 				}
 				foreach (PropertyInfo property in Children())
 				{
@@ -441,7 +439,7 @@ namespace Welririx.Core.Business
 			}
 			PropertyInfo property = owner == null ? null : Reflect.Property(owner.GetType(), names[names.Length - 1]);
 			if (property == null || !property.CanWrite)
-				return new Result(100, ResultSeverity.Error, "No field " + path);
+				return new Result(ErrorCode.UnknownProblem, ResultSeverity.Error, "No field " + path);
 			property.SetValue(owner, ConvertValue(value, property.PropertyType), null);
 			return Result.Success;
 		}
@@ -474,7 +472,7 @@ namespace Welririx.Core.Business
 		public virtual Result Update()
 		{
 			if (!ComponentStore.Table(GetType()).ContainsKey(KeyValue))
-				return new Result(6010, ResultSeverity.Error, "Record not found.");
+				return new Result((long)AppErrorCodes.NotFound, ResultSeverity.Error, "Record not found.");
 			ComponentStore.Table(GetType())[KeyValue] = ToRow();
 			return SaveChildren();
 		}
@@ -493,7 +491,7 @@ namespace Welririx.Core.Business
 				}
 			}
 			if (!ComponentStore.Table(GetType()).Remove(KeyValue))
-				return new Result(6010, ResultSeverity.Error, "Record not found.");
+				return new Result((long)AppErrorCodes.NotFound, ResultSeverity.Error, "Record not found.");
 			m_IsLoaded = false;
 			return Result.Success;
 		}
@@ -612,7 +610,7 @@ namespace Welririx.Core.Business
 			Result result = Result.Success;
 			foreach (KeyValuePair<Component, Component> pair in copies)
 				pair.Value.RepairReferences(copies);
-			copy.AddTree(rule, copies, ref result);
+			copy.AddTree(rule, ref result);
 			clone = copy;
 			return result;
 		}
@@ -659,7 +657,7 @@ namespace Welririx.Core.Business
 			}
 		}
 
-		private void AddTree(CloningRule rule, Dictionary<Component, Component> copies, ref Result result)
+		private void AddTree(CloningRule rule, ref Result result)
 		{
 			result += Add();
 			foreach (CloningRule childRule in rule.ChildRules)
@@ -669,7 +667,7 @@ namespace Welririx.Core.Business
 				if (children == null)
 					continue;
 				foreach (Component child in children)
-					child.AddTree(childRule, copies, ref result);
+					child.AddTree(childRule, ref result);
 			}
 			result += Update();
 		}
@@ -1108,7 +1106,7 @@ namespace Welririx.Core.Business
 
 		public Result SetProperty(string path, object value)
 		{
-			return new Result(100, ResultSeverity.Error, "A collection has no field " + path);
+			return new Result(ErrorCode.UnknownProblem, ResultSeverity.Error, "A collection has no field " + path);
 		}
 
 		/// <summary>Adds every item that is not stored yet.</summary>

@@ -137,7 +137,6 @@ namespace Welririx.UI.Web
 		private readonly Hashtable m_State = new Hashtable();
 		private readonly ComponentList m_CompList = new ComponentList();
 		private AppletRuntime m_Runtime;
-		private Window m_Opener;
 		private EventDelegate m_Callback;
 		#endregion
 
@@ -169,13 +168,13 @@ namespace Welririx.UI.Web
 			return SetDefaultValues();
 		}
 
-		internal Result GridAdd(GridState grid, string comp)
+		internal Result GridAdd(GridState grid)
 		{
 			bool bContinue;
 			return BindAddedGridRows(grid, out bContinue);
 		}
 
-		internal Result GridUpdate(GridState grid, string comp)
+		internal Result GridUpdate(GridState grid)
 		{
 			bool bContinue;
 			return BindUpdatedGridRows(grid, out bContinue);
@@ -196,10 +195,9 @@ namespace Welririx.UI.Web
 			return DeleteGridRows(grid, comp);
 		}
 
-		/// <summary>The window this child applet was called from, and the callback that gets its result.</summary>
-		internal void CalledFrom(Window opener, EventDelegate callback)
+		/// <summary>The callback that gets the result of this child applet.</summary>
+		internal void CalledFrom(EventDelegate callback)
 		{
-			m_Opener = opener;
 			m_Callback = callback;
 		}
 
@@ -316,7 +314,7 @@ namespace Welririx.UI.Web
 		/// <summary>Opens a view of this applet as a modal window over the current one.</summary>
 		protected Result OpenModalWindow(string url, int width, int height, string title)
 		{
-			return m_Runtime.OpenWindow(this, url, title);
+			return m_Runtime.OpenWindow(this, url);
 		}
 
 		/// <summary>
@@ -375,7 +373,7 @@ namespace Welririx.UI.Web
 			command = new CmdSwapView(containerId, url);
 			Window window = m_Runtime.WindowOf(this);
 			if (window == null || !(window.View is Welririx.UI.Web.Controls.Page))
-				return new Result(100, ResultSeverity.Error, "No view to swap " + url + " into.");
+				return new Result(ErrorCode.UnknownProblem, ResultSeverity.Error, "No view to swap " + url + " into.");
 			return ((Welririx.UI.Web.Controls.Page)window.View).AddCommand(command);
 		}
 		#endregion
@@ -466,7 +464,7 @@ namespace Welririx.UI.Web
 					return Result.Success;
 				}
 			}
-			return new Result(100, ResultSeverity.Error, "Control " + part + " not found.");
+			return new Result(ErrorCode.UnknownProblem, ResultSeverity.Error, "Control " + part + " not found.");
 		}
 
 		protected T FindControl<T>(string id) where T : Control
@@ -491,7 +489,7 @@ namespace Welririx.UI.Web
 			}
 			BaseControl control = FindControl(id) as BaseControl;
 			if (control == null)
-				return new Result(100, ResultSeverity.Error, "Control " + id + " not found.");
+				return new Result(ErrorCode.UnknownProblem, ResultSeverity.Error, "Control " + id + " not found.");
 			control.Value = value;
 			// The browser posts the value back: a bound control writes its field.
 			if (!string.IsNullOrEmpty(control.Bind) && !(this is Welririx.Search.SearchApplet))
@@ -503,7 +501,7 @@ namespace Welririx.UI.Web
 		{
 			System.Web.UI.WebControls.WebControl control = FindControl(id) as System.Web.UI.WebControls.WebControl;
 			if (control == null)
-				return new Result(100, ResultSeverity.Error, "Control " + id + " not found.");
+				return new Result(ErrorCode.UnknownProblem, ResultSeverity.Error, "Control " + id + " not found.");
 			control.Enabled = enable;
 			return Result.Success;
 		}

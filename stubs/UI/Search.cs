@@ -1,6 +1,5 @@
 // Stand-in for the Welririx platform: the generic search popup over the components of a class.
 using System;
-using System.Collections.Generic;
 using System.Data;
 using Welririx.Core;
 using Welririx.Core.Data;
@@ -18,20 +17,16 @@ namespace Welririx.UI.Web
 		{
 			Type type = ServerApplication.FindType(moniker);
 			if (type == null)
-				return new Result(100, ResultSeverity.Error, "No component " + moniker);
+				return new Result(ErrorCode.UnknownProblem, ResultSeverity.Error, "No component " + moniker);
 			Welririx.UI.Web.Controls.Page page = new Welririx.UI.Web.Controls.Page();
 			Grid grid = new Grid();
 			grid.ID = m_Grid;
 			grid.KeyColumn = "gcKey";
-			GridColumn column = new GridColumn();
-			column.ID = "gcKey";
-			column.Bind = field;
-			grid.Columns.Add(column);
+			grid.Columns.Add(new GridColumn("gcKey", null, field));
 			page.Controls.Add(grid);
-			List<Component> found = ComponentStore.All(type);
 			DataTable rows = new DataTable();
 			rows.Columns.Add("gcKey");
-			foreach (Component component in found)
+			foreach (Component component in ComponentStore.All(type))
 				rows.Rows.Add(Binding.Format(IDOperativeByCommonID.Read(component, field)));
 			grid.AddData(rows);
 			return Runtime.OpenWindow(this, "Search " + moniker, page);
