@@ -166,7 +166,7 @@ namespace Welririx.CDR.BusinessLicense
 			GridState gs = (GridState)GetControlValueContaining("gridEndorsementProcessState");
 			if (gs == null)
 			{
-				return new Result(100, ResultSeverity.Abort, "Could not find grid or grids added rows in control list");
+				return new Result(ErrorCode.UnknownProblem, ResultSeverity.Abort, "Could not find grid or grids added rows in control list");
 			}
 
 			foreach(GridState.GridRow row in gs.UpdatedRows)
@@ -211,7 +211,7 @@ namespace Welririx.CDR.BusinessLicense
 			GridState gs = (GridState)GetControlValueContaining("gridEndorsementProcessState");
 			if (gs == null)
 			{
-				return new Result(100, ResultSeverity.Abort, "Could not find grid or grids added rows in control list");
+				return new Result(ErrorCode.UnknownProblem, ResultSeverity.Abort, "Could not find grid or grids added rows in control list");
 			}
 
 			try
@@ -251,7 +251,7 @@ namespace Welririx.CDR.BusinessLicense
 				GridState gs = (GridState)GetControlValueContaining("gridEndorsementProcessState");
 				if (gs == null || gs.AddedRows.Count == 0)
 				{
-					return new Result(100, ResultSeverity.Abort, "Could not find grid or grids added rows in control list");
+					return new Result(ErrorCode.UnknownProblem, ResultSeverity.Abort, "Could not find grid or grids added rows in control list");
 				}
 				try
 				{
